@@ -1,0 +1,298 @@
+using System.Drawing;
+using System.Drawing.Design;
+using System.ComponentModel;
+using DravoTec.WinForms.Internal;
+using DravoTec.WinForms.Financial.Internal;
+
+namespace DravoTec.WinForms.Financial
+{
+	/// <summary>
+	/// The <see cref="Renko"/> instance requires a single data series. Each box represents
+	/// a price movement of the size given by <see cref="BoxSize"/>.
+	///
+	/// Price lines are plotted as rising lines corresponding to a bullish mode or as
+	/// declining lines corresponding to a bearish mode, by placing a box above the
+	/// previous box or below it.
+	///
+	/// You can alter the behavior of <strong>DravoTec Renko</strong> to operate over percentual or absolute values.
+	/// </summary>
+	[TypeConverter(typeof(System.ComponentModel.ExpandableObjectConverter))]
+	public sealed class Renko : UpDownBox
+	{
+		const double DefaultBoxSize = 5;
+		const bool DefaultPercentualBox = true;
+	
+		//************************************************************************
+		//	Method: GetGalleryBitmap
+		/// <summary>
+		/// Returns the bitmap used by the Designer in the gallery box.
+		/// </summary>
+		/// <returns>A pointer to a static bitmap.</returns>
+		//************************************************************************
+		protected internal override Bitmap GetGalleryBitmap() 
+		{
+			return DrawingHelper.LoadImageResource("Renko"); 
+		}
+
+		//************************************************************************
+		//	Method: GetGalleryString
+		/// <summary>
+		/// Returns a string array with the names of the items in the studio gallery box.
+		/// </summary>
+		/// <returns>The string array with the names of the items in the studio gallery box.</returns>
+		//************************************************************************
+		protected internal override string [] GetGalleryString() 
+		{
+			return new string [] 
+			{
+				((IResourceProvider)ParentChart).GetString ("renko_chart_name")
+			};
+		}
+
+		//************************************************************************
+		//	Method: GetGalleryProperties
+		/// <summary>
+		/// This method must be provided by derived classes to describe the gallery properties.
+		/// </summary>
+		/// <param name="nGallery">0 based index of the gallery.</param>
+		/// <returns>Gallery properties.</returns>
+		//************************************************************************
+		protected internal override GalleryProp GetGalleryProperties (int nGallery) 
+		{
+			return 
+				GalleryProp.NotNewText |
+				GalleryProp.DefaultItem;
+		}
+
+		//*******************************************************************
+		//Method: SetDefaults
+		/// <summary>
+		/// This function sets the defaults for the chart.
+		/// </summary>
+		//*******************************************************************
+		protected internal override void SetDefaults()
+		{
+			base.SetDefaults();
+	
+			m_nBoxSize = DefaultBoxSize;
+			m_pIsPercentualBox = DefaultPercentualBox;
+		}
+
+		//*******************************************************************
+		//Method: SerializeChart
+		/// <summary>
+		/// This function serializes the unique properties of this
+		/// chart flavor.
+		/// </summary>
+		/// <param name="bSaving">Whether we are saving or loading</param>
+		/// <param name="pers">IPersist interface.</param>
+		//*******************************************************************
+		protected internal override void SerializeChart (bool bSaving, IPersistBase pers)
+		{
+			base.SerializeChart(bSaving, pers);
+			pers.Serialize ("BoxSize", ref m_nBoxSize, DefaultBoxSize);
+			pers.Serialize ("PercentualBox", ref m_pIsPercentualBox, DefaultPercentualBox);
+		}
+
+		//*******************************************************************
+		//Method: FilterSeriesVisibility
+		/// <summary>
+		/// Specified whether a border can be drawn for the given series.
+		/// </summary>
+		/// <param name="bShowProp">The series border appearance property.</param>
+		/// <param name="series">The series in question.</param>
+		/// <returns>true to draw border, false otherwise.</returns>
+		//*******************************************************************
+		internal override bool FilterSeriesVisibility(SeriesAttributes series, bool bShowProp)
+		{
+			return ShouldSerializeBoxSeriesBorder(series);
+		}
+
+		//*******************************************************************
+		//Method: DoTradingAnalysis
+		/// <summary>
+		/// This function runs the trading chart algorithm based on the underlying data.
+		///
+		/// Optionally, the derived classes can call SetTradingData to override the close
+		/// and/or open values.
+		/// </summary>
+		//*******************************************************************
+		protected internal override void DoTradingAnalysis()
+		{
+			// do the base's
+			base.DoTradingAnalysis();
+
+			int up = 1, down = 1;
+			IData data = ParentChart.DataProvider.GetData();
+			for ( int i=1; i < data.Points; i++ )
+			{
+				if ( data.Y[ 1, i ] > data.Y[ 0, i ] )
+				{
+					if ( data.Y[ 1, i-1 ] < data.Y[ 0, i-1 ] )
+						SetTradingData( i, down++, true );
+				}
+				else if ( data.Y[ 1, i ] < data.Y[ 0, i ] )
+				{
+					if ( data.Y[ 1, i-1 ] > data.Y[ 0, i-1 ] )
+						SetTradingData( i, up++, false );
+				}
+			}
+		}
+
+		//*******************************************************************
+		//Method: ConfigurePerSeriesAttributes
+		/// <summary>
+		/// Changes properties of the series to actual values.
+		///
+		///	In charts containing only one series all changes are applied 
+		/// to the single existing series. In charts containing multiple series,
+		/// the changes are applied only to new series.
+		/// </summary>
+		//*******************************************************************
+		protected internal override bool ConfigurePerSeriesAttributes()
+		{
+			if ( !base.ConfigurePerSeriesAttributes() )
+				return false;
+			
+			IResourceProvider res = ParentChart;
+			ConfigureBoxSeries(UpPointsSeries, res.GetString ("renko_series_legendUp"));
+			ConfigureBoxSeries(DownPointsSeries, res.GetString ("renko_series_legendDown"));
+			return true;
+		}
+
+		//*******************************************************************
+		/// <summary>
+		/// The BoxSize property defines the size of each box, either as a
+		/// percentage or as an absolute value depending on IsPercentualBox.
+		/// </summary>
+		[DefaultValue(DefaultBoxSize)]
+		public double BoxSize 
+		{ 
+			get 
+			{
+				return m_nBoxSize; 
+			}
+			set 
+			{
+				if ( m_nBoxSize != value )
+				{
+					m_nBoxSize = value;
+					RecalculateChart();
+				}
+			}
+		}
+
+		//*******************************************************************
+		/// <summary>
+		/// The IsPercentualBox property defines whether the size of the
+		/// box will be Percentual or an absolute value.
+		/// </summary>
+		[DefaultValue(DefaultPercentualBox)]
+		public bool IsPercentualBox
+		{ 
+			get 
+			{
+				return m_pIsPercentualBox; 
+			}
+			set 
+			{
+				if ( m_pIsPercentualBox != value )
+				{
+					m_pIsPercentualBox = value;
+					RecalculateChart();	
+				}
+			}
+		}
+		
+		//*******************************************************************
+		//Method: ScaleToBox
+		/// <summary>
+		/// This method calculates the current BoxSize.
+		/// </summary>
+		/// <param name="mv">The reference value to use for the percentual calculation.</param>
+		/// <returns>The box size.</returns>
+		//*******************************************************************
+		internal double ScaleToBox( double mv )
+		{
+			if (IsPercentualBox)	
+				return BoxSize * mv / 100;
+			else
+				return BoxSize;
+		}
+
+		//*******************************************************************
+		//	Method: RunChartAlgorith
+		/// <summary>
+		///	Builds the boxes of the chart. When newpointFunc is not null it is
+		/// called for each new box.
+		///</summary>
+		/// <param name="newpointFunc">A valid callback or null.</param>
+		/// <returns>Number of boxes.</returns>
+		//************************************************************************
+		protected internal override int RunChartAlgorith( UpDownBox.NewPointCallback newpointFunc )
+		{
+			int i, j = 0;
+			bool cond = (newpointFunc != null);
+			IChartDataSource data = ParentChart.DataProvider;
+			IDataArray values = data.PrimaryData();
+			IDataArray secondary = data.SecondaryData();
+			bool hasSecondary = data.IsVisible();
+			int pointsaxis = data.ItemCount();
+			int gfxpoint = ParentChart.DataBindingSettings.MapPointListToDataSeriesIndex(DataSeries);
+
+			// get initial box value
+			double iv = FinancialChartData.FindFirstValid( values, gfxpoint, pointsaxis, out i );
+			if ( i == -1 )
+				return 0;
+
+			// get initial box size
+			double biv = ScaleToBox( iv );
+
+			double max = iv, min = iv;
+			// Create all the renko boxes
+			for( i++; i<pointsaxis; i++ )
+			{
+				double v = values[ gfxpoint, i ];
+				if ( v == 1e108 )
+					continue;
+
+				if ( v > max )
+				{
+					int boxes = (int)((v - max) / biv);
+					if ( boxes <= 0 )
+						continue;
+
+					for ( int k = 0; k < boxes; k++ )
+					{
+						if( cond )
+							newpointFunc( max, max + biv, hasSecondary, hasSecondary ? secondary[ 0, i ] : 0, i, j );
+						max += biv;
+						j++;
+					}
+					min = max - biv;
+				}
+				else if ( v < min )
+				{
+					int boxes = (int)((min - v) / biv);
+					if ( boxes <= 0 )
+						continue;
+
+					for ( int k = 0; k < boxes; k++ )
+					{
+						if( cond )
+							newpointFunc( min, min - biv, hasSecondary, hasSecondary ? secondary[ 0, i ] : 0, i, j );
+						min -= biv;
+						j++;
+					}
+					max = min + biv;
+				}
+			}
+
+			// return points
+			return j;
+		}
+
+		double m_nBoxSize = DefaultBoxSize;
+		bool 	 m_pIsPercentualBox = DefaultPercentualBox;
+	};
+}

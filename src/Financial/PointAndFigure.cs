@@ -1,0 +1,838 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Design;
+using System.Windows.Forms.Design;
+using System.Windows.Forms;
+
+using DravoTec.WinForms;
+using DravoTec.WinForms.Internal;
+using DravoTec.WinForms.Financial.Internal;
+
+namespace DravoTec.WinForms.Financial
+{
+	[
+	TypeConverter(typeof(ExpandableObjectConverter))
+	]
+	public sealed class PointAndFigure : UpDownBox
+	{
+		public PointAndFigure()
+		{
+		}
+
+		#region Special_Methods
+
+		protected internal override System.Drawing.Bitmap GetGalleryBitmap() 
+		{
+			return DrawingHelper.LoadImageResource("PointAndFigure");
+		}
+
+		protected internal override string[] GetGalleryString()
+		{
+			return new string[1] { ((IResourceProvider)ParentChart).GetString("pointandfigure_chart_name") };
+		}
+
+		protected internal override DravoTec.WinForms.Internal.GalleryProp GetGalleryProperties(int nGallery )
+		{
+			return unchecked((GalleryProp)0x80817040L);
+		}
+
+		protected internal override void SetDefaults()
+		{
+			base.SetDefaults();
+			m_boxSize = DefaultBoxSize;
+			m_percentualBox = DefaultPercentualBox;
+			m_reversalAmount = DefaultReversalAmount;
+			m_rectangularMarkers = DefaultRectangularMarkers;
+
+			m_keepUseHighLow = m_userConfiguredUseHighLow = DefaultUserConfiguredUseHighLow;
+			m_showGridLines = DefaultShowHorizontalGridLines;
+			m_invertedAxis = DefaultInvertedAxis;
+		}
+
+		protected internal override void SerializeChart(bool bSaving,
+			IPersistBase pers)
+		{
+			base.SerializeChart(bSaving, pers);
+
+			pers.Serialize("BoxSize", ref m_boxSize, DefaultBoxSize);
+			pers.Serialize("PercentualBox", ref m_percentualBox, DefaultPercentualBox);
+			pers.Serialize("ReversalAmount", ref m_reversalAmount, DefaultReversalAmount);
+			pers.Serialize("RectangularMarkers", ref m_rectangularMarkers, DefaultRectangularMarkers);
+			pers.Serialize("CalcBoxSize", ref m_calcBoxSize, 0.0);
+			pers.Serialize("HighVisVal", ref m_highVisible, 0.0);
+			pers.Serialize("LowVisVale", ref m_lowVisible, 0.0);
+
+			pers.Serialize("DrawShadows", ref m_drawShadows, DefaultDrawShadows);
+
+            pers.Serialize("UserConfiguredUseHighLow", ref this.m_userConfiguredUseHighLow, false);
+            if (this.m_userConfiguredUseHighLow)
+            {
+                pers.Serialize("UseHighLowPrices", ref m_useHighLowPrices, false);
+            }
+            if (!bSaving)
+            {
+                m_keepUseHighLow = false;
+            }
+		}
+
+		protected internal override GoodSourceDataFlags GetRequiredDataSeries()
+		{
+			if (UseHighLowPrices)
+				return GoodSourceDataFlags.High | GoodSourceDataFlags.Low;
+
+			return base.GetRequiredDataSeries();
+		}
+
+		internal override bool OnPaintBefore(IGraphicsEx gx, Rectangle rect,
+			bool useTextFont, int i, int j)
+		{
+			bool drawed = base.OnPaintBefore(gx, rect, useTextFont, i, j);
+
+			DisposePens();
+			CreatePens(false);
+
+			if (!ParentChart.IsZoomed)
+				m_boxHeight = -1;
+
+			return drawed;
+		}
+
+		internal override bool OnPaintAfter(IGraphicsEx gx, Rectangle rect,
+			bool useTextFont, int i, int j)
+		{
+			bool hit = base.OnPaintAfter(gx, rect, useTextFont, i, j);
+
+			if (!ParentChart.IsZoomed)
+				m_boxHeight = -1;
+
+			DisposePens();
+
+			return hit;
+		}
+
+		protected internal override bool ScaleResize(int nGallery, IGraphicsEx gx,
+			ref Rectangle pRect, bool printing)
+		{
+			bool bRet = base.ScaleResize(nGallery, gx, ref pRect, printing);
+
+			if (m_recursion)
+				return bRet;
+
+			Axis x = ParentChart.jt.AxisY;
+
+			m_recursion = true;
+			((IDualData) ParentChart.jt).RecalculateScaleIfNeeded();	//Max & Min are precalced
+			x.Min = Math.Min(x.Min, m_lowVisible - m_calcBoxSize);
+			x.Max = Math.Max(x.Max, m_highVisible + m_calcBoxSize);
+			x.AutoScale = true;
+
+			double yStep = Math.Abs(x.Step);
+
+			if (x.Step < 0 && yStep <= m_calcBoxSize)
+				x.Step = -m_calcBoxSize;
+			else if (x.MinorStep < 0 && yStep > m_calcBoxSize)
+			{
+				x.MinorStep = -m_calcBoxSize;
+				if (x.Step < 0)
+					x.Step = Math.Ceiling(yStep / m_calcBoxSize) * m_calcBoxSize;
+			}
+			m_recursion = false;
+			return bRet;
+		}
+
+		protected internal override void SaveChartInfo(Chart chart)
+		{
+			base.SaveChartInfo(chart);
+
+			AxisY y = ParentChart.jt.AxisY;
+			m_bKeepHorZGrid = y.Grids.Major.Visible;
+
+			m_bKeepVertZGrid = (y.Style & AxisStyles.Inverted) != 0;
+		}
+
+		protected internal override void RestoreChartInfo(Chart chart)
+		{
+			AxisY y = ParentChart.jt.AxisY;
+
+			y.Grids.Major.Visible = m_bKeepHorZGrid;
+
+			if (m_bKeepVertZGrid)
+				y.Style |= AxisStyles.Inverted;
+			else
+				y.Style &= ~AxisStyles.Inverted;
+
+			base.RestoreChartInfo(chart);
+		}
+
+		protected internal override void PreProcessGallery(bool bActivate)
+		{
+			base.PreProcessGallery(bActivate);
+
+			AxisY x = ParentChart.jt.AxisY;
+
+			if (bActivate)
+			{
+				x.Grids.Major.Visible = m_showGridLines;
+				if (m_invertedAxis)
+					x.Style |= AxisStyles.Inverted;
+			}
+			else
+			{
+				m_showGridLines = x.Grids.Major.Visible;
+				m_invertedAxis = (x.Style & AxisStyles.Inverted) != 0;
+			}
+		}
+		#endregion
+
+
+		#region Candle_Chart
+
+
+		[
+		System.ComponentModel.DefaultValue(DefaultBoxSize)
+		]
+		public double BoxSize
+		{
+			get { return m_boxSize; }
+			set
+			{
+				if (m_boxSize == value)
+					return;
+				m_boxSize = value;
+				RecalculateChart();
+			}
+		}
+
+
+		#region Specific
+		[
+		System.ComponentModel.DefaultValue(DefaultPercentualBox)
+		]
+		public bool IsPercentualBox
+		{
+			get { return m_percentualBox; }
+			set
+			{
+				if (m_percentualBox == value)
+					return;
+				m_percentualBox = value;
+				RecalculateChart();
+			}
+		}
+
+		[System.ComponentModel.DefaultValue(DefaultRectangularMarkers)]
+		public bool IsRectangularMarker
+		{
+			get { return m_rectangularMarkers; }
+			set
+			{
+				if(m_rectangularMarkers == value)
+					return;
+				m_rectangularMarkers = value;
+				RepaintAmbient();
+			}
+		}
+
+		public bool UseHighLowPrices
+		{
+			get
+			{
+				RefreshHighLowAvailability();
+				return m_useHighLowPrices;
+			}
+			set
+			{
+				if (m_useHighLowPrices == value)
+					return;
+
+				m_useHighLowPrices = value;
+				m_userConfiguredUseHighLow = true;
+				RecalculateChart();
+			}
+		}
+
+		[System.ComponentModel.DefaultValue(DefaultDrawShadows)]
+		public bool DrawShadows
+		{
+			get { return m_drawShadows; }
+			set
+			{
+				m_drawShadows = value;
+				RepaintAmbient();
+			}
+		}
+
+		[System.ComponentModel.EditorBrowsable(EditorBrowsableState.Never)]
+		public bool ShouldSerializeUseHighLowPrices()
+		{
+			return m_userConfiguredUseHighLow;
+		}
+
+		#endregion
+
+		#region Protected_Methods
+		internal double ComputeBoxSize(double dSeriesMinimum)
+		{
+			if (IsPercentualBox)
+				return (BoxSize * dSeriesMinimum) / 100.0;
+			return BoxSize;
+		}
+
+		protected internal override int RunChartAlgorith(NewPointCallback newpointFunc)
+		{
+			const double HiddenValue = 1e108;
+
+			double columnStart = 0;
+			double columnEnd = 0;
+
+			int xIndex = 0;
+
+			bool useHighLow = UseHighLowPrices;
+
+			bool bAddPointDefined = newpointFunc != null;
+
+			IChartDataSource source = ParentChart.kb;
+			IDataArray CandleValue = source.PrimaryData();
+			IDataArray BorderValue = source.SecondaryData();
+			bool BorderValueOK = source.IsVisible();
+			int pointCount = source.ItemCount();
+			int nCandleSeriesStyle = ParentChart.DataBindingSettings.a(DataSeries);
+
+			int Series = nCandleSeriesStyle;
+
+			int highIndex = nCandleSeriesStyle;
+			int lowIndex = nCandleSeriesStyle;
+
+			if (Series == -1)
+				return 0;
+
+			if (useHighLow)
+			{
+				highIndex = ParentChart.DataBindingSettings.HighSeries;
+				lowIndex = ParentChart.DataBindingSettings.LowSeries;
+
+				if (highIndex == -1 || lowIndex == -1)
+					return 0;
+			}
+
+			double minimum;
+
+			int minimumPos;
+			minimum = FinancialChartData.FindFirstValid(CandleValue, Series, pointCount,
+													out minimumPos);
+
+			if (minimumPos == -1)
+				return 0;
+
+			int iCurrentIndex = minimumPos;
+
+			int newPointNumber = 0;
+			m_currentBoxCount = 0;
+			m_calcBoxSize = ComputeBoxSize(minimum);
+			int direction = 0;
+
+			if (!useHighLow)
+			{
+				columnStart = columnEnd = minimum;
+				m_currentBoxCount = 1;
+			}
+			else
+			{
+				while (iCurrentIndex < pointCount)
+				{
+					double high = CandleValue[highIndex, iCurrentIndex];
+					double low = CandleValue[lowIndex, iCurrentIndex];
+					int boxes = (int)(Math.Abs(high - low) / m_calcBoxSize);
+
+					if (boxes >= m_reversalAmount)
+					{
+						xIndex = iCurrentIndex;
+						m_currentBoxCount = boxes + 1;
+
+						if (Math.Abs(high - minimum) > Math.Abs(low - minimum))
+						{
+							direction = 1;
+							columnStart = low;
+							columnEnd = columnStart + boxes * m_calcBoxSize;
+						}
+						else
+						{
+							direction = 2;
+							columnStart = high;
+							columnEnd = columnStart - boxes * m_calcBoxSize;
+						}
+						break;
+					}
+
+					iCurrentIndex++;
+				}
+
+				if (iCurrentIndex == pointCount)
+					return 0;
+			}
+
+			m_lowVisible = 2147483647;
+			m_highVisible = -2147483648;
+
+			iCurrentIndex++;
+
+			while (iCurrentIndex < pointCount)
+			{
+				double close = CandleValue[Series, iCurrentIndex];
+				double max = close;
+				double min = close;
+
+				if (useHighLow)
+				{
+					max = CandleValue[highIndex, iCurrentIndex];
+					min = CandleValue[lowIndex, iCurrentIndex];
+				}
+
+				if (close != HiddenValue && max != HiddenValue && min != HiddenValue)
+				{
+					bool newPoint = false;
+
+					for (int step = 0; step < 2 && !newPoint; step++)
+					{
+						bool rising = (direction != 2) == (step == 0);
+						int boxes;
+
+						if (rising)
+						{
+							if (max > columnEnd && (boxes = (int)((max - columnEnd) / m_calcBoxSize)) > 0)
+							{
+								newPoint = direction != 2 || boxes >= m_reversalAmount;
+
+								if (direction == 2 && boxes >= m_reversalAmount)
+								{
+									if (bAddPointDefined)
+										newpointFunc(columnStart, columnEnd, BorderValueOK,
+											BorderValueOK ? BorderValue[0, xIndex] : 0, xIndex, newPointNumber);
+									newPointNumber++;
+									columnStart = columnEnd;
+									m_currentBoxCount = 0;
+								}
+
+								if (newPoint)
+								{
+									columnEnd += boxes * m_calcBoxSize;
+									direction = 1;
+									xIndex = iCurrentIndex;
+									m_currentBoxCount += boxes;
+								}
+							}
+						}
+						else
+						{
+							if (min < columnEnd && (boxes = (int)((columnEnd - min) / m_calcBoxSize)) > 0)
+							{
+								newPoint = direction != 1 || boxes >= m_reversalAmount;
+
+								if (direction == 1 && boxes >= m_reversalAmount)
+								{
+									if (bAddPointDefined)
+										newpointFunc(columnStart, columnEnd, BorderValueOK,
+											BorderValueOK ? BorderValue[0, xIndex] : 0, xIndex, newPointNumber);
+									newPointNumber++;
+									columnStart = columnEnd;
+									m_currentBoxCount = 0;
+								}
+
+								if (newPoint)
+								{
+									columnEnd -= boxes * m_calcBoxSize;
+									direction = 2;
+									xIndex = iCurrentIndex;
+									m_currentBoxCount += boxes;
+								}
+							}
+						}
+					}
+				}
+
+				iCurrentIndex++;
+			}
+
+			if (bAddPointDefined)
+				newpointFunc(columnStart, columnEnd, BorderValueOK,
+					BorderValueOK ? BorderValue[0, xIndex] : 0, xIndex, newPointNumber);
+			newPointNumber++;
+
+			return newPointNumber;
+		}
+
+
+		internal void CreatePens(bool printing)
+		{
+			m_penBox = DrawingHelper.CreatePen(this.UpPointsSeries, printing);
+			m_penBox2 = DrawingHelper.CreatePen(this.DownPointsSeries, printing);
+
+			m_penBk = DrawingHelper.CreatePen(m_penBox.Color, 1.0f);
+			m_penBk2 = DrawingHelper.CreatePen(m_penBox2.Color, 1.0f);
+
+			m_BoxWidth = DrawingHelper.ClampToMinimumOne(this.UpPointsSeries.Line.Width,
+											 this.DownPointsSeries.Line.Width);
+
+			Color cBoxBkg = DrawingHelper.ChooseContrastColor(((Control)ParentChart.jt).BackColor,
+				this.UpPointsSeries.Color, this.DownPointsSeries.Color);
+
+			m_shadowPen = DrawingHelper.CreatePen(cBoxBkg, (float)this.UpPointsSeries.Line.Width);
+			m_shadowPen2 = DrawingHelper.CreatePen(cBoxBkg, (float)this.DownPointsSeries.Line.Width);
+            ChangeJapanesePixels((Bitmap)this.DownPointsSeries.Picture, this.DownPointsSeries.Color);
+			ChangeJapanesePixels((Bitmap)this.UpPointsSeries.Picture,	this.UpPointsSeries.Color);
+		}
+
+		internal void DisposePens()
+		{
+			DrawingHelper.ReleasePen(ref m_penBox);
+			DrawingHelper.ReleasePen(ref m_penBk);
+
+			DrawingHelper.ReleasePen(ref m_penBox2);
+			DrawingHelper.ReleasePen(ref m_penBk2);
+
+			DrawingHelper.ReleasePen(ref m_shadowPen);
+			DrawingHelper.ReleasePen(ref m_shadowPen2);
+		}
+
+		internal void DrawCircleBox(PaintMarkBase pms, Rectangle Containing_Rect, Pen defaultPen,
+			Pen shadowPen, int shadowOffset)
+		{
+			DrawCircleMarker(pms, defaultPen, shadowPen, Containing_Rect.Left, Containing_Rect.Top,
+						   Containing_Rect.Width, Containing_Rect.Height, shadowOffset);
+		}
+
+		internal void DrawCircleMarker(PaintMarkBase pms, Pen defaultPen, Pen shadowPen, int x, int y,
+							  int width, int height, int shadowOffset)
+		{
+			if (!pms.m_bDetecting && shadowOffset > 0)
+				pms.m_gx.DrawEllipse(shadowPen, x + 1 + shadowOffset, y + shadowOffset, width, height);
+
+			pms.m_gx.DrawEllipse(defaultPen, x, y, width, height);
+			pms.m_gx.DrawEllipse(defaultPen, x + 1, y, width, height);
+
+			if (!pms.m_bDetecting && shadowOffset > 0)
+				pms.m_gx.DrawEllipse(shadowPen, x + shadowOffset, y + shadowOffset, width, height);
+
+			pms.m_gx.DrawEllipse(defaultPen, x, y, width, height);
+		}
+
+		internal void DrawCrossMarker(PaintMarkBase pms, Rectangle rect,
+			Pen defaultPen, Pen shadowPen, int shadowOffset)
+		{
+			if (!pms.m_bDetecting && shadowOffset > 0)
+			{
+				pms.m_gx.DrawLine(shadowPen, rect.Left + shadowOffset, rect.Top + shadowOffset,
+					rect.Right + shadowOffset, rect.Bottom + shadowOffset);
+
+				pms.m_gx.DrawLine(shadowPen, rect.Left + shadowOffset, rect.Bottom + shadowOffset,
+					rect.Right + shadowOffset, rect.Top + shadowOffset);
+			}
+
+			pms.m_gx.DrawLine(defaultPen, rect.Left, rect.Top, rect.Right, rect.Bottom);
+
+			pms.m_gx.DrawLine(defaultPen, rect.Left - 1, rect.Top, rect.Right + 1, rect.Bottom);
+			pms.m_gx.DrawLine(defaultPen, rect.Left + 1, rect.Top, rect.Right - 1, rect.Bottom);
+
+			pms.m_gx.DrawLine(defaultPen, rect.Left, rect.Bottom, rect.Right, rect.Top);
+
+			pms.m_gx.DrawLine(defaultPen, rect.Left - 1, rect.Bottom, rect.Right + 1, rect.Top);
+			pms.m_gx.DrawLine(defaultPen, rect.Left + 1, rect.Bottom, rect.Right - 1, rect.Top);
+		}
+		#endregion
+
+		#endregion
+
+		#region Specialization_Methods
+
+		bool m_bKeepHorZGrid = DefaultShowHorizontalGridLines;
+		bool m_bKeepVertZGrid;
+
+		bool m_showGridLines = DefaultShowHorizontalGridLines,
+			m_invertedAxis = DefaultInvertedAxis;
+
+		internal override bool FilterSeriesLegend(SeriesAttributes attr, bool printing)
+		{
+			return !(attr.MarkerShape == MarkerShape.Picture);
+		}
+
+		internal override bool FilterSeriesMarkers(SeriesAttributes attr, bool printing)
+		{
+			if (attr.Line.Width != DefaultLineWidthOfPointPairAndFigure)
+				return true;
+			return attr.Line.ShouldSerializeStyle();
+		}
+
+
+		protected internal override void DoTradingAnalysis()
+		{
+		} // intentionally left empty
+
+		protected internal override bool ConfigurePerSeriesAttributes()
+		{
+			if (!base.ConfigurePerSeriesAttributes())
+				return false;
+
+			IResourceProvider RR = ParentChart;
+
+			UpPointsSeries.Line.Width = DefaultLineWidthOfPointPairAndFigure;
+			UpPointsSeries.InternalText =  RR.GetString("pointandfigure_series_legendUp");
+			LoadSeriesAttributesPicture(UpPointsSeries, RR.GetBitmap("res.X.png"));
+
+			DownPointsSeries.Line.Width = DefaultLineWidthOfPointPairAndFigure;
+			DownPointsSeries.InternalText = RR.GetString("pointandfigure_series_legendDown");
+			LoadSeriesAttributesPicture(DownPointsSeries, RR.GetBitmap("res.O.png"));
+
+
+			return true;
+		}
+
+		internal override void OnRangeChanged(double min, double max)
+		{
+			base.OnRangeChanged(min, max);
+			m_dOldVisMin = m_lowVisible;
+			m_dOldVisMax = m_highVisible;
+			ParentChart.jt.AxisY.GetScrollView(out m_lowVisible, out m_highVisible);
+		}
+
+		internal override void OnSeriesChanged()
+		{
+			base.OnSeriesChanged();
+			m_lowVisible = m_dOldVisMin;
+			m_highVisible = m_dOldVisMax;
+		}
+
+		protected internal override bool DrawOneBox(PaintMarkBase pms, int x, int yIni,
+			int yValue, int nBarWidth)
+		{
+			if (m_penBox == null)
+				CreatePens(pms.m_bDetecting);
+
+		
+			bool ntxOk =(yIni > yValue );
+			int boxSize = BoxesCount[pms.m_currentPoint];
+
+			if (boxSize == 0)
+				return false;
+
+			Rectangle containingBox = new Rectangle(x, ntxOk ? yValue : yIni,
+				nBarWidth, 0);
+
+			AxisY tVy = ParentChart.jt.AxisY;
+			
+			double valueToPaintFrom = tVy.PixelToValue(containingBox.Y);
+
+			if (!ntxOk && pms.m_currentPoint > 0)
+			{
+				valueToPaintFrom -= m_calcBoxSize;
+				containingBox.Y = tVy.ValueToPixel(valueToPaintFrom);
+			}
+
+			int res, orig = System.Math.Abs(yIni - yValue);
+
+			res = orig / boxSize;
+
+			int resto = orig - res * boxSize;
+
+			if (m_boxHeight == -1)
+			{
+				if (!ntxOk && !ParentChart.IsZoomed)
+				{
+					valueToPaintFrom -= m_calcBoxSize;
+					int extra = tVy.ValueToPixel(valueToPaintFrom) - containingBox.Y;
+					res = (orig + extra) / boxSize;
+					resto = 0;
+				}
+
+				m_boxHeight = res;
+			}
+
+			containingBox.Height = m_boxHeight;
+
+
+			if (ParentChart.IsZoomed)
+				boxSize = Math.Min(boxSize, Math.Abs(yIni - yValue) / m_boxHeight);
+
+
+			if (this.m_rectangularMarkers)
+			{
+				if (nBarWidth > containingBox.Height)
+				{
+					containingBox.X += (nBarWidth - containingBox.Height) / 2;
+					containingBox.Width = m_boxHeight;
+				}
+			}
+
+			containingBox.Inflate(-1, -1);
+			Pen p = null;
+
+			int adj = 0;
+
+			if (ntxOk)
+			{
+				if (containingBox.Width > ThinMarkerWidth || UpPointsSeries.Line.ShouldSerializeWidth())
+				{
+					p = m_penBox;
+					adj = DrawShadows ? m_BoxWidth : 0;
+				}
+				else
+					p = m_penBk;
+			}
+			else
+			{
+				if (containingBox.Width > ThinMarkerWidth || DownPointsSeries.Line.ShouldSerializeWidth())
+				{
+					p = m_penBox2;
+					adj = DrawShadows ? m_BoxWidth : 0;
+				}
+				else
+					p = m_penBk2;
+			}
+
+			bool highlight = false;
+
+			if (((int)pms.m_modeHighlight & (int)Highlight_Sight.Detecting) != 0)
+			{
+				AttributesBase attr = ParentChart.js.GetAttributesBase(ntxOk ? 0 : 1, pms.m_currentPoint, null);
+				pms.m_attributesThis = attr;
+
+				if (pms.DimOrHighlight(ntxOk ? 0 : 1, pms.m_currentPoint, false))
+				{
+					p = new Pen(attr.color, p.Width);
+					adj = 0;
+					highlight = true;
+				}
+				else
+					pms.m_highlightManager.ApplyHighlight(attr);
+			}
+
+
+			for (int i = 0; i < boxSize; i++)
+			{
+				if(containingBox.Top + containingBox.Height>ParentChart.js.PlotArea.Bottom)
+					break;
+
+				if(pms.m_bDetecting)
+				{
+					pms.m_gx.DrawRectangle(Pens.Black, containingBox);
+					pms.m_gx.FillRectangle(Brushes.Black,containingBox);
+				}
+				else
+				{
+					if (ntxOk)
+						this.DrawCrossMarker(pms, containingBox, p, m_shadowPen, adj);
+					else
+						this.DrawCircleBox(pms, containingBox, p, m_shadowPen2, adj);
+				}
+
+				containingBox.Y = 
+					containingBox.Y + (containingBox.Height + ((resto>0)?1:0) + 2);
+				if(resto> 0)
+					resto--;
+			}
+
+			if (highlight && p != null)
+				p.Dispose();
+
+			if (!ParentChart.IsZoomed && pms.m_bDetecting)
+				m_boxHeight = -1;
+
+			if (pms.m_bDetecting && pms.DetectCheck())
+			{
+				pms.m_currentSeries = yIni > yValue ? 0 : 1;
+				return true;
+			}
+
+			return false;
+		}
+
+		internal void RefreshHighLowAvailability()
+		{
+			if (this.m_userConfiguredUseHighLow)
+				return;
+
+			if (m_keepUseHighLow)
+				return;
+
+			m_useHighLowPrices = ParentChart.DataBindingSettings.HasHighSeriesData &&
+				ParentChart.DataBindingSettings.HasLowSeriesData;
+		}
+
+		protected internal override void AddNewPoint(double iniValue, double Value,
+			bool bUseXValue, double xValue,
+			int originalDataIndex, int pointIndex)
+		{
+
+			double min, max;
+
+			base.AddNewPoint(iniValue, Value, bUseXValue, xValue, originalDataIndex,
+				pointIndex);
+
+			BoxesCount[pointIndex] = m_currentBoxCount;
+
+			if (Value > iniValue)
+			{
+				min = iniValue;
+				max = Value;
+			}
+			else
+			{
+				min = Value;
+				max = iniValue;
+			}
+			min -= m_calcBoxSize;
+			m_lowVisible = System.Math.Min(m_lowVisible, min);
+			m_highVisible = System.Math.Max(m_highVisible, max);
+		}
+		#endregion
+
+		#region Fields
+		const double DefaultBoxSize = 2d;
+		const bool DefaultPercentualBox = false;
+		const int DefaultReversalAmount = 1;
+		const bool DefaultRectangularMarkers = true;
+		const bool DefaultDrawShadows = true;
+		const int DefaultLineWidthOfPointPairAndFigure = 2;
+		const int ThinMarkerWidth = 10;
+		const bool DefaultUserConfiguredUseHighLow = false;
+		const bool DefaultShowHorizontalGridLines = true;
+		const bool DefaultInvertedAxis = true;
+
+		double m_boxSize = DefaultBoxSize;
+		bool m_percentualBox;
+		int m_reversalAmount = DefaultReversalAmount;
+		double m_lowVisible = 2147483647;
+		double m_highVisible = -2147483648;
+		double m_dOldVisMin;
+		double m_dOldVisMax;
+		int m_boxHeight = -1;
+
+		bool m_useHighLowPrices;
+		bool m_userConfiguredUseHighLow;
+		bool m_keepUseHighLow;
+
+		int m_currentBoxCount;
+		double m_calcBoxSize;
+
+		bool m_recursion;
+
+		// local routine buffer
+		Pen m_penBox;
+		Pen m_penBk;
+
+		Pen m_penBox2;
+		Pen m_penBk2;
+
+		int m_BoxWidth;
+
+		bool m_rectangularMarkers = DefaultRectangularMarkers;
+		bool m_drawShadows = DefaultDrawShadows;
+
+		Pen m_shadowPen = null;
+		Pen m_shadowPen2 = null;
+
+		#endregion
+	}
+
+}

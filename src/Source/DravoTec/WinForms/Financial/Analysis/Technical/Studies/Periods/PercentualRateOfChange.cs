@@ -1,0 +1,53 @@
+using DravoTec.WinForms.Financial.Internal;
+using DravoTec.WinForms.Internal;
+
+namespace DravoTec.WinForms.Financial
+{
+    /// <summary>
+    /// Represents the <b>rocp</b> study.
+    /// </summary>
+    [Study("rocp", AnalyticalStudy.PercentualRateOfChange)]
+    public class PercentualRateOfChange : RateOfChange
+    {
+        #region Constructors
+        /// <summary>
+        /// Constructor; Initializes a new instance of the <see cref="PercentualRateOfChange"/> class.
+        /// </summary>
+        public PercentualRateOfChange()
+        {
+        }
+
+        /// <summary>
+        /// Constructor; Initializes a new instance of the <see cref="PercentualRateOfChange"/> class with a specified value of the Periods parameter.
+        /// </summary>
+        /// <param name="periods">The number of periods.</param>
+        public PercentualRateOfChange(int periods)
+            : base(periods)
+        {
+        }
+        #endregion Constructors
+
+        #region Customization methods
+        /// <summary>
+        /// Customizes the study axis appearance.
+        /// </summary>
+        protected override void CustomizeStudyYAxis(AxisY axis)
+        {
+            base.CustomizeStudyYAxis(axis);
+            axis.LabelsFormat.Format = AxisFormat.Percentage;
+        }
+        #endregion Customization methods
+
+        #region Finance methods
+        internal override void CalculateValues(IDataArrayEx dataIn, int index, IDataArrayEx dataOut, int index2, int count, bool resetPeriod)
+        {
+            PercentualRateOfChange.CalculateRateOfChange(dataIn, index, dataOut, index2, count, resetPeriod, base.Periods);
+        }
+
+        internal static void CalculateRateOfChange(IDataArrayEx dataIn, int index, IDataArrayEx dataOut, int index2, int count, bool resetPeriod, int periods)
+        {
+            RateOfChange.CalculateRateOfChangeCore(dataIn, index, dataOut, index2, count, resetPeriod, periods, true);
+        }
+        #endregion Finance methods
+    }
+}

@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace DravoTec.WinForms.Financial {
+	[ToolboxItem( false )]
+	public class PropertyGridEx: PropertyGrid {
+		UIServiceProvider psvc;
+
+		public PropertyGridEx() {
+			psvc = new UIServiceProvider( this );
+			Type t = typeof( PropertyGrid );
+			FieldInfo gridView = t.GetField( "gridView", BindingFlags.NonPublic | BindingFlags.Instance );
+			if ( gridView != null ) {
+				object gv = gridView.GetValue( this );
+				FieldInfo fi = gridView.FieldType.GetField( "serviceProvider", BindingFlags.NonPublic | BindingFlags.Instance );
+				if ( fi != null && gv != null ) {
+					fi.SetValue( gv, psvc );
+				}
+			}
+		}
+
+		protected override object GetService( Type service ) {
+			return GetServiceInternal( service );
+		}
+
+		public object GetServiceInternal( Type service ) {
+			if ( service == typeof( System.Windows.Forms.Design.IUIService ) ) {
+				return psvc;
+			}
+
+			return base.GetService( service );
+		}
+	}
+
+	internal class UIServiceProvider: IServiceProvider, System.Windows.Forms.Design.IUIService {
+		protected PropertyGridEx outer;
+
+		public UIServiceProvider( PropertyGridEx outer ) {
+			this.outer = outer;
+		}
+		#region IServiceProvider Members
+
+		public object GetService( Type service ) {
+			return outer.GetServiceInternal( service );
+		}
+		#endregion
+
+		#region IUIService Members
+
+		public DialogResult ShowDialog( Form form ) {
+			return DialogResult.Cancel;
+		}
+
+		public DialogResult ShowMessage( string message, string caption, MessageBoxButtons buttons ) {
+			return DialogResult.None;
+		}
+
+		void System.Windows.Forms.Design.IUIService.ShowMessage( string message, string caption ) {
+		}
+
+		void System.Windows.Forms.Design.IUIService.ShowMessage( string message ) {
+		}
+
+		public bool ShowComponentEditor( object component, IWin32Window parent ) {
+			return false;
+		}
+
+		System.Collections.IDictionary System.Windows.Forms.Design.IUIService.Styles {
+			get {
+				return null;
+			}
+		}
+
+		public bool ShowToolWindow( Guid toolWindow ) {
+			return false;
+		}
+
+		public IWin32Window GetDialogOwnerWindow() {
+			return null;
+		}
+
+		public bool CanShowComponentEditor( object component ) {
+			return false;
+		}
+
+		public void ShowError( Exception ex, string message ) {
+		}
+
+		void System.Windows.Forms.Design.IUIService.ShowError( Exception ex ) {
+		}
+
+		void System.Windows.Forms.Design.IUIService.ShowError( string message ) {
+		}
+
+		public void SetUIDirty() {
+		}
+		#endregion
+	}
+}

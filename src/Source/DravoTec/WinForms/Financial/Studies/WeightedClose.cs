@@ -1,0 +1,38 @@
+using DravoTec.WinForms.Financial.Internal;
+using DravoTec.WinForms.Internal;
+
+namespace DravoTec.WinForms.Financial {
+	/// <summary>
+	/// Weighted close analytical study implementation.
+	/// </summary>
+	[Study("weightedclose", AnalyticalStudy.WeightedClose, GoodSourceDataFlags.Low | GoodSourceDataFlags.High | GoodSourceDataFlags.Close)]
+	public class WeightedClose: TypicalPrice {
+		private const double MissingValue = 1e+108;
+
+		/// <summary>
+		/// Creates new instance of the study.
+		/// </summary>
+		public WeightedClose() {
+		}
+
+		internal override void CalculateValues( IDataArrayEx s, int sb, IDataArrayEx d, int db, int c, bool isok ) {
+			WeightedClose.CalculateTypicalPrice( s, owner.Parent.DataBindingSettings.HighSeries, owner.Parent.DataBindingSettings.LowSeries, owner.Parent.DataBindingSettings.CloseSeries, d, db, c );
+		}
+
+		internal static new void CalculateTypicalPrice( IDataArrayEx s, int sb1, int sb2, int sb3, IDataArrayEx d, int db, int c ) {
+			if ( s == null || !s.HasData ) {
+				for ( int i = 0 ; i < c ; i++ ) {
+					d[db, i] = MissingValue;
+				}
+			} else {
+				for ( int i = 0 ; i < c ; i++ ) {
+					if ( ( s[sb1, i] == MissingValue ) || ( s[sb2, i] == MissingValue ) || ( s[sb3, i] == MissingValue ) ) {
+						d[db, i] = MissingValue;
+					} else {
+						d[db, i] = ( s[sb1, i] + s[sb2, i] + 2 * s[sb3, i] ) / 4.0;
+					}
+				}
+			}
+		}
+	}
+}

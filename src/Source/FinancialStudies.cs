@@ -1,0 +1,499 @@
+using System;
+using System.Drawing.Drawing2D;
+using DravoTec.WinForms.Internal;
+using DravoTec.WinForms.Financial.Internal;
+
+namespace DravoTec.WinForms.Financial
+{
+	/// <summary>
+	/// The VolumeOscillator study derives from the VolumeStudy class and 
+	/// indicates the Volume Oscillator.
+	/// </summary>
+	[Study("volumeoscillator", AnalyticalStudy.VolumeOscillator, GoodSourceDataFlags.Volume)]
+	public class VolumeOscillator: VolumeStudy
+	{
+		private const double BadValue = 1e108;
+		internal const int DefaultShortPeriod=5;
+		internal const int DefaultLongPeriod=10;
+		private int m_shortperiod = DefaultShortPeriod;
+		private int m_longperiod = DefaultLongPeriod;
+
+		/// <summary>
+		/// Default constructor
+		/// </summary>
+		public VolumeOscillator()
+		{
+		}
+
+		/// <summary>
+		/// Specific constructor, used internally.
+		/// </summary>
+		/// <param name="shortperiod">Shorter period.</param>
+		/// <param name="longperiod">Longer period.</param>
+		public VolumeOscillator(int shortperiod, int longperiod)
+		{
+			m_shortperiod = shortperiod;
+			m_longperiod = longperiod;
+		}
+
+		internal override void SerializeCore(bool read, IPersistBase store)
+		{
+			base.SerializeCore(read, store);
+			store.Serialize("ShortPeriod", ref m_shortperiod, DefaultShortPeriod);
+			store.Serialize("LongPeriod", ref m_longperiod, DefaultLongPeriod);
+		}
+		
+		internal override void CalculateVolume(IDataArrayEx open, int open_series, IDataArrayEx dest, int dest_series, int period, bool nocalc)
+		{
+			ComputeOscillator(open, open_series, dest, dest_series, period, nocalc, this.ShortPeriod, this.LongPeriod);
+		}
+		
+		/// <summary>
+		/// Gets/sets the parameter defining how much periods are used to calculate the short term MA.
+		/// </summary>
+		[System.ComponentModel.DefaultValue(DefaultShortPeriod)]
+		public int ShortPeriod
+		{
+			get
+			{
+				return m_shortperiod;
+			}
+			set
+			{
+				if (m_shortperiod != value)
+				{
+					m_shortperiod = value;
+					Invalidate(true);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets/sets the parameter defining how much periods are used to calculate the long term MA.
+		/// </summary>
+		[System.ComponentModel.DefaultValue(DefaultLongPeriod)]
+		public int LongPeriod
+		{
+			get
+			{
+				return m_longperiod;
+			}
+			set
+			{
+				if (m_longperiod != value)
+				{
+					m_longperiod = value;
+					Invalidate(true);
+				}
+			}
+		}
+
+		internal static void ComputeOscillator(IDataArrayEx open, int open_series, IDataArrayEx src, int src_series, int period, bool nocalc, int shortp, int longp)
+		{
+			int i;
+			if (open == null || !open.HasData)
+			{
+				for (i = 0; i < period; i++)
+					src[src_series, i] = BadValue;
+				return;
+			}
+			IDataArrayEx dest = FinancialChartData.CreateDataArray(src.Data, 1, period);
+			SimpleMovingAverage.CalculateSimple(open, open_series, dest, 0, period, nocalc, shortp);
+			SimpleMovingAverage.CalculateSimple(dest, 0, src, src_series, period, nocalc, longp);
+			for (i = 0; i < period; i++)
+			{
+				if (open[open_series, i] == BadValue || dest[0, i] == BadValue || src[src_series, i] == BadValue)
+				{
+					src[src_series, i] = BadValue;
+					continue;
+				}
+				else
+				{
+					src[src_series, i] = dest[0, i] - src[src_series, i];
+				}
+			}
+			dest.Clear();
+		}
+	}
+	
+	/// <summary>
+	/// The CloseVolumeStudy class is an abstract base class that makes sure that Close and Volume series
+	/// are always present and serves as a base for the OnBalanceVolume and PriceAndVolumeTrend studies
+	/// </summary>
+	public abstract class CloseVolumeStudy: VolumeStudy
+	{
+		internal abstract void CalculateSeries(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx dest, int dest_series, int period, bool nocalc);
+
+		internal override bool IsDataBound()
+		{
+			return owner.Chart.DataBindingSettings.HasCloseSeriesData && owner.Chart.DataBindingSettings.HasVolumeSeriesData && base.IsDataBound();
+		}
+		
+		internal override void CalculateVolume(IDataArrayEx open, int open_series, IDataArrayEx dest, int dest_series, int period, bool nocalc)
+		{
+			CalculateSeries(open, owner.Chart.DataBindingSettings.CloseSeries, open_series, dest, dest_series, period, nocalc);
+		}
+	}
+
+	/// <summary>
+	/// The PriceAndVolumeTrend class derives from the CloseVolumeStudy class and 
+	/// indicates the Price and Volume Trend.
+	/// </summary>
+	[Study("pricevoltrend", AnalyticalStudy.PriceAndVolumeTrend, GoodSourceDataFlags.Volume)]
+	public class PriceAndVolumeTrend: CloseVolumeStudy
+	{
+		private const double BadValue = 1e108;
+
+		internal override void CalculateSeries(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx dest, int dest_series, int period, bool nocalc)
+		{
+			ComputePriceAndVolumeTrend(price, price_series, price_start_series, dest, dest_series, period, nocalc);
+		}
+
+		/// <summary>
+		/// Default constructor
+		/// </summary>
+		public PriceAndVolumeTrend()
+		{
+		}
+
+		internal static void ComputePriceAndVolumeTrend(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx dest, int dest_series, int period, bool nocalc)
+		{
+			int i;
+			if (price == null || !price.HasData)
+			{
+				for (i = 0; i < period; i++)
+					dest[dest_series, i] = BadValue;
+				return;
+			}
+			double price_0 = BadValue;
+			double last_value = BadValue;
+			for (i = 0; i < period; i++)
+			{
+				if (price[price_series, i] == BadValue || price[price_start_series, i] == BadValue)
+				{
+					dest[dest_series, i] = BadValue;
+					continue;
+				}
+				if (last_value == BadValue)
+				{
+					dest[dest_series, i] = BadValue;
+					price_0 = price[price_series, i];
+					last_value = 0.0;
+					continue;
+				}
+				if (price_0 == 0.0)
+				{
+					dest[dest_series, i] = BadValue;
+					continue;
+				}
+				dest[dest_series, i] = (price[price_series, i] - price_0) / price_0 * price[price_start_series, i] + last_value;
+				price_0 = price[price_series, i];
+				last_value = dest[dest_series, i];
+			}
+		}
+	}
+
+	/// <summary>
+	/// The OnBalanceVolume class derives from the CloseVolumeStudy class and 
+	/// indicates the On Balance Volume indicator.
+	/// </summary>
+	[Study("onbalancevolume", AnalyticalStudy.OnBalanceVolume, GoodSourceDataFlags.Volume)]
+	public class OnBalanceVolume: CloseVolumeStudy
+	{
+		private const double BadValue = 1e108;
+
+		internal override void CalculateSeries(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx dest, int dest_series, int period, bool nocalc)
+		{
+			ComputeOnBalanceVolume(price, price_series, price_start_series, dest, dest_series, period, nocalc);
+		}
+		
+		/// <summary>
+		/// Default constructor
+		/// </summary>
+		public OnBalanceVolume()
+		{
+		}
+
+		protected override void CustomizeStudyYAxis(AxisY axis)
+		{
+			base.CustomizeStudyYAxis (axis);
+			axis.ScaleUnit = 1000;
+		}
+		
+		internal static void ComputeOnBalanceVolume(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx dest, int dest_series, int period, bool nocalc)
+		{
+			int i;
+			if (price == null || !price.HasData)
+			{
+				for (i = 0; i < period; i++)
+					dest[dest_series, i] = BadValue;
+				return;
+			}
+			double price_0 = BadValue;
+			double last_value = BadValue;
+			for (i = 0; i < period; i++)
+			{
+				if (price[price_series, i] == BadValue || price[price_start_series, i] == BadValue)
+				{
+					dest[dest_series, i] = BadValue;
+					continue;
+				}
+				if (last_value == BadValue)
+				{
+					dest[dest_series, i] = BadValue;
+					price_0 = price[price_series, i];
+					last_value = 0.0;
+					continue;
+				}
+				dest[dest_series, i] = last_value;
+				if (price[price_series, i] > price_0)
+					dest[dest_series, i] = dest[dest_series, i] + price[price_start_series, i];
+				else if (price[price_series, i] < price_0)
+					dest[dest_series, i] = dest[dest_series, i] - price[price_start_series, i];
+				if (dest[dest_series, i] == BadValue)
+					continue;
+				last_value = dest[dest_series, i];
+				price_0 = price[price_series, i];
+			}
+		}
+	}
+	
+	/// <summary>
+	/// The NegativeVolumeIndex class derives from the CloseVolumeStudy class and 
+	/// indicates the Negative Volume Index.
+	/// </summary>
+	[Study("negativevolumeindex", AnalyticalStudy.NegativeVolumeIndex, GoodSourceDataFlags.Volume)]
+	public class NegativeVolumeIndex: CloseVolumeStudy
+	{
+		private const double BadValue = 1e108;
+		internal const int DefaultPeriods=10;
+		internal const double DefaultStartValue=1000;
+		internal int periods=DefaultPeriods;
+		internal double startValue=DefaultStartValue;
+		
+		/// <summary>
+		/// Default constructor
+		/// </summary>
+		public NegativeVolumeIndex()
+		{
+		}
+
+		/// <summary>
+		/// Specific constructor, used internally.
+		/// </summary>
+		/// <param name="startvalue">The start value of the index.</param>
+		/// <param name="periods">Periods for the moving average.</param>
+		public NegativeVolumeIndex(double startvalue, int periods)
+		{
+			this.startValue = startvalue;
+			this.periods = periods;
+		}
+
+		internal override void SerializeCore(bool read, IPersistBase store)
+		{
+			base.SerializeCore(read, store);
+			store.Serialize("StartValue", ref startValue, DefaultStartValue);
+			store.Serialize("Periods", ref periods, DefaultPeriods);
+		}
+
+		internal override StudySeriesCollection CreateSeriesCollection()
+		{
+			StudySeries[] t = CreateSeries(2);
+			t[0].Attributes.Line.Style = DashStyle.Solid;
+			t[1].Attributes.Line.Style = DashStyle.DashDotDot;
+			return new StudySeriesCollection(t);
+		}
+
+		internal override void SetDefaultText()
+		{
+			if (Series[0].Text == null)
+				Series[0].InternalText = Resources.Get(StudyNameLink+Study.StudyLegendRes+"0");
+			if (Series[1].Text == null)
+				Series[1].InternalText = Resources.Get(StudyNameLink+Study.StudyLegendRes+"1");
+		}
+		
+		internal override void CalculateSeries(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx dest, int dest_series, int period, bool nocalc)
+		{
+			int negative_series = owner.GetSeriesIndex(Series.GetSeries(0));
+			int moving_average_series = owner.GetSeriesIndex(Series.GetSeries(1));
+			ComputeVolumeIndexDefault(price, price_series, price_start_series, dest, negative_series, moving_average_series, period, nocalc, startValue, periods);
+		}
+
+		/// <summary>
+		/// Gets/sets the start value of the index.
+		/// </summary>
+		[System.ComponentModel.DefaultValue(DefaultStartValue)]
+		public double StartValue
+		{
+			get
+			{
+				return startValue;
+			}
+			set
+			{
+				if (startValue != value)
+				{
+					startValue = value;
+					Invalidate(true);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Gets/sets the amount of periods for the moving average.
+		/// </summary>
+		[System.ComponentModel.DefaultValue(DefaultPeriods)]
+		public int Periods
+		{
+			get
+			{
+				return periods;
+			}
+			set
+			{
+				if (periods != value)
+				{
+					periods = value;
+					Invalidate(true);
+				}
+			}
+		}
+		
+		internal static void ComputeVolumeIndex(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx src, int src_series, int neg_ma_series, int period, bool nocalc, double start_value, int ma_period, bool negative)
+		{
+			int i;
+			if (ma_period == 0)
+			{
+				for (i = 0; i < period; i++)
+				{
+					src[neg_ma_series, i] = BadValue;
+					src[src_series, i] = BadValue;
+				}
+				return;
+			}
+			double value = BadValue;
+			double price_0 = BadValue;
+			double volume_0 = BadValue;
+			for (i = 0; i < period; i++)
+			{
+				if (price[price_start_series, i] == BadValue || price[price_series, i] == BadValue)
+				{
+					src[src_series, i] = BadValue;
+					continue;
+				}
+				if (value == BadValue)
+					src[src_series, i] = start_value;
+				else
+				{
+					bool changed;
+					if (negative)
+						changed = price[price_start_series, i] < volume_0;
+					else
+						changed = price[price_start_series, i] > volume_0;
+					if (!changed)
+						src[src_series, i] = value;
+					else if (price_0 == 0.0)
+					{
+						src[src_series, i] = BadValue;
+						continue;
+					}
+					else
+						src[src_series, i] = value + (price[price_series, i] - price_0) / price_0 * value;
+				}
+				value = src[src_series, i];
+				price_0 = price[price_series, i];
+				volume_0 = price[price_start_series, i];
+			}
+			SimpleMovingAverage.CalculateSimple(src, src_series, src, neg_ma_series, period, nocalc, ma_period);
+		}
+
+		internal static void ComputeVolumeIndexDefault(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx src, int src_series, int neg_ma_series, int period, bool nocalc, double start_value, int ma_period)
+		{
+			ComputeVolumeIndex(price, price_series, price_start_series, src, src_series, neg_ma_series, period, nocalc, start_value, ma_period, true);
+		}
+		
+		/// <summary>
+		/// Values for the SubIndicator indexer.
+		/// </summary>
+		public enum SubIndicator
+		{
+            /// <summary>
+            /// Volume Index - Negative Volume Index, Positive Volume Index
+            /// </summary>
+            VolumeIndex,
+            /// <summary>
+            /// The moving average.
+            /// </summary>
+            MovingAverage
+		}
+	}
+
+	/// <summary>
+	/// The PositiveVolumeIndex class derives from the NegativeVolumeIndex class and 
+	/// indicates the Positive Volume Index.
+	/// </summary>
+	[Study("positivevolumeindex", AnalyticalStudy.PositiveVolumeIndex, GoodSourceDataFlags.Volume)]
+	public class PositiveVolumeIndex: NegativeVolumeIndex
+	{
+		internal override void SetDefaultText()
+		{
+			if (this.Series[0].Text == null)
+				this.Series[0].InternalText = Resources.Get(StudyNameLink + Study.StudyLegendRes + "0");
+			if (this.Series[1].Text == null)
+				this.Series[1].InternalText = Resources.Get(StudyNameLink + Study.StudyLegendRes + "1");
+		}
+
+		internal override void CalculateSeries(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx src, int src_series, int period, bool nocalc)
+		{
+			int positive_series = owner.GetSeriesIndex(Series.GetSeries(0));
+			int moving_average_series = owner.GetSeriesIndex(Series.GetSeries(1));
+			ComputeVolumeIndexDefault(price, price_series, price_start_series, src, positive_series, moving_average_series, period, nocalc, startValue, periods);
+		}
+		
+		/// <summary>
+		/// Default constructor
+		/// </summary>
+		public PositiveVolumeIndex()
+		{
+		}
+		
+		/// <summary>
+		/// Specific constructor, used internally.
+		/// </summary>
+		/// <param name="startvalue">The start value of the index.</param>
+		/// <param name="periods">Periods for the moving average.</param>
+		public PositiveVolumeIndex(double startvalue, int periods): base(startvalue, periods)
+		{
+		}
+
+		internal static void ComputeVolumeIndexDefault(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx src, int src_series, int pos_ma_series, int period, bool nocalc, double start_value, int ma_period)
+		{
+			NegativeVolumeIndex.ComputeVolumeIndex(price, price_series, price_start_series, src, src_series, pos_ma_series, period, nocalc, start_value, ma_period, false);
+		}
+	}
+	
+	/// <summary>
+	/// The HighLowStudy class is an abstract base class that makes sure that High and Low series are always present 
+	/// and serves as a base for high low studies.
+	/// </summary>
+	public abstract class HighLowStudy: NonFreeTechStudy
+	{
+		internal abstract void CalculateSeries(IDataArrayEx high, int high_series, int low_series, IDataArrayEx dest, int dest_series, int period, bool nocalc);
+
+		internal override bool IsDataBound()
+		{
+			return owner.Chart.DataBindingSettings.HasHighSeriesData && owner.Chart.DataBindingSettings.HasLowSeriesData;
+		}
+		
+		internal override bool RecalculateIfNeeded()
+		{
+			if (!IsDataBound() || !NeedRecalc)
+				return false;
+			FinancialChartData data = owner.Chart.FinancialData;
+			IChartDataSource source = data;
+			int m_dest_series = owner.GetSeriesIndex(Series.GetSeries(0));
+			CalculateSeries((IDataArrayEx)(object)source.PrimaryData(), owner.Chart.DataBindingSettings.HighSeries, owner.Chart.DataBindingSettings.LowSeries, (IDataArrayEx)(object)((IData)data.GetData()).Y, m_dest_series, source.ItemCount(), ShowIncompleteResult);
+			return true;
+		}
+	}
+}

@@ -1,0 +1,57 @@
+using DravoTec.WinForms.Internal;
+using System.Drawing.Drawing2D;
+using DravoTec.WinForms.Financial.Internal;
+
+namespace DravoTec.WinForms.Financial
+{
+    /// <summary>
+    /// Represents volume technical indicators (like Volume, or Open Interest).
+    /// </summary>
+    public abstract class VolumeStudy : NonFreeTechStudy
+    {
+
+        #region constructors and destructors
+
+        /// <summary>
+        /// Constructor. Enables default values.
+        /// </summary>
+        protected VolumeStudy()
+        {
+        }
+
+        #endregion constructors and destructors
+
+        #region internals
+        internal abstract void CalculateVolume(IDataArrayEx source, int sourceRow, IDataArrayEx target, int targetRow, int firstPointIndex, bool ShowIncompleteResult);
+
+        internal override bool IsDataBound()
+        {
+            if (!owner.Chart.DataBindingSettings.HasVolumeSeriesData)
+            {
+                return false;
+            }
+            return true;
+        }
+
+        internal override bool RecalculateIfNeeded()
+        {
+            if (IsDataBound())
+            {
+                if (NeedRecalc)
+                {
+                    FinancialChartData myUnderlyingSeries = owner.Chart.ChartData;
+                    IChartDataSource dataSource = myUnderlyingSeries;
+                    int targetRow = owner.GetDataRow(Series.GetSeries(0));
+
+                    IDataArrayEx volumeValues = (IDataArrayEx)((IData)myUnderlyingSeries.GetData()).Y;
+
+                    CalculateVolume((IDataArrayEx)dataSource.PrimaryData(), owner.Chart.DataBindingSettings.VolumeSeries, volumeValues, targetRow, dataSource.ItemCount(), ShowIncompleteResult);
+                    return true;
+                }
+            }
+            return false;
+        }
+        #endregion internals
+
+    }
+}

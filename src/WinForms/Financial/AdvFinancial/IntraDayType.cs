@@ -1,0 +1,8 @@
+namespace DravoTec.WinForms.Financial
+{
+	public enum IntraDayType
+	{
+		SingleDay,
+		MultipleDay
+	}
+}

@@ -1,0 +1,11 @@
+namespace DravoTec.WinForms.Financial
+{
+	public enum PriceDisplay
+	{
+		None,
+		Close,
+		HighLowClose,
+		OpenHighLowClose,
+		CandleStick
+	}
+}
