@@ -253,7 +253,7 @@ namespace DravoTec.WinForms.Financial
 				return false;
 
 			commandCollection = commands;
-			Command command = finX.FindCommand( FinCommandID.DrawingFeatureUI );
+			Command command = finX.CommandHandler.GetCommand( FinCommandID.DrawingFeatureUI );
 			if( command != null )
 			{
 				command.SubCommands.Insert( 0, DrawingUiSubCommandId );
@@ -267,7 +267,7 @@ namespace DravoTec.WinForms.Financial
 
 		protected internal void RestoreCommands( Financial finX, CommandCollection commands )
 		{
-			Command command = finX.FindCommand( FinCommandID.DrawingFeatureUI );
+			Command command = finX.CommandHandler.GetCommand( FinCommandID.DrawingFeatureUI );
 			if( command != null )
 			{
 				finX.CommandHandler.RemoveSubCommand( command, (CommandId)DrawingUiSubCommandId );
@@ -279,7 +279,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			if( ParentChart.CommandHandler != null )
 			{
-				ParentChart.CommandHandler.Refresh();
+				ParentChart.CommandHandler.UpdateCommandStates();
 			}
 			if( legendBar != null )
 			{
@@ -346,7 +346,7 @@ namespace DravoTec.WinForms.Financial
 			base.PreProcessGallery( bActivate );
 			if( bActivate )
 			{
-				ParentChart.CommandHandler.EnableCommands( true );
+				ParentChart.CommandHandler.SetCommandsEnabled( true );
 			}
 		}//PreProcessGallery
 
@@ -398,14 +398,14 @@ namespace DravoTec.WinForms.Financial
 				ShowLegendCommand();
 			}
 
-			ParentChart.InternalChart.RecalculateScale();
+			ParentChart.Chart.RecalculateScale();
 		}//ProcessGallery
 
 		protected internal override void RecalculateChart()
 		{
 			if( ParentChart == null )
 				return;
-			if( ParentChart.InternalChart == null )
+			if( ParentChart.Chart == null )
 				return;
 			if( !AutoRecalc )
 				return;
@@ -424,7 +424,7 @@ namespace DravoTec.WinForms.Financial
 
 			Drawings.MarkDirty();
 
-			ParentChart.InternalChart.RecalculateScale();
+			ParentChart.Chart.RecalculateScale();
 		}
 
 		protected internal void RecalculateStudies( bool recalcScale )
@@ -436,7 +436,7 @@ namespace DravoTec.WinForms.Financial
 
 			if( recalcScale )
 			{
-				ParentChart.InternalChart.RecalculateScale();
+				ParentChart.Chart.RecalculateScale();
 			}
 		}//RecalculateStudies
 
@@ -461,7 +461,7 @@ namespace DravoTec.WinForms.Financial
 			if( pointColorBackup == null )
 				return;
 
-			PointAttributesCollection points = ParentChart.InternalChart.Points;
+			PointAttributesCollection points = ParentChart.Chart.Points;
 			int closeSeries = ParentChart.DataBindingSettings.CloseSeries;
 
 			for( int i = 0; i < pointIndexMap.Length; i++ )
@@ -474,7 +474,7 @@ namespace DravoTec.WinForms.Financial
 
 		private void UpdatePointColors( bool hide )
 		{
-			PointAttributesCollection points = ParentChart.InternalChart.Points;
+			PointAttributesCollection points = ParentChart.Chart.Points;
 			int closeSeries = ParentChart.DataBindingSettings.CloseSeries;
 
 			if( !hide || ( IntraDay.Enabled && IntraDay.IntraDayType == IntraDayType.MultipleDay && this.PriceDisplay != PriceDisplay.Close && pointColorBackup != null ) )
@@ -487,12 +487,12 @@ namespace DravoTec.WinForms.Financial
 				return;
 
 			IChartDataSource source = ParentChart.ChartData;
-			IDataArray dates = source.SecondaryData;
-			pointColorBackup = new Color[(int)( dates[0, source.ItemCount - 1] - dates[0, 0] )];
+			IDataArray dates = source.SecondaryData();
+			pointColorBackup = new Color[(int)( dates[0, source.ItemCount() - 1] - dates[0, 0] )];
 			pointIndexMap = new int[pointColorBackup.Length];
 
 			int count = 0;
-			for( int i = 1; i < source.ItemCount; i++ )
+			for( int i = 1; i < source.ItemCount(); i++ )
 			{
 				if( (int)dates[0, i + 1] <= (int)dates[0, i] )
 					continue;
@@ -530,7 +530,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal override void OnRangeChanged( double start, double end )
 		{
-			Chart chart = ParentChart.InternalChart;
+			Chart chart = ParentChart.Chart;
 			XAxis.Zoom( start, end );
 			chart.UpdateSizeNow();
 
@@ -545,7 +545,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal override void OnSeriesChanged()
 		{
-			Chart chart = ParentChart.InternalChart;
+			Chart chart = ParentChart.Chart;
 			XAxis.ZoomOff();
 			PriceAxis.ZoomOff();
 			chart.UserScroll -= new AxisEventHandler( this.OnUserScroll );
@@ -557,7 +557,7 @@ namespace DravoTec.WinForms.Financial
 			Axis axis = PriceAxis;
 			min = axis.Max;
 			max = axis.Min;
-			IDataArray values = ParentChart.InternalChart.Data.Y;
+			IDataArray values = ParentChart.Chart.Data.Y;
 
 			int highSeries;
 			int lowSeries;
@@ -669,14 +669,14 @@ namespace DravoTec.WinForms.Financial
 			if( index >= ((IData)values.Data).Points )
 				return;
 
-			Pane pane = ParentChart.InternalChart.Panes[0];
+			Pane pane = ParentChart.Chart.Panes[0];
 			Font titleFont = pane.Title.Font;
 			Font boldFont = new Font( titleFont, FontStyle.Bold );
 			bool rebuild = false;
 
 			if( titlePainter == null )
 			{
-				titlePainter = new AdornmentCollection( titleFont, backColor, PriceAxis.TextColor, ParentChart.InternalChart );
+				titlePainter = new AdornmentCollection( titleFont, backColor, PriceAxis.TextColor, ParentChart.Chart );
 				titlePainter.Width = pane.BoundingRectangle.Width;
 				titlePainter.Height = (int)g.MeasureString( "W", boldFont ).Height;
 				rebuild = true;
@@ -743,7 +743,7 @@ namespace DravoTec.WinForms.Financial
 						case 'D':
 						case 'd':
 							{
-								string changeText = ParentChart.ValuePrefix + FormatValue( decimals, ParentChart.ChartData.SecondaryData );
+								string changeText = ParentChart.ValuePrefix + FormatValue( decimals, ParentChart.ChartData.GetMaxAbsChange() );
 								if( HasPercentSuffix( mask, i ) )
 								{
 									string percentText = "(" + FormatValue( decimals, ParentChart.ChartData.GetMaxRelativeChange() * 100d ) + "%)";
@@ -812,7 +812,7 @@ namespace DravoTec.WinForms.Financial
 
 						case 'T':
 						case 't':
-							if( source != null && source.IsVisible )
+							if( source != null && source.IsVisible() )
 							{
 								titlePainter.AddAdornment( new TextAdornment( "T", "32/12/2005", StringAlignment.Near, new ParseStyleHandler( FormatPriceLabel ), boldFont.Style ) );
 							}
@@ -1072,7 +1072,7 @@ namespace DravoTec.WinForms.Financial
 					{
 						Font font = pane.Title.Font;
 						int decimals = study.AxisY.LabelsFormat.Decimals;
-						AdornmentCollection painter = new AdornmentCollection( font, window.BackColor, study.AxisY.TextColor, ParentChart.InternalChart );
+						AdornmentCollection painter = new AdornmentCollection( font, window.BackColor, study.AxisY.TextColor, ParentChart.Chart );
 						painter.Width = titlePainter.Width;
 						painter.Height = titlePainter.Height;
 
@@ -1108,10 +1108,10 @@ namespace DravoTec.WinForms.Financial
 			using( Graphics g = window.CreateGraphics() )
 			using( SolidBrush brush = new SolidBrush( PriceAxis.TextColor ) )
 			{
-				Pane pane = ParentChart.InternalChart.Panes[0];
+				Pane pane = ParentChart.Chart.Panes[0];
 				Font font = pane.Title.Font;
 				double value = base.ValueAtPixel( pixel );
-				bool visible = ((IChartDataSource)ParentChart.ChartData).IsVisible;
+				bool visible = ((IChartDataSource)ParentChart.ChartData).IsVisible();
 				Font boldFont = new Font( font.FontFamily, font.Size, FontStyle.Bold, font.Unit );
 				int x = ParentChart.Ambient.ScaleInfo.m_rcChart.left;
 				IResourceProvider resources = ParentChart;
@@ -1165,7 +1165,7 @@ namespace DravoTec.WinForms.Financial
 			{
 				currentDrawing.Y2 = currentDrawing.Y1 = 0d;
 				currentDrawing.X1 = PriceAxis.PixelToValue( pricePixel );
-				if( source.IsVisible )
+				if( source.IsVisible() )
 				{
 					currentDrawing.X2 = ParentChart.ChartData.GetData().X[0, (int)previousValue - 1];
 				}
@@ -1177,7 +1177,7 @@ namespace DravoTec.WinForms.Financial
 			}
 
 			currentDrawing.Y1 = PriceAxis.PixelToValue( pricePixel );
-			if( source.IsVisible )
+			if( source.IsVisible() )
 			{
 				currentDrawing.Y2 = ParentChart.ChartData.GetData().X[0, (int)previousValue - 1];
 			}
@@ -1222,12 +1222,12 @@ namespace DravoTec.WinForms.Financial
 			if( e.Button != MouseButtons.Right )
 				return false;
 
-			Pane pane = ParentChart.InternalChart.Panes.HitTest( e.X, e.Y );
+			Pane pane = ParentChart.Chart.Panes.HitTest( e.X, e.Y );
 			if( pane == null )
 				return false;
 
 			UpdatePaneCommands( pane );
-			if( pane != ParentChart.InternalChart.MainPane )
+			if( pane != ParentChart.Chart.MainPane )
 			{
 				hoveredPane = pane;
 			}
@@ -1284,8 +1284,8 @@ namespace DravoTec.WinForms.Financial
 				if( feature != null )
 				{
 					Drawings.Add( feature );
-					int commandIndex = ParentChart.CommandHandler.GetCommandIndex( selectedDrawingFeature );
-					Command command = ParentChart.CommandHandler.Commands[commandIndex];
+					int commandIndex = ParentChart.CommandHandler.ToCommandId( selectedDrawingFeature );
+					Command command = ParentChart.CommandHandler.commands[commandIndex];
 					if( command.SubCommands.Count == 0 )
 					{
 						command.SubCommands.Insert( 0, commandIndex + 1 );
@@ -1312,7 +1312,7 @@ namespace DravoTec.WinForms.Financial
 			if( commandCollection == null )
 				return;
 
-			int legendId = ParentChart.GetFinCommandID( FinCommandID.Legend );
+			int legendId = ParentChart.CommandHandler.ToCommandId( FinCommandID.Legend );
 			Command menu = commandCollection[MenuCommandId];
 			if( menu.SubCommands.IndexOf( legendId ) != -1 )
 				return;
@@ -1353,15 +1353,15 @@ namespace DravoTec.WinForms.Financial
 			InsertLegendCommands();
 			Command menu = commandCollection[MenuCommandId];
 
-			if( pane == ParentChart.InternalChart.MainPane )
+			if( pane == ParentChart.Chart.MainPane )
 			{
-				menu.SubCommands[legendCommandIndex] = ParentChart.GetFinCommandID( FinCommandID.PriceStudies );
-				menu.SubCommands[legendCommandIndex + 1] = ParentChart.GetFinCommandID( FinCommandID.DrawingFeatures );
+				menu.SubCommands[legendCommandIndex] = ParentChart.CommandHandler.ToCommandId( FinCommandID.PriceStudies );
+				menu.SubCommands[legendCommandIndex + 1] = ParentChart.CommandHandler.ToCommandId( FinCommandID.DrawingFeatures );
 				return;
 			}
 
 			menu.SubCommands[legendCommandIndex] = -1;
-			menu.SubCommands[legendCommandIndex + 1] = ParentChart.GetFinCommandID( FinCommandID.TechnicalStudies );
+			menu.SubCommands[legendCommandIndex + 1] = ParentChart.CommandHandler.ToCommandId( FinCommandID.TechnicalStudies );
 		}
 
 		internal void RemoveLegendCommands()
@@ -1538,7 +1538,7 @@ namespace DravoTec.WinForms.Financial
 					throw new Exception( "invalid arg" );
 			}
 
-			series = new StudySeries( ParentChart.InternalChart, seriesIndex );
+			series = new StudySeries( ParentChart.Chart, seriesIndex );
 			SeriesAttributes attributes = series.Attributes;
 			attributes.Visible = false;
 			attributes.InternalText = legend;
@@ -1607,11 +1607,11 @@ namespace DravoTec.WinForms.Financial
 		{
 			IChartDataSource source = ParentChart.ChartData;
 
-			if( !source.SecondaryData.HasData )
+			if( !source.SecondaryData().HasData )
 				return;
 
-			int count = source.ItemCount;
-			IDataArray dates = source.SecondaryData;
+			int count = source.ItemCount();
+			IDataArray dates = source.SecondaryData();
 			IDataArray x = ParentChart.ChartData.GetData().X;
 
 			for( int i = 0; i < count; i++ )
@@ -1627,7 +1627,7 @@ namespace DravoTec.WinForms.Financial
 				ParentChart.ChartData.CachedSeriesAttributes.Clear();
 				ParentChart.ChartData.GetData().Clear();
 				IData data = ParentChart.ChartData.GetData();
-				data.Points = ((IChartDataSource)ParentChart.ChartData).ItemCount;
+				data.Points = ((IChartDataSource)ParentChart.ChartData).ItemCount();
 
 				for( int i = 0; i < seriesCount; i++ )
 				{
@@ -1723,7 +1723,7 @@ namespace DravoTec.WinForms.Financial
 		private void LoadPriceData()
 		{
 			IChartDataSource source = ParentChart.ChartData;
-			IDataArrayEx values = (IDataArrayEx)source.PrimaryData;
+			IDataArrayEx values = (IDataArrayEx)source.PrimaryData();
 
 			StudySeries low = LowPriceStudySeries;
 			StudySeries open = OpenPriceStudySeries;
@@ -1733,19 +1733,19 @@ namespace DravoTec.WinForms.Financial
 
 			if( ParentChart.DataBindingSettings.HasLowSeriesData )
 			{
-				LowPriceStudySeries.Data = new DataArrayValueSeries( values, source.ItemCount, ParentChart.DataBindingSettings.LowSeries );
+				LowPriceStudySeries.Data = new DataArrayValueSeries( values, source.ItemCount(), ParentChart.DataBindingSettings.LowSeries );
 			}
 			if( ParentChart.DataBindingSettings.HasOpenSeriesData )
 			{
-				OpenPriceStudySeries.Data = new DataArrayValueSeries( values, source.ItemCount, ParentChart.DataBindingSettings.OpenSeries );
+				OpenPriceStudySeries.Data = new DataArrayValueSeries( values, source.ItemCount(), ParentChart.DataBindingSettings.OpenSeries );
 			}
 			if( ParentChart.DataBindingSettings.HasCloseSeriesData )
 			{
-				ClosePriceStudySeries.Data = new DataArrayValueSeries( values, source.ItemCount, ParentChart.DataBindingSettings.CloseSeries );
+				ClosePriceStudySeries.Data = new DataArrayValueSeries( values, source.ItemCount(), ParentChart.DataBindingSettings.CloseSeries );
 			}
 			if( ParentChart.DataBindingSettings.HasHighSeriesData )
 			{
-				HighPriceStudySeries.Data = new DataArrayValueSeries( values, source.ItemCount, ParentChart.DataBindingSettings.HighSeries );
+				HighPriceStudySeries.Data = new DataArrayValueSeries( values, source.ItemCount(), ParentChart.DataBindingSettings.HighSeries );
 			}
 		}
 
@@ -1811,7 +1811,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal int ShowPane( Pane pane, int index )
 		{
-			PaneCollection panes = ParentChart.InternalChart.Panes;
+			PaneCollection panes = ParentChart.Chart.Panes;
 
 			if( pane.Visible )
 				return panes.IndexOf( pane );
@@ -1855,7 +1855,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			get
 			{
-				return ParentChart.InternalChart.AxisY;
+				return ParentChart.Chart.AxisY;
 			}
 		}//PriceAxis
 
@@ -1863,7 +1863,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			get
 			{
-				return ParentChart.InternalChart.AxisX;
+				return ParentChart.Chart.AxisX;
 			}
 		}//XAxis
 
@@ -1914,7 +1914,7 @@ namespace DravoTec.WinForms.Financial
 			}
 
 			pms.m_currentSeries += pms.m_seriesSign;
-			pms.m_attributesThis = ((IAmbient)ParentChart.InternalChart).GlobalAttributes.Clone();
+			pms.m_attributesThis = ((IAmbient)ParentChart.Chart).GlobalAttributes.Clone();
 
 			ILegendItem legendItem = PricesUserLegBoxItem;
 
@@ -1979,7 +1979,7 @@ namespace DravoTec.WinForms.Financial
 				return;
 			}
 
-			LegendItemAttributesCollection legendItemAttributes = ParentChart.InternalChart.LegendBox.ItemAttributes;
+			LegendItemAttributesCollection legendItemAttributes = ParentChart.Chart.LegendBox.ItemAttributes;
 
 			legendItemAttributes[this].OrderIndex = -100;
 		}
@@ -1991,7 +1991,7 @@ namespace DravoTec.WinForms.Financial
 				return;
 			}
 
-			LegendItemAttributesCollection legendItemAttributes = ParentChart.InternalChart.LegendBox.ItemAttributes;
+			LegendItemAttributesCollection legendItemAttributes = ParentChart.Chart.LegendBox.ItemAttributes;
 
 			legendItemAttributes[this] = null;
 		}
@@ -2043,7 +2043,7 @@ namespace DravoTec.WinForms.Financial
 			if( index == -1 )
 				return;
 
-			LegendItemAttributesCollection itemAttributes = ParentChart.InternalChart.LegendBox.ItemAttributes;
+			LegendItemAttributesCollection itemAttributes = ParentChart.Chart.LegendBox.ItemAttributes;
 
 			if( visible || !series.Visible )
 			{

@@ -120,10 +120,10 @@ namespace DravoTec.WinForms.Financial
 			if (m_recursion)
 				return bRet;
 
-			Axis x = ParentChart.jt.AxisY;
+			Axis x = ParentChart.Chart.AxisY;
 
 			m_recursion = true;
-			((IDualData) ParentChart.jt).RecalculateScaleIfNeeded();	//Max & Min are precalced
+			((IDualData) ParentChart.Chart).RecalculateScaleIfNeeded();	//Max & Min are precalced
 			x.Min = Math.Min(x.Min, m_lowVisible - m_calcBoxSize);
 			x.Max = Math.Max(x.Max, m_highVisible + m_calcBoxSize);
 			x.AutoScale = true;
@@ -146,7 +146,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			base.SaveChartInfo(chart);
 
-			AxisY y = ParentChart.jt.AxisY;
+			AxisY y = ParentChart.Chart.AxisY;
 			m_bKeepHorZGrid = y.Grids.Major.Visible;
 
 			m_bKeepVertZGrid = (y.Style & AxisStyles.Inverted) != 0;
@@ -154,7 +154,7 @@ namespace DravoTec.WinForms.Financial
 
 		protected internal override void RestoreChartInfo(Chart chart)
 		{
-			AxisY y = ParentChart.jt.AxisY;
+			AxisY y = ParentChart.Chart.AxisY;
 
 			y.Grids.Major.Visible = m_bKeepHorZGrid;
 
@@ -170,7 +170,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			base.PreProcessGallery(bActivate);
 
-			AxisY x = ParentChart.jt.AxisY;
+			AxisY x = ParentChart.Chart.AxisY;
 
 			if (bActivate)
 			{
@@ -293,12 +293,12 @@ namespace DravoTec.WinForms.Financial
 
 			bool bAddPointDefined = newpointFunc != null;
 
-			IChartDataSource source = ParentChart.kb;
+			IChartDataSource source = ParentChart.ChartData;
 			IDataArray CandleValue = source.PrimaryData();
 			IDataArray BorderValue = source.SecondaryData();
 			bool BorderValueOK = source.IsVisible();
 			int pointCount = source.ItemCount();
-			int nCandleSeriesStyle = ParentChart.DataBindingSettings.a(DataSeries);
+			int nCandleSeriesStyle = ParentChart.DataBindingSettings.GetSeriesIndex(DataSeries);
 
 			int Series = nCandleSeriesStyle;
 
@@ -475,7 +475,7 @@ namespace DravoTec.WinForms.Financial
 			m_BoxWidth = DrawingHelper.ClampToMinimumOne(this.UpPointsSeries.Line.Width,
 											 this.DownPointsSeries.Line.Width);
 
-			Color cBoxBkg = DrawingHelper.ChooseContrastColor(((Control)ParentChart.jt).BackColor,
+			Color cBoxBkg = DrawingHelper.ChooseContrastColor(((Control)ParentChart.Chart).BackColor,
 				this.UpPointsSeries.Color, this.DownPointsSeries.Color);
 
 			m_shadowPen = DrawingHelper.CreatePen(cBoxBkg, (float)this.UpPointsSeries.Line.Width);
@@ -593,7 +593,7 @@ namespace DravoTec.WinForms.Financial
 			base.OnRangeChanged(min, max);
 			m_dOldVisMin = m_lowVisible;
 			m_dOldVisMax = m_highVisible;
-			ParentChart.jt.AxisY.GetScrollView(out m_lowVisible, out m_highVisible);
+			ParentChart.Chart.AxisY.GetScrollView(out m_lowVisible, out m_highVisible);
 		}
 
 		internal override void OnSeriesChanged()
@@ -619,7 +619,7 @@ namespace DravoTec.WinForms.Financial
 			Rectangle containingBox = new Rectangle(x, ntxOk ? yValue : yIni,
 				nBarWidth, 0);
 
-			AxisY tVy = ParentChart.jt.AxisY;
+			AxisY tVy = ParentChart.Chart.AxisY;
 			
 			double valueToPaintFrom = tVy.PixelToValue(containingBox.Y);
 
@@ -694,7 +694,7 @@ namespace DravoTec.WinForms.Financial
 
 			if (((int)pms.m_modeHighlight & (int)Highlight_Sight.Detecting) != 0)
 			{
-				AttributesBase attr = ParentChart.js.GetAttributesBase(ntxOk ? 0 : 1, pms.m_currentPoint, null);
+				AttributesBase attr = ParentChart.Core.GetAttributesBase(ntxOk ? 0 : 1, pms.m_currentPoint, null);
 				pms.m_attributesThis = attr;
 
 				if (pms.DimOrHighlight(ntxOk ? 0 : 1, pms.m_currentPoint, false))
@@ -710,7 +710,7 @@ namespace DravoTec.WinForms.Financial
 
 			for (int i = 0; i < boxSize; i++)
 			{
-				if(containingBox.Top + containingBox.Height>ParentChart.js.PlotArea.Bottom)
+				if(containingBox.Top + containingBox.Height>ParentChart.Core.PlotArea.Bottom)
 					break;
 
 				if(pms.m_bDetecting)

@@ -126,12 +126,12 @@ namespace DravoTec.WinForms.Financial
 
 		internal override bool IsDataBound()
 		{
-			return owner.Chart.DataBindingSettings.HasCloseSeriesData && owner.Chart.DataBindingSettings.HasVolumeSeriesData && base.IsDataBound();
+			return owner.ParentChart.DataBindingSettings.HasCloseSeriesData && owner.ParentChart.DataBindingSettings.HasVolumeSeriesData && base.IsDataBound();
 		}
 		
 		internal override void CalculateVolume(IDataArrayEx open, int open_series, IDataArrayEx dest, int dest_series, int period, bool nocalc)
 		{
-			CalculateSeries(open, owner.Chart.DataBindingSettings.CloseSeries, open_series, dest, dest_series, period, nocalc);
+			CalculateSeries(open, owner.ParentChart.DataBindingSettings.CloseSeries, open_series, dest, dest_series, period, nocalc);
 		}
 	}
 
@@ -307,15 +307,15 @@ namespace DravoTec.WinForms.Financial
 		internal override void SetDefaultText()
 		{
 			if (Series[0].Text == null)
-				Series[0].InternalText = Resources.Get(StudyNameLink+Study.StudyLegendRes+"0");
+				Series[0].InternalText = Resources.GetString(StudyNameLink+Study.StudyLegendRes+"0");
 			if (Series[1].Text == null)
-				Series[1].InternalText = Resources.Get(StudyNameLink+Study.StudyLegendRes+"1");
+				Series[1].InternalText = Resources.GetString(StudyNameLink+Study.StudyLegendRes+"1");
 		}
 		
 		internal override void CalculateSeries(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx dest, int dest_series, int period, bool nocalc)
 		{
-			int negative_series = owner.GetSeriesIndex(Series.GetSeries(0));
-			int moving_average_series = owner.GetSeriesIndex(Series.GetSeries(1));
+			int negative_series = owner.IndexOfSeries(Series.GetSeries(0));
+			int moving_average_series = owner.IndexOfSeries(Series.GetSeries(1));
 			ComputeVolumeIndexDefault(price, price_series, price_start_series, dest, negative_series, moving_average_series, period, nocalc, startValue, periods);
 		}
 
@@ -438,15 +438,15 @@ namespace DravoTec.WinForms.Financial
 		internal override void SetDefaultText()
 		{
 			if (this.Series[0].Text == null)
-				this.Series[0].InternalText = Resources.Get(StudyNameLink + Study.StudyLegendRes + "0");
+				this.Series[0].InternalText = Resources.GetString(StudyNameLink + Study.StudyLegendRes + "0");
 			if (this.Series[1].Text == null)
-				this.Series[1].InternalText = Resources.Get(StudyNameLink + Study.StudyLegendRes + "1");
+				this.Series[1].InternalText = Resources.GetString(StudyNameLink + Study.StudyLegendRes + "1");
 		}
 
 		internal override void CalculateSeries(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx src, int src_series, int period, bool nocalc)
 		{
-			int positive_series = owner.GetSeriesIndex(Series.GetSeries(0));
-			int moving_average_series = owner.GetSeriesIndex(Series.GetSeries(1));
+			int positive_series = owner.IndexOfSeries(Series.GetSeries(0));
+			int moving_average_series = owner.IndexOfSeries(Series.GetSeries(1));
 			ComputeVolumeIndexDefault(price, price_series, price_start_series, src, positive_series, moving_average_series, period, nocalc, startValue, periods);
 		}
 		
@@ -482,17 +482,17 @@ namespace DravoTec.WinForms.Financial
 
 		internal override bool IsDataBound()
 		{
-			return owner.Chart.DataBindingSettings.HasHighSeriesData && owner.Chart.DataBindingSettings.HasLowSeriesData;
+			return owner.ParentChart.DataBindingSettings.HasHighSeriesData && owner.ParentChart.DataBindingSettings.HasLowSeriesData;
 		}
 		
 		internal override bool RecalculateIfNeeded()
 		{
 			if (!IsDataBound() || !NeedRecalc)
 				return false;
-			FinancialChartData data = owner.Chart.FinancialData;
+			FinancialChartData data = owner.ParentChart.ChartData;
 			IChartDataSource source = data;
-			int m_dest_series = owner.GetSeriesIndex(Series.GetSeries(0));
-			CalculateSeries((IDataArrayEx)(object)source.PrimaryData(), owner.Chart.DataBindingSettings.HighSeries, owner.Chart.DataBindingSettings.LowSeries, (IDataArrayEx)(object)((IData)data.GetData()).Y, m_dest_series, source.ItemCount(), ShowIncompleteResult);
+			int m_dest_series = owner.IndexOfSeries(Series.GetSeries(0));
+			CalculateSeries((IDataArrayEx)(object)source.PrimaryData(), owner.ParentChart.DataBindingSettings.HighSeries, owner.ParentChart.DataBindingSettings.LowSeries, (IDataArrayEx)(object)((IData)data.GetData()).Y, m_dest_series, source.ItemCount(), ShowIncompleteResult);
 			return true;
 		}
 	}

@@ -106,9 +106,9 @@ namespace DravoTec.WinForms.Financial
 
         internal override void CalculateValues(IDataArrayEx source, int sourceRow, IDataArrayEx target, int targetRow, int firstPointIndex, bool ShowIncompleteResult)
         {
-            int macdRow = owner.GetDataRow(Series.GetSeries(1));
-            int signalRow = owner.GetDataRow(Series.GetSeries(2));
-            int divergenceRow = owner.GetDataRow(Series.GetSeries(0));
+            int macdRow = owner.IndexOfSeries(Series.GetSeries(1));
+            int signalRow = owner.IndexOfSeries(Series.GetSeries(2));
+            int divergenceRow = owner.IndexOfSeries(Series.GetSeries(0));
 
             CalculateMacd(source, sourceRow, target, macdRow, signalRow, divergenceRow, firstPointIndex, ShowIncompleteResult, LongPeriod, ShortPeriod, SignalPeriod);
         }

@@ -78,8 +78,8 @@ namespace DravoTec.WinForms.Financial
 
         internal override void CalculateValues(IDataArrayEx source, int sourceRow, IDataArrayEx target, int targetRow, int firstPointIndex, bool ShowIncompleteResult)
         {
-            int trixRow = owner.GetDataRow(Series.GetSeries(0));
-            int secondRow = owner.GetDataRow(Series.GetSeries(1));
+            int trixRow = owner.IndexOfSeries(Series.GetSeries(0));
+            int secondRow = owner.IndexOfSeries(Series.GetSeries(1));
 
             CalculateTrix(source, sourceRow, target, trixRow, secondRow, firstPointIndex, ShowIncompleteResult, Periods, SignalPeriod);
         }

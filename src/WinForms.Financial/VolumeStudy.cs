@@ -26,7 +26,7 @@ namespace DravoTec.WinForms.Financial
 
         internal override bool IsDataBound()
         {
-            if (!owner.Chart.DataBindingSettings.HasVolumeSeriesData)
+            if (!owner.ParentChart.DataBindingSettings.HasVolumeSeriesData)
             {
                 return false;
             }
@@ -39,13 +39,13 @@ namespace DravoTec.WinForms.Financial
             {
                 if (NeedRecalc)
                 {
-                    FinancialChartData myUnderlyingSeries = owner.Chart.ChartData;
+                    FinancialChartData myUnderlyingSeries = owner.ParentChart.ChartData;
                     IChartDataSource dataSource = myUnderlyingSeries;
-                    int targetRow = owner.GetDataRow(Series.GetSeries(0));
+                    int targetRow = owner.IndexOfSeries(Series.GetSeries(0));
 
                     IDataArrayEx volumeValues = (IDataArrayEx)((IData)myUnderlyingSeries.GetData()).Y;
 
-                    CalculateVolume((IDataArrayEx)dataSource.PrimaryData(), owner.Chart.DataBindingSettings.VolumeSeries, volumeValues, targetRow, dataSource.ItemCount(), ShowIncompleteResult);
+                    CalculateVolume((IDataArrayEx)dataSource.PrimaryData(), owner.ParentChart.DataBindingSettings.VolumeSeries, volumeValues, targetRow, dataSource.ItemCount(), ShowIncompleteResult);
                     return true;
                 }
             }

@@ -56,9 +56,9 @@ namespace DravoTec.WinForms.Financial
 		internal override void SetDefaultText()
 		{
 			if (Series [0].Text == null)
-				Series [0].InternalText = Resources.b(StudyNameLink + Study.StudyLegendRes + "0");
+				Series [0].InternalText = Resources.GetString(StudyNameLink + Study.StudyLegendRes + "0");
 			if (Series [1].Text == null)
-				Series [1].InternalText = Resources.b(StudyNameLink + Study.StudyLegendRes + "1");
+				Series [1].InternalText = Resources.GetString(StudyNameLink + Study.StudyLegendRes + "1");
 		}
 
 		/// <summary>
@@ -110,8 +110,8 @@ namespace DravoTec.WinForms.Financial
 
 		internal override void CalculateClose(IDataArrayEx high, int a_iOffHigh, int a_iOffLow, int a_iOffClose, IDataArrayEx dstData, int a_iOffLS, int dataLength, bool segs)
 		{
-            int outIndex = owner.d(Series.GetSeries(0)),
-                dIndex = owner.d(Series.GetSeries(1));
+            int outIndex = owner.IndexOfSeries(Series.GetSeries(0)),
+                dIndex = owner.IndexOfSeries(Series.GetSeries(1));
             Stochastics.ComputeStochastics(high, a_iOffHigh, a_iOffLow, a_iOffClose, dstData, outIndex, dIndex, dataLength, segs, KPeriods, DPeriods);
 		}
 
@@ -190,7 +190,7 @@ namespace DravoTec.WinForms.Financial
     {
         internal override bool IsDataBound()
         {
-            if (!owner.br.DataBindingSettings.HasVolumeSeriesData)
+            if (!owner.ParentChart.DataBindingSettings.HasVolumeSeriesData)
                 return false;
             if (!base.IsDataBound())
                 return false;
@@ -200,7 +200,7 @@ namespace DravoTec.WinForms.Financial
 
         internal override void CalculateClose(IDataArrayEx source, int offHigh, int offLow, int offClose, IDataArrayEx dstData, int offset, int dataLength, bool segs)
         {
-            CalculateVolumeStudy(source, offHigh, offLow, offClose, owner.br.DataBindingSettings.VolumeSeries, dstData, offset, dataLength, segs);
+            CalculateVolumeStudy(source, offHigh, offLow, offClose, owner.ParentChart.DataBindingSettings.VolumeSeries, dstData, offset, dataLength, segs);
         }
     }
 

@@ -241,7 +241,7 @@ namespace DravoTec.WinForms.Financial
       }
       else
       {
-        this.Chart = financial.ApiChart;
+        this.Chart = financial.Chart;
       }
 
       if (this.requireStandardSizeCheck)

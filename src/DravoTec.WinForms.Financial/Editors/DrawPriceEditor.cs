@@ -14,19 +14,19 @@ namespace DravoTec.WinForms.Financial.Editors
 			ItemList.Items.Add(service.GetString("CustomPrice"));
 			later[0] = true;
 
-			if (df.Owner.Chart.DataBindingSettings.HasLowSeriesData)
+			if (df.Owner.ParentChart.DataBindingSettings.HasLowSeriesData)
 			{
 				ItemList.Items.Add(service.GetString("LowPrice"));
 				later[1] = true;
 			}
-			if (df.Owner.Chart.DataBindingSettings.HasOpenSeriesData)
+			if (df.Owner.ParentChart.DataBindingSettings.HasOpenSeriesData)
 			{
 				ItemList.Items.Add(service.GetString("OpenPrice"));
 				later[2] = true;
 			}
 			ItemList.Items.Add(service.GetString("ClosePrice"));
 			later[3] = true;
-			if (df.Owner.Chart.DataBindingSettings.HasHighSeriesData)
+			if (df.Owner.ParentChart.DataBindingSettings.HasHighSeriesData)
 			{
 				ItemList.Items.Add(service.GetString("HighPrice"));
 				later[4] = true;
@@ -146,24 +146,24 @@ namespace DravoTec.WinForms.Financial.Editors
 			Study indicator = (context.Instance as Study);
 			if (indicator != null && indicator.IsAttached)
 			{
-				if (indicator.owner.Chart.DataBindingSettings.HasLowSeriesData)
+				if (indicator.owner.ParentChart.DataBindingSettings.HasLowSeriesData)
 				{
 					ItemList.Items.Add(service.GetString("LowPrice"));
 					later[0] = true;
 				}
-				if (indicator.owner.Chart.DataBindingSettings.HasOpenSeriesData)
+				if (indicator.owner.ParentChart.DataBindingSettings.HasOpenSeriesData)
 				{
 					ItemList.Items.Add(service.GetString("OpenPrice"));
 					later[1] = true;
 				}
 				ItemList.Items.Add(service.GetString("ClosePrice"));
 				later[2] = true;
-				if (indicator.owner.Chart.DataBindingSettings.HasHighSeriesData)
+				if (indicator.owner.ParentChart.DataBindingSettings.HasHighSeriesData)
 				{
 					ItemList.Items.Add(service.GetString("HighPrice"));
 					later[3] = true;
 				}
-				if (indicator.owner.Chart.DataBindingSettings.HasVolumeSeriesData)
+				if (indicator.owner.ParentChart.DataBindingSettings.HasVolumeSeriesData)
 				{
 					ItemList.Items.Add(service.GetString("volume_study_name"));
 					later[4] = true;

@@ -123,7 +123,7 @@ namespace DravoTec.WinForms.Financial
 			base.DoTradingAnalysis();
 
 			int up = 1, down = 1;
-			IData data = ParentChart.DataProvider.GetData();
+			IData data = ParentChart.ChartData.GetData();
 			for ( int i=1; i < data.Points; i++ )
 			{
 				if ( data.Y[ 1, i ] > data.Y[ 0, i ] )
@@ -233,12 +233,12 @@ namespace DravoTec.WinForms.Financial
 		{
 			int i, j = 0;
 			bool cond = (newpointFunc != null);
-			IChartDataSource data = ParentChart.DataProvider;
+			IChartDataSource data = ParentChart.ChartData;
 			IDataArray values = data.PrimaryData();
 			IDataArray secondary = data.SecondaryData();
 			bool hasSecondary = data.IsVisible();
 			int pointsaxis = data.ItemCount();
-			int gfxpoint = ParentChart.DataBindingSettings.MapPointListToDataSeriesIndex(DataSeries);
+			int gfxpoint = ParentChart.DataBindingSettings.GetSeriesIndex(DataSeries);
 
 			// get initial box value
 			double iv = FinancialChartData.FindFirstValid( values, gfxpoint, pointsaxis, out i );

@@ -123,7 +123,7 @@ namespace DravoTec.WinForms.Financial
 
 			// build rising and falling lines that
 			// identify trends in the market
-			IData data = ParentChart.DataProvider.GetData();
+			IData data = ParentChart.ChartData.GetData();
 			int up = 1, down = 1;
 			int j = 1;
 			
@@ -251,12 +251,12 @@ namespace DravoTec.WinForms.Financial
 			double[] bottomline = new double[ m_nBreakDays ];
 			double[] topline = new double[ m_nBreakDays ];
 
-			IChartDataSource db = ParentChart.DataProvider;
+			IChartDataSource db = ParentChart.ChartData;
 			IDataArray values = db.PrimaryData();
 			IDataArray secondary = db.SecondaryData();
 			bool hasSecondary = db.IsVisible();
 			int points = db.ItemCount();
-			int gfxpoint = ParentChart.DataBindingSettings.MapPointListToDataSeriesIndex(DataSeries);
+			int gfxpoint = ParentChart.DataBindingSettings.GetSeriesIndex(DataSeries);
 			bool cond = (newpointFunc != null);
 
 			int i;

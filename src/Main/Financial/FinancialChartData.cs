@@ -73,7 +73,7 @@ namespace DravoTec.WinForms.Financial
         {
             if (index < 1) return;
 
-            IDataArray arrayClose = ((IChartDataSource)this).PrimaryData;
+            IDataArray arrayClose = PrimaryData();
             int iClose = DataBinding.CloseSeries;
             if (iClose == -1) return;
 
@@ -86,12 +86,11 @@ namespace DravoTec.WinForms.Financial
         }
         void ComputeMaxChanges()
         {
-            IChartDataSource source = this;
-            IDataArray data = source.SecondaryData;
+            IDataArray data = SecondaryData();
 
             int frPoint = 0; // First not malformed point.
 
-            int points = source.ItemCount;
+            int points = ItemCount();
             if (data.HasData)
                 FindFirstValid(data, 0, points, out frPoint);
 
@@ -178,53 +177,41 @@ namespace DravoTec.WinForms.Financial
         {
             get { return IntraDayOptions.Enabled && CompactedY != null; }
         }
-        int IChartDataSource.ItemCount
+        public int ItemCount()
         {
-            get
-            {
-                EnsureCompacted();
-                if (HasExtendedData)
-                    return this.extendedPoints;
+            EnsureCompacted();
+            if (HasExtendedData)
+                return this.extendedPoints;
 
-                return ((IData)GetActiveData()).Points;
-            }
+            return ((IData)GetActiveData()).Points;
         }
-        int IChartDataSource.SeriesCount
+        public int SeriesCount()
         {
-            get
-            {
-                EnsureCompacted();
-                return ((IData)GetActiveData()).Series;
-            }
+            EnsureCompacted();
+            return ((IData)GetActiveData()).Series;
         }
-        IDataArray IChartDataSource.PrimaryData
+        public IDataArray PrimaryData()
         {
-            get
+            EnsureCompacted();
+            if (HasExtendedData)
             {
-                EnsureCompacted();
-                if (HasExtendedData)
-                {
-                    return CompactedY;
-                }
+                return CompactedY;
+            }
 
-                return ((IData)GetActiveData()).Y;
-            }
+            return ((IData)GetActiveData()).Y;
         }
-        IDataArray IChartDataSource.SecondaryData
+        public IDataArray SecondaryData()
         {
-            get
-            {
-                EnsureCompacted();
-                if (HasExtendedData)
-                    return CompactedX;
-                return ((IData)GetActiveData()).X;
-            }
+            EnsureCompacted();
+            if (HasExtendedData)
+                return CompactedX;
+            return ((IData)GetActiveData()).X;
         }
-        bool IChartDataSource.IsVisible
+        public bool IsVisible()
         {
-            get { return ((IChartDataSource)this).SecondaryData.HasData; }
+            return SecondaryData().HasData;
         }
-        ILabelCollection IChartDataSource.GetLabels()
+        public ILabelCollection GetLabels()
         {
             return ((IData)DualSource.RawData).GetSeriesAttributes();
         }

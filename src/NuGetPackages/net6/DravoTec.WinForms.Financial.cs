@@ -32,9 +32,9 @@ namespace DravoTec.WinForms.Financial
       {
         if(this.financial.IsAttached)
         {
-          if(this.financial.jt.GalleryAttributes is DravoTec.WinForms.Financial.FinancialGallery)
+          if(this.financial.Chart.GalleryAttributes is DravoTec.WinForms.Financial.FinancialGallery)
           {
-            ((DravoTec.WinForms.Financial.FinancialGallery)this.financial.jt.GalleryAttributes).OnSeriesChanged();
+            ((DravoTec.WinForms.Financial.FinancialGallery)this.financial.Chart.GalleryAttributes).OnSeriesChanged();
           }
         }
       }
@@ -57,13 +57,13 @@ namespace DravoTec.WinForms.Financial
           }
           else
           {
-            if(this.financial.ke.Enabled)
+            if(this.financial.IntraDay.Enabled)
             {
-              this.financial.m();
+              this.financial.ClearIntraDayData();
             }
           }
           this.ApplyCompaction(value);
-          this.financial.u.d();
+          this.financial.Gallery.RecalculateAll();
         }
       }
     }
@@ -133,7 +133,7 @@ namespace DravoTec.WinForms.Financial
         }
         if(wasEnabled != this.enabled)
         {
-          this.financial.u.d();
+          this.financial.Gallery.RecalculateAll();
         }
       }
     }
@@ -171,12 +171,12 @@ namespace DravoTec.WinForms.Financial
     }
     internal void ApplyChanges(bool force)
     {
-      if(this.financial != null)
+      if(this.financial != null && this.financial.IsAttached)
       {
-        this.financial.kb.hv = true;
-        if(this.enabled || force)
+        this.financial.ChartData.NeedsRecalc = true;
+        if((this.enabled || force) && this.financial.Chart.GalleryAttributes is DravoTec.WinForms.Financial.FinancialGallery)
         {
-          this.financial.Gallery.OnSeriesChanged();
+          ((DravoTec.WinForms.Financial.FinancialGallery)this.financial.Chart.GalleryAttributes).OnSeriesChanged();
         }
       }
     }
@@ -218,7 +218,7 @@ namespace DravoTec.WinForms.Financial
         }
         else
         {
-          this.financial.m();
+          this.financial.ClearIntraDayData();
           this.ApplyChanges(true);
         }
       }

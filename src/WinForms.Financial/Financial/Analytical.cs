@@ -59,7 +59,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			ICommandCollection commands = this.analytical.commandCollection;
 			this.feature.Highlight(2);
-			return commands.GetCommandIndexFromID(this.analytical.ParentChart.GetFinCommandID(FinCommandID.DrawingFeatureUI));
+			return commands.GetCommandIndexFromID(this.analytical.ParentChart.CommandHandler.ToCommandId(FinCommandID.DrawingFeatureUI));
 		}
 
 		public void OnCommandEvent(object sender, CommandsEventArgs e, ref bool handled)
@@ -67,15 +67,15 @@ namespace DravoTec.WinForms.Financial
 			this.feature.Highlight(-2);
 			if (e.nID == 29468)
 			{
-				this.feature.Line.Color = this.analytical.ParentChart.js.GetPaletteColors()[e.nID2];
+				this.feature.Line.Color = this.analytical.ParentChart.Core.GetPaletteColors()[e.nID2];
 				return;
 			}
 
-			FinCommandID commandId = this.analytical.ParentChart.a(e.nID);
+			FinCommandID commandId = this.analytical.ParentChart.CommandHandler.ToFinCommandId(e.nID);
 			switch (commandId)
 			{
 			case FinCommandID.DrawingFeatureProperties:
-				this.analytical.LegendBox.f(this.feature);
+				this.analytical.LegendBox.ShowDrawingFeature(this.feature);
 				break;
 			case FinCommandID.DrawingFeatureHide:
 				this.analytical.HideDrawing(this.feature);

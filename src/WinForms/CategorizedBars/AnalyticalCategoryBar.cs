@@ -48,7 +48,7 @@ namespace DravoTec.WinForms.Financial
 					((ICategoryBar) this).OwnerExtension = this.fin;
 					this.Init();
 				}
-				this.fin.StockChart.AddBar(this, false);
+				this.fin.Core.AddBar(this, false);
 			}
 		}
 
@@ -94,7 +94,7 @@ namespace DravoTec.WinForms.Financial
 				}
 				if(this.fin.Gallery.Current == Galleries.Gallery.Analytical)
 				{
-					this.fin.Gallery.Analytical.PerformLayout();
+					this.fin.Gallery.Analytical.ParentChart.UpdateLayout();
 				}
 			}
 		}
@@ -153,7 +153,7 @@ namespace DravoTec.WinForms.Financial
 				SeparatorCategoryItem separator = e.CategoryObject as SeparatorCategoryItem;
 				if(separator != null)
 				{
-					((ICommandCollection) this.fin.Gallery.Analytical.Commands).ShowCommandMenu((ICommand) this.fin.Gallery.Analytical.Commands[this.fin.CommandIds.GetID(FinCommandID.DrawingFeatures)], 19, ((IDockableBar) this).Control, separator.GetIconLocation(), null, CommandMenuFlags.None, null);
+					((ICommandCollection) this.fin.Gallery.Analytical.commandCollection).ShowCommandMenu((ICommand) this.fin.Gallery.Analytical.commandCollection[this.fin.CommandHandler.ToCommandId(FinCommandID.DrawingFeatures)], 19, ((IDockableBar) this).Control, separator.GetIconLocation(), null, CommandMenuFlags.None, null);
 				}
 			}
 			else if(e.CategoryObject is CategoryItem)
@@ -304,7 +304,7 @@ namespace DravoTec.WinForms.Financial
 
 		private void InitImages()
 		{
-			System.Resources.ResourceSet rs = this.fin.Resources.GetResourceSet("res.Icons", null);
+			System.Resources.ResourceSet rs = this.fin.Resources.LoadExecutingResourceSet("res.Icons", null);
 			this.ImageBig = (Bitmap) rs.GetObject("LegendBig.bmp", false);
             this.ImageSmall = (Bitmap)rs.GetObject("LegendSmall.bmp", false);
 		}

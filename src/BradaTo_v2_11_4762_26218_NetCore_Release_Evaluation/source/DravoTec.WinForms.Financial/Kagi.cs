@@ -180,7 +180,7 @@ namespace DravoTec.WinForms.Financial
             AttributesBase a;
 
             midLineExtraLength = 0;
-            data = ParentChart.FinancialData.GetData();
+            data = ParentChart.ChartData.GetData();
             boxType = (Level)this.BoxesCount[pms.m_currentPoint];
             bChgWidthForHighlight = false;
             bMpfRecord = false;
@@ -222,7 +222,7 @@ namespace DravoTec.WinForms.Financial
                 midPen = penMidYin;
             }
 
-            a = ParentChart.SeriesAttributesList.GetAttributesBase(bYang ? 0 : 1, pms.m_currentPoint, null);
+            a = ParentChart.Core.GetAttributesBase(bYang ? 0 : 1, pms.m_currentPoint, null);
             if ((((int)pms.m_modeHighlight) & 1) != 0)
             {
                 pms.m_attributesThis = a;
@@ -284,7 +284,7 @@ namespace DravoTec.WinForms.Financial
                         if (((((int)pms.m_modeHighlight) & 1) != 0) && (pms.m_highlightedSeries != -1))
                         {
                             int nextPoint = pms.m_currentPoint + 1;
-                            a = ParentChart.SeriesAttributesList.GetAttributesBase(bYang ? 0 : 1, nextPoint, null);
+                            a = ParentChart.Core.GetAttributesBase(bYang ? 0 : 1, nextPoint, null);
                             pms.m_attributesThis = a;
                             if (pms.DimOrHighlight(bYang ? 0 : 1, nextPoint, false))
                                 bChgWidthForHighlight = true;
@@ -333,7 +333,7 @@ namespace DravoTec.WinForms.Financial
             penYang = DrawingHelper.CreatePen(YangSeries, yes);
             penYin = DrawingHelper.CreatePen(YinSeries, yes);
             lineShift = DrawingHelper.ClampToMinimumOne(YangSeries.Line.Width, YinSeries.Line.Width);
-			Color c = DrawingHelper.ChooseContrastColor(((System.Windows.Forms.Control)ParentChart.ChartControl).BackColor, UpPointsSeries.Color, DownPointsSeries.Color);
+			Color c = DrawingHelper.ChooseContrastColor(((System.Windows.Forms.Control)ParentChart.Chart).BackColor, UpPointsSeries.Color, DownPointsSeries.Color);
             penMidYang = DrawingHelper.CreatePen(c, UpPointsSeries.Line.Width);
             penMidYin = DrawingHelper.CreatePen(c, DownPointsSeries.Line.Width);
             ChangeJapanesePixels((Bitmap)DownPointsSeries.Picture, DownPointsSeries.Color);
@@ -457,12 +457,12 @@ namespace DravoTec.WinForms.Financial
 			double iniValue, firstYValue;
 			iExtreme = 0;
 			j = 0;
-			dataSource = ParentChart.FinancialData;
+			dataSource = ParentChart.ChartData;
 			srcArr = dataSource.PrimaryData();
 			xValuesArr = dataSource.SecondaryData();
 			bUseXValue = dataSource.IsVisible();
 			pointsCount = dataSource.ItemCount();
-			nSeries = ParentChart.DataBindingSettings.GetUsedSeries(DataSeries);
+			nSeries = ParentChart.DataBindingSettings.GetSeriesIndex(DataSeries);
 			bool bCanInvoke = newpointFunc != null;
 			iniValue = firstYValue = FinancialChartData.FindFirstValid(srcArr, nSeries, pointsCount, out iPoint);
 
@@ -560,7 +560,7 @@ namespace DravoTec.WinForms.Financial
 
                 if (Value > iniValue)
                 {
-                    if (Value > ((IData)ParentChart.FinancialData.GetData()).Y[0, pointIndex - 1])
+                    if (Value > ((IData)ParentChart.ChartData.GetData()).Y[0, pointIndex - 1])
                     {
                         //above the previous box
                         if (bPrevThin)
@@ -578,7 +578,7 @@ namespace DravoTec.WinForms.Financial
                 }
                 else
                 {
-                    if (Value < ((IData)ParentChart.FinancialData.GetData()).Y[0, pointIndex - 1])
+                    if (Value < ((IData)ParentChart.ChartData.GetData()).Y[0, pointIndex - 1])
                     {
                         //below the previous box
                         if (bPrevThick)

@@ -86,7 +86,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			if (IsAttached && Owner.IsAttached && Owner.ParentChart.IsAttached && template_line != null)
 			{
-				((IRequiresAmbient)template_line).SetAmbient(Owner.ParentChart.ambienceImpl);
+				((IRequiresAmbient)template_line).SetAmbient(Owner.ParentChart.Ambient);
 			}
 		}
 
@@ -314,7 +314,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			if (IsDirty)
 			{
-				IChartDataSource source = Owner.ParentChart.financialData;
+				IChartDataSource source = Owner.ParentChart.ChartData;
 				if (!HasSeriesData(source.SeriesCount()))
 					return false;
 
@@ -335,7 +335,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal virtual void ComputeIndexRange()
 		{
-			IChartDataSource source = Owner.ParentChart.financialData;
+			IChartDataSource source = Owner.ParentChart.ChartData;
 
 			if (!source.IsVisible())
 			{
@@ -383,7 +383,7 @@ namespace DravoTec.WinForms.Financial
 			if (!IsFreeDraw)
 			{
 				int index = isStart ? this.startIndex : this.endIndex;
-				IDataArrayEx arr = (IDataArrayEx)Owner.ParentChart.financialData.PrimaryData();
+				IDataArrayEx arr = (IDataArrayEx)Owner.ParentChart.ChartData.PrimaryData();
 				int si = Owner.ParentChart.DataBindingSettings.GetSeriesIndex(DataSeries);
 				price = ((IDataArray)arr)[si, index];
 			}
@@ -556,7 +556,7 @@ namespace DravoTec.WinForms.Financial
 					freeDraw = false;
 					dataSeriesValue = (SourceData)value;
 
-					IChartDataSource source = Owner.ParentChart.financialData;
+					IChartDataSource source = Owner.ParentChart.ChartData;
 					if (HasSeriesData(source.SeriesCount()))
 					{
 						MarkDirty();
@@ -793,7 +793,7 @@ namespace DravoTec.WinForms.Financial
 			minimum = Double.MaxValue;
 			xmax = end;
 			xmin = start;
-			IDataArrayEx data = (IDataArrayEx)Owner.ParentChart.financialData.PrimaryData();
+			IDataArrayEx data = (IDataArrayEx)Owner.ParentChart.ChartData.PrimaryData();
 			int row = Owner.ParentChart.DataBindingSettings.GetSeriesIndex(DataSeries);
 			for (int i = start; i <= end; i++)
 			{

@@ -64,8 +64,8 @@ namespace DravoTec.WinForms.Financial {
 
         internal override void CalculateVolume(IDataArrayEx high, int volume_shift, int high_shift, int high_score, IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool cummulitave)
         {
-            int targetSeriesIndex1 = owner.GetSeriesIndex(Series.GetSeries(0));
-            int targetSeriesIndex2 = owner.GetSeriesIndex(Series.GetSeries(1));
+            int targetSeriesIndex1 = owner.IndexOfSeries(Series.GetSeries(0));
+            int targetSeriesIndex2 = owner.IndexOfSeries(Series.GetSeries(1));
 
             CalculateEaseOfMovement(high, volume_shift, high_shift, high_score, targetSeries, targetSeriesIndex1, targetSeriesIndex2, length, cummulitave, this.Periods, this.SignalPeriods);
         }

@@ -8,11 +8,11 @@ namespace DravoTec.WinForms.Financial
             if (!base.IsDataBound()) {
                 return false;
             }
-            return owner.Chart.DataBindingSettings.HasCloseSeriesData;
+            return owner.ParentChart.DataBindingSettings.HasCloseSeriesData;
         }
 
         internal override void CalculateSeries(IDataArrayEx high, int high_shift, int high_score, IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool cummulitave) {
-                this.CalculateClose(high, high_shift, high_score, owner.Chart.DataBindingSettings.CloseSeries, targetSeries, targetSeriesIndex, length, cummulitave);
+                this.CalculateClose(high, high_shift, high_score, owner.ParentChart.DataBindingSettings.CloseSeries, targetSeries, targetSeriesIndex, length, cummulitave);
         }
 
         internal abstract void CalculateClose(IDataArrayEx high, int high_shift, int high_score, int close_shift, IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool cummulitave);

@@ -7,11 +7,11 @@ namespace DravoTec.WinForms.Financial {
             if (!base.IsDataBound()) {
                 return false;
             }
-            return owner.Chart.DataBindingSettings.HasVolumeSeriesData;
+            return owner.ParentChart.DataBindingSettings.HasVolumeSeriesData;
         }
 
         internal override void CalculateSeries(IDataArrayEx high, int high_shift, int high_score, IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool cummulitave) {
-            this.CalculateVolume(high, owner.Chart.DataBindingSettings.VolumeSeries, high_shift, high_score, targetSeries, targetSeriesIndex, length, cummulitave);
+            this.CalculateVolume(high, owner.ParentChart.DataBindingSettings.VolumeSeries, high_shift, high_score, targetSeries, targetSeriesIndex, length, cummulitave);
         }
         
         internal abstract void CalculateVolume(IDataArrayEx high, int volume_shift, int high_shift, int high_score, 

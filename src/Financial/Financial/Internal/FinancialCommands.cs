@@ -72,10 +72,10 @@ namespace DravoTec.WinForms.Financial
 				{
 					commandCollection.Remove(this.ToCommandId(finCommandID));
 				}
-				((IToolBar)this.financial.jt.ToolBar).Init(this.savedToolBarCommands);
+				((IToolBar)this.financial.Chart.ToolBar).Init(this.savedToolBarCommands);
 				commandCollection.IgnoreDirty = ignoreDirty;
 				this.isAttached = false;
-				this.financial.jt.InternalCommand -= this.commandHandler;
+				this.financial.Chart.InternalCommand -= this.commandHandler;
 				this.commandBase = 0;
 				this.commands = null;
 				this.container = null;
@@ -88,16 +88,17 @@ namespace DravoTec.WinForms.Financial
 			{
 				return;
 			}
+			this.financial = financial;
 			this.commands = commandCollection;
 			this.Initialize(financial);
-			IContainerX flags = financial.js;
+			IContainerX flags = financial.Core;
 			if (((int)flags.Flags & 4) == 0)
 			{
 				this.isAttached = true;
 			}
 			this.container = flags;
 			this.RemoveUnsupportedCommands();
-			this.financial.jt.InternalCommand += this.commandHandler;
+			this.financial.Chart.InternalCommand += this.commandHandler;
 		}
 
 		private void Initialize(Financial financial)
@@ -118,7 +119,7 @@ namespace DravoTec.WinForms.Financial
 				ICommandCollection commandCollection = this.commands;
 				bool ignoreDirty = commandCollection.IgnoreDirty;
 				commandCollection.IgnoreDirty = true;
-				System.Resources.ResourceSet resourceSet = financial.jx.LoadExecutingResourceSet("Commands", null);
+				System.Resources.ResourceSet resourceSet = financial.Resources.LoadExecutingResourceSet("Commands", null);
 				int startCommandId = 72;
 				this.commandBase = ((ICommandCollection)this.commands).Merge(resourceSet, startCommandId);
 				commandCollection.IgnoreDirty = ignoreDirty;
@@ -291,7 +292,7 @@ namespace DravoTec.WinForms.Financial
 			case FinCommandID.ResistanceLines:
 			case FinCommandID.QuadLines:
 			case FinCommandID.TrendLine:
-				this.financial.t = SeriesKind.Secondary;
+				this.financial.InteractionKind = SeriesKind.Secondary;
 				analytical.SelectedDrawingFeature = finCommandID;
 				return;
 			case FinCommandID.AddGannFan:
@@ -305,7 +306,7 @@ namespace DravoTec.WinForms.Financial
 			case FinCommandID.AddQuadLines:
 			case FinCommandID.AddTrendLine:
 				finCommandID--;
-				this.financial.t = SeriesKind.Secondary;
+				this.financial.InteractionKind = SeriesKind.Secondary;
 				analytical.SelectedDrawingFeature = finCommandID;
 				return;
 			case FinCommandID.RemoveAllGannFan:
@@ -323,7 +324,7 @@ namespace DravoTec.WinForms.Financial
 				command.SubCommands.Clear();
 				return;
 			case FinCommandID.RemoveAllDrawingFeatures:
-				this.financial.t = SeriesKind.Primary;
+				this.financial.InteractionKind = SeriesKind.Primary;
 				analytical.ClearDrawings();
 				this.commands[this.ToCommandId(FinCommandID.GannFan)].SubCommands.Clear();
 				this.commands[this.ToCommandId(FinCommandID.FibArc)].SubCommands.Clear();
@@ -340,14 +341,14 @@ namespace DravoTec.WinForms.Financial
 				((DockableBar)analytical.LegendBox).Visible = !((DockableBar)analytical.LegendBox).Visible;
 				return;
 			case FinCommandID.ZoomIn:
-				if (this.financial.IsZoomed || this.financial.t == SeriesKind.Tertiary)
+				if (this.financial.IsZoomed || this.financial.InteractionKind == SeriesKind.Tertiary)
 				{
-					((FinancialGallery)(object)this.financial.jt.GalleryAttributes).OnSeriesChanged();
-					this.financial.t = SeriesKind.Primary;
+					((FinancialGallery)(object)this.financial.Chart.GalleryAttributes).OnSeriesChanged();
+					this.financial.InteractionKind = SeriesKind.Primary;
 				}
 				else
 				{
-					this.financial.t = SeriesKind.Tertiary;
+					this.financial.InteractionKind = SeriesKind.Tertiary;
 				}
 				return;
 			default:

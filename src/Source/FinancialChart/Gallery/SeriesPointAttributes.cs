@@ -28,8 +28,8 @@ namespace DravoTec.WinForms.Financial
 
         public PointAttributes this[int point]
         {
-            get { return series != -1 && IsActive ? financialGallery.ParentChart.Data.Points[series, point] : null; }
-            set { if (series != -1 && IsActive) financialGallery.ParentChart.Data.Points[series, point] = value; }
+            get { return series != -1 && IsActive ? financialGallery.ParentChart.Chart.Points[series, point] : null; }
+            set { if (series != -1 && IsActive) financialGallery.ParentChart.Chart.Points[series, point] = value; }
         }
 
         public PointAttributes this[DateTime datetime]

@@ -257,7 +257,7 @@ namespace DravoTec.WinForms.Financial
 			if(this.IsAttached)
 			{
 				_chart = this.owner.ParentChart.Chart;
-				_cx = this.owner.ParentChart.Container;
+				_cx = this.owner.ParentChart.Core;
 				_ValidateSeriesGallery = _cx.ValidateSeriesGallery;
 				_cx.ValidateSeriesGallery = false;
 			}
@@ -357,7 +357,7 @@ namespace DravoTec.WinForms.Financial
 
 			FinancialChartData _data = this.owner.ParentChart.ChartData;
 			IChartDataSource _source = _data;
-			int _dataSeriesIndex = this.owner.ParentChart.DataBindingSettings.GetVisibleDataSeriesIndex(this.DataSeries);
+			int _dataSeriesIndex = this.owner.ParentChart.DataBindingSettings.GetSeriesIndex(this.DataSeries);
 			int _StartingPoint = this.owner.IndexOfSeries(this.Series.GetSeries(0));
 
 			this.CalculateValues(
@@ -403,7 +403,7 @@ namespace DravoTec.WinForms.Financial
 		#region IsDataBound
 		internal virtual bool IsDataBound()
 		{
-			int _indexForNewData = this.owner.ParentChart.DataBindingSettings.GetVisibleDataSeriesIndex(this.DataSeries);
+			int _indexForNewData = this.owner.ParentChart.DataBindingSettings.GetSeriesIndex(this.DataSeries);
 			
 			if(_indexForNewData >= 0 && _indexForNewData < ((IChartDataSource)this.owner.ParentChart.ChartData).SeriesCount())
 				return true;

@@ -7,11 +7,11 @@ namespace DravoTec.WinForms.Financial
 {
 	internal interface IChartDataSource
 	{
-		 int ItemCount { get; }
-		 int SeriesCount { get; }
-		 IDataArray PrimaryData { get; }
-		 IDataArray SecondaryData { get; }
-		 bool IsVisible { get; }
+		 int ItemCount();
+		 int SeriesCount();
+		 IDataArray PrimaryData();
+		 IDataArray SecondaryData();
+		 bool IsVisible();
 		 ILabelCollection GetLabels();
 	}
 }

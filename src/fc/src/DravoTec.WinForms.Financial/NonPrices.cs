@@ -41,7 +41,7 @@ namespace DravoTec.WinForms.Financial
 			{
 				if (IsAttached && owner.IsAttached)
 				{
-					return owner.br.jt.Panes.IndexOf(Pane);
+					return owner.ParentChart.Chart.Panes.IndexOf(Pane);
 				}
 				else
 				{
@@ -85,11 +85,11 @@ namespace DravoTec.WinForms.Financial
 						pane.Visible = false;
 						pane.Proportion = NonPriceStudyArea;
 						pane.Title.Text = Name;
-						owner.br.jt.Panes.Add(pane);
+						owner.ParentChart.Chart.Panes.Add(pane);
 					}
 					else
 					{
-						pane = owner.br.jt.Panes[paneIndex];
+						pane = owner.ParentChart.Chart.Panes[paneIndex];
 					}
 				}
 				return pane;
@@ -113,9 +113,9 @@ namespace DravoTec.WinForms.Financial
 		internal override void Hide()
 		{
 			Visible = false;
-			if (pane != null && pane != owner.br.jt.MainPane)
+			if (pane != null && pane != owner.ParentChart.Chart.MainPane)
 			{
-				owner.br.jt.Panes.Remove(pane);
+				owner.ParentChart.Chart.Panes.Remove(pane);
 				pane = null;
 				paneIndex = 0;
 			}
@@ -123,13 +123,13 @@ namespace DravoTec.WinForms.Financial
 
 		internal virtual void RecalcScale()
 		{
-			paneIndex = owner.a(Pane, paneIndex);
+			paneIndex = owner.ShowPane(Pane, paneIndex);
 			AxisY.AdjustScale();
 		}
 
 		internal virtual void ApplyPaneLayout()
 		{
-			owner.b(Pane);
+			owner.HidePane(Pane);
 			if (!Visible)
 			{
 				paneIndex = 0;
@@ -340,7 +340,7 @@ namespace DravoTec.WinForms.Financial
 
 			int oi; // original position in the source data series collection
 			int nseries = seriesIndexes.Length;
-			ILabelCollection lc = owner.br.kb.f();
+			ILabelCollection lc = owner.ParentChart.ChartData.GetLabels();
 			for (oi = 0; oi < nseries; oi++)
 			{
 				if (Series[oi].InternalText == null)
@@ -355,7 +355,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal override bool IsDataBound()
 		{
-			int maxv = owner.br.kb.SeriesCount();
+			int maxv = owner.ParentChart.ChartData.SeriesCount();
 			int i;
 			for (i = seriesIndexes.Length - 1; i > -1; i --)
 			{
@@ -367,7 +367,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal override void AssignData()
 		{
-			IChartDataSource source = owner.br.kb;
+			IChartDataSource source = owner.ParentChart.ChartData;
 			IDataArrayEx srcDataArray = (IDataArrayEx)source.PrimaryData();
 			int i;
 			for (i = 0; i < seriesIndexes.Length; i ++)
@@ -385,7 +385,7 @@ namespace DravoTec.WinForms.Financial
 				return false;
 
 			AssignData();
-			IDataEx data = owner.br.kb.j();
+			IDataEx data = owner.ParentChart.ChartData.GetData();
 			IDataArrayEx dstDataArray = data.Y as IDataArrayEx;
 			int cn = seriesIndexes.Length;
 			int cp = data.Points;
@@ -412,7 +412,7 @@ namespace DravoTec.WinForms.Financial
 			{
 				for (i = 0; i < seriesIndexes.Length; i ++)
 				{
-					if (!owner.br.DataBindingSettings.e(seriesIndexes[i]))
+					if (!owner.ParentChart.DataBindingSettings.IsSeriesIndexUsed(seriesIndexes[i]))
 						ret ++;
 				}
 			}
@@ -451,8 +451,8 @@ namespace DravoTec.WinForms.Financial
 			}
 			if (IsAttached)
 			{
-				seriesIndexes[0] = owner.br.DataBindingSettings.VolumeSeries;
-				co = owner.br.js;
+				seriesIndexes[0] = owner.ParentChart.DataBindingSettings.VolumeSeries;
+				co = owner.ParentChart.Core;
 				vs = co.ValidateSeriesGallery;
 				co.ValidateSeriesGallery = false;
 			}
@@ -480,12 +480,12 @@ namespace DravoTec.WinForms.Financial
 
 		internal override bool IsDataBound()
 		{
-			return owner.br.DataBindingSettings.HasVolumeSeriesData;
+			return owner.ParentChart.DataBindingSettings.HasVolumeSeriesData;
 		}
 
 		internal override void AssignData()
 		{
-			seriesIndexes[0] = owner.br.DataBindingSettings.VolumeSeries;
+			seriesIndexes[0] = owner.ParentChart.DataBindingSettings.VolumeSeries;
 			base.AssignData();
 		}
 

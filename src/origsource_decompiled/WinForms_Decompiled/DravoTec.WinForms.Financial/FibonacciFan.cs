@@ -24,7 +24,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal override string BuildDefaultName()
 		{
-			return ((IResourceProvider)Owner.br).GetString("FibonacciFan_Name");
+			return ((IResourceProvider)Owner.ParentChart).GetString("FibonacciFan_Name");
 		}
 
 		protected override void IntPaint(IGraphicsEx gx, Rectangle r, bool hitTest)

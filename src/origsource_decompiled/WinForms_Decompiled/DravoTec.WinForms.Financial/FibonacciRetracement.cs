@@ -27,7 +27,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal override string BuildDefaultName()
 		{
-			return ((IResourceProvider)Owner.br).GetString("FibonacciRetracement_Name");
+			return ((IResourceProvider)Owner.ParentChart).GetString("FibonacciRetracement_Name");
 		}
 
 		protected override void IntPaint(IGraphicsEx gx, Rectangle r, bool hitTest)

@@ -27,7 +27,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal override string BuildDefaultName()
 		{
-			return ((IResourceProvider)Owner.br).GetString("GannFan_Name");
+			return ((IResourceProvider)Owner.ParentChart).GetString("GannFan_Name");
 		}
 
 		protected override void IntPaint(IGraphicsEx gx, Rectangle r, bool hitTest)

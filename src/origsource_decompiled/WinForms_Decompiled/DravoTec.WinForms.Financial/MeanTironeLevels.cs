@@ -22,7 +22,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal override string BuildDefaultName()
 		{
-			return ((IResourceProvider)Owner.br).GetString("MeanTironeLevels_Name");
+			return ((IResourceProvider)Owner.ParentChart).GetString("MeanTironeLevels_Name");
 		}
 
 		protected override void IntPaint(IGraphicsEx gx, Rectangle r, bool hitTest)

@@ -65,7 +65,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal override string BuildDefaultName()
 		{
-			return ((IResourceProvider)Owner.br).GetString("MidpointTironeLevels_Name");
+			return ((IResourceProvider)Owner.ParentChart).GetString("MidpointTironeLevels_Name");
 		}
 
 		protected override void IntPaint(IGraphicsEx gx, Rectangle r, bool hitTest)

@@ -23,7 +23,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal override string BuildDefaultName()
 		{
-			return ((IResourceProvider)Owner.br).GetString("SpeedResistanceLines_Name");
+			return ((IResourceProvider)Owner.ParentChart).GetString("SpeedResistanceLines_Name");
 		}
 
 		protected override void IntPaint(IGraphicsEx gx, Rectangle r, bool hitTest)

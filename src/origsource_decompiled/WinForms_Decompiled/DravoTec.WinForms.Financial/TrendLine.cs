@@ -37,7 +37,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal override string BuildDefaultName()
 		{
-			return ((IResourceProvider)Owner.br).GetString("TrendLine_Name");
+			return ((IResourceProvider)Owner.ParentChart).GetString("TrendLine_Name");
 		}
 
 		protected override void IntPaint(IGraphicsEx gx, Rectangle r, bool hitTest)

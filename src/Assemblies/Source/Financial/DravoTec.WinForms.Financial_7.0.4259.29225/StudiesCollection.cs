@@ -31,7 +31,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			if (base.CanAttach())
 			{
-				FinancialExtension.n();
+				FinancialExtension.SyncSeriesNumber();
 				return true;
 			}
 			return false;

@@ -14,7 +14,7 @@ namespace DravoTec.WinForms.Financial
 	public class StudySeries : IPersistable
 	{
 		Analytical _Analytical;
-		DravoTec.WinForms.SeriesAttributes _Attributes;
+		SeriesAttributes _Attributes;
 		IValueSeries _Data;
 
 		/// <summary>
@@ -30,7 +30,7 @@ namespace DravoTec.WinForms.Financial
 		internal StudySeries(Chart chart, int index)
 		{
 			_Data = null;
-			_Attributes = (chart != null) ? new DravoTec.WinForms.SeriesAttributes(chart, index) : new DravoTec.WinForms.SeriesAttributes();
+			_Attributes = (chart != null) ? new SeriesAttributes(chart, index) : new SeriesAttributes();
 			Initialize();
 		}
 
@@ -65,7 +65,7 @@ namespace DravoTec.WinForms.Financial
 
 		void IPersistable.Serialize(bool loading, DravoTec.WinForms.Internal.IPersistBase input)
 		{
-			_Attributes = (DravoTec.WinForms.SeriesAttributes)input.Serialize("SeriesAttributes", _Attributes);
+			_Attributes = (SeriesAttributes)input.Serialize("SeriesAttributes", _Attributes);
 			_Data = (IValueSeries)input.Serialize("Data", _Data);
 		}
 
@@ -77,7 +77,7 @@ namespace DravoTec.WinForms.Financial
 			get
 			{
 				if (_Attributes == null) 
-					_Attributes = new DravoTec.WinForms.SeriesAttributes();
+					_Attributes = new SeriesAttributes();
 				return _Attributes; 
 			}
 			set 

@@ -197,7 +197,7 @@ namespace DravoTec.WinForms.Financial
 		protected internal virtual void RecalculateChart(
 			)
 		{
-			if ( ParentChart != null && ParentChart.m_chart != null && AutoRecalc )
+			if ( ParentChart != null && ParentChart.Chart != null && AutoRecalc )
 			{
 				if ( IsActive )
 				{
@@ -206,7 +206,7 @@ namespace DravoTec.WinForms.Financial
 					if ( chartData != null )
 					{
 						CalculateChart();
-						ParentChart.m_chart.RecalculateScale();
+						ParentChart.Chart.RecalculateScale();
 						RepaintAmbient();
 					}
 				}
@@ -240,8 +240,8 @@ namespace DravoTec.WinForms.Financial
 		{
 			if ( bActivate )
 			{
-				SaveChartInfo( ParentChart.m_chart );
-				axisX = ParentChart.m_chart.AxisX;
+				SaveChartInfo( ParentChart.Chart );
+				axisX = ParentChart.Chart.AxisX;
 
 				ParentChart.m_galleryX			= this;
 				ParentChart.m_galleryValidation = this;
@@ -253,13 +253,13 @@ namespace DravoTec.WinForms.Financial
 			{
 				PreProcessGallery( false );
 				ProcessGallery( false );
-				ParentChart.m_dataHandler.RestoreData();
+				ParentChart.ChartData.DisableDualData();
 
-				RestoreChartInfo( ParentChart.m_chart );
+				RestoreChartInfo( ParentChart.Chart );
 
-				ParentChart.m_chart.RecalculateScale();
+				ParentChart.Chart.RecalculateScale();
 
-				ParentChart.Gallery.AttachGalleryType( (System.Type) null );
+				ParentChart.Gallery.SetGalleryFromType( (System.Type) null );
 				m_bGalleryActive = false;
 			}
 		}
@@ -310,9 +310,9 @@ namespace DravoTec.WinForms.Financial
 		{
 			if (axisX != null)
 			{
-				if ( axisX.Step < 0 && ParentChart.DateGridActiveX.Enabled )
+				if ( axisX.Step < 0 && ParentChart.Compression.Enabled )
 				{
-					Compression compress = ParentChart.DateGridActiveX.Interval;
+					Compression compress = ParentChart.Compression.Interval;
 					switch( compress )
 					{
 						case Compression.Year:
@@ -332,7 +332,7 @@ namespace DravoTec.WinForms.Financial
 					}
 				}
 
-				if ( ParentChart.DateGridActiveX.Enabled )
+				if ( ParentChart.Compression.Enabled )
 				{
 					if (axisX.Min == axisX.Max)
 						axisX.Max = axisX.Min+1;
@@ -357,7 +357,7 @@ namespace DravoTec.WinForms.Financial
 		/// Overridable function to area's configuration in data mapping dialog
 		/// </summary>
 		protected internal virtual void IsApplicableConfiguration ( DravoTec.WinForms.Internal.ValidationInfo validationInfo, int dataSeries )
-			=> ParentChart.DataBindingSettings.IsApplicableConfiguration ( validationInfo, dataSeries );
+			=> ParentChart.DataBindingSettings.ValidateSeriesIndex ( validationInfo, dataSeries );
 
 		/// <summary>
 		/// The overridable function of this function. Used mostly to save what has to be restored on deactivating the chart container.
@@ -408,16 +408,16 @@ namespace DravoTec.WinForms.Financial
 		{
 			if ( bActivate )
 			{
-				ParentChart.Gallery.AttachGalleryType( this.GetType() );
+				ParentChart.Gallery.SetGalleryFromType( this.GetType() );
 				ParentChart.PaletteHandler.StartEditPalette();
 
-				((Axis) ParentChart.m_chart.AxisY).ForceZero = m_bForceZero;
+				((Axis) ParentChart.Chart.AxisY).ForceZero = m_bForceZero;
 			}
 			else
 			{
 				m_bContinueRecomputation = false;
 				ParentChart.PaletteHandler.EndEditPalette();
-				m_bForceZero = ((Axis) ParentChart.m_chart.AxisY).ForceZero;
+				m_bForceZero = ((Axis) ParentChart.Chart.AxisY).ForceZero;
 			}
 		}
 
@@ -480,7 +480,7 @@ namespace DravoTec.WinForms.Financial
 				var bmpGx = System.Drawing.Graphics.FromImage ( bmpWindow );
 				bmpGx.Clip = new System.Drawing.Region ( new System.Drawing.Rectangle ( 0, 0, bmpRect.Width, bmpRect.Height ) );
 
-				AdornmentPainter.Draw( bmpGx, bmpRect, ParentChart.m_chart );
+				AdornmentPainter.Draw( bmpGx, bmpRect, ParentChart.Chart );
 
 				if (nLeft+sz.Width<r.X+r.Width)
 				{
@@ -508,25 +508,25 @@ namespace DravoTec.WinForms.Financial
 
 		internal virtual bool HandleMouseDown( System.Windows.Forms.MouseEventArgs me )
 		{
-			System.Drawing.Rectangle r = ParentChart.m_pluginHost.PlotArea;
+			System.Drawing.Rectangle r = ParentChart.Core.PlotArea;
 			if (r.Contains(me.X,me.Y) == false)
 				return false;
 			if (me.Button != MouseButtons.Left)
 				return false;
-			if ( ((IData) ParentChart.m_dataHandler.GetDrawingData()).Y.HasData == false )
+			if ( ((IData) ParentChart.ChartData.GetData()).Y.HasData == false )
 				return false;
 
-			ParentChart.m_chart.GetTip += 
+			ParentChart.Chart.GetTip += 
 				new GetTipEventHandler(this.OnGetTip);
 			tipActive = true;
 
 			m_dValueMouseStart = ValueAtPixel( me.X );
-			switch ( ParentChart.m_mouseMode )
+			switch ( ParentChart.InteractionKind )
 			{
 				case SeriesKind.Primary:
 					m_nScrollStart = me.X;
 					previousValue = m_dValueMouseStart;
-					if ( ParentChart.ShowPanesTitle != ShowPanesTitle.No )
+					if ( ParentChart.ShowPanesTitle != ShowPanesTitle.Never )
 					{
 						OnDragPositionChanged( (int) previousValue - 1 );
 						DrawFixedLine();
@@ -547,7 +547,7 @@ namespace DravoTec.WinForms.Financial
 					DrawAnchorLine();
 					m_nScrollStart = me.X + 2;
 					DrawFixedLine();
-					((Control) ParentChart.m_chart).Cursor = m_cur2;
+					((Control) ParentChart.Chart).Cursor = m_cur2;
 					break;
 			}
 			return false;
@@ -558,30 +558,30 @@ namespace DravoTec.WinForms.Financial
 			System.Drawing.Rectangle bounds;
 			double dValue;
 
-			if ( ParentChart.m_mouseMode == SeriesKind.Secondary || ParentChart.m_mouseMode == SeriesKind.Tertiary )
+			if ( ParentChart.InteractionKind == SeriesKind.Secondary || ParentChart.InteractionKind == SeriesKind.Tertiary )
 			{
-				bounds = ParentChart.m_chart.Panes[0].BoundingRectangle;
+				bounds = ParentChart.Chart.Panes[0].BoundingRectangle;
 				if ( bounds.Contains( me.X, me.Y ) )
 				{
-					((Control) ParentChart.m_chart).Cursor = ( ParentChart.m_mouseMode == SeriesKind.Secondary ) ? m_cur1 : m_cur2;
+					((Control) ParentChart.Chart).Cursor = ( ParentChart.InteractionKind == SeriesKind.Secondary ) ? m_cur1 : m_cur2;
 					if ( tipActive == false )
 						OnDragStateChanged( true, me.X );
 				}
-				else if ( ((Control) ParentChart.m_pluginHost.Window).ClientRectangle.Contains( me.X, me.Y ) )
-					((Control) ParentChart.m_chart).Cursor = System.Windows.Forms.Cursors.No;
+				else if ( ((Control) ParentChart.Core.Window).ClientRectangle.Contains( me.X, me.Y ) )
+					((Control) ParentChart.Chart).Cursor = System.Windows.Forms.Cursors.No;
 				else
-					((Control) ParentChart.m_chart).Cursor = System.Windows.Forms.Cursors.Arrow;
+					((Control) ParentChart.Chart).Cursor = System.Windows.Forms.Cursors.Arrow;
 			}
-			else if ( ((Control) ParentChart.m_chart).Cursor != System.Windows.Forms.Cursors.Arrow )
-				((Control) ParentChart.m_chart).Cursor = System.Windows.Forms.Cursors.Arrow;
+			else if ( ((Control) ParentChart.Chart).Cursor != System.Windows.Forms.Cursors.Arrow )
+				((Control) ParentChart.Chart).Cursor = System.Windows.Forms.Cursors.Arrow;
 
 			if ( tipActive == false )
 			{
 				if ( ParentChart.ShowPanesTitle == ShowPanesTitle.OnMouseOver )
 				{
-					if ( ParentChart.m_pluginHost.PlotArea.Contains( me.X, me.Y ) == false )
+					if ( ParentChart.Core.PlotArea.Contains( me.X, me.Y ) == false )
 						ResetDrag();
-					else if ( ParentChart.m_mouseMode == SeriesKind.Primary )
+					else if ( ParentChart.InteractionKind == SeriesKind.Primary )
 					{
 						dValue = ValueAtPixel( me.X );
 						OnDragPositionChanged( (int) dValue - 1 );
@@ -591,29 +591,29 @@ namespace DravoTec.WinForms.Financial
 				return false;
 			}
 
-			switch ( ParentChart.m_mouseMode )
+			switch ( ParentChart.InteractionKind )
 			{
 				case SeriesKind.Primary:
 				case SeriesKind.Tertiary:
-					if ( ParentChart.m_pluginHost.PlotArea.Contains( me.X, me.Y ) == false )
+					if ( ParentChart.Core.PlotArea.Contains( me.X, me.Y ) == false )
 						return false;
 
 					dValue = ValueAtPixel( me.X );
 					if ( m_nScrollStart != -1 )
 					{
-						if ( ParentChart.m_mouseMode == SeriesKind.Tertiary
-							|| ( ParentChart.m_mouseMode == SeriesKind.Primary && ParentChart.ShowPanesTitle != ShowPanesTitle.No ) )
+						if ( ParentChart.InteractionKind == SeriesKind.Tertiary
+							|| ( ParentChart.InteractionKind == SeriesKind.Primary && ParentChart.ShowPanesTitle != ShowPanesTitle.Never ) )
 							DrawFixedLine();
 					}
 
 					m_nScrollStart = me.X;
-					if ( ParentChart.m_mouseMode == SeriesKind.Tertiary )
+					if ( ParentChart.InteractionKind == SeriesKind.Tertiary )
 						m_nScrollStart += 3;
 
 					previousValue = dValue;
-					if ( ParentChart.m_mouseMode == SeriesKind.Primary )
+					if ( ParentChart.InteractionKind == SeriesKind.Primary )
 					{
-						if ( ParentChart.ShowPanesTitle != ShowPanesTitle.No )
+						if ( ParentChart.ShowPanesTitle != ShowPanesTitle.Never )
 						{
 							OnDragPositionChanged( (int) dValue - 1 );
 							DrawFixedLine();
@@ -628,7 +628,7 @@ namespace DravoTec.WinForms.Financial
 
 				case SeriesKind.Secondary:
 					previousValue = ValueAtPixel( me.X );
-					bounds = ParentChart.m_chart.Panes[0].BoundingRectangle;
+					bounds = ParentChart.Chart.Panes[0].BoundingRectangle;
 					DrawRectClipping();
 
 					if ( bounds.Contains( me.X, me.Y ) )
@@ -659,15 +659,15 @@ namespace DravoTec.WinForms.Financial
 			double dValue;
 			if (tipActive)
 			{
-				ParentChart.m_chart.GetTip -= 
+				ParentChart.Chart.GetTip -= 
 					new GetTipEventHandler(this.OnGetTip);
 				tipActive = false;
 
-				switch ( ParentChart.m_mouseMode )
+				switch ( ParentChart.InteractionKind )
 				{
 					case SeriesKind.Primary:
 					case SeriesKind.Tertiary:
-						if ( ParentChart.m_mouseMode == SeriesKind.Tertiary )
+						if ( ParentChart.InteractionKind == SeriesKind.Tertiary )
 						{
 							if ( m_dValueMouseStart > previousValue )
 							{
@@ -679,27 +679,27 @@ namespace DravoTec.WinForms.Financial
 						}
 
 						previousValue = -1;
-						if ( ParentChart.m_mouseMode == SeriesKind.Tertiary
-							|| ( ParentChart.m_mouseMode == SeriesKind.Primary && ParentChart.ShowPanesTitle != ShowPanesTitle.No ) )
+						if ( ParentChart.InteractionKind == SeriesKind.Tertiary
+							|| ( ParentChart.InteractionKind == SeriesKind.Primary && ParentChart.ShowPanesTitle != ShowPanesTitle.Never ) )
 							DrawFixedLine();
 
 						m_nScrollStart = -1;
-						if ( ParentChart.ShowPanesTitle != ShowPanesTitle.No )
+						if ( ParentChart.ShowPanesTitle != ShowPanesTitle.Never )
 							ResetDrag();
 
-						if ( ParentChart.m_mouseMode == SeriesKind.Tertiary )
-							ParentChart.m_mouseMode = SeriesKind.Primary;
+						if ( ParentChart.InteractionKind == SeriesKind.Tertiary )
+							ParentChart.InteractionKind = SeriesKind.Primary;
 
-						((Control) ParentChart.m_chart).Cursor = System.Windows.Forms.Cursors.Arrow;
+						((Control) ParentChart.Chart).Cursor = System.Windows.Forms.Cursors.Arrow;
 						break;
 
 					case SeriesKind.Secondary:
 						DrawRectClipping();
 						previousValue = -1;
-						if ( ((Control) ParentChart.m_chart).Cursor == System.Windows.Forms.Cursors.No )
-							ParentChart.m_mouseMode = SeriesKind.Primary;
+						if ( ((Control) ParentChart.Chart).Cursor == System.Windows.Forms.Cursors.No )
+							ParentChart.InteractionKind = SeriesKind.Primary;
 
-						((Control) ParentChart.m_chart).Cursor = System.Windows.Forms.Cursors.Arrow;
+						((Control) ParentChart.Chart).Cursor = System.Windows.Forms.Cursors.Arrow;
 						break;
 				}
 			}
@@ -710,7 +710,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			if (tipActive == false)
 			{
-				((Control) ParentChart.m_chart).Cursor = System.Windows.Forms.Cursors.Arrow;
+				((Control) ParentChart.Chart).Cursor = System.Windows.Forms.Cursors.Arrow;
 				ResetDrag();
 			}
 		}
@@ -730,7 +730,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal void PaintSubGallery( int nGallery, DravoTec.WinForms.Internal.PaintMarkBase pms, out int pnChangeSeries, out int pnChangePoint )
 		{
-			DravoTec.WinForms.Internal.IGalleryType gx = ParentChart.m_pluginHost.GetGalleryObj( Gallery.Bar );
+			DravoTec.WinForms.Internal.IGalleryType gx = ParentChart.Core.GetGalleryObj( Gallery.Bar );
 
 			gx.Paint( 2, pms, out pnChangeSeries, out pnChangePoint );
 
@@ -759,7 +759,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			if ( finext != null )
 			{
-				Control ctrl = (Control) finext.m_pluginHost.Window;
+				Control ctrl = (Control) finext.Core.Window;
 				ctrl.MouseLeave += m_evLeave;
 
 				if ( m_cur1 == null )
@@ -771,7 +771,7 @@ namespace DravoTec.WinForms.Financial
 			}
 			else
 			{
-				Control ctrl = (Control) ParentChart.m_pluginHost.Window;
+				Control ctrl = (Control) ParentChart.Core.Window;
 				ctrl.MouseLeave -= m_evLeave;
 			}
 
@@ -791,11 +791,11 @@ namespace DravoTec.WinForms.Financial
 
 		internal void RepaintAmbient()
 		{
-			if ( IsAttached && ParentChart.m_repaintSink != null )
+			if ( IsAttached && ParentChart.Ambient != null )
 			{
 				if ( IsActive )
 				{
-					((DravoTec.WinForms.Internal.IAmbientDisplay) ParentChart.m_repaintSink).Repaint();
+					((DravoTec.WinForms.Internal.IAmbientDisplay) ParentChart.Ambient).Repaint();
 				}
 			}
 		}
@@ -821,7 +821,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal int FindIndexForDate( System.DateTime dt )
 		{
-			DravoTec.WinForms.Internal.IDataEx data = ParentChart.m_dataHandler.GetDrawingData();
+			DravoTec.WinForms.Internal.IDataEx data = ParentChart.ChartData.GetData();
 			IDataArray X = ((DravoTec.WinForms.Internal.IData) data).X;
 
 			if ( X.HasData == false )
@@ -906,7 +906,7 @@ namespace DravoTec.WinForms.Financial
 			if ( m_bContinueRecomputation )
 			{
 				if ( IsActive == false || CanActivate( -1 ) == false )
-					ParentChart.m_repaintSink.ScaleInfo.m_flags |= ScaleFlags.AmbientPreserveSettings;
+					ParentChart.Ambient.ScaleInfo.m_flags |= ScaleFlags.AmbientPreserveSettings;
 			}
 			return false;
 		}
@@ -931,7 +931,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			try
 			{
-				System.Drawing.Rectangle p0 = ((Control)ParentChart.m_pluginHost.Window).RectangleToScreen(selectionRect);
+				System.Drawing.Rectangle p0 = ((Control)ParentChart.Core.Window).RectangleToScreen(selectionRect);
 				ApplyClipDCtoRect(p0);
 			}
 			catch{}
@@ -939,13 +939,13 @@ namespace DravoTec.WinForms.Financial
 
 		void DrawFixedLine()
 		{
-			if ( ParentChart.m_chart.Panes.Count == 0 )
+			if ( ParentChart.Chart.Panes.Count == 0 )
 			{
-				DrawFixedScale( ParentChart.m_pluginHost.PlotArea );
+				DrawFixedScale( ParentChart.Core.PlotArea );
 				return;
 			}
 
-			foreach (Pane pane in ParentChart.m_chart.Panes)
+			foreach (Pane pane in ParentChart.Chart.Panes)
 			{
 				if (pane.Visible && pane.Proportion>0)
 					DrawFixedScale( pane.BoundingRectangle );
@@ -957,7 +957,7 @@ namespace DravoTec.WinForms.Financial
 			bounds.X = m_nScrollStart;
 			try
 			{
-				bounds = ((Control)ParentChart.m_pluginHost.Window).RectangleToScreen(bounds);
+				bounds = ((Control)ParentChart.Core.Window).RectangleToScreen(bounds);
 				ApplyFixedScaleDCtoRect(bounds);
 			}
 			catch{}
@@ -967,7 +967,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			System.Drawing.Rectangle r;
 
-			foreach (Pane pane in ParentChart.m_chart.Panes)
+			foreach (Pane pane in ParentChart.Chart.Panes)
 			{
 				if (pane.Proportion > 0)
 				{
@@ -975,7 +975,7 @@ namespace DravoTec.WinForms.Financial
 					{
 						r = pane.BoundingRectangle;
 						r.X = anchorPixel;
-						r = ((Control)ParentChart.m_pluginHost.Window).RectangleToScreen(r);
+						r = ((Control)ParentChart.Core.Window).RectangleToScreen(r);
 						ApplyFixedScaleDCtoRect(r);
 					}
 					catch

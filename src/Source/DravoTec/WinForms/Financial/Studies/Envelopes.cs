@@ -78,7 +78,7 @@ namespace DravoTec.WinForms.Financial {
 		}
 
 		internal override void CalculateValues( IDataArrayEx s, int sb, IDataArrayEx d, int db, int c, bool isok ) {
-			int sbAverage = owner.GetSeriesIndex( Series.GetSeries( 0 ) );
+			int sbAverage = owner.IndexOfSeries( Series.GetSeries( 0 ) );
 			int dbAverage = sbAverage + 1;
 			Envelopes.CalculateEnvelopes( s, sb, d, sbAverage, dbAverage, c, ShowIncompleteResult, Periods, Shift );
 		}

@@ -16,7 +16,7 @@ namespace DravoTec.WinForms.Financial {
 		}
 
 		internal override bool IsDataBound() {
-			if ( ( owner.Parent.DataBindingSettings.HasHighSeriesData == false ) || ( owner.Parent.DataBindingSettings.HasLowSeriesData == false ) ) {
+			if ( ( owner.ParentChart.DataBindingSettings.HasHighSeriesData == false ) || ( owner.ParentChart.DataBindingSettings.HasLowSeriesData == false ) ) {
 				return false;
 			}
 
@@ -24,7 +24,7 @@ namespace DravoTec.WinForms.Financial {
 		}
 
 		internal override void CalculateValues( IDataArrayEx s, int sb, IDataArrayEx d, int db, int c, bool isok ) {
-			MedianPrice.CalculateMedianPrice( s, owner.Parent.DataBindingSettings.HighSeries, owner.Parent.DataBindingSettings.LowSeries, d, db, c );
+			MedianPrice.CalculateMedianPrice( s, owner.ParentChart.DataBindingSettings.HighSeries, owner.ParentChart.DataBindingSettings.LowSeries, d, db, c );
 		}
 
 		internal static void CalculateMedianPrice( IDataArrayEx s, int sb1, int sb2, IDataArrayEx d, int db, int c ) {

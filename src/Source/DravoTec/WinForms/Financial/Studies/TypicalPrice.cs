@@ -16,7 +16,7 @@ namespace DravoTec.WinForms.Financial {
 		}
 
 		internal override bool IsDataBound() {
-			if ( ( owner.Parent.DataBindingSettings.HasHighSeriesData == false ) || ( owner.Parent.DataBindingSettings.HasLowSeriesData == false ) || ( owner.Parent.DataBindingSettings.HasCloseSeriesData == false ) ) {
+			if ( ( owner.ParentChart.DataBindingSettings.HasHighSeriesData == false ) || ( owner.ParentChart.DataBindingSettings.HasLowSeriesData == false ) || ( owner.ParentChart.DataBindingSettings.HasCloseSeriesData == false ) ) {
 				return false;
 			}
 
@@ -24,7 +24,7 @@ namespace DravoTec.WinForms.Financial {
 		}
 
 		internal override void CalculateValues( IDataArrayEx s, int sb, IDataArrayEx d, int db, int c, bool isok ) {
-			TypicalPrice.CalculateTypicalPrice( s, owner.Parent.DataBindingSettings.HighSeries, owner.Parent.DataBindingSettings.LowSeries, owner.Parent.DataBindingSettings.CloseSeries, d, db, c );
+			TypicalPrice.CalculateTypicalPrice( s, owner.ParentChart.DataBindingSettings.HighSeries, owner.ParentChart.DataBindingSettings.LowSeries, owner.ParentChart.DataBindingSettings.CloseSeries, d, db, c );
 		}
 
 		internal static void CalculateTypicalPrice( IDataArrayEx s, int sb1, int sb2, int sb3, IDataArrayEx d, int db, int c ) {

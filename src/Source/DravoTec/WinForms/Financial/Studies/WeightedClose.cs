@@ -16,7 +16,7 @@ namespace DravoTec.WinForms.Financial {
 		}
 
 		internal override void CalculateValues( IDataArrayEx s, int sb, IDataArrayEx d, int db, int c, bool isok ) {
-			WeightedClose.CalculateTypicalPrice( s, owner.Parent.DataBindingSettings.HighSeries, owner.Parent.DataBindingSettings.LowSeries, owner.Parent.DataBindingSettings.CloseSeries, d, db, c );
+			WeightedClose.CalculateTypicalPrice( s, owner.ParentChart.DataBindingSettings.HighSeries, owner.ParentChart.DataBindingSettings.LowSeries, owner.ParentChart.DataBindingSettings.CloseSeries, d, db, c );
 		}
 
 		internal static new void CalculateTypicalPrice( IDataArrayEx s, int sb1, int sb2, int sb3, IDataArrayEx d, int db, int c ) {

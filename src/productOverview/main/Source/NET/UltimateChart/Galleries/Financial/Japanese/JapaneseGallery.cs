@@ -349,7 +349,7 @@ namespace DravoTec.WinForms.Financial
 			if (!bActivate)
 				return;
 
-			SeriesAttributesCollection seriess = ParentChart.ChartData.CachedSeriesAttributes();
+			SeriesAttributesCollection seriess = ParentChart.ChartData.CachedSeriesAttributes;
 			seriess.Clear ();
 			seriess.Insert (0, UpPointsSeries);
 			seriess.Insert (1, DownPointsSeries);

@@ -267,10 +267,10 @@ namespace DravoTec.WinForms.Financial
 			bool isTrading = GetTradingLabel(ref text ,pointIndex);
 			text = string.Concat(text, isTrading ? " (" : "(", OriginalIndex[pointIndex].ToString(), ")");
 			
-			Control wnd = (Control)ParentChart.ChartView.Window;
+			Control wnd = (Control)ParentChart.Core.Window;
 			Graphics gr = wnd.CreateGraphics();
 			SolidBrush brFont = new SolidBrush(axY.TextColor);
-			Rectangle rrP = ParentChart.ChartView.PlotArea;
+			Rectangle rrP = ParentChart.Core.PlotArea;
 			Font fnt = axY.Font;
 			Int32 iTextLeft = rrP.Left;
 			DrawLabelWithBrush( text, gr, fnt, rrP.Width, ref iTextLeft, rrP, brFont);
