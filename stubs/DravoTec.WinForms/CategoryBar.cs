@@ -580,7 +580,7 @@ namespace DravoTec.WinForms.CategBar
 
 		protected override Control CreateControl()
 		{
-			return new CategoryBarControl(this) { Width = width };
+			return new CategoryBarControl(this);
 		}
 
 		public void Invalidate()
@@ -631,8 +631,8 @@ namespace DravoTec.WinForms.CategBar
 				if (c.Group >= 0 && c.Visible)
 					main.Add(c);
 			}
-			if (selected != null && !main.Contains(selected))
-				selected = null;
+			if (selected == null || !main.Contains(selected))
+				selected = main.Count > 0 ? main[0] : null;
 			Rectangle auxRect = Rectangle.Empty;
 			if (aux != null)
 			{
@@ -642,7 +642,7 @@ namespace DravoTec.WinForms.CategBar
 				aux.CaptionRect = new Rectangle(auxRect.Left, auxRect.Top, auxRect.Width, h);
 				auxRect = Rectangle.FromLTRB(auxRect.Left, auxRect.Top + h, auxRect.Right, auxRect.Bottom);
 			}
-			int index = selected != null ? main.IndexOf(selected) : main.Count - 1;
+			int index = main.IndexOf(selected);
 			int y = r.Top;
 			for (int i = 0; i <= index; i++, y += h)
 				main[i].CaptionRect = new Rectangle(r.Left, y, r.Width, h);
@@ -776,6 +776,8 @@ namespace DravoTec.WinForms.CategBar
 				this.bar = bar;
 				SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.UserPaint | ControlStyles.ResizeRedraw, true);
 			}
+
+			protected override Size DefaultSize { get { return new Size(DefaultWidth, 100); } }
 
 			protected override void OnPaint(PaintEventArgs e)
 			{

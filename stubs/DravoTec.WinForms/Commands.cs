@@ -363,6 +363,7 @@ namespace DravoTec.WinForms
 			this.commands = commands;
 			Dock = DockStyle.Top;
 			GripStyle = ToolStripGripStyle.Hidden;
+			LayoutStyle = ToolStripLayoutStyle.Flow;
 			commands.CommandChanged += (s, e) => UpdateStates();
 		}
 
@@ -392,7 +393,7 @@ namespace DravoTec.WinForms
 					continue;
 				}
 				ToolStripItem button;
-				if (c.SubCommands.Count > 0 || c.Style == CommandStyle.ColorList)
+				if (IsDropDown(c))
 				{
 					ToolStripDropDownButton drop = new ToolStripDropDownButton(c.Text);
 					drop.DropDownItems.Add(new ToolStripSeparator());
@@ -416,6 +417,12 @@ namespace DravoTec.WinForms
 			UpdateStates();
 		}
 
+		static bool IsDropDown(Command c)
+		{
+			return c.SubCommands.Count > 0 || c.Style == CommandStyle.ColorList;
+		}
+
+		// Shows the commands' states; a command that gained or lost its drop-down gets a new button.
 		void UpdateStates()
 		{
 			foreach (ToolStripItem button in base.Items)
@@ -423,6 +430,11 @@ namespace DravoTec.WinForms
 				Command c = button.Tag as Command;
 				if (c == null)
 					continue;
+				if (IsDropDown(c) != button is ToolStripDropDownButton || commands[c.ID] != c)
+				{
+					Rebuild();
+					return;
+				}
 				button.Text = c.Text;
 				button.Enabled = c.Enabled;
 				ToolStripButton b = button as ToolStripButton;
