@@ -241,9 +241,56 @@ namespace DravoTec.WinForms
 						chart.Panes.Add(new Pane());
 				}
 				for (int i = 0; i < panes; i++)
+				{
 					store.Serialize("Pane" + i, chart.Panes[i], null, ObjFlags.EmbeddedSerialization);
+					store.Serialize("AxisY" + i, new AxisRecord(chart.Panes[i].AxisY), null, ObjFlags.EmbeddedSerialization);
+				}
+				store.Serialize("AxisX", new AxisRecord(chart.AxisX), null, ObjFlags.EmbeddedSerialization);
 				if (!saving)
 					data.CommitChanges();
+			}
+
+			sealed class AxisRecord : IPersistable
+			{
+				readonly Axis axis;
+
+				public AxisRecord(Axis axis)
+				{
+					this.axis = axis;
+				}
+
+				void IPersistable.Serialize(bool saving, IPersistBase store)
+				{
+					bool forceZero = axis.ForceZero, auto = axis.AutoScale;
+					double unit = axis.ScaleUnit, min = axis.Min, max = axis.Max, step = Math.Max(axis.Step, 0);
+					int decimals = axis.LabelsFormat.Decimals;
+					store.Serialize("ForceZero", ref forceZero, false);
+					store.Serialize("ScaleUnit", ref unit, 1);
+					store.Serialize("Decimals", ref decimals, 0);
+					axis.Position = (AxisPosition)store.Serialize("Position", axis.Position, AxisPosition.Near);
+					axis.Style = (AxisStyles)store.Serialize("Style", axis.Style, AxisStyles.None);
+					axis.LabelsFormat.Format = (AxisFormat)store.Serialize("Format", axis.LabelsFormat.Format, AxisFormat.Number);
+					store.Serialize("AutoScale", ref auto, true);
+					if (!auto)
+					{
+						store.Serialize("Min", ref min, 0);
+						store.Serialize("Max", ref max, 0);
+					}
+					store.Serialize("Step", ref step, 0);
+					if (saving)
+						return;
+					axis.ForceZero = forceZero;
+					axis.ScaleUnit = unit;
+					axis.LabelsFormat.Decimals = decimals;
+					if (!auto)
+					{
+						axis.Min = min;
+						axis.Max = max;
+					}
+					axis.AutoScale = auto;
+					if (step > 0)
+						axis.Step = step;
+				}
 			}
 
 			static string Join(IDataArray array, int s, int points)

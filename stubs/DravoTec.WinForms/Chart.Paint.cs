@@ -267,9 +267,8 @@ namespace DravoTec.WinForms
 			if (hit == null || !hit.HitTest((int)Gallery, pms, x, y, out obj) || obj == null || obj.HitType != HitType.MoreMenu)
 				return;
 			int index = obj.GetCommandMenu();
-			if (index < 0)
-				return;
-			// TODO: menu through the chart's CommandCollection
+			if (index >= 0)
+				ShowCommandMenu(index, new Point(x, y), obj);
 		}
 
 		Rectangle IContainerX.PlotArea => PlotArea;
