@@ -160,7 +160,15 @@ namespace DravoTec.WinForms
 				string typeName = store.GetTypeName("Extension" + n);
 				if (typeName == null)
 					break;
-				Type type = Type.GetType(typeName, false);
+				Type type;
+				try
+				{
+					type = PersistStore.FindType(typeName);
+				}
+				catch (TypeLoadException)
+				{
+					continue;
+				}
 				object target = null;
 				foreach (object o in Extensions)
 					if (o.GetType() == type && !used.Contains(o))

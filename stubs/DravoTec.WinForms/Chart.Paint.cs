@@ -157,8 +157,16 @@ namespace DravoTec.WinForms
 					pms.m_xyIndex = x - pms.m_xyDist / 2;
 					pms.m_xyValue = pms.m_axisY.ValueToPixel(v);
 					pms.m_p3DMarker = new Point3D { x = x, y = pms.m_xyValue, z = 0 };
-					PointAttributes point = Points.Find(s, p);
-					Color color = point != null && point.ShouldSerializeColor() ? point.Color : a != null ? a.Color : SeriesAttributes.Palette[s % SeriesAttributes.Palette.Length];
+					// A gallery may paint a point with another series' attributes (up/down boxes).
+					int look = s;
+					object attr = plain == null ? gallery.GetAttr(nGallery, GalleryAttribute.SeriesTypeXAxis, null, pms) : null;
+					if (attr is int && (int)attr >= 0 && (int)attr < attrs.Count)
+					{
+						look = (int)attr;
+						a = attrs[look];
+					}
+					PointAttributes point = Points.Find(look, p);
+					Color color = point != null && point.ShouldSerializeColor() ? point.Color : a != null ? a.Color : SeriesAttributes.Palette[look % SeriesAttributes.Palette.Length];
 					pms.m_attributesThis = new AttributesBase { color = color };
 					bool border = a != null && a.Border.Visible && (plain == null || plain.Kind == Gallery.Bar || plain.Kind == Gallery.Candlestick);
 					pms.m_flags = border ? AttributesFlags.Border : AttributesFlags.None;
@@ -184,7 +192,7 @@ namespace DravoTec.WinForms
 			{
 				LegendItemAttributes la = seriesItems != null ? LegendBox.ItemAttributes.Find(seriesItems, s) : null;
 				if (attrs[s].Visible && (la == null || la.Visible))
-					items.Add(new KeyValuePair<int, KeyValuePair<string, object>>(la != null ? la.OrderIndex : 0, new KeyValuePair<string, object>(attrs[s].Text, attrs[s].Color)));
+					items.Add(new KeyValuePair<int, KeyValuePair<string, object>>(la != null ? la.OrderIndex : 0, new KeyValuePair<string, object>(attrs[s].Text ?? "Series " + (s + 1), attrs[s].Color)));
 			}
 			ILegendItemCollection own = GalleryAttributes as ILegendItemCollection;
 			if (own != null && own.ShowInLegend)

@@ -393,7 +393,7 @@ namespace DravoTec.WinForms
 					continue;
 				}
 				ToolStripItem button;
-				if (IsDropDown(c))
+				if (HasDropDown(c))
 				{
 					ToolStripDropDownButton drop = new ToolStripDropDownButton(c.Text);
 					drop.DropDownItems.Add(new ToolStripSeparator());
@@ -417,7 +417,7 @@ namespace DravoTec.WinForms
 			UpdateStates();
 		}
 
-		static bool IsDropDown(Command c)
+		static bool HasDropDown(Command c)
 		{
 			return c.SubCommands.Count > 0 || c.Style == CommandStyle.ColorList;
 		}
@@ -430,7 +430,7 @@ namespace DravoTec.WinForms
 				Command c = button.Tag as Command;
 				if (c == null)
 					continue;
-				if (IsDropDown(c) != button is ToolStripDropDownButton || commands[c.ID] != c)
+				if (HasDropDown(c) != button is ToolStripDropDownButton || commands[c.ID] != c)
 				{
 					Rebuild();
 					return;

@@ -233,8 +233,8 @@ namespace DravoTec.WinForms.Internal
 
 		public void CommitChanges()
 		{
-			if( IsRaw && compacted != null )
-				Compact( compactedBy );
+			if( compacted != null )
+				Regroup();
 			chart.OnDataCommitted( this, IsRaw );
 		}
 
@@ -254,6 +254,13 @@ namespace DravoTec.WinForms.Internal
 			compactedBy = step;
 			if( compacted == null )
 				compacted = new ChartValues( chart, attributes );
+			Regroup();
+			chart.OnDataCommitted( this, IsRaw );
+		}
+
+		void Regroup()
+		{
+			double step = compactedBy;
 			List<int> starts = new List<int>();
 			long lastKey = long.MinValue;
 			for( int p = 0; p < points; p++ )
@@ -275,7 +282,6 @@ namespace DravoTec.WinForms.Internal
 				if( x.HasData )
 					compacted.x[0, g] = x[0, from];
 			}
-			chart.OnDataCommitted( this, false );
 		}
 
 		public void UndoCompact()
@@ -284,7 +290,7 @@ namespace DravoTec.WinForms.Internal
 				return;
 			compacted = null;
 			compactedBy = 0;
-			chart.OnDataCommitted( this, false );
+			chart.OnDataCommitted( this, IsRaw );
 		}
 
 		static long GroupKey( double value, double step )

@@ -240,6 +240,19 @@ namespace DravoTec.WinForms.Internal
 					yield return p;
 		}
 
+		// By "full name, assembly name"; else the first loaded assembly that has the full name.
+		public static Type FindType(string typeName)
+		{
+			Type type = Type.GetType(typeName, false);
+			if (type != null)
+				return type;
+			string fullName = typeName.Split(',')[0].Trim();
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+				if ((type = a.GetType(fullName, false)) != null)
+					return type;
+			throw new TypeLoadException("Type not found: " + typeName);
+		}
+
 		object Read(object stored, object existing, ObjFlags objFlags)
 		{
 			Node node = stored as Node;
@@ -247,7 +260,7 @@ namespace DravoTec.WinForms.Internal
 				return null;
 			if (node.Type == null)
 				return ResolveReference != null && node.Ref != "" ? ResolveReference(node.Ref) : existing;
-			Type type = Type.GetType(node.Type, true);
+			Type type = FindType(node.Type);
 			if (IsScalar(type))
 				return ParseScalar(type, node.Ref);
 			if (type.IsArray)
