@@ -497,7 +497,7 @@ namespace DravoTec.WinForms.Financial
           step = (this.currentSlot - step) / 2.0;
           high = this.currentTrend + step;
           low = previous - step;
-          if (this.seriesDrawn % (int)(index * 0.3) == 0)
+          if (this.seriesDrawn % Math.Max(1, (int)(index * 0.3)) == 0)
             this.goingUp = false;
         }
         else
@@ -507,7 +507,7 @@ namespace DravoTec.WinForms.Financial
           step = (this.currentSlot - step) / 2.0;
           high = previous + step;
           low = this.currentTrend - step;
-          if (this.seriesDrawn % (int)(index * 0.3) == 0)
+          if (this.seriesDrawn % Math.Max(1, (int)(index * 0.3)) == 0)
             this.goingUp = true;
         }
 

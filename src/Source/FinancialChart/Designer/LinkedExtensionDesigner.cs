@@ -53,7 +53,7 @@ namespace DravoTec.WinForms.Internal
 
 			#endregion variable
 
-			base.PreFilterAttributes(properties);
+			base.PreFilterProperties(properties);
 
 			if (filterEnabled)
 			{
