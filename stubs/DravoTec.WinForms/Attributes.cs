@@ -122,7 +122,7 @@ namespace DravoTec.WinForms
 
 		public string Text
 		{
-			get { return text ?? "Series " + ( index + 1 ); }
+			get { return text; }
 			set { text = value; }
 		}
 
@@ -289,7 +289,6 @@ namespace DravoTec.WinForms
 		Color color = Color.Navy;
 		int width = 1;
 		DashStyle style = DashStyle.Solid;
-		readonly ElementColor element;
 
 		public Line()
 		{
@@ -297,7 +296,6 @@ namespace DravoTec.WinForms
 
 		public Line( ElementColor element )
 		{
-			this.element = element;
 		}
 
 		public Color Color { get { return color; } set { color = value; } }

@@ -62,7 +62,7 @@ namespace DravoTec.WinForms
 						if (axis.Grids.Major.Visible)
 							g.DrawLine(grid, r.Left, y, r.Right, y);
 						double shown = v / (axis.ScaleUnit != 0 ? axis.ScaleUnit : 1);
-						string label = shown.ToString("F" + decimals) + (axis.LabelsFormat.Format == AxisFormat.Percentage ? "%" : "");
+						string label = axis.LabelsFormat.Format == AxisFormat.Percentage ? ( shown * 100 ).ToString("F" + Math.Max(0, decimals - 2)) + "%" : shown.ToString("F" + decimals);
 						float x = axis.Position == AxisPosition.Near ? r.Left - 4 : r.Right + 4;
 						g.DrawString(label, axis.Font, text, x, y, sf);
 					}
@@ -279,7 +279,8 @@ namespace DravoTec.WinForms
 				ShowCommandMenu(index, new Point(x, y), obj);
 		}
 
-		Rectangle IContainerX.PlotArea => PlotArea;
+		// The plot starts at the top pane's values; the gap above it is where the extension writes its labels.
+		Rectangle IContainerX.PlotArea => MainPane.Visible ? Rectangle.FromLTRB(PlotArea.Left, MainPane.BoundingRectangle.Top, PlotArea.Right, PlotArea.Bottom) : PlotArea;
 
 		object IContainerX.Window => this;
 

@@ -21,6 +21,7 @@ namespace DravoTec.WinForms
 		Rectangle plotArea;
 		readonly ScaleInfo scaleInfo = new ScaleInfo();
 		readonly PointAttributes globalAttributes = new PointAttributes();
+		ToolTip tip;
 
 		public Chart()
 		{
@@ -204,6 +205,9 @@ namespace DravoTec.WinForms
 				{
 					foreach( object o in Extensions )
 						( o as IDataX )?.DataChanged();
+					// The displayed copy follows the user's data: the active gallery converts it again.
+					if( DualData )
+						( galleryAttributes as IGalleryTypeEx )?.ConvertData( (int)gallery );
 				}
 				finally
 				{
@@ -214,9 +218,44 @@ namespace DravoTec.WinForms
 			RecalculateScale();
 		}
 
-		internal void OnGetTip( GetTipEventArgs e )
+		// Resting the mouse on a point shows its tip: "series: value", which GetTip handlers may change or clear.
+		protected override void OnMouseHover( EventArgs e )
 		{
-			GetTip?.Invoke( this, e );
+			base.OnMouseHover( e );
+			Point pt = PointToClient( MousePosition );
+			string text = null;
+			Pane pane = Panes.HitTest( pt.X, pt.Y );
+			ChartValues values = DisplayValues;
+			int point = (int)Math.Round( AxisX.PixelToValue( pt.X ) ) - 1, best = -1, dist = 8;
+			if( pane != null && point >= 0 && point < values.Points )
+			{
+				SeriesAttributesCollection attrs = values.GetSeriesAttributes();
+				for( int s = 0; s < values.Series && s < attrs.Count; s++ )
+				{
+					double v = values.Y[s, point];
+					if( !attrs[s].Visible || attrs[s].AxisY.Pane != pane || v == 1e108 )
+						continue;
+					int d = Math.Abs( attrs[s].AxisY.ValueToPixel( v ) - pt.Y );
+					if( d <= dist )
+					{
+						dist = d;
+						best = s;
+					}
+				}
+				if( best >= 0 )
+				{
+					GetTipEventArgs args = new GetTipEventArgs( best, point, ( attrs[best].Text ?? "Series " + ( best + 1 ) ) + ": " + values.Y[best, point].ToString( "G6" ) );
+					GetTip?.Invoke( this, args );
+					text = args.Text;
+				}
+			}
+			if( tip == null )
+				tip = new ToolTip();
+			if( string.IsNullOrEmpty( text ) )
+				tip.Hide( this );
+			else
+				tip.Show( text, this, pt.X + 12, pt.Y + 12, 4000 );
+			ResetMouseEventArgs();
 		}
 
 		internal void OnUserScroll( Axis axis )

@@ -181,7 +181,7 @@ namespace DravoTec.WinForms.Internal
 		readonly SeriesAttributesCollection attributes;
 		int series, points;
 		ChartValues compacted;
-		double compactedBy;
+		double compactedBy, groupedBy;
 
 		internal ChartValues( Chart chart, SeriesAttributesCollection attributes )
 		{
@@ -239,7 +239,8 @@ namespace DravoTec.WinForms.Internal
 		}
 
 		public bool Compacted { get { return compacted != null; } }
-		public double CompactedBy { get { return compacted != null ? compactedBy : 0; } }
+		// On the user's data: the step in force; on the compacted copy: the step it was made with.
+		public double CompactedBy { get { return compacted != null ? compactedBy : groupedBy; } }
 		public IDataEx CompactedData { get { return compacted; } }
 
 		// Groups the points by X into steps of `step` days (calendar months for steps of about a month or more);
@@ -272,6 +273,7 @@ namespace DravoTec.WinForms.Internal
 			}
 			CompactFormulaHandler formula = y.CompactFormula ?? CompactFormulas.Last;
 			compacted.Clear();
+			compacted.groupedBy = step;
 			compacted.Series = series;
 			compacted.Points = starts.Count;
 			for( int g = 0; g < starts.Count; g++ )

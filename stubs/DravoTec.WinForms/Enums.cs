@@ -15,7 +15,6 @@ namespace DravoTec.WinForms
 
 	public enum MarkerShape
 	{
-		None,
 		Rect,
 		Picture,
 		UserPicture,
@@ -39,7 +38,6 @@ namespace DravoTec.WinForms
 	{
 		Number,
 		Percentage,
-		Date,
 		Time
 	}
 
@@ -50,8 +48,7 @@ namespace DravoTec.WinForms
 
 	public enum BorderEffect
 	{
-		None,
-		Raised
+		None
 	}
 }
 
@@ -82,7 +79,6 @@ namespace DravoTec.WinForms.Internal
 	[Flags]
 	public enum GalleryProp : uint
 	{
-		None = 0,
 		Style = 0x40,
 		Financial = 0x1000,
 		Smart = 0x2000,
@@ -107,7 +103,6 @@ namespace DravoTec.WinForms.Internal
 	[Flags]
 	public enum ScaleFlags
 	{
-		None = 0,
 		AmbientPreserveSettings = 1
 	}
 

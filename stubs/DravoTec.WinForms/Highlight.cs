@@ -51,7 +51,7 @@ namespace DravoTec.WinForms.Internal.Highlight
 	public class HighlightManager
 	{
 		// The highlighted series, -1 when nothing is highlighted.
-		public int Series = -1;
+		internal int Series = -1;
 		HighlightState lastState;
 
 		public HighlightState GetState(HighlightType type, SeriesPointInfo info)

@@ -178,7 +178,7 @@ namespace DravoTec.WinForms.Internal
 		public bool m_bDetecting;
 		public Point m_ptDetect;
 		// For the plain galleries: the value scale of the series being painted.
-		public Axis m_axisY;
+		internal Axis m_axisY;
 		// The bar width in percent of the distance between points (SeriesAttributes.Volume).
 		internal int m_volume = 60;
 
