@@ -174,6 +174,10 @@ namespace DravoTec.WinForms
 			p.Serialize( "Visible", ref visible, true );
 			Visible = visible;
 			p.Serialize( "Text", ref text );
+			p.Serialize( "Series", ref index, 0 );
+			int position = OriginalPosition;
+			p.Serialize( "OriginalPosition", ref position, 0 );
+			OriginalPosition = position;
 			int argb = ShouldSerializeColor() ? base.Color.ToArgb() : 0;
 			p.Serialize( "Color", ref argb, 0 );
 			base.Color = argb == 0 ? Color.Empty : Color.FromArgb( argb );
@@ -289,6 +293,7 @@ namespace DravoTec.WinForms
 		Color color = Color.Navy;
 		int width = 1;
 		DashStyle style = DashStyle.Solid;
+		IAmbient ambient;
 
 		public Line()
 		{
@@ -298,14 +303,16 @@ namespace DravoTec.WinForms
 		{
 		}
 
-		public Color Color { get { return color; } set { color = value; } }
-		public int Width { get { return width; } set { width = value; } }
-		public DashStyle Style { get { return style; } set { style = value; } }
+		// A change repaints the chart whose ambient the line was given.
+		public Color Color { get { return color; } set { color = value; ( ambient as IAmbientDisplay )?.Repaint(); } }
+		public int Width { get { return width; } set { width = value; ( ambient as IAmbientDisplay )?.Repaint(); } }
+		public DashStyle Style { get { return style; } set { style = value; ( ambient as IAmbientDisplay )?.Repaint(); } }
 		public LineCap StartCap { get { return LineCap.Flat; } }
 		public LineCap EndCap { get { return LineCap.Flat; } }
 
 		void IRequiresAmbient.SetAmbient( IAmbient ambient )
 		{
+			this.ambient = ambient;
 		}
 
 		void IPersistable.Serialize( bool saving, IPersistBase p )
