@@ -1,4 +1,8 @@
 using System;
+using Xunit;
+
+// libgdiplus under Mono is not safe for painting from several threads at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace DravoTec.WinForms.Financial.Tests
 {
