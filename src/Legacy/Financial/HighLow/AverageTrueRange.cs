@@ -203,7 +203,7 @@ namespace DravoTec.WinForms.Financial
 
 			// mean deviation
 			for( i = 0; i < periods - 1 + Skipped && i < pointsToCalc; i++ ) {
-				if( temp[ 0, i ] == HiddenValue || temp[ 1, i ] == HiddenValue ) {
+				if( temp[ 0, i ] == HiddenValue ) {
 					studyInfo[ studySeries, i ] = HiddenValue;
 					++Skipped;
 					continue;
@@ -227,8 +227,8 @@ namespace DravoTec.WinForms.Financial
 				}
 				dSum = 0;
 				int gaps = 0;
-				for( int j = 0; j < periods + gaps; j++ ) {
-					if( temp[ 1, i - j ] == HiddenValue ) {
+				for( int j = 0; j < periods + gaps && j <= i; j++ ) {
+					if( temp[ 0, i - j ] == HiddenValue ) {
 						++gaps;
 						continue;
 					}

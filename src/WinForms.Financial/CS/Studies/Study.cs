@@ -510,20 +510,19 @@ namespace DravoTec.WinForms.Financial
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public DataSeriesEditor DataSeriesEditor
 		{
-			get { return this._DataSeriesEditor; }
+			get { return (DataSeriesEditor)this._DataSeries; }
 			set 
 			{ 
 				SourceData _precede = this._DataSeries;
 				this._DataSeries = (SourceData)value;
 				
-				if(!this.IsDataBound())
+				if(this.IsAttached && !this.IsDataBound())
 				{
 					this._DataSeries = _precede;
 					return;
 				}
 
 				this.Invalidate(true);
-				this._DataSeriesEditor = value;
 			}
 		}
 		#endregion
@@ -656,7 +655,6 @@ namespace DravoTec.WinForms.Financial
 		private const SourceData _SourceDataDefault = SourceData.ClosePrice;
 		/// <include file='CS.doc' path='Financial/Study.DataSeries/DataSeries/class[@name="Study"]/*' />
 		private SourceData _DataSeries = _SourceDataDefault;
-		private DataSeriesEditor _DataSeriesEditor = DataSeriesEditor.ClosePrice;
 		
 		/// <include file='CS.doc' path='Financial/Study.Name/Name/class[@name="Study"]/*' />
 		private	string _name;

@@ -216,6 +216,7 @@ namespace DravoTec.WinForms.Financial
 		#region GetEnumerator members
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
 		{
+			Reset();
 			return this;
 		}
 		#endregion

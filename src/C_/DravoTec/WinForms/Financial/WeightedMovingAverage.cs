@@ -64,11 +64,18 @@ namespace DravoTec.WinForms.Financial
 		internal override void SerializeCore(bool loading,DravoTec.WinForms.Internal.IPersistBase persist)
 		{
 			base.SerializeCore(loading,persist);
+			persist.Serialize("DefaultWeights",ref this.defaultWeights,true);
+			if(!this.defaultWeights)
+				this.weights=(int[])persist.Serialize("Weights",this.weights,null,ObjFlags.None);
 		}
 
 
 		internal override void CalculateAverage(DravoTec.WinForms.Internal.IDataArrayEx source,int sourceIndex,DravoTec.WinForms.Internal.IDataArrayEx target,int targetIndex,int count,bool showIncomplete,int periods)
 		{
+			if(this.defaultWeights&&this.weights.Length!=periods)
+			{
+				this.CreateDefaultWeights();
+			}
 			WeightedMovingAverage.CalculateWeighted(source,sourceIndex,target,targetIndex,count,showIncomplete,periods,this.weights);
 		}
 
