@@ -797,7 +797,7 @@ namespace DravoTec.WinForms.Financial
 		const int ThinMarkerWidth = 10;
 		const bool DefaultUserConfiguredUseHighLow = false;
 		const bool DefaultShowHorizontalGridLines = true;
-		const bool DefaultInvertedAxis = true;
+		const bool DefaultInvertedAxis = false;
 
 		double m_boxSize = DefaultBoxSize;
 		bool m_percentualBox;

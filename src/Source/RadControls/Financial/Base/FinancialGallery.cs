@@ -769,7 +769,7 @@ namespace DravoTec.WinForms.Financial
 					m_cur2 = resources.GetCursor( "res.ZoomCursor.ico" );
 				}
 			}
-			else
+			else if ( ParentChart != null )
 			{
 				Control ctrl = (Control) ParentChart.Core.Window;
 				ctrl.MouseLeave -= m_evLeave;

@@ -259,7 +259,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal override void OnDragPositionChanged(int pointIndex)
 		{
-			if (OriginalIndex.Length <= pointIndex)
+			if (OriginalIndex == null || OriginalIndex.Length <= pointIndex)
 				return;
 
 			AxisY axY = ParentChart.Chart.AxisY;
