@@ -340,12 +340,12 @@ namespace DravoTec.WinForms.Financial
 			if (!source.IsVisible())
 			{
 				this.startIndex = (int)this.startXValue;
-				this.startIndex = Math.Min(this.startIndex, source.ItemCount());
+				this.startIndex = Math.Min(this.startIndex, source.ItemCount() - 1);
 				this.startIndex = Math.Max(this.startIndex, 0);
 				this.currentStartX = this.startIndex;
 
 				this.endIndex = (int)this.endXValue;
-				this.endIndex = Math.Min(this.endIndex, source.ItemCount());
+				this.endIndex = Math.Min(this.endIndex, source.ItemCount() - 1);
 				this.endIndex = Math.Max(this.endIndex, 0);
 				this.currentEndX = this.endIndex;
 				return;
@@ -445,6 +445,7 @@ namespace DravoTec.WinForms.Financial
 
 			if (!write)
 			{
+				this.drawSeriesValue = this.freeDraw ? DrawSeries.CustomPrice : (DrawSeries)this.dataSeriesValue;
 				this.currentStartPrice = this.startPriceValue;
 				this.currentEndPrice = this.endPriceValue;
 				this.currentStartX = this.startXValue;

@@ -55,8 +55,8 @@ namespace DravoTec.WinForms.Financial
 			double value = (int)start;
 			while (value <= end)
 			{
-				var pixel = ((Axis)Owner.XAxis).ValueToPixel(value);
-				if (value > right)
+				var pixel = ((Axis)Owner.XAxis).ValueToPixel(value + 1);
+				if (pixel > right)
 				{
 					break;
 				}
