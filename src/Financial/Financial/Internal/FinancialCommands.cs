@@ -339,6 +339,7 @@ namespace DravoTec.WinForms.Financial
 				return;
 			case FinCommandID.Legend:
 				((DockableBar)analytical.LegendBox).Visible = !((DockableBar)analytical.LegendBox).Visible;
+				this.UpdateCommandStates();
 				return;
 			case FinCommandID.ZoomIn:
 				if (this.financial.IsZoomed || this.financial.InteractionKind == SeriesKind.Tertiary)
@@ -350,6 +351,7 @@ namespace DravoTec.WinForms.Financial
 				{
 					this.financial.InteractionKind = SeriesKind.Tertiary;
 				}
+				this.UpdateCommandStates();
 				return;
 			default:
 				return;
