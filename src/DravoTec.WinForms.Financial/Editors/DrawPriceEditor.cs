@@ -7,29 +7,29 @@ namespace DravoTec.WinForms.Financial.Editors
 {
 	internal class PriceSeriesEditor : DropDownControlBase, IValueEditor
 	{
-		bool[] later = new bool[5];
+		System.Collections.Generic.List<DrawSeries> values = new System.Collections.Generic.List<DrawSeries>();
 		public PriceSeriesEditor(ITypeDescriptorContext context, ChartResources service)
 		{
 			DrawingFeature df = (context.Instance as DrawingFeature);
 			ItemList.Items.Add(service.GetString("CustomPrice"));
-			later[0] = true;
+			values.Add(DrawSeries.CustomPrice);
 
 			if (df.Owner.ParentChart.DataBindingSettings.HasLowSeriesData)
 			{
 				ItemList.Items.Add(service.GetString("LowPrice"));
-				later[1] = true;
+				values.Add(DrawSeries.LowPrice);
 			}
 			if (df.Owner.ParentChart.DataBindingSettings.HasOpenSeriesData)
 			{
 				ItemList.Items.Add(service.GetString("OpenPrice"));
-				later[2] = true;
+				values.Add(DrawSeries.OpenPrice);
 			}
 			ItemList.Items.Add(service.GetString("ClosePrice"));
-			later[3] = true;
+			values.Add(DrawSeries.ClosePrice);
 			if (df.Owner.ParentChart.DataBindingSettings.HasHighSeriesData)
 			{
 				ItemList.Items.Add(service.GetString("HighPrice"));
-				later[4] = true;
+				values.Add(DrawSeries.HighPrice);
 			}
 		}
 
@@ -38,109 +38,21 @@ namespace DravoTec.WinForms.Financial.Editors
 		{
 			EditorService = edSvc;
 			ItemList.SelectedIndexChanged += new EventHandler(this.OnSelectionChanged);
-			DrawSeries draw = (DrawSeries)value;
-			switch(draw)
-			{
-				case DrawSeries.CustomPrice:
-				{
-					ItemList.SelectedIndex = 0;
-					break;
-				}
-				case DrawSeries.LowPrice:
-				{
-					ItemList.SelectedIndex = 1;
-					break;
-				}
-				case DrawSeries.OpenPrice:
-				{
-					ItemList.SelectedIndex = 2;
-					break;
-				}
-				case DrawSeries.ClosePrice:
-				{
-					if (later[1] && later[2])
-					{
-						ItemList.SelectedIndex = 3;
-					}
-					else if (later[1])
-					{
-						ItemList.SelectedIndex = 2;
-					}
-					else if (!later[2])
-					{
-						ItemList.SelectedIndex = 1;
-					}
-					break;
-				}
-				case DrawSeries.HighPrice:
-				{
-					if (later[2])
-					{
-						ItemList.SelectedIndex = 4;
-					}
-					else
-					{
-						ItemList.SelectedIndex = 3;
-					}
-					break;
-				}
-			}
+			ItemList.SelectedIndex = values.IndexOf((DrawSeries)value);
 			return true;
 		}
 
 		object IValueEditor.EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
 		{
-			DrawSeries value_ = DrawSeries.CustomPrice;
 			int index = ItemList.SelectedIndex;
-			if (index == 0)
-			{
-				value_ = DrawSeries.CustomPrice;
-			}
-			else if (index == 1)
-			{
-				if (later[1])
-				{
-					value_ = DrawSeries.LowPrice;
-				}
-				else
-				{
-					value_ = DrawSeries.ClosePrice;
-				}
-			}
-			else if (index == 2)
-			{
-				if (later[2])
-				{
-					value_ = DrawSeries.OpenPrice;
-				}
-				else
-				{
-					value_ = DrawSeries.ClosePrice;
-				}
-			}
-			else if (index == 3)
-			{
-				if (later[2])
-				{
-					value_ = DrawSeries.ClosePrice;
-				}
-				else
-				{
-					value_ = DrawSeries.HighPrice;
-				}
-			}
-			else if (index == 4)
-			{
-				value_ = DrawSeries.HighPrice;
-			}
-			return value_;
+			return index < 0 ? value : values[index];
 		}
 		#endregion
 	}
 
 	internal class DataSeriesEditorBox : DropDownControlBase, IValueEditor
 	{
-		bool[] later = new bool[5];
+		System.Collections.Generic.List<DataSeriesEditor> values = new System.Collections.Generic.List<DataSeriesEditor>();
 		public DataSeriesEditorBox(ITypeDescriptorContext context, ChartResources service)
 		{
 			Study indicator = (context.Instance as Study);
@@ -149,30 +61,30 @@ namespace DravoTec.WinForms.Financial.Editors
 				if (indicator.owner.ParentChart.DataBindingSettings.HasLowSeriesData)
 				{
 					ItemList.Items.Add(service.GetString("LowPrice"));
-					later[0] = true;
+					values.Add(DataSeriesEditor.LowPrice);
 				}
 				if (indicator.owner.ParentChart.DataBindingSettings.HasOpenSeriesData)
 				{
 					ItemList.Items.Add(service.GetString("OpenPrice"));
-					later[1] = true;
+					values.Add(DataSeriesEditor.OpenPrice);
 				}
 				ItemList.Items.Add(service.GetString("ClosePrice"));
-				later[2] = true;
+				values.Add(DataSeriesEditor.ClosePrice);
 				if (indicator.owner.ParentChart.DataBindingSettings.HasHighSeriesData)
 				{
 					ItemList.Items.Add(service.GetString("HighPrice"));
-					later[3] = true;
+					values.Add(DataSeriesEditor.HighPrice);
 				}
 				if (indicator.owner.ParentChart.DataBindingSettings.HasVolumeSeriesData)
 				{
 					ItemList.Items.Add(service.GetString("volume_study_name"));
-					later[4] = true;
+					values.Add(DataSeriesEditor.Volume);
 				}
 			}
 			else
 			{
+				values.AddRange(new DataSeriesEditor[] { DataSeriesEditor.LowPrice, DataSeriesEditor.OpenPrice, DataSeriesEditor.ClosePrice, DataSeriesEditor.HighPrice, DataSeriesEditor.Volume });
 				ItemList.Items.AddRange(new string[] {
-																	  service.GetString("CustomPrice"),
 																	  service.GetString("LowPrice"),
 																	  service.GetString("OpenPrice"),
 																	  service.GetString("ClosePrice"),
@@ -186,97 +98,14 @@ namespace DravoTec.WinForms.Financial.Editors
 		{
 			EditorService = edSvc;
 			ItemList.SelectedIndexChanged += new EventHandler(this.OnSelectionChanged);
-			
-			DataSeriesEditor draw = (DataSeriesEditor)value;
-			switch(draw)
-			{
-				case DataSeriesEditor.LowPrice:
-				{
-					ItemList.SelectedIndex = 0;
-					break;
-				}
-				case DataSeriesEditor.OpenPrice:
-				{
-					ItemList.SelectedIndex = 1;
-					break;
-				}
-				case DataSeriesEditor.ClosePrice:
-				{
-					if (later[0] && later[1])
-					{
-						ItemList.SelectedIndex = 2;
-					}
-					else if (later[0])
-					{
-						ItemList.SelectedIndex = 1;
-					}
-					else
-					{
-						ItemList.SelectedIndex = 0;
-					}
-					break;
-				}
-				case DataSeriesEditor.HighPrice:
-				{
-					if (later[1])
-					{
-						ItemList.SelectedIndex = 3;
-					}
-					else
-					{
-						ItemList.SelectedIndex = 2;
-					}
-					break;
-				}
-				case DataSeriesEditor.Volume:
-				{
-					if (later[1])
-					{
-						ItemList.SelectedIndex = 4;
-					}
-					else if (later[0])
-					{
-						ItemList.SelectedIndex = 3;
-					}
-					else if (later[4])
-					{
-						ItemList.SelectedIndex = 1;
-					}
-					break;
-				}
-			}
-
+			ItemList.SelectedIndex = values.IndexOf((DataSeriesEditor)value);
 			return true;
 		}
 
 		object IValueEditor.EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
 		{
 			int index = ItemList.SelectedIndex;
-			DataSeriesEditor value_ = DataSeriesEditor.ClosePrice;
-			switch(index)
-			{
-				case 0: value_ = DataSeriesEditor.ClosePrice;
-					if (later[0])
-						value_ = DataSeriesEditor.LowPrice;
-					break;
-				case 1: value_ = DataSeriesEditor.ClosePrice;
-					if (later[0] && later[1])
-						value_ = DataSeriesEditor.OpenPrice;
-					else if (!later[0] && !later[1] && later[4])
-						value_ = DataSeriesEditor.Volume;
-					break;
-				case 2: value_ = DataSeriesEditor.ClosePrice;
-					if (!later[1] && later[0])
-						value_ = DataSeriesEditor.HighPrice;
-					break;
-				case 3: value_ = DataSeriesEditor.HighPrice;
-					if (!later[1])
-						value_ = DataSeriesEditor.Volume;
-					break;
-				case 4: value_ = DataSeriesEditor.Volume;
-					break;
-			}
-			return value_;
+			return index < 0 ? value : values[index];
 		}
 		#endregion
 	}

@@ -134,8 +134,8 @@ namespace DravoTec.WinForms.Financial
 					{
 						StudyItem item = (StudyItem) e.CategoryObject;
 						StudiesCollection studies = this.fin.Gallery.Analytical.Studies;
-						Study s = studies.FindStudy(item.Attribute.StudyType);
-						if(s == null)
+						Study s = item.Attribute.StudyType == AnalyticalStudy.SimpleMovingAverage || item.Attribute.StudyType == AnalyticalStudy.Unknown ? item.GetStudy() : studies.FindStudy(item.Attribute.StudyType);
+						if(s == null || !s.IsAttached)
 							studies.Add(item.GetStudy());
 						else
 							s.Visible = !s.Visible;
@@ -227,7 +227,9 @@ namespace DravoTec.WinForms.Financial
 				System.Type type = s.GetType();
 				if(type == typeof(StaticStudy) || type == typeof(SimpleMovingAverage))
 				{
-					l.Items.Add(this.CreateStudyConfigurator(type));
+					StudyItem item = this.CreateStudyConfigurator(type);
+					item.SetStudy(s);
+					l.Items.Add(item);
 					continue;
 				}
 				int index = this.FindConfigurator(l, type);
@@ -248,7 +250,7 @@ namespace DravoTec.WinForms.Financial
 				if(s.IsPriceStudy != priceStudies || !s.Visible)
 					continue;
 				int index = this.FindConfigurator(l, s);
-				if(index < selected)
+				if(index != -1 && index < selected)
 					selected = index;
 			}
 			if(selected == count)
@@ -330,6 +332,7 @@ namespace DravoTec.WinForms.Financial
 				p.GetString("DrawingFeaturesListText"), this.CreateDrawingFeaturesList());
             this.InitAuxiliaryCategories();
 			this.SyncCategories();
+			this.ISync();
 		}
 
 		private void SyncCategories()
@@ -443,16 +446,12 @@ namespace DravoTec.WinForms.Financial
 				CategoryItem item;
 				if(type == typeof(StaticStudy) || type == typeof(SimpleMovingAverage))
 				{
-					if(s.IsPriceStudy)
-					{
-						item = studies.Items[StudiesList.EndPricesStudy + index1];
-						index1++;
-					}
-					else
-					{
-						item = technical.Items[StudiesList.Types.Length - StudiesList.EndPricesStudy + index2];
-						index2++;
-					}
+					CategoryList list = s.IsPriceStudy ? studies : technical;
+					int at = s.IsPriceStudy ? StudiesList.EndPricesStudy + index1++ : StudiesList.Types.Length - StudiesList.EndPricesStudy + index2++;
+					if(at == list.Items.Count)
+						list.Items.Add(this.CreateStudyConfigurator(type));
+					item = list.Items[at];
+					((StudyItem) item).SetStudy(s);
 				}
 				else
 				{
