@@ -146,7 +146,7 @@ namespace DravoTec.WinForms.Financial
     private bool enabled;
     private DravoTec.WinForms.Financial.Financial financial;
     private DravoTec.WinForms.Financial.Compression interval = DravoTec.WinForms.Financial.Compression.Year;
-    private static double[] steps = new double[]{356, 90, 30, 7, 1, 0.04166666666666666666666666666666666666667, 0.02083333333333333333333333333333333333333, 0.01041666666666666666666666666666666666667, 0.006944444444444444444444444444444444444444, 0.003472222222222222222222222222222222222222, 0.0006944444444444444444444444444444444444444};
+    private static double[] steps = new double[]{365, 90, 30, 7, 1, 0.04166666666666666666666666666666666666667, 0.02083333333333333333333333333333333333333, 0.01041666666666666666666666666666666666667, 0.006944444444444444444444444444444444444444, 0.003472222222222222222222222222222222222222, 0.0006944444444444444444444444444444444444444};
   }
 }
 namespace DravoTec.WinForms.Financial
@@ -177,6 +177,7 @@ namespace DravoTec.WinForms.Financial
         if((this.enabled || force) && this.financial.Chart.GalleryAttributes is DravoTec.WinForms.Financial.FinancialGallery)
         {
           ((DravoTec.WinForms.Financial.FinancialGallery)this.financial.Chart.GalleryAttributes).OnSeriesChanged();
+          ((DravoTec.WinForms.Internal.IGalleryTypeEx)this.financial.Chart.GalleryAttributes).ConvertData(0);
         }
       }
     }

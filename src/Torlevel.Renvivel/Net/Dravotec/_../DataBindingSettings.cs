@@ -487,6 +487,7 @@ namespace DravoTec.WinForms.Financial
 			if (index < 0)
 				return false;
 
+			EnsureBindingsApplied();
 			if (index == this.lowSeries ||
 				index == this.openSeries ||
 				index == this.closeSeries ||
