@@ -176,7 +176,7 @@ namespace DravoTec.WinForms.Financial
       if (bForSave)
       {
         if (LastChart != null)
-          SetGalleryFromType(LastChart.GalleryAttributes.GetType());
+          SetGalleryFromType(LastChart.GalleryAttributes?.GetType());
       }
 
       bool internals = (ps.Flags & ObjFlags.Internals) != 0;
