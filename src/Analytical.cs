@@ -134,7 +134,7 @@ namespace DravoTec.WinForms.Financial
 				pers.Serialize( "PricesLegendTextSetByUser", ref pricesLegendTextSetByUser, false );
 				if( ShouldSerializePricesLegendText() )
 				{
-					pers.Serialize( "PriceDisplay", ref pricesLegendText_ );
+					pers.Serialize( "PricesLegendText", ref pricesLegendText_ );
 				}
 			}
 			pers.Serialize( "UserConfiguredPriceDisplay", ref userConfiguredPriceDisplay, false );
@@ -348,6 +348,10 @@ namespace DravoTec.WinForms.Financial
 			{
 				ParentChart.CommandHandler.SetCommandsEnabled( true );
 			}
+			else
+			{
+				ParentChart.CommandHandler.SetCommandsEnabled( false );
+			}
 		}//PreProcessGallery
 
 		protected internal override void ProcessGallery( bool bActivate )
@@ -488,11 +492,11 @@ namespace DravoTec.WinForms.Financial
 
 			IChartDataSource source = ParentChart.ChartData;
 			IDataArray dates = source.SecondaryData();
-			pointColorBackup = new Color[(int)( dates[0, source.ItemCount() - 1] - dates[0, 0] )];
+			pointColorBackup = new Color[(int)dates[0, source.ItemCount() - 1] - (int)dates[0, 0]];
 			pointIndexMap = new int[pointColorBackup.Length];
 
 			int count = 0;
-			for( int i = 1; i < source.ItemCount(); i++ )
+			for( int i = 1; i < source.ItemCount() - 1; i++ )
 			{
 				if( (int)dates[0, i + 1] <= (int)dates[0, i] )
 					continue;
@@ -510,6 +514,8 @@ namespace DravoTec.WinForms.Financial
 				point.Color = Color.Transparent;
 				count++;
 			}
+			Array.Resize( ref pointColorBackup, count );
+			Array.Resize( ref pointIndexMap, count );
 		}
 
 		#endregion Point colors
@@ -540,6 +546,7 @@ namespace DravoTec.WinForms.Financial
 			GetVisiblePriceRange( min, max, ref min, ref max );
 			PriceAxis.Zoom( min, max );
 			ParentChart.IsZoomed = true;
+			ParentChart.CommandHandler.UpdateCommandStates();
 			chart.UserScroll += new AxisEventHandler( this.OnUserScroll );
 		}
 
@@ -571,7 +578,7 @@ namespace DravoTec.WinForms.Financial
 				lowSeries = ParentChart.DataBindingSettings.LowSeries;
 			}
 
-			for( int i = (int)start; i < end; i++ )
+			for( int i = (int)start - 1; i < end; i++ )
 			{
 				max = Math.Max( values[highSeries, i], max );
 				min = Math.Min( values[lowSeries, i], min );
