@@ -188,6 +188,7 @@ namespace DravoTec.WinForms
 			p.Serialize( "LineWidth", ref width, 1 );
 			line.Width = width;
 			line.Style = (DashStyle)p.Serialize( "LineStyle", line.Style, DashStyle.Solid );
+			p.Serialize( "Border", border, null, ObjFlags.EmbeddedSerialization );
 			int volume = Volume;
 			p.Serialize( "Volume", ref volume, 80 );
 			Volume = volume;
@@ -288,6 +289,7 @@ namespace DravoTec.WinForms
 		public bool ShouldSerializeStyle() { return style != DashStyle.Solid; }
 	}
 
+	[System.ComponentModel.TypeConverter( typeof( System.ComponentModel.ExpandableObjectConverter ) )]
 	public class Line : IRequiresAmbient, IPersistable
 	{
 		Color color = Color.Navy;

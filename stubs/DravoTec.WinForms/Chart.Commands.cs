@@ -181,6 +181,9 @@ namespace DravoTec.WinForms
 				used.Add(target);
 				store.Read("Extension" + n, target);
 			}
+			// The extensions read may change how the data is compacted (their compact formulas).
+			if (RawValues.Compacted)
+				RawValues.CommitChanges();
 			UpdateLayout();
 			RecalculateScale();
 		}
@@ -232,6 +235,8 @@ namespace DravoTec.WinForms
 					y[s] = saving ? Join(data.Y, s, points) : null;
 					store.Serialize("Y" + s, ref y[s]);
 				}
+				double compactedBy = data.Compacted ? data.CompactedBy : 0;
+				store.Serialize("CompactedBy", ref compactedBy, 0);
 				int panes = chart.Panes.Count;
 				store.Serialize("Panes", ref panes, 1);
 				chart.Gallery = (Gallery)store.Serialize("Gallery", chart.Gallery, Gallery.Lines);
@@ -255,7 +260,10 @@ namespace DravoTec.WinForms
 				}
 				store.Serialize("AxisX", new AxisRecord(chart.AxisX), null, ObjFlags.EmbeddedSerialization);
 				if (!saving)
+				{
 					data.CommitChanges();
+					data.Compact(compactedBy);
+				}
 			}
 
 			sealed class AxisRecord : IPersistable

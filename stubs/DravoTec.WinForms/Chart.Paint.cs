@@ -12,6 +12,7 @@ namespace DravoTec.WinForms
 	public partial class Chart : IContainerX
 	{
 		readonly Dictionary<Gallery, PlainGallery> plainGalleries = new Dictionary<Gallery, PlainGallery>();
+		Point lastMove = new Point(-1, -1);
 		bool validateSeriesGallery = true;
 
 		protected override void OnPaint(PaintEventArgs e)
@@ -221,7 +222,7 @@ namespace DravoTec.WinForms
 			foreach (var item in items)
 				width = Math.Max(width, (int)g.MeasureString(item.Value.Key ?? "", font).Width);
 			Rectangle plot = PlotArea;
-			Rectangle box = new Rectangle(plot.Right - width - 26, plot.Top + 2, width + 24, items.Count * line + 4);
+			Rectangle box = new Rectangle(plot.Right - width - 26, Math.Max(plot.Top, MainPane.BoundingRectangle.Top) + 2, width + 24, items.Count * line + 4);
 			using (Brush back = new SolidBrush(Color.FromArgb(220, BackColor)))
 				g.FillRectangle(back, box);
 			g.DrawRectangle(Pens.Gray, box);
@@ -251,6 +252,10 @@ namespace DravoTec.WinForms
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
 			base.OnMouseMove(e);
+			// A move to where the mouse already was (a menu shown under it) is no move for the gallery.
+			if (e.Location == lastMove)
+				return;
+			lastMove = e.Location;
 			IMouseX mouse = GalleryAttributes as IMouseX;
 			if (mouse != null)
 				mouse.MouseMove(e);
@@ -264,6 +269,15 @@ namespace DravoTec.WinForms
 				return;
 			if (e.Button == MouseButtons.Right)
 				ShowObjectMenu(e.X, e.Y);
+		}
+
+		// The wheel scrolls a zoomed X axis by a tenth of its view (at least one point).
+		protected override void OnMouseWheel(MouseEventArgs e)
+		{
+			base.OnMouseWheel(e);
+			double from, to;
+			AxisX.GetScrollView(out from, out to);
+			AxisX.Scroll(-Math.Sign(e.Delta) * Math.Max(1, Math.Round((to - from) / 10)));
 		}
 
 		// A right click: the active gallery names the object under the mouse; its command menu is shown and the choice sent to it.

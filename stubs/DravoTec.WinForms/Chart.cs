@@ -264,6 +264,13 @@ namespace DravoTec.WinForms
 			UserScroll?.Invoke( this, new AxisEventArgs( axis ) );
 		}
 
+		// The automatic step depends on the pane's height: a new size rounds the scale again.
+		protected override void OnSizeChanged( EventArgs e )
+		{
+			base.OnSizeChanged( e );
+			scaleDirty = true;
+		}
+
 		public void RecalculateScaleIfNeeded()
 		{
 			if( scaleDirty )
