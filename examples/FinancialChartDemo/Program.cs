@@ -29,6 +29,7 @@ namespace FinancialChartDemo
 				}
 			}
 			chart.Data.CommitChanges();
+			chart.AxisY.LabelsFormat.Decimals = 2;
 
 			Form form = new Form { Text = "Financial chart", Width = 1000, Height = 700 };
 			form.Controls.Add(chart);
