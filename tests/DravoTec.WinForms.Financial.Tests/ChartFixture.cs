@@ -1,4 +1,6 @@
 using System;
+using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 
 // libgdiplus under Mono is not safe for painting from several threads at once.
@@ -43,6 +45,20 @@ namespace DravoTec.WinForms.Financial.Tests
 		public static Financial Attach(Chart chart)
 		{
 			return new Financial { Chart = chart };
+		}
+
+		// What a toolbar click does: the chart raises InternalCommand with the merged ids.
+		public static void Command(Financial financial, FinCommandID id, int subId = 0)
+		{
+			typeof(Chart).GetMethod("OnInternalCommand", BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(financial.Chart, new object[] { financial.CommandHandler.ToCommandId(id), subId });
+		}
+
+		// A mouse event as the window system hands it to the control ("OnMouseDown", "OnMouseMove", "OnMouseUp").
+		public static void Mouse(Control control, string method, MouseButtons button, int x, int y)
+		{
+			typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(control, new object[] { new MouseEventArgs(button, 1, x, y, 0) });
 		}
 	}
 }

@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using DravoTec.WinForms.Internal;
 using Xunit;
@@ -9,22 +8,9 @@ namespace DravoTec.WinForms.Financial.Tests
 {
 	public class CommandTests
 	{
-		// What a toolbar click does: the chart raises InternalCommand with the merged ids.
-		static void Run(Financial financial, FinCommandID id, int subId = 0)
-		{
-			typeof(Chart).GetMethod("OnInternalCommand", BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(financial.Chart, new object[] { financial.CommandHandler.ToCommandId(id), subId });
-		}
-
 		static Command Get(Financial financial, FinCommandID id)
 		{
 			return financial.Chart.Commands[financial.CommandHandler.ToCommandId(id)];
-		}
-
-		static void Mouse(Chart chart, string method, int x, int y)
-		{
-			typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(chart, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
 		}
 
 		[Fact]
@@ -32,12 +18,12 @@ namespace DravoTec.WinForms.Financial.Tests
 		{
 			Financial financial = ChartFixture.Attach(ChartFixture.Create(ChartFixture.Rising(40)));
 
-			Run(financial, FinCommandID.MACD);
+			ChartFixture.Command(financial, FinCommandID.MACD);
 			Study macd = financial.Gallery.Analytical.Studies.Cast<Study>().Single(s => s is MACD);
 			Assert.True(macd.Visible);
 			Assert.True(Get(financial, FinCommandID.MACD).Checked);
 
-			Run(financial, FinCommandID.MACD);
+			ChartFixture.Command(financial, FinCommandID.MACD);
 			Assert.Same(macd, financial.Gallery.Analytical.Studies.Cast<Study>().Single(s => s is MACD));
 			Assert.False(macd.Visible);
 			Assert.False(Get(financial, FinCommandID.MACD).Checked);
@@ -88,12 +74,12 @@ namespace DravoTec.WinForms.Financial.Tests
 			Financial financial = ChartFixture.Attach(ChartFixture.Create(ChartFixture.Rising(20)));
 			Analytical analytical = financial.Gallery.Analytical;
 
-			Run(financial, FinCommandID.ShowPricesAs, financial.CommandHandler.ToCommandId(FinCommandID.HiLowClose));
+			ChartFixture.Command(financial, FinCommandID.ShowPricesAs, financial.CommandHandler.ToCommandId(FinCommandID.HiLowClose));
 			Assert.Equal(PriceDisplay.HighLowClose, analytical.PriceDisplay);
 			Assert.True(Get(financial, FinCommandID.HiLowClose).Checked);
 			Assert.False(Get(financial, FinCommandID.CandleStick).Checked);
 
-			Run(financial, FinCommandID.Line);
+			ChartFixture.Command(financial, FinCommandID.Line);
 			Assert.Equal(PriceDisplay.Close, analytical.PriceDisplay);
 			Assert.True(Get(financial, FinCommandID.Line).Checked);
 			Assert.False(Get(financial, FinCommandID.HiLowClose).Checked);
@@ -112,14 +98,14 @@ namespace DravoTec.WinForms.Financial.Tests
 			Rectangle plot = chart.MainPane.BoundingRectangle;
 			Assert.Empty(Get(financial, FinCommandID.TrendLine).SubCommands);
 
-			Run(financial, FinCommandID.TrendLine);
-			Mouse(chart, "OnMouseDown", plot.Left + 20, plot.Bottom - 20);
-			Mouse(chart, "OnMouseMove", plot.Left + 200, plot.Top + 50);
-			Mouse(chart, "OnMouseUp", plot.Left + 200, plot.Top + 50);
+			ChartFixture.Command(financial, FinCommandID.TrendLine);
+			ChartFixture.Mouse(chart, "OnMouseDown", MouseButtons.Left, plot.Left + 20, plot.Bottom - 20);
+			ChartFixture.Mouse(chart, "OnMouseMove", MouseButtons.Left, plot.Left + 200, plot.Top + 50);
+			ChartFixture.Mouse(chart, "OnMouseUp", MouseButtons.Left, plot.Left + 200, plot.Top + 50);
 			Assert.Single(analytical.Drawings.Cast<DrawingFeature>().OfType<TrendLine>());
 			Assert.NotEmpty(Get(financial, FinCommandID.TrendLine).SubCommands);
 
-			Run(financial, FinCommandID.RemoveAllTrendLine);
+			ChartFixture.Command(financial, FinCommandID.RemoveAllTrendLine);
 			Assert.IsType<FibonacciArcs>(analytical.Drawings.Cast<DrawingFeature>().Single());
 			Assert.Empty(Get(financial, FinCommandID.TrendLine).SubCommands);
 		}
@@ -129,15 +115,15 @@ namespace DravoTec.WinForms.Financial.Tests
 		{
 			Financial financial = ChartFixture.Attach(ChartFixture.Create(ChartFixture.Rising(20)));
 
-			Run(financial, FinCommandID.Legend);
+			ChartFixture.Command(financial, FinCommandID.Legend);
 			Assert.True(financial.Gallery.Analytical.IsAnalyticalCategoryBarVisible);
 			Assert.True(Get(financial, FinCommandID.Legend).Checked);
-			Run(financial, FinCommandID.Legend);
+			ChartFixture.Command(financial, FinCommandID.Legend);
 			Assert.False(Get(financial, FinCommandID.Legend).Checked);
 
-			Run(financial, FinCommandID.ZoomIn);
+			ChartFixture.Command(financial, FinCommandID.ZoomIn);
 			Assert.Equal(SeriesKind.Tertiary, financial.InteractionKind);
-			Run(financial, FinCommandID.ZoomIn);
+			ChartFixture.Command(financial, FinCommandID.ZoomIn);
 			Assert.Equal(SeriesKind.Primary, financial.InteractionKind);
 		}
 	}

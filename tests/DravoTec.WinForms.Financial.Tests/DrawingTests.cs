@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using DravoTec.WinForms.Internal;
 using Xunit;
@@ -277,18 +276,6 @@ namespace DravoTec.WinForms.Financial.Tests
 			Assert.Empty(analytical.Drawings);
 		}
 
-		static void Mouse(Chart chart, string method, MouseButtons button, int x, int y)
-		{
-			typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(chart, new object[] { new MouseEventArgs(button, 1, x, y, 0) });
-		}
-
-		static void Run(Financial financial, FinCommandID id)
-		{
-			typeof(Chart).GetMethod("OnInternalCommand", BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(financial.Chart, new object[] { financial.CommandHandler.ToCommandId(id), 0 });
-		}
-
 		[Fact]
 		public void DrawingCommandThenADragDrawsTheFeatureAndRemoveAllTakesItAway()
 		{
@@ -300,12 +287,12 @@ namespace DravoTec.WinForms.Financial.Tests
 			int x30 = chart.AxisX.ValueToPixel(31), x10 = chart.AxisX.ValueToPixel(11);
 			int y30 = analytical.PriceAxis.ValueToPixel(45), y10 = analytical.PriceAxis.ValueToPixel(25);
 
-			Run(financial, FinCommandID.TrendLine);
+			ChartFixture.Command(financial, FinCommandID.TrendLine);
 			Assert.Equal(SeriesKind.Secondary, financial.InteractionKind);
 			// Dragged right to left: the anchors are swapped so that the line starts on the left.
-			Mouse(chart, "OnMouseDown", MouseButtons.Left, x30, y30);
-			Mouse(chart, "OnMouseMove", MouseButtons.Left, x10, y10);
-			Mouse(chart, "OnMouseUp", MouseButtons.Left, x10, y10);
+			ChartFixture.Mouse(chart, "OnMouseDown", MouseButtons.Left, x30, y30);
+			ChartFixture.Mouse(chart, "OnMouseMove", MouseButtons.Left, x10, y10);
+			ChartFixture.Mouse(chart, "OnMouseUp", MouseButtons.Left, x10, y10);
 
 			TrendLine line = Assert.IsType<TrendLine>(Assert.Single(analytical.Drawings));
 			Assert.Equal(chart.Data.X[0, 10], line.StartX);
@@ -315,7 +302,7 @@ namespace DravoTec.WinForms.Financial.Tests
 			Assert.Equal(SeriesKind.Primary, financial.InteractionKind);
 			Assert.Equal(2, trendLines.SubCommands.Count);
 
-			Run(financial, FinCommandID.RemoveAllTrendLine);
+			ChartFixture.Command(financial, FinCommandID.RemoveAllTrendLine);
 			Assert.Empty(analytical.Drawings);
 			Assert.Empty(trendLines.SubCommands);
 		}

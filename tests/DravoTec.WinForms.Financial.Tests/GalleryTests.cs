@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using DravoTec.WinForms.Internal;
 using Xunit;
@@ -154,8 +153,7 @@ namespace DravoTec.WinForms.Financial.Tests
 			chart.UpdateLayout();
 			Rectangle plot = ((IContainerX)chart).PlotArea;
 
-			typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(chart, new object[] { new MouseEventArgs(MouseButtons.None, 0, plot.Left + plot.Width / 2, plot.Top + plot.Height / 2, 0) });
+			ChartFixture.Mouse(chart, "OnMouseMove", MouseButtons.None, plot.Left + plot.Width / 2, plot.Top + plot.Height / 2);
 
 			Assert.Equal(0, ((IDualData)chart).Data.Points);
 		}

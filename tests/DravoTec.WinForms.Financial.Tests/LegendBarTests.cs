@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing.Design;
 using System.Drawing.Drawing2D;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using DravoTec.WinForms.CategBar;
@@ -175,8 +174,7 @@ namespace DravoTec.WinForms.Financial.Tests
 			window.Parent.Size = new System.Drawing.Size(1000, 800);
 			using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(window.Width, window.Height))
 				window.DrawToBitmap(bitmap, window.ClientRectangle);
-			MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, item.Location.X + 8, item.Location.Y + 9, 0);
-			typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, new object[] { e });
+			ChartFixture.Mouse(window, "OnMouseDown", MouseButtons.Left, item.Location.X + 8, item.Location.Y + 9);
 		}
 
 		// Serves a property editor as a PropertyGrid does; the drop-down picks item Pick.

@@ -23,9 +23,7 @@ namespace DravoTec.WinForms.Financial.Tests
 
 		static void Mouse(Chart chart, string method, int bar)
 		{
-			int y = chart.MainPane.BoundingRectangle.Top + 50;
-			typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(chart, new object[] { new MouseEventArgs(MouseButtons.Left, 1, chart.AxisX.ValueToPixel(bar + 1), y, 0) });
+			ChartFixture.Mouse(chart, method, MouseButtons.Left, chart.AxisX.ValueToPixel(bar + 1), chart.MainPane.BoundingRectangle.Top + 50);
 		}
 
 		// The price title as shown: fixed texts, resolved values ("^" for the change marker), and the value colours.
@@ -116,9 +114,8 @@ namespace DravoTec.WinForms.Financial.Tests
 			Chart chart = financial.Chart;
 			financial.Gallery.Analytical.PriceDisplay = display;
 			int zoom = financial.CommandHandler.ToCommandId(FinCommandID.ZoomIn);
-			MethodInfo command = typeof(Chart).GetMethod("OnInternalCommand", BindingFlags.NonPublic | BindingFlags.Instance);
 
-			command.Invoke(chart, new object[] { zoom, 0 });
+			ChartFixture.Command(financial, FinCommandID.ZoomIn);
 			Mouse(chart, "OnMouseDown", 12);
 			Mouse(chart, "OnMouseMove", 5);
 			Mouse(chart, "OnMouseUp", 5);
@@ -130,7 +127,7 @@ namespace DravoTec.WinForms.Financial.Tests
 			Assert.Equal(new[] { low, high }, new[] { from, to });
 			Assert.True(chart.Commands[zoom].Checked);
 
-			command.Invoke(chart, new object[] { zoom, 0 });
+			ChartFixture.Command(financial, FinCommandID.ZoomIn);
 			chart.AxisY.GetScrollView(out from, out to);
 			Assert.Equal(new[] { chart.AxisY.Min, chart.AxisY.Max }, new[] { from, to });
 			Assert.False(financial.IsZoomed);
