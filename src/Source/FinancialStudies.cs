@@ -99,7 +99,7 @@ namespace DravoTec.WinForms.Financial
 			}
 			IDataArrayEx dest = FinancialChartData.CreateDataArray(src.Data, 1, period);
 			SimpleMovingAverage.CalculateSimple(open, open_series, dest, 0, period, nocalc, shortp);
-			SimpleMovingAverage.CalculateSimple(dest, 0, src, src_series, period, nocalc, longp);
+			SimpleMovingAverage.CalculateSimple(open, open_series, src, src_series, period, nocalc, longp);
 			for (i = 0; i < period; i++)
 			{
 				if (open[open_series, i] == BadValue || dest[0, i] == BadValue || src[src_series, i] == BadValue)

@@ -121,7 +121,6 @@ namespace DravoTec.WinForms.Financial
                 if (source[sourceRow, PointIndex] == 1e108)
                 {
                     target[targetRow, PointIndex] = 1e108;
-                    leavingIndex++;
                     PointIndex++;
                     continue;
                 }

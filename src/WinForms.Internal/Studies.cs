@@ -231,7 +231,7 @@ namespace DravoTec.WinForms.Financial
             {
                 if (high.HasData)
                 {
-                    double adPrec = 1e108;
+                    double adPrec = 0;
                     a_data [a_iOffLS, 0] = 0;
                     for (i = 0; i < dataLength; i++)
                     {

@@ -60,7 +60,9 @@ namespace DravoTec.WinForms.Financial.Tests
 		public void WeeklyCompressionShowsOneBarPerWeekAndOffRestoresTheDays()
 		{
 			// Two weeks of days from Monday 2026-01-05: open 10 + p, close open + 1, low open - 1, high close + 1, volume 100 (p + 1).
-			Chart chart = ChartFixture.Create(ChartFixture.Rising(14));
+			double[][] rows = ChartFixture.Rising(14);
+			rows[9][4] = 1e108;
+			Chart chart = ChartFixture.Create(rows);
 			Financial financial = ChartFixture.Attach(chart);
 			Analytical analytical = financial.Gallery.Analytical;
 			Study sma = new SimpleMovingAverage(2);
@@ -74,7 +76,7 @@ namespace DravoTec.WinForms.Financial.Tests
 			Assert.Equal(25, Shown(chart, analytical.HighPriceStudySeries, 1));
 			Assert.Equal(16, Shown(chart, analytical.LowPriceStudySeries, 1));
 			Assert.Equal(24, Shown(chart, analytical.ClosePriceStudySeries, 1));
-			Assert.Equal(100 * (8 + 9 + 10 + 11 + 12 + 13 + 14), analytical.Studies.FindStudy(AnalyticalStudy.Volume)[1]);
+			Assert.Equal(100 * (8 + 9 + 11 + 12 + 13 + 14), analytical.Studies.FindStudy(AnalyticalStudy.Volume)[1]);
 			Assert.Equal((17 + 24) / 2.0, sma[1], 9);
 
 			financial.Compression.Enabled = false;

@@ -56,13 +56,14 @@ namespace DravoTec.WinForms.Financial.Tests
 			yield return new object[] { new ExponentialMovingAverage(3), 0, 13.875 };           // 10, 11, 11, 12.5, 12.75, 13.875
 			yield return new object[] { new WeightedMovingAverage(3), 0, 85.0 / 6 };            // (14 + 2 * 13 + 3 * 15) / 6
 			yield return new object[] { new BollingerBands(3, 2), 0, 14 + 2 * Math.Sqrt(2.0 / 3) };
-			yield return new object[] { new Envelopes(3, 10), 1, 13.875 * 0.9 };
+			yield return new object[] { new Envelopes(3, 10), 1, 14 * 0.9 };                     // around the simple average of 14, 13, 15
 			yield return new object[] { new RelativeStrengthIndex(3), 0, 100 - 100.0 / 6 };    // changes +3 -1 +2
 			yield return new object[] { new PercentualRateOfChange(3), 0, 4.0 / 11 };           // (15 - 11) / 11
 			yield return new object[] { new Stochastics(2, 3), 1, 70.0 };                       // %K 60 then 80
 			yield return new object[] { new WilliamsR(3), 0, -20.0 };
 			yield return new object[] { new CommodityChannelIndex(3), 0, 100.0 };               // (7/9) / (0.015 * 14/27)
 			yield return new object[] { new OnBalanceVolume(), 0, 500.0 };                      // +200 -150 +300 -250 +400
+			yield return new object[] { new VolumeOscillator(2, 3), 0, 325 - 950.0 / 3 };     // volume averages of 2 and of 3 days
 			yield return new object[] { new AccumulationDistribution(), 0, 1250.0 / 3 };
 			yield return new object[] { new MoneyFlowIndex(3), 0, 100 - 100 / (1 + 29200.0 / 9750) };
 			yield return new object[] { new AverageTrueRange(3), 0, 10.0 / 3 };                 // true ranges 4, 2, 4
@@ -128,6 +129,40 @@ namespace DravoTec.WinForms.Financial.Tests
 
 			Assert.Equal(12.5, wma[5], 9);
 			Assert.Equal(1e108, momentum[5]);
+		}
+
+		[Fact]
+		public void RelativeStrengthIndexWindowSkipsAMissingDay()
+		{
+			double[][] rows = (double[][])Days.Clone();
+			rows[3] = new double[] { 1e108, 1e108, 1e108, 1e108, 1e108 };
+			Study rsi = new RelativeStrengthIndex(3);
+			Attach(rows).Studies.Add(rsi);
+
+			// the last three changes of the closes 10, 12, 11, 13, 15: -1 +2 +2
+			Assert.Equal(100 - 100.0 / 5, rsi[5], 9);
+		}
+
+		[Fact]
+		public void AccumulationDistributionStartsFromZeroAfterAFlatDay()
+		{
+			double[][] rows = (double[][])Days.Clone();
+			rows[0] = new double[] { 10, 10, 10, 10, 100 };
+			Study adi = new AccumulationDistribution();
+			Attach(rows).Studies.Add(adi);
+
+			Assert.Equal(1250.0 / 3, adi[5], 6);
+		}
+
+		[Fact]
+		public void WeightedMovingAverageOfGivenWeightsTakesMorePeriods()
+		{
+			WeightedMovingAverage wma = new WeightedMovingAverage(new[] { 1, 2, 3 });
+			Attach(Days).Studies.Add(wma);
+
+			wma.Periods = 4;
+
+			Assert.Equal((11 + 2 * 14 + 3 * 13 + 4 * 15) / 10.0, wma[5], 9);
 		}
 
 		[Fact]

@@ -103,7 +103,8 @@ namespace DravoTec.WinForms.Financial
         {
             double ret = 0.0;
             for (int p = from; p <= to; p++)
-                ret += array[series, p];
+                if (array[series, p] != 1e+108)
+                    ret += array[series, p];
             return ret;
         }
         private double CompactValue(IDataArray array, int series, int from, int to)

@@ -110,7 +110,7 @@ namespace DravoTec.WinForms.Financial {
                     targetSeries[targetSeriesIndex, i] = (emas[0, i] - emas[0, first_known_i]) / emas[0, first_known_i] * 100.0;
                 }
             }
-            k = first_known_i;
+            k = Math.Max(first_known_i, 0);
             for (; i < length; i ++) {
                 if (emas[0, i] == 1e108) {
                     targetSeries[targetSeriesIndex, i] = 1e108;

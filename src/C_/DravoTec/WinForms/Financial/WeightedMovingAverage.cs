@@ -72,7 +72,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal override void CalculateAverage(DravoTec.WinForms.Internal.IDataArrayEx source,int sourceIndex,DravoTec.WinForms.Internal.IDataArrayEx target,int targetIndex,int count,bool showIncomplete,int periods)
 		{
-			if(this.defaultWeights&&this.weights.Length!=periods)
+			if((this.defaultWeights&&this.weights.Length!=periods)||this.weights.Length<periods)
 			{
 				this.CreateDefaultWeights();
 			}

@@ -92,7 +92,7 @@ namespace DravoTec.WinForms.Financial {
 			} else {
 				if ( periods > 0 ) {
 					IDataArrayEx localData = FinancialChartData.CreateDataArray( d.Data, 1, c );
-					ExponentialMovingAverage.CalculateSimple( s, sb, localData, 0, c, showIncompleteResult, periods );
+					SimpleMovingAverage.CalculateSimple( s, sb, localData, 0, c, showIncompleteResult, periods );
 
 					double nUpper = ( 1.0 + shift / 100.0 );
 					double nLower = ( 1.0 - shift / 100.0 );
