@@ -652,7 +652,7 @@ namespace DravoTec.WinForms.Financial
 
 
 			if (ParentChart.IsZoomed)
-				boxSize = Math.Min(boxSize, Math.Abs(yIni - yValue) / m_boxHeight);
+				boxSize = Math.Min(boxSize, Math.Abs(yIni - yValue) / Math.Max(m_boxHeight, 1));
 
 
 			if (this.m_rectangularMarkers)

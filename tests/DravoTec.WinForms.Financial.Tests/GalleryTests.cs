@@ -108,6 +108,15 @@ namespace DravoTec.WinForms.Financial.Tests
 			Assert.Equal(expected, Boxes(financial));
 		}
 
+		// The percent reversal is taken of the latest extreme: 10% of 10 turns the line, and so does a rise from negative prices.
+		[Theory]
+		[InlineData(new double[] { 100, 50, 10, 11 }, new double[] { 100, 10, 10, 11 })]
+		[InlineData(new double[] { -10, -20, -5 }, new double[] { -10, -20, -20, -5 })]
+		public void KagiReversalFollowsTheLatestExtreme(double[] closes, double[] expected)
+		{
+			Assert.Equal(expected, Boxes(Show(Galleries.Gallery.Kagi, closes)));
+		}
+
 		// After three rising lines a close of 10.5 breaks the low of the last two lines (11) but not of the last three (10).
 		[Theory]
 		[InlineData(3, new double[] { 12, 13 })]
@@ -139,6 +148,24 @@ namespace DravoTec.WinForms.Financial.Tests
 			financial.Gallery.PointAndFigure.UseHighLowPrices = highLow;
 
 			Assert.Equal(expected, Boxes(financial));
+		}
+
+		// Zoomed, a column of more boxes than pixels paints its boxes one pixel high.
+		[Fact]
+		public void PointAndFigureZoomedPaintsBoxesSmallerThanAPixel()
+		{
+			Financial financial = Show(Galleries.Gallery.PointAndFigure, 10, 20, 10, 20);
+			financial.Gallery.PointAndFigure.IsPercentualBox = false;
+			financial.Gallery.PointAndFigure.BoxSize = 0.01;
+			Chart chart = financial.Chart;
+			chart.Size = new Size(400, 300);
+			financial.Gallery.PointAndFigure.OnRangeChanged(1, 3);
+
+			using (Bitmap bitmap = new Bitmap(chart.Width, chart.Height))
+			{
+				chart.DrawToBitmap(bitmap, new Rectangle(0, 0, chart.Width, chart.Height));
+			}
+			Assert.True(financial.IsZoomed);
 		}
 
 		// Hovering a gallery that has no boxes yet (a box larger than the whole move) must not fail.

@@ -436,7 +436,7 @@ namespace DravoTec.WinForms.Financial
         internal double GetReversalValue(double newValue)
         {
             if (IsPercentualReversal)
-                return (reversalAmount * newValue) / 100.0;
+                return (reversalAmount * Math.Abs(newValue)) / 100.0;
 
             return reversalAmount;
         }
@@ -469,8 +469,6 @@ namespace DravoTec.WinForms.Financial
 			if (iPoint == -1)
 				return 0;
 
-			percentualThreshold = GetReversalValue(firstYValue);
-
 			direction = DirectionUnknown;
 
 			for (iPoint++; iPoint < pointsCount; iPoint++)
@@ -479,6 +477,8 @@ namespace DravoTec.WinForms.Financial
 
 				if (newValue == 1e108)
 					continue;
+
+				percentualThreshold = GetReversalValue(firstYValue);
 
 				if (newValue > firstYValue)
 				{ // new value is higher than the previous value
