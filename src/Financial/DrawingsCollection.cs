@@ -130,13 +130,14 @@ namespace DravoTec.WinForms.Financial {
 				return;
 			Rectangle rPane = this.Analytical.PriceAxis.Pane.BoundingRectangle;
 			Region clipRegion = graphics.Clip;
-			graphics.Clip = new Region(rPane);
+			Region paneRegion = new Region(rPane);
 			if (clipRegion != null)
-				graphics.Clip.Complement(clipRegion);
+				paneRegion.Intersect(clipRegion);
+			graphics.Clip = paneRegion;
 			foreach (DrawingFeature drawing in this)
 				if (drawing.Visible)
 					drawing.Paint(graphics, rPane, printing, scaleY, translY);
-			graphics.Clip.Dispose();
+			paneRegion.Dispose();
 			graphics.Clip = clipRegion;
 		}
 

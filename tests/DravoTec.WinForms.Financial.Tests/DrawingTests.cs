@@ -115,6 +115,15 @@ namespace DravoTec.WinForms.Financial.Tests
 				Assert.NotEqual(0, magentaIn(pane.Top + 2));
 				Assert.Equal(0, magentaIn(pane.Top - 3));
 			}
+			// and to a clip the graphics already has: here the right half of the pane, which the line never reaches
+			using (Bitmap bitmap = new Bitmap(chart.Width, chart.Height))
+			using (Graphics g = Graphics.FromImage(bitmap))
+			{
+				Rectangle pane = analytical.PriceAxis.Pane.BoundingRectangle;
+				g.SetClip(new Rectangle(pane.Left + pane.Width / 2, 0, pane.Width, chart.Height));
+				analytical.Drawings.PaintFeatures(new GraphicsEx(g), Rectangle.Empty, false, 0, 0);
+				Assert.DoesNotContain(Enumerable.Range(0, chart.Width * chart.Height), i => bitmap.GetPixel(i % chart.Width, i / chart.Width).ToArgb() == Color.Magenta.ToArgb());
+			}
 		}
 
 		[Fact]
@@ -124,8 +133,10 @@ namespace DravoTec.WinForms.Financial.Tests
 			Analytical analytical = Attach(chart);
 			GannFan fan = new GannFan(chart.Data.X[0, 3], chart.Data.X[0, 8]);
 			TrendLine free = new TrendLine(100, 120, chart.Data.X[0, 3], chart.Data.X[0, 8]);
+			TrendLine low = new TrendLine(chart.Data.X[0, 3], chart.Data.X[0, 8]) { DrawSeries = DrawSeries.LowPrice };
 			analytical.Drawings.Add(fan);
 			analytical.Drawings.Add(free);
+			analytical.Drawings.Add(low);
 			fan.DrawSeries = DrawSeries.HighPrice;
 			Paint(chart).Dispose();
 
@@ -134,6 +145,7 @@ namespace DravoTec.WinForms.Financial.Tests
 			Assert.Equal(DrawSeries.CustomPrice, free.DrawSeries);
 			Assert.Equal(100, free.StartPrice);
 			Assert.Equal(120, free.EndPrice);
+			Assert.Equal(chart.Data.Y[0, 3], low.StartPrice);
 		}
 
 		// X is a date matched to the first bar on or after it, or, without dates, a bar index; past the data: the last bar.

@@ -557,8 +557,8 @@ namespace DravoTec.WinForms.Financial
 					freeDraw = false;
 					dataSeriesValue = (SourceData)value;
 
-					IChartDataSource source = Owner.ParentChart.ChartData;
-					if (HasSeriesData(source.SeriesCount()))
+					IChartDataSource source = IsAttached ? Owner.ParentChart.ChartData : null;
+					if (source == null || HasSeriesData(source.SeriesCount()))
 					{
 						MarkDirty();
 						UpdateVisibility();
