@@ -100,29 +100,29 @@ namespace DravoTec.WinForms.Financial
 			List.Add(adornment);
 		}
 
-		public void InsertAt(int index, Study study)
+		public void InsertAt(int index, TextAdornment adornment)
 		{
-			List.Insert(index, study);
+			List.Insert(index, adornment);
 		}
 
-		public void RemoveItem(Study study)
+		public void RemoveItem(TextAdornment adornment)
 		{
-			List.Remove(study);
+			List.Remove(adornment);
 		}
 
-		public bool ContainsItem(Study study)
+		public bool ContainsItem(TextAdornment adornment)
 		{
-			return List.Contains(study);
+			return List.Contains(adornment);
 		}
 
-		public void CopyToArray(Study[] array, int index)
+		public void CopyToArray(TextAdornment[] array, int index)
 		{
 			List.CopyTo(array, index);
 		}
 
-		public int IndexOfItem(Study study)
+		public int IndexOfItem(TextAdornment adornment)
 		{
-			return List.IndexOf(study);
+			return List.IndexOf(adornment);
 		}
 
 		public void DrawAdornments(Graphics graphics, int left, int top)
@@ -141,7 +141,7 @@ namespace DravoTec.WinForms.Financial
 			// create the backbuffer:
 			buffer = new Bitmap(Width, Height, graphics);
 			memGraphics = Graphics.FromImage(buffer);
-			memGraphics.Clip = new Region(new Rectangle(0, 0, m_horizontalWidth, m_verticalSpacing));
+			memGraphics.SetClip(new Rectangle(0, 0, m_horizontalWidth, m_verticalSpacing));
 
 			// create the rectangle
 			r = new Rectangle(left, top, Width, Height);
@@ -154,6 +154,7 @@ namespace DravoTec.WinForms.Financial
 
 			graphics.DrawImage(buffer, r);
 
+			memGraphics.Dispose ();
 			buffer.Dispose ();
 		}
 	}

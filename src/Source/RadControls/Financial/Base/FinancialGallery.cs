@@ -475,22 +475,21 @@ namespace DravoTec.WinForms.Financial
 
 				bmpRect = new System.Drawing.Rectangle( nLeft, (int)(r.Top-sz.Height-1), nMinRight-nLeft, (int)(sz.Height+1) );
 
-				System.Drawing.Bitmap bmpWindow = new System.Drawing.Bitmap( bmpRect.Width, bmpRect.Height, gr );
-				
-				var bmpGx = System.Drawing.Graphics.FromImage ( bmpWindow );
-				bmpGx.Clip = new System.Drawing.Region ( new System.Drawing.Rectangle ( 0, 0, bmpRect.Width, bmpRect.Height ) );
-
-				AdornmentPainter.Draw( bmpGx, bmpRect, ParentChart.Chart );
-
-				if (nLeft+sz.Width<r.X+r.Width)
+				using ( System.Drawing.Bitmap bmpWindow = new System.Drawing.Bitmap( bmpRect.Width, bmpRect.Height, gr ) )
+				using ( var bmpGx = System.Drawing.Graphics.FromImage ( bmpWindow ) )
 				{
-					var rectLabel = new System.Drawing.RectangleF( 0, -1, sz.Width, sz.Height );
-					bmpGx.DrawString( text, fn, brush, rectLabel, System.Drawing.StringFormat.GenericDefault );
-				}
+					bmpGx.SetClip ( new System.Drawing.Rectangle ( 0, 0, bmpRect.Width, bmpRect.Height ) );
 
-				gr.DrawImage( bmpWindow, bmpRect );
-				
-				bmpWindow.Dispose();
+					AdornmentPainter.Draw( bmpGx, bmpRect, ParentChart.Chart );
+
+					if (nLeft+sz.Width<r.X+r.Width)
+					{
+						var rectLabel = new System.Drawing.RectangleF( 0, -1, sz.Width, sz.Height );
+						bmpGx.DrawString( text, fn, brush, rectLabel, System.Drawing.StringFormat.GenericDefault );
+					}
+
+					gr.DrawImage( bmpWindow, bmpRect );
+				}
 			}
 			nLeft = nLeft + (int) sz.Width;
 		}

@@ -275,6 +275,7 @@ namespace DravoTec.WinForms.Financial
 			Int32 iTextLeft = rrP.Left;
 			DrawLabelWithBrush( text, gr, fnt, rrP.Width, ref iTextLeft, rrP, brFont);
 			brFont.Dispose();
+			gr.Dispose();
 		}
 
 		#endregion internal
