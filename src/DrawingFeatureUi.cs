@@ -42,8 +42,7 @@ namespace DravoTec.WinForms.Financial
 
 		public object GetValue(DravoTec.WinForms.Internal.UIValue valueType)
 		{
-			DravoTec.WinForms.Internal.UIValue value = valueType;
-			if (value == DravoTec.WinForms.Internal.UIValue.FillColor)
+			if (valueType == DravoTec.WinForms.Internal.UIValue.FillColor)
 			{
 				return this.feature.Line.Color;
 			}
@@ -65,7 +64,7 @@ namespace DravoTec.WinForms.Financial
 		public void OnCommandEvent(object sender, CommandsEventArgs e, ref bool handled)
 		{
 			this.feature.Highlight(-2);
-			if (e.nID == 29468)
+			if (e.nID == (int)CommandId.PaletteColors)
 			{
 				this.feature.Line.Color = this.analytical.ParentChart.Core.GetPaletteColors()[e.nID2];
 				return;
