@@ -69,7 +69,7 @@ namespace DravoTec.WinForms.Financial
 			seriesCount = 0;
 			studies = new StudiesCollection( this );
 			drawings = new DrawingsCollection( this );
-			currentDrawing.X1 = currentDrawing.Y1 = currentDrawing.X2 = currentDrawing.Y2 = 0d;
+			currentDrawing.StartPrice = currentDrawing.EndPrice = currentDrawing.StartDateTime = currentDrawing.EndDateTime = 0d;
 			selectedDrawingFeature = FinCommandID.DrawingFeatures;
 		}
 
@@ -1170,37 +1170,37 @@ namespace DravoTec.WinForms.Financial
 
 			if( mouseDown )
 			{
-				currentDrawing.Y2 = currentDrawing.Y1 = 0d;
-				currentDrawing.X1 = PriceAxis.PixelToValue( pricePixel );
+				currentDrawing.EndDateTime = currentDrawing.EndPrice = 0d;
+				currentDrawing.StartPrice = PriceAxis.PixelToValue( pricePixel );
 				if( source.IsVisible() )
 				{
-					currentDrawing.X2 = ParentChart.ChartData.GetData().X[0, (int)previousValue - 1];
+					currentDrawing.StartDateTime = ParentChart.ChartData.GetData().X[0, (int)previousValue - 1];
 				}
 				else
 				{
-					currentDrawing.X2 = (int)previousValue - 1;
+					currentDrawing.StartDateTime = (int)previousValue - 1;
 				}
 				return;
 			}
 
-			currentDrawing.Y1 = PriceAxis.PixelToValue( pricePixel );
+			currentDrawing.EndPrice = PriceAxis.PixelToValue( pricePixel );
 			if( source.IsVisible() )
 			{
-				currentDrawing.Y2 = ParentChart.ChartData.GetData().X[0, (int)previousValue - 1];
+				currentDrawing.EndDateTime = ParentChart.ChartData.GetData().X[0, (int)previousValue - 1];
 			}
 			else
 			{
-				currentDrawing.Y2 = (int)previousValue - 1;
+				currentDrawing.EndDateTime = (int)previousValue - 1;
 			}
 
-			if( currentDrawing.Y2 < currentDrawing.X2 )
+			if( currentDrawing.EndDateTime < currentDrawing.StartDateTime )
 			{
-				double swap = currentDrawing.Y2;
-				currentDrawing.Y2 = currentDrawing.X2;
-				currentDrawing.X2 = swap;
-				swap = currentDrawing.Y1;
-				currentDrawing.Y1 = currentDrawing.X1;
-				currentDrawing.X1 = swap;
+				double swap = currentDrawing.EndDateTime;
+				currentDrawing.EndDateTime = currentDrawing.StartDateTime;
+				currentDrawing.StartDateTime = swap;
+				swap = currentDrawing.EndPrice;
+				currentDrawing.EndPrice = currentDrawing.StartPrice;
+				currentDrawing.StartPrice = swap;
 			}
 		}
 
@@ -1213,7 +1213,7 @@ namespace DravoTec.WinForms.Financial
 				return false;
 			}
 
-			currentDrawing.Y2 = currentDrawing.X2 = currentDrawing.Y1 = currentDrawing.X1 = 0d;
+			currentDrawing.EndDateTime = currentDrawing.StartDateTime = currentDrawing.EndPrice = currentDrawing.StartPrice = 0d;
 			hoveredPane = null;
 
 			if( e.Button == MouseButtons.Left )
@@ -1277,15 +1277,15 @@ namespace DravoTec.WinForms.Financial
 				if( constructor == null )
 					return false;
 
-				Bounds2 bounds = CurrentDrawingFeature;
+				Bounds2 bounds = CurrentDrawingBounds;
 				DrawingFeature feature;
 				if( type == typeof( TrendLine ) )
 				{
-					feature = (DrawingFeature)constructor.Invoke( BindingFlags.Default, null, new object[] { bounds.X1, bounds.Y1, bounds.X2, bounds.Y2 }, ParentChart.Culture );
+					feature = (DrawingFeature)constructor.Invoke( BindingFlags.Default, null, new object[] { bounds.StartPrice, bounds.EndPrice, bounds.StartDateTime, bounds.EndDateTime }, ParentChart.Culture );
 				}
 				else
 				{
-					feature = (DrawingFeature)constructor.Invoke( BindingFlags.Default, null, new object[] { bounds.X2, bounds.Y2 }, ParentChart.Culture );
+					feature = (DrawingFeature)constructor.Invoke( BindingFlags.Default, null, new object[] { bounds.StartDateTime, bounds.EndDateTime }, ParentChart.Culture );
 				}
 
 				if( feature != null )
@@ -2552,7 +2552,7 @@ namespace DravoTec.WinForms.Financial
 			}
 		}
 
-		internal Bounds2 CurrentDrawingFeature
+		internal Bounds2 CurrentDrawingBounds
 		{
 			get
 			{

@@ -2,13 +2,13 @@ namespace DravoTec.WinForms.Financial
 {
 	internal struct Bounds2
 	{
-		public double X1;
+		public double StartPrice;
 
-		public double Y1;
+		public double EndPrice;
 
-		public double X2;
+		public double StartDateTime;
 
-		public double Y2;
+		public double EndDateTime;
 	}
 
 	[System.Reflection.DefaultMember("Item")]
