@@ -22,10 +22,10 @@ namespace DravoTec.WinForms.Financial
 		private const double DefaultPricePaneProportion = 40d;
 		private const bool DefaultShowIncompleteResult = true;
 		private const double HiddenValue = 1e108;
-		private const int MenuCommandId = 29474;
-		private const int AnchorCommandId = 29456;
-		private const int DrawingUiSubCommandId = 29468;
-		private const int LastDrawingGroupCommand = 26387;
+		private const int MenuCommandId = (int)CommandId.ChartMenu;
+		private const int AnchorCommandId = (int)CommandId.LegendBox;
+		private const int DrawingUiSubCommandId = (int)CommandId.PaletteColors;
+		private const int LastDrawingGroupCommand = (int)FinCommandID.DrawingFeatures;
 
 		private PriceDisplay priceDisplay;
 		private bool userConfiguredPriceDisplay;
@@ -51,7 +51,7 @@ namespace DravoTec.WinForms.Financial
 		private AdornmentCollection titlePainter;
 		private Study paintingStudy;
 		private bool pricesLegendProcessed;
-		private int legendCommandIndex = -1;
+		private int paneCommandIndex = -1;
 		private string hiddenString = string.Empty;
 		private string priceTitleMask = "%T%Ll%Ol%Cl***%Dp%Hl";
 		internal int maxPanes = MAXPANES;
@@ -260,7 +260,7 @@ namespace DravoTec.WinForms.Financial
 			}
 			if( IsActive )
 			{
-				DrawingTypeRegistry();
+				InsertLegendCommand();
 			}
 			return false;
 		}
@@ -382,7 +382,7 @@ namespace DravoTec.WinForms.Financial
 					((DockableBar)legendBar).Visible = true;
 				}
 				ChartInteractionMode();
-				DrawingTypeRegistry();
+				InsertLegendCommand();
 			}
 			else
 			{
@@ -399,7 +399,7 @@ namespace DravoTec.WinForms.Financial
 				{
 					legendBarHidden = false;
 				}
-				ShowLegendCommand();
+				RemoveLegendCommand();
 			}
 
 			ParentChart.Chart.RecalculateScale();
@@ -1209,7 +1209,7 @@ namespace DravoTec.WinForms.Financial
 			Rectangle plotArea = ParentChart.Core.PlotArea;
 			if( !plotArea.Contains( e.X, e.Y ) )
 			{
-				RemoveLegendCommands();
+				RemovePaneCommands();
 				return false;
 			}
 
@@ -1314,7 +1314,7 @@ namespace DravoTec.WinForms.Financial
 
 		#region Commands
 
-		internal void DrawingTypeRegistry()
+		internal void InsertLegendCommand()
 		{
 			if( commandCollection == null )
 				return;
@@ -1331,9 +1331,9 @@ namespace DravoTec.WinForms.Financial
 			collection.IgnoreDirty = false;
 		}
 
-		internal void ShowLegendCommand()
+		internal void RemoveLegendCommand()
 		{
-			RemoveLegendCommands();
+			RemovePaneCommands();
 			ICommandCollection collection = commandCollection;
 			collection.IgnoreDirty = true;
 			Command menu = commandCollection[MenuCommandId];
@@ -1341,47 +1341,47 @@ namespace DravoTec.WinForms.Financial
 			collection.IgnoreDirty = false;
 		}
 
-		internal void InsertLegendCommands()
+		internal void InsertPaneCommands()
 		{
-			if( legendCommandIndex != -1 )
+			if( paneCommandIndex != -1 )
 				return;
 
 			ICommandCollection collection = commandCollection;
 			collection.IgnoreDirty = true;
 			Command menu = commandCollection[MenuCommandId];
-			legendCommandIndex = menu.SubCommands.Count;
-			menu.SubCommands.Insert( legendCommandIndex, -1 );
-			menu.SubCommands.Insert( legendCommandIndex, -1 );
+			paneCommandIndex = menu.SubCommands.Count;
+			menu.SubCommands.Insert( paneCommandIndex, -1 );
+			menu.SubCommands.Insert( paneCommandIndex, -1 );
 			collection.IgnoreDirty = false;
 		}
 
 		internal void UpdatePaneCommands( Pane pane )
 		{
-			InsertLegendCommands();
+			InsertPaneCommands();
 			Command menu = commandCollection[MenuCommandId];
 
 			if( pane == ParentChart.Chart.MainPane )
 			{
-				menu.SubCommands[legendCommandIndex] = ParentChart.CommandHandler.ToCommandId( FinCommandID.PriceStudies );
-				menu.SubCommands[legendCommandIndex + 1] = ParentChart.CommandHandler.ToCommandId( FinCommandID.DrawingFeatures );
+				menu.SubCommands[paneCommandIndex] = ParentChart.CommandHandler.ToCommandId( FinCommandID.PriceStudies );
+				menu.SubCommands[paneCommandIndex + 1] = ParentChart.CommandHandler.ToCommandId( FinCommandID.DrawingFeatures );
 				return;
 			}
 
-			menu.SubCommands[legendCommandIndex] = -1;
-			menu.SubCommands[legendCommandIndex + 1] = ParentChart.CommandHandler.ToCommandId( FinCommandID.TechnicalStudies );
+			menu.SubCommands[paneCommandIndex] = -1;
+			menu.SubCommands[paneCommandIndex + 1] = ParentChart.CommandHandler.ToCommandId( FinCommandID.TechnicalStudies );
 		}
 
-		internal void RemoveLegendCommands()
+		internal void RemovePaneCommands()
 		{
-			if( legendCommandIndex == -1 )
+			if( paneCommandIndex == -1 )
 				return;
 
 			ICommandCollection collection = commandCollection;
 			collection.IgnoreDirty = true;
 			Command menu = commandCollection[MenuCommandId];
-			menu.SubCommands.RemoveAt( legendCommandIndex );
-			menu.SubCommands.RemoveAt( legendCommandIndex );
-			legendCommandIndex = -1;
+			menu.SubCommands.RemoveAt( paneCommandIndex );
+			menu.SubCommands.RemoveAt( paneCommandIndex );
+			paneCommandIndex = -1;
 			collection.IgnoreDirty = false;
 		}
 
