@@ -193,7 +193,7 @@ namespace DravoTec.WinForms.Financial
 			{
 				if( legendBar != null )
 				{
-					ParentChart.Core.RemoveBar( (IDockableBar)legendBar );
+					ParentChart.Core.RemoveBar( legendBar );
 					ParentChart.UpdateLayout();
 				}
 				RestoreCommands( ParentChart, commandCollection );
@@ -375,11 +375,11 @@ namespace DravoTec.WinForms.Financial
 				ConfigurePriceSeriesGallery();
 				RefreshPricesLegendPicture();
 				Drawings.MarkDirty();
-				RefreshPricesLegendBefore();
+				MovePricesLegendFirst();
 
-				if( legendBar != null && !((DockableBar)legendBar).Visible && legendBarHidden )
+				if( legendBar != null && !legendBar.Visible && legendBarHidden )
 				{
-					((DockableBar)legendBar).Visible = true;
+					legendBar.Visible = true;
 				}
 				ChartInteractionMode();
 				InsertLegendCommand();
@@ -388,11 +388,11 @@ namespace DravoTec.WinForms.Financial
 			{
 				ResetPricesLegend();
 				UpdatePointColors( false );
-				RefreshPricesLegendAfter();
+				ResetPricesLegendAttributes();
 
-				if( legendBar != null && ((DockableBar)legendBar).Visible )
+				if( legendBar != null && legendBar.Visible )
 				{
-					((DockableBar)legendBar).Visible = false;
+					legendBar.Visible = false;
 					legendBarHidden = true;
 				}
 				else
@@ -671,9 +671,8 @@ namespace DravoTec.WinForms.Financial
 
 		private void PaintPriceTitle( int index, Graphics g, Color backColor )
 		{
-			IData data = ParentChart.ChartData.GetData();
-			IDataArrayEx values = (IDataArrayEx)data.Y;
-			if( index >= ((IData)values.Data).Points )
+			IDataArrayEx values = (IDataArrayEx)ParentChart.ChartData.GetData().Y;
+			if( index >= values.Data.Points )
 				return;
 
 			Pane pane = ParentChart.Chart.Panes[0];
@@ -1118,14 +1117,14 @@ namespace DravoTec.WinForms.Financial
 				Pane pane = ParentChart.Chart.Panes[0];
 				Font font = pane.Title.Font;
 				double value = base.ValueAtPixel( pixel );
-				bool visible = ((IChartDataSource)ParentChart.ChartData).IsVisible();
+				bool hasDates = ParentChart.ChartData.IsVisible();
 				Font boldFont = new Font( font.FontFamily, font.Size, FontStyle.Bold, font.Unit );
 				int x = ParentChart.Ambient.ScaleInfo.m_rcChart.left;
 				IResourceProvider resources = ParentChart;
 
 				DrawLabelWithBrush( resources.GetString( "MouseMoveFrom" ), g, font, pane.BoundingRectangle.Width, ref x, pane.BoundingRectangle, brush );
 
-				if( visible )
+				if( hasDates )
 				{
 					text = string.Empty;
 					IData data = ParentChart.ChartData.GetData();
@@ -1206,8 +1205,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal override bool HandleMouseDown( MouseEventArgs e )
 		{
-			Rectangle plotArea = ParentChart.Core.PlotArea;
-			if( !plotArea.Contains( e.X, e.Y ) )
+			if( !ParentChart.Core.PlotArea.Contains( e.X, e.Y ) )
 			{
 				RemovePaneCommands();
 				return false;
@@ -1291,12 +1289,12 @@ namespace DravoTec.WinForms.Financial
 				if( feature != null )
 				{
 					Drawings.Add( feature );
-					int commandIndex = ParentChart.CommandHandler.ToCommandId( selectedDrawingFeature );
-					Command command = ParentChart.CommandHandler.commands[commandIndex];
+					int commandId = ParentChart.CommandHandler.ToCommandId( selectedDrawingFeature );
+					Command command = ParentChart.CommandHandler.commands[commandId];
 					if( command.SubCommands.Count == 0 )
 					{
-						command.SubCommands.Insert( 0, commandIndex + 1 );
-						command.SubCommands.Insert( 0, commandIndex + 2 );
+						command.SubCommands.Insert( 0, commandId + 1 );
+						command.SubCommands.Insert( 0, commandId + 2 );
 					}
 					if( legendBar != null )
 					{
@@ -1420,8 +1418,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal void RemoveDrawing( DrawingFeature feature, bool repaint )
 		{
-			int index = Drawings.IndexOf( feature );
-			if( index == -1 )
+			if( Drawings.IndexOf( feature ) == -1 )
 				return;
 
 			Drawings.Remove( feature );
@@ -1633,8 +1630,7 @@ namespace DravoTec.WinForms.Financial
 			{
 				ParentChart.ChartData.CachedSeriesAttributes.Clear();
 				ParentChart.ChartData.GetData().Clear();
-				IData data = ParentChart.ChartData.GetData();
-				data.Points = ((IChartDataSource)ParentChart.ChartData).ItemCount();
+				ParentChart.ChartData.GetData().Points = ParentChart.ChartData.ItemCount();
 
 				for( int i = 0; i < seriesCount; i++ )
 				{
@@ -1895,7 +1891,7 @@ namespace DravoTec.WinForms.Financial
 			}
 		}
 
-		bool ILegendItemCollection.DrawLine( PaintMarkBase m_pms )
+		bool ILegendItemCollection.DrawLine( PaintMarkBase pms )
 		{
 			return PricesUserLegBoxItem.ShowLine;
 		}
@@ -1934,8 +1930,7 @@ namespace DravoTec.WinForms.Financial
 			{
 				SeriesPointInfo spInfo = new SeriesPointInfo();
 				spInfo.Series = ParentChart.DataBindingSettings.CloseSeries;
-				HighlightState state = pms.m_highlightManager.GetState( HighlightType.Series, spInfo );
-				pms.ApplyHighlight( state );
+				pms.ApplyHighlight( pms.m_highlightManager.GetState( HighlightType.Series, spInfo ) );
 			}
 
 			pms.CreateGDIObjects( false );
@@ -1979,28 +1974,24 @@ namespace DravoTec.WinForms.Financial
 			}
 		}
 
-		private void RefreshPricesLegendBefore()
+		private void MovePricesLegendFirst()
 		{
 			if( !IsAttached || !ParentChart.IsAttached )
 			{
 				return;
 			}
 
-			LegendItemAttributesCollection legendItemAttributes = ParentChart.Chart.LegendBox.ItemAttributes;
-
-			legendItemAttributes[this].OrderIndex = -100;
+			ParentChart.Chart.LegendBox.ItemAttributes[this].OrderIndex = -100;
 		}
 
-		private void RefreshPricesLegendAfter()
+		private void ResetPricesLegendAttributes()
 		{
 			if( !IsAttached || !ParentChart.IsAttached )
 			{
 				return;
 			}
 
-			LegendItemAttributesCollection legendItemAttributes = ParentChart.Chart.LegendBox.ItemAttributes;
-
-			legendItemAttributes[this] = null;
+			ParentChart.Chart.LegendBox.ItemAttributes[this] = null;
 		}
 
 		private void CreatePricesLegendItem()
@@ -2016,10 +2007,10 @@ namespace DravoTec.WinForms.Financial
 		{
 			this.pricesLegendItem = null;
 
-			RecalculatePricesLegendText( true );
+			SetPriceSeriesLegendsVisible( true );
 		}
 
-		private void RecalculatePricesLegendText( bool visible )
+		private void SetPriceSeriesLegendsVisible( bool visible )
 		{
 			if( ParentChart.DataBindingSettings.HasLowSeriesData )
 			{
@@ -2040,7 +2031,7 @@ namespace DravoTec.WinForms.Financial
 			{
 				SetSeriesLegendVisible( HighPriceSeries, visible );
 			}
-		}//RecalculatePricesLegendText
+		}//SetPriceSeriesLegendsVisible
 
 		internal void SetSeriesLegendVisible( SeriesAttributes series, bool visible )
 		{
@@ -2054,11 +2045,11 @@ namespace DravoTec.WinForms.Financial
 
 			if( visible || !series.Visible )
 			{
-				itemAttributes[(ILegendBoxItemCollection)attributes, index] = null;
+				itemAttributes[attributes, index] = null;
 			}
 			else
 			{
-				itemAttributes[(ILegendBoxItemCollection)attributes, index].Visible = false;
+				itemAttributes[attributes, index].Visible = false;
 			}
 		}//SetSeriesLegendVisible
 
@@ -2068,7 +2059,7 @@ namespace DravoTec.WinForms.Financial
 			{
 				PricesUserLegBoxItem.Picture = this.GetPriceDisplayBitmap( this.PriceDisplay );
 			}
-			this.RecalculatePricesLegendText( false );
+			this.SetPriceSeriesLegendsVisible( false );
 		}
 
 		private Image GetPriceDisplayBitmap( PriceDisplay priceDisplay )
@@ -2427,7 +2418,7 @@ namespace DravoTec.WinForms.Financial
 				{
 					return true;
 				}
-				return ((DockableBar)legendBar).Visible;
+				return legendBar.Visible;
 			}
 		}
 
@@ -2580,14 +2571,13 @@ namespace DravoTec.WinForms.Financial
 			return this.pricesLegendTextSetByUser;
 		}
 
-		bool IGalleryTypeHitTest.HitTest( int gallery, PaintMarkBase pms, int x, int y, out IUIObject obj )
+		bool IGalleryTypeHitTest.HitTest( int gallery, PaintMarkBase pms, int x, int y, out IUIObject uiObject )
 		{
-			Point point = new Point( x, y );
-			DrawingFeature feature = Drawings.FindHit( point );
+			DrawingFeature feature = Drawings.FindHit( new Point( x, y ) );
 
 			if( feature == null )
 			{
-				obj = null;
+				uiObject = null;
 				return true;
 			}
 
@@ -2596,7 +2586,7 @@ namespace DravoTec.WinForms.Financial
 				featureUi = new DrawingFeatureUi( this );
 			}
 			featureUi.SetFeature( feature );
-			obj = featureUi;
+			uiObject = featureUi;
 			return true;
 		}
 
