@@ -74,8 +74,8 @@ namespace DravoTec.WinForms.Financial
 		{
 			base.SetDefaults();
 	
-			m_nBoxSize = DefaultBoxSize;
-			m_pIsPercentualBox = DefaultPercentualBox;
+			m_dBoxSize = DefaultBoxSize;
+			m_bIsPercentualBox = DefaultPercentualBox;
 		}
 
 		//*******************************************************************
@@ -90,8 +90,8 @@ namespace DravoTec.WinForms.Financial
 		protected internal override void SerializeChart (bool bSaving, IPersistBase pers)
 		{
 			base.SerializeChart(bSaving, pers);
-			pers.Serialize ("BoxSize", ref m_nBoxSize, DefaultBoxSize);
-			pers.Serialize ("PercentualBox", ref m_pIsPercentualBox, DefaultPercentualBox);
+			pers.Serialize ("BoxSize", ref m_dBoxSize, DefaultBoxSize);
+			pers.Serialize ("PercentualBox", ref m_bIsPercentualBox, DefaultPercentualBox);
 		}
 
 		//*******************************************************************
@@ -170,13 +170,13 @@ namespace DravoTec.WinForms.Financial
 		{ 
 			get 
 			{
-				return m_nBoxSize; 
+				return m_dBoxSize; 
 			}
 			set 
 			{
-				if ( m_nBoxSize != value )
+				if ( m_dBoxSize != value )
 				{
-					m_nBoxSize = value;
+					m_dBoxSize = value;
 					RecalculateChart();
 				}
 			}
@@ -192,13 +192,13 @@ namespace DravoTec.WinForms.Financial
 		{ 
 			get 
 			{
-				return m_pIsPercentualBox; 
+				return m_bIsPercentualBox; 
 			}
 			set 
 			{
-				if ( m_pIsPercentualBox != value )
+				if ( m_bIsPercentualBox != value )
 				{
-					m_pIsPercentualBox = value;
+					m_bIsPercentualBox = value;
 					RecalculateChart();	
 				}
 			}
@@ -209,13 +209,13 @@ namespace DravoTec.WinForms.Financial
 		/// <summary>
 		/// This method calculates the current BoxSize.
 		/// </summary>
-		/// <param name="mv">The reference value to use for the percentual calculation.</param>
+		/// <param name="referenceValue">The reference value to use for the percentual calculation.</param>
 		/// <returns>The box size.</returns>
 		//*******************************************************************
-		internal double ScaleToBox( double mv )
+		internal double ScaleToBox( double referenceValue )
 		{
 			if (IsPercentualBox)	
-				return BoxSize * mv / 100;
+				return BoxSize * referenceValue / 100;
 			else
 				return BoxSize;
 		}
@@ -231,68 +231,68 @@ namespace DravoTec.WinForms.Financial
 		//************************************************************************
 		protected internal override int RunChartAlgorith( UpDownBox.NewPointCallback newpointFunc )
 		{
-			int i, j = 0;
-			bool cond = (newpointFunc != null);
+			int i, boxCount = 0;
+			bool hasCallback = (newpointFunc != null);
 			IChartDataSource data = ParentChart.ChartData;
 			IDataArray values = data.PrimaryData();
 			IDataArray secondary = data.SecondaryData();
 			bool hasSecondary = data.IsVisible();
-			int pointsaxis = data.ItemCount();
-			int gfxpoint = ParentChart.DataBindingSettings.GetSeriesIndex(DataSeries);
+			int pointCount = data.ItemCount();
+			int seriesIndex = ParentChart.DataBindingSettings.GetSeriesIndex(DataSeries);
 
 			// get initial box value
-			double iv = FinancialChartData.FindFirstValid( values, gfxpoint, pointsaxis, out i );
+			double firstValue = FinancialChartData.FindFirstValid( values, seriesIndex, pointCount, out i );
 			if ( i == -1 )
 				return 0;
 
 			// get initial box size
-			double biv = ScaleToBox( iv );
+			double boxSize = ScaleToBox( firstValue );
 
-			double max = iv, min = iv;
+			double max = firstValue, min = firstValue;
 			// Create all the renko boxes
-			for( i++; i<pointsaxis; i++ )
+			for( i++; i<pointCount; i++ )
 			{
-				double v = values[ gfxpoint, i ];
-				if ( v == 1e108 )
+				double value = values[ seriesIndex, i ];
+				if ( value == 1e108 )
 					continue;
 
-				if ( v > max )
+				if ( value > max )
 				{
-					int boxes = (int)((v - max) / biv);
+					int boxes = (int)((value - max) / boxSize);
 					if ( boxes <= 0 )
 						continue;
 
 					for ( int k = 0; k < boxes; k++ )
 					{
-						if( cond )
-							newpointFunc( max, max + biv, hasSecondary, hasSecondary ? secondary[ 0, i ] : 0, i, j );
-						max += biv;
-						j++;
+						if( hasCallback )
+							newpointFunc( max, max + boxSize, hasSecondary, hasSecondary ? secondary[ 0, i ] : 0, i, boxCount );
+						max += boxSize;
+						boxCount++;
 					}
-					min = max - biv;
+					min = max - boxSize;
 				}
-				else if ( v < min )
+				else if ( value < min )
 				{
-					int boxes = (int)((min - v) / biv);
+					int boxes = (int)((min - value) / boxSize);
 					if ( boxes <= 0 )
 						continue;
 
 					for ( int k = 0; k < boxes; k++ )
 					{
-						if( cond )
-							newpointFunc( min, min - biv, hasSecondary, hasSecondary ? secondary[ 0, i ] : 0, i, j );
-						min -= biv;
-						j++;
+						if( hasCallback )
+							newpointFunc( min, min - boxSize, hasSecondary, hasSecondary ? secondary[ 0, i ] : 0, i, boxCount );
+						min -= boxSize;
+						boxCount++;
 					}
-					max = min + biv;
+					max = min + boxSize;
 				}
 			}
 
 			// return points
-			return j;
+			return boxCount;
 		}
 
-		double m_nBoxSize = DefaultBoxSize;
-		bool 	 m_pIsPercentualBox = DefaultPercentualBox;
+		double m_dBoxSize = DefaultBoxSize;
+		bool 	 m_bIsPercentualBox = DefaultPercentualBox;
 	};
 }
