@@ -125,7 +125,7 @@ namespace DravoTec.WinForms.Financial
 			// identify trends in the market
 			IData data = ParentChart.ChartData.GetData();
 			int up = 1, down = 1;
-			int j = 1;
+			int trendLength = 1;
 			
 			bool buytrend = (data.Y[1, 0] > data.Y[0, 0]);
 			for ( int i=1; i<data.Points-2; i++ )
@@ -134,8 +134,8 @@ namespace DravoTec.WinForms.Financial
 				{
 					if ( data.Y[1,i] > data.Y[0,i] )
 					{
-						j++;
-						if ( j > m_nBreakDays )
+						trendLength++;
+						if ( trendLength > m_nBreakDays )
 						{
 							if ( data.Y[1,i+1] < data.Y[0,i+1] )
 							{
@@ -146,7 +146,7 @@ namespace DravoTec.WinForms.Financial
 					}
 					else
 					{
-						j=1;
+						trendLength=1;
 						buytrend = false;
 					}
 				}
@@ -154,8 +154,8 @@ namespace DravoTec.WinForms.Financial
 				{
 					if ( data.Y[1,i] < data.Y[0,i] )
 					{
-						j++;
-						if ( j > m_nBreakDays )
+						trendLength++;
+						if ( trendLength > m_nBreakDays )
 						{
 							if ( data.Y[1,i+1] > data.Y[0,i+1] )
 							{
@@ -166,7 +166,7 @@ namespace DravoTec.WinForms.Financial
 					}
 					else
 					{
-						j=1;
+						trendLength=1;
 						buytrend = true;
 					}
 				}
@@ -220,17 +220,17 @@ namespace DravoTec.WinForms.Financial
 		/// <summary>
 		/// This helper method will "shift-left" the given array
 		/// and assign the last value that's been given with the
-		/// y parameter.
+		/// value parameter.
 		/// </summary>
-		/// <param name="x">Array to operate on.</param>
-		/// <param name="y">Value to be assigned to the last element of x.</param>
+		/// <param name="lines">Array to operate on.</param>
+		/// <param name="value">Value to be assigned to the last element of lines.</param>
 		//*******************************************************************
-		void Offset( double[] x, double y )
+		void Offset( double[] lines, double value )
 		{
 			for ( int i= 0 ; i < m_nBreakDays - 1 ; i++ )	
-				x[i] = x[i+1];
+				lines[i] = lines[i+1];
 			
-			x[ m_nBreakDays - 1 ] = y;
+			lines[ m_nBreakDays - 1 ] = value;
 		}
 
 
@@ -246,83 +246,83 @@ namespace DravoTec.WinForms.Financial
 		protected internal override int RunChartAlgorith( UpDownBox.NewPointCallback newpointFunc )
 		{
 			int line = 0;
-			bool trendline = false;
-			double max = 1e108;
+			bool falling = false;
+			double firstValue = 1e108;
 			double[] bottomline = new double[ m_nBreakDays ];
 			double[] topline = new double[ m_nBreakDays ];
 
-			IChartDataSource db = ParentChart.ChartData;
-			IDataArray values = db.PrimaryData();
-			IDataArray secondary = db.SecondaryData();
-			bool hasSecondary = db.IsVisible();
-			int points = db.ItemCount();
-			int gfxpoint = ParentChart.DataBindingSettings.GetSeriesIndex(DataSeries);
-			bool cond = (newpointFunc != null);
+			IChartDataSource source = ParentChart.ChartData;
+			IDataArray values = source.PrimaryData();
+			IDataArray secondary = source.SecondaryData();
+			bool hasSecondary = source.IsVisible();
+			int points = source.ItemCount();
+			int seriesIndex = ParentChart.DataBindingSettings.GetSeriesIndex(DataSeries);
+			bool hasCallback = (newpointFunc != null);
 
 			int i;
-			max = FinancialChartData.FindFirstValid( values, gfxpoint, points, out i );
+			firstValue = FinancialChartData.FindFirstValid( values, seriesIndex, points, out i );
 			if ( i == -1 )
 				return 0;
 
-			int j = 0;
+			int lineCount = 0;
 			bottomline[0] = 1e108;
 
 			for( i++; i < points; i++ )
 			{
-				double tomax = values[ gfxpoint, i ];
-				if( tomax == 1e108 )
+				double value = values[ seriesIndex, i ];
+				if( value == 1e108 )
 					continue;
 
 				if( bottomline[0] == 1e108 )
 				{
 					// first line
-					if( max == tomax )
+					if( firstValue == value )
 						continue;
 
-					if( max < tomax )
+					if( firstValue < value )
 					{
-						bottomline[0] = max;
-						topline[0] = tomax;
-						trendline = false;
+						bottomline[0] = firstValue;
+						topline[0] = value;
+						falling = false;
 					}
 					else
 					{
-						topline[0] = max;
-						bottomline[0] = tomax;
-						trendline = true;
+						topline[0] = firstValue;
+						bottomline[0] = value;
+						falling = true;
 					}
 					line = 0;
-					if( cond )
-						newpointFunc( max, tomax, hasSecondary, hasSecondary ? secondary[ 0, i ] : 0, i, j );
-					j++;
+					if( hasCallback )
+						newpointFunc( firstValue, value, hasSecondary, hasSecondary ? secondary[ 0, i ] : 0, i, lineCount );
+					lineCount++;
 				}
 
-				if( trendline )
+				if( falling )
 				{
-					if( tomax < bottomline[ line ] )
+					if( value < bottomline[ line ] )
 					{
 						if( line != m_nBreakDays - 1 )
 						{
 							topline[ line + 1 ] = bottomline[ line ];
-							bottomline[ line + 1 ] = tomax;
+							bottomline[ line + 1 ] = value;
 							line++;
 						}
 						else
 						{
 							Offset( topline, bottomline[ line ] );
-							Offset( bottomline, tomax );
+							Offset( bottomline, value );
 						}
-						if( cond )
+						if( hasCallback )
 							newpointFunc( topline[ line ], bottomline[ line ], hasSecondary,
-								hasSecondary ? secondary[ 0, i ] : 0, i, j );
-						j++;
+								hasSecondary ? secondary[ 0, i ] : 0, i, lineCount );
+						lineCount++;
 					}
-					else if( tomax > topline[0] )
+					else if( value > topline[0] )
 					{
 						if( m_nBreakDays <= 1 )
 						{
 							bottomline[0] = topline[ line ];
-							topline[0] = tomax;
+							topline[0] = value;
 							line = 0;
 						}
 						else
@@ -330,42 +330,42 @@ namespace DravoTec.WinForms.Financial
 							topline[0] = topline[ line ];
 							bottomline[0] = bottomline[ line ];
 							bottomline[1] = topline[ line ];
-							topline[1] = tomax;
+							topline[1] = value;
 							line = 1;
 						}
-						trendline = false;
-						if( cond )
+						falling = false;
+						if( hasCallback )
 							newpointFunc( bottomline[ line ], topline[ line ], hasSecondary,
-								hasSecondary ? secondary[ 0, i ] : 0, i, j );
-						j++;
+								hasSecondary ? secondary[ 0, i ] : 0, i, lineCount );
+						lineCount++;
 					}
 				}
 				else
 				{
-					if( tomax > topline[ line ] )
+					if( value > topline[ line ] )
 					{
 						if( line != m_nBreakDays - 1 )
 						{
 							bottomline[ line + 1 ] = topline[ line ];
-							topline[ line + 1 ] = tomax;
+							topline[ line + 1 ] = value;
 							line++;
 						}
 						else
 						{
 							Offset( bottomline, topline[ line ] );
-							Offset( topline, tomax );
+							Offset( topline, value );
 						}
-						if( cond )
+						if( hasCallback )
 							newpointFunc( bottomline[ line ], topline[ line ], hasSecondary,
-								hasSecondary ? secondary[ 0, i ] : 0, i, j );
-						j++;
+								hasSecondary ? secondary[ 0, i ] : 0, i, lineCount );
+						lineCount++;
 					}
-					else if( tomax < bottomline[0] )
+					else if( value < bottomline[0] )
 					{
 						if( m_nBreakDays <= 1 )
 						{
 							topline[0] = bottomline[ line ];
-							bottomline[0] = tomax;
+							bottomline[0] = value;
 							line = 0;
 						}
 						else
@@ -373,19 +373,19 @@ namespace DravoTec.WinForms.Financial
 							bottomline[0] = bottomline[ line ];
 							topline[0] = topline[ line ];
 							topline[1] = bottomline[ line ];
-							bottomline[1] = tomax;
+							bottomline[1] = value;
 							line = 1;
 						}
-						trendline = true;
-						if( cond )
+						falling = true;
+						if( hasCallback )
 							newpointFunc( topline[ line ], bottomline[ line ], hasSecondary,
-								hasSecondary ? secondary[ 0, i ] : 0, i, j );
-						j++;
+								hasSecondary ? secondary[ 0, i ] : 0, i, lineCount );
+						lineCount++;
 					}
 				}
 			}
 
-			return j;
+			return lineCount;
 		}
 
 		int m_nBreakDays = DefaultBreakDays;
