@@ -3,6 +3,7 @@ using System.Drawing;
 using DravoTec.WinForms;
 using DravoTec.WinForms.Financial.Internal;
 using DravoTec.WinForms.Internal;
+using DravoTec.WinForms.Internal.Highlight;
 using System.ComponentModel;
 
 
@@ -78,22 +79,22 @@ namespace DravoTec.WinForms.Financial
 			pers.Serialize("ReversalAmount", ref reversalAmount, DefaultReversalAmount);
 		}
     
-        internal override bool OnPaintBefore(IGraphicsEx g, Rectangle rc, bool bStackedSerAxisWidth, int nTotSer, int nRegSer)
+        internal override bool OnPaintBefore(IGraphicsEx g, Rectangle rc, bool printing, int nLogicalX, int nLogicalY)
         {
-            bool bMpfRec = base.OnPaintBefore(g, rc, bStackedSerAxisWidth, nTotSer, nRegSer);
+            bool bResult = base.OnPaintBefore(g, rc, printing, nLogicalX, nLogicalY);
             DisposePens();
             CreatePens(false);
-            return (bMpfRec);
+            return (bResult);
         }
 
-        internal override bool OnPaintAfter(IGraphicsEx g, Rectangle rc, bool bStackedSerAxisWidth, int nTotSer, int nRegSer)
+        internal override bool OnPaintAfter(IGraphicsEx g, Rectangle rc, bool printing, int nLogicalX, int nLogicalY)
         {
-            bool bMpfRec = base.OnPaintAfter(g, rc, bStackedSerAxisWidth, nTotSer, nRegSer);
+            bool bResult = base.OnPaintAfter(g, rc, printing, nLogicalX, nLogicalY);
             DisposePens();
-            return (bMpfRec);
+            return (bResult);
         }
 
-		internal override bool FilterSeriesMarkers(SeriesAttributes sa, bool bIsAxisArea)
+		internal override bool FilterSeriesMarkers(SeriesAttributes sa, bool bValue)
 		{
 			int nWidth;
 
@@ -124,23 +125,23 @@ namespace DravoTec.WinForms.Financial
             if (!base.ConfigurePerSeriesAttributes())
                 return false;
 
-            IResourceProvider r = ParentChart;
+            IResourceProvider res = ParentChart;
             SeriesAttributes sa;
 
             sa = YangSeries;
             sa.Line.Width = YangLineWidth;
-            sa.InternalText = r.GetString("kagi_series_legendYang");
-            LoadSeriesAttributesPicture(sa, r.GetBitmap("res.Yang.png"));
+            sa.InternalText = res.GetString("kagi_series_legendYang");
+            LoadSeriesAttributesPicture(sa, res.GetBitmap("res.Yang.png"));
 
             sa = YinSeries;
             sa.Line.Width = YinLineWidth;
-            sa.InternalText = r.GetString("kagi_series_legendYin");
-            LoadSeriesAttributesPicture(sa, r.GetBitmap("res.Yin.png"));
+            sa.InternalText = res.GetString("kagi_series_legendYin");
+            LoadSeriesAttributesPicture(sa, res.GetBitmap("res.Yin.png"));
 
             return true;
         }
 
-        internal override bool FilterSeriesLegend(SeriesAttributes sa, bool bIsAxisArea)
+        internal override bool FilterSeriesLegend(SeriesAttributes sa, bool bValue)
         {
             return (sa.MarkerShape != MarkerShape.Candle);
         }
@@ -172,32 +173,32 @@ namespace DravoTec.WinForms.Financial
             int xMidLine, xEndLine; //x coordinates of middle and right line 
             Pen pen, midPen; //pens to draw the line and its detection shadow
             bool bYang;
-            bool bChgWidthForHighlight;
-            bool bMpfRecord;
+            bool bHighlightPen;
+            bool bDetected;
             Point midPoint;
             int midLineExtraLength;
             int contourWidthShift;
-            AttributesBase a;
+            AttributesBase attr;
 
             midLineExtraLength = 0;
             data = ParentChart.ChartData.GetData();
             boxType = (Level)this.BoxesCount[pms.m_currentPoint];
-            bChgWidthForHighlight = false;
-            bMpfRecord = false;
+            bHighlightPen = false;
+            bDetected = false;
 
             //---------------------------------------
             // reversal boxes: length of the line part before the thickness changes
             //---------------------------------------
             if ((boxType == Level.Maximum) || (boxType == Level.High))
             {
-                double openValue, diffyInvariantRange, diffyWorking;
+                double openValue, lineRange, rangeToPrevious;
 
-                openValue = ((IData)data).Y[0, pms.m_currentPoint];
-                diffyInvariantRange = ((IData)data).Y[1, pms.m_currentPoint] - openValue;
-                diffyWorking = ((IData)data).Y[0, pms.m_currentPoint - 1] - openValue;
+                openValue = data.Y[0, pms.m_currentPoint];
+                lineRange = data.Y[1, pms.m_currentPoint] - openValue;
+                rangeToPrevious = data.Y[0, pms.m_currentPoint - 1] - openValue;
 
                 midLineExtraLength = yValue - yIni;
-                midLineExtraLength = (int)(diffyWorking * midLineExtraLength / diffyInvariantRange);
+                midLineExtraLength = (int)(rangeToPrevious * midLineExtraLength / lineRange);
             }
 
             xMidLine = xVal + nBarWidth / 2;
@@ -222,18 +223,18 @@ namespace DravoTec.WinForms.Financial
                 midPen = penMidYin;
             }
 
-            a = ParentChart.Core.GetAttributesBase(bYang ? 0 : 1, pms.m_currentPoint, null);
-            if ((((int)pms.m_modeHighlight) & 1) != 0)
+            attr = ParentChart.Core.GetAttributesBase(bYang ? 0 : 1, pms.m_currentPoint, null);
+            if ((((int)pms.m_modeHighlight) & (int)HighlightModes.Highlight) != 0)
             {
-                pms.m_attributesThis = a;
+                pms.m_attributesThis = attr;
                 if (pms.DimOrHighlight(bYang ? 0 : 1, pms.m_currentPoint, false))
                 {
-                    pen = new Pen(a.color, pen.Width);
+                    pen = new Pen(attr.color, pen.Width);
                     contourWidthShift = 0;
-                    bChgWidthForHighlight = true;
+                    bHighlightPen = true;
                 }
                 else
-                    pms.m_highlightManager.ApplyHighlight(a);
+                    pms.m_highlightManager.ApplyHighlight(attr);
             }
 
             //---------------------------
@@ -242,10 +243,10 @@ namespace DravoTec.WinForms.Financial
             if (pms.m_currentPoint > 0)
             {
                 DrawSegment(pms, pen, midPen, xMidLine - 1, yIni, xEndLine, yIni, contourWidthShift);
-                bMpfRecord = SelectSeriesAttributes(pms, pen);
+                bDetected = SelectSeriesAttributes(pms, pen);
             }
 
-            if (!bMpfRecord)
+            if (!bDetected)
             {
                 midPoint = new Point(xEndLine, yIni);
 
@@ -255,15 +256,15 @@ namespace DravoTec.WinForms.Financial
                 if (midLineExtraLength != 0)
                 {
                     DrawSegment(pms, pen, midPen, midPoint.X, midPoint.Y, xEndLine, yIni + midLineExtraLength, contourWidthShift);
-                    bMpfRecord = SelectSeriesAttributes(pms, pen);
+                    bDetected = SelectSeriesAttributes(pms, pen);
 
-                    if (!bMpfRecord)
+                    if (!bDetected)
                     {
-                        if (((((int)pms.m_modeHighlight) & 1) != 0) && bChgWidthForHighlight)
+                        if (((((int)pms.m_modeHighlight) & (int)HighlightModes.Highlight) != 0) && bHighlightPen)
                         {
                             pen.Dispose();
                             if (pms.m_highlightedSeries != -1)
-                                bChgWidthForHighlight = false;
+                                bHighlightPen = false;
                         }
 
                         //--------------------------------------
@@ -281,40 +282,40 @@ namespace DravoTec.WinForms.Financial
                             midPen = penMidYin;
                         }
 
-                        if (((((int)pms.m_modeHighlight) & 1) != 0) && (pms.m_highlightedSeries != -1))
+                        if (((((int)pms.m_modeHighlight) & (int)HighlightModes.Highlight) != 0) && (pms.m_highlightedSeries != -1))
                         {
                             int nextPoint = pms.m_currentPoint + 1;
-                            a = ParentChart.Core.GetAttributesBase(bYang ? 0 : 1, nextPoint, null);
-                            pms.m_attributesThis = a;
+                            attr = ParentChart.Core.GetAttributesBase(bYang ? 0 : 1, nextPoint, null);
+                            pms.m_attributesThis = attr;
                             if (pms.DimOrHighlight(bYang ? 0 : 1, nextPoint, false))
-                                bChgWidthForHighlight = true;
+                                bHighlightPen = true;
                             else
-                                pms.m_highlightManager.ApplyHighlight(a);
+                                pms.m_highlightManager.ApplyHighlight(attr);
                         }
 
-                        if (bChgWidthForHighlight)
-                            pen = new Pen(a.color, pen.Width);
+                        if (bHighlightPen)
+                            pen = new Pen(attr.color, pen.Width);
 
                         midPoint.X = xEndLine;
                         midPoint.Y = yIni + midLineExtraLength;
                     }
                 }
 
-                if (!bMpfRecord)
+                if (!bDetected)
                 {
                     //---------------------------------
                     // vertical line to the new value
                     //---------------------------------
                     DrawSegment(pms, pen, midPen, midPoint.X, midPoint.Y, xEndLine, yValue, contourWidthShift);
-                    bMpfRecord = SelectSeriesAttributes(pms, pen);
+                    bDetected = SelectSeriesAttributes(pms, pen);
 
                     //---------------------------------
                     // horizontal line towards the next box
                     //---------------------------------
-                    if (!bMpfRecord && (pms.m_currentPoint != pms.m_lastPoint))
+                    if (!bDetected && (pms.m_currentPoint != pms.m_lastPoint))
                     {
                         DrawSegment(pms, pen, midPen, xEndLine, yValue, xMidLine + nBarWidth + 1, yValue, contourWidthShift);
-                        bMpfRecord = SelectSeriesAttributes(pms, pen);
+                        bDetected = SelectSeriesAttributes(pms, pen);
                     }
                 }
             }
@@ -322,20 +323,20 @@ namespace DravoTec.WinForms.Financial
             //---------------------------------------
             // dispose of custom pen if it was used
             //---------------------------------------
-            if (bChgWidthForHighlight)
+            if (bHighlightPen)
                 pen.Dispose();
 
-            return bMpfRecord;
+            return bDetected;
         }
 
-        internal void CreatePens(bool yes)
+        internal void CreatePens(bool bDetecting)
         {
-            penYang = DrawingHelper.CreatePen(YangSeries, yes);
-            penYin = DrawingHelper.CreatePen(YinSeries, yes);
+            penYang = DrawingHelper.CreatePen(YangSeries, bDetecting);
+            penYin = DrawingHelper.CreatePen(YinSeries, bDetecting);
             lineShift = DrawingHelper.ClampToMinimumOne(YangSeries.Line.Width, YinSeries.Line.Width);
-			Color c = DrawingHelper.ChooseContrastColor(((System.Windows.Forms.Control)ParentChart.Chart).BackColor, UpPointsSeries.Color, DownPointsSeries.Color);
-            penMidYang = DrawingHelper.CreatePen(c, UpPointsSeries.Line.Width);
-            penMidYin = DrawingHelper.CreatePen(c, DownPointsSeries.Line.Width);
+			Color contrastColor = DrawingHelper.ChooseContrastColor(ParentChart.Chart.BackColor, UpPointsSeries.Color, DownPointsSeries.Color);
+            penMidYang = DrawingHelper.CreatePen(contrastColor, UpPointsSeries.Line.Width);
+            penMidYin = DrawingHelper.CreatePen(contrastColor, DownPointsSeries.Line.Width);
             ChangeJapanesePixels((Bitmap)DownPointsSeries.Picture, DownPointsSeries.Color);
             ChangeJapanesePixels((Bitmap)UpPointsSeries.Picture, UpPointsSeries.Color);
         }
@@ -446,17 +447,17 @@ namespace DravoTec.WinForms.Financial
 
         protected internal override int RunChartAlgorith(UpDownBox.NewPointCallback newpointFunc) //returns how many boxes calculated
         {//newpointFunc is null count the number of points only
-			double percentualThreshold;
-			int iPoint, iExtreme, j;
+			double reversalThreshold;
+			int iPoint, iExtreme, lineCount;
 			IChartDataSource dataSource;
 			IDataArray srcArr, xValuesArr;
 			bool bUseXValue;
 			int pointsCount;
 			int nSeries;
 			int direction;
-			double iniValue, firstYValue;
+			double iniValue, extremeValue;
 			iExtreme = 0;
-			j = 0;
+			lineCount = 0;
 			dataSource = ParentChart.ChartData;
 			srcArr = dataSource.PrimaryData();
 			xValuesArr = dataSource.SecondaryData();
@@ -464,7 +465,7 @@ namespace DravoTec.WinForms.Financial
 			pointsCount = dataSource.ItemCount();
 			nSeries = ParentChart.DataBindingSettings.GetSeriesIndex(DataSeries);
 			bool bCanInvoke = newpointFunc != null;
-			iniValue = firstYValue = FinancialChartData.FindFirstValid(srcArr, nSeries, pointsCount, out iPoint);
+			iniValue = extremeValue = FinancialChartData.FindFirstValid(srcArr, nSeries, pointsCount, out iPoint);
 
 			if (iPoint == -1)
 				return 0;
@@ -478,19 +479,19 @@ namespace DravoTec.WinForms.Financial
 				if (newValue == 1e108)
 					continue;
 
-				percentualThreshold = GetReversalValue(firstYValue);
+				reversalThreshold = GetReversalValue(extremeValue);
 
-				if (newValue > firstYValue)
+				if (newValue > extremeValue)
 				{ // new value is higher than the previous value
 
-					if (((newValue - firstYValue) / percentualThreshold) >= 1.0)
+					if (((newValue - extremeValue) / reversalThreshold) >= 1.0)
 					{ // reversal occurred from direction 
 						if (direction == DirectionFalling)
 						{
 							if ( bCanInvoke )
-								newpointFunc (iniValue, firstYValue, bUseXValue, (bUseXValue ? xValuesArr[0, iExtreme] : 0.0d), iExtreme, j);
-							j++;
-							iniValue = firstYValue;
+								newpointFunc (iniValue, extremeValue, bUseXValue, (bUseXValue ? xValuesArr[0, iExtreme] : 0.0d), iExtreme, lineCount);
+							lineCount++;
+							iniValue = extremeValue;
 						}
 
 						direction = DirectionRising;
@@ -498,21 +499,21 @@ namespace DravoTec.WinForms.Financial
 
 					if (direction == DirectionRising)
 					{
-						firstYValue = newValue;
+						extremeValue = newValue;
 						iExtreme = iPoint;
 					}
 				}
-				else if (newValue < firstYValue)
+				else if (newValue < extremeValue)
 				{ // new value is lower than the previous value
 
-					if (((firstYValue - newValue) / percentualThreshold) >= 1.0)
+					if (((extremeValue - newValue) / reversalThreshold) >= 1.0)
 					{
 						if (direction == DirectionRising)
 						{
 							if ( bCanInvoke )
-								newpointFunc (iniValue, firstYValue, bUseXValue, (bUseXValue ? xValuesArr[0, iExtreme] : 0.0d), iExtreme, j);
-							j++;
-							iniValue = firstYValue;
+								newpointFunc (iniValue, extremeValue, bUseXValue, (bUseXValue ? xValuesArr[0, iExtreme] : 0.0d), iExtreme, lineCount);
+							lineCount++;
+							iniValue = extremeValue;
 						}
 
 						direction = DirectionFalling;
@@ -520,17 +521,17 @@ namespace DravoTec.WinForms.Financial
 
 					if (direction == DirectionFalling)
 					{
-						firstYValue = newValue;
+						extremeValue = newValue;
 						iExtreme = iPoint;
 					}
 				}
 			}
 
 			if ( bCanInvoke )
-				newpointFunc (iniValue, firstYValue, bUseXValue, (bUseXValue ? xValuesArr[0, iExtreme] : 0.0d), iExtreme, j);
-			j++;
+				newpointFunc (iniValue, extremeValue, bUseXValue, (bUseXValue ? xValuesArr[0, iExtreme] : 0.0d), iExtreme, lineCount);
+			lineCount++;
 
-			return j;
+			return lineCount;
 
 		}
 
@@ -560,7 +561,7 @@ namespace DravoTec.WinForms.Financial
 
                 if (Value > iniValue)
                 {
-                    if (Value > ((IData)ParentChart.ChartData.GetData()).Y[0, pointIndex - 1])
+                    if (Value > ParentChart.ChartData.GetData().Y[0, pointIndex - 1])
                     {
                         //above the previous box
                         if (bPrevThin)
@@ -578,7 +579,7 @@ namespace DravoTec.WinForms.Financial
                 }
                 else
                 {
-                    if (Value < ((IData)ParentChart.ChartData.GetData()).Y[0, pointIndex - 1])
+                    if (Value < ParentChart.ChartData.GetData().Y[0, pointIndex - 1])
                     {
                         //below the previous box
                         if (bPrevThick)
