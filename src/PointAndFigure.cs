@@ -86,9 +86,9 @@ namespace DravoTec.WinForms.Financial
 		}
 
 		internal override bool OnPaintBefore(IGraphicsEx gx, Rectangle rect,
-			bool useTextFont, int i, int j)
+			bool printing, int nLogicalX, int nLogicalY)
 		{
-			bool drawed = base.OnPaintBefore(gx, rect, useTextFont, i, j);
+			bool bRet = base.OnPaintBefore(gx, rect, printing, nLogicalX, nLogicalY);
 
 			DisposePens();
 			CreatePens(false);
@@ -96,20 +96,20 @@ namespace DravoTec.WinForms.Financial
 			if (!ParentChart.IsZoomed)
 				m_boxHeight = -1;
 
-			return drawed;
+			return bRet;
 		}
 
 		internal override bool OnPaintAfter(IGraphicsEx gx, Rectangle rect,
-			bool useTextFont, int i, int j)
+			bool printing, int nLogicalX, int nLogicalY)
 		{
-			bool hit = base.OnPaintAfter(gx, rect, useTextFont, i, j);
+			bool bRet = base.OnPaintAfter(gx, rect, printing, nLogicalX, nLogicalY);
 
 			if (!ParentChart.IsZoomed)
 				m_boxHeight = -1;
 
 			DisposePens();
 
-			return hit;
+			return bRet;
 		}
 
 		protected internal override bool ScaleResize(int nGallery, IGraphicsEx gx,
@@ -120,23 +120,23 @@ namespace DravoTec.WinForms.Financial
 			if (m_recursion)
 				return bRet;
 
-			Axis x = ParentChart.Chart.AxisY;
+			Axis axisY = ParentChart.Chart.AxisY;
 
 			m_recursion = true;
 			((IDualData) ParentChart.Chart).RecalculateScaleIfNeeded();	//Max & Min are precalced
-			x.Min = Math.Min(x.Min, m_lowVisible - m_calcBoxSize);
-			x.Max = Math.Max(x.Max, m_highVisible + m_calcBoxSize);
-			x.AutoScale = true;
+			axisY.Min = Math.Min(axisY.Min, m_lowVisible - m_calcBoxSize);
+			axisY.Max = Math.Max(axisY.Max, m_highVisible + m_calcBoxSize);
+			axisY.AutoScale = true;
 
-			double yStep = Math.Abs(x.Step);
+			double yStep = Math.Abs(axisY.Step);
 
-			if (x.Step < 0 && yStep <= m_calcBoxSize)
-				x.Step = -m_calcBoxSize;
-			else if (x.MinorStep < 0 && yStep > m_calcBoxSize)
+			if (axisY.Step < 0 && yStep <= m_calcBoxSize)
+				axisY.Step = -m_calcBoxSize;
+			else if (axisY.MinorStep < 0 && yStep > m_calcBoxSize)
 			{
-				x.MinorStep = -m_calcBoxSize;
-				if (x.Step < 0)
-					x.Step = Math.Ceiling(yStep / m_calcBoxSize) * m_calcBoxSize;
+				axisY.MinorStep = -m_calcBoxSize;
+				if (axisY.Step < 0)
+					axisY.Step = Math.Ceiling(yStep / m_calcBoxSize) * m_calcBoxSize;
 			}
 			m_recursion = false;
 			return bRet;
@@ -146,22 +146,22 @@ namespace DravoTec.WinForms.Financial
 		{
 			base.SaveChartInfo(chart);
 
-			AxisY y = ParentChart.Chart.AxisY;
-			m_bKeepHorZGrid = y.Grids.Major.Visible;
+			AxisY axisY = ParentChart.Chart.AxisY;
+			m_bKeepHorZGrid = axisY.Grids.Major.Visible;
 
-			m_bKeepVertZGrid = (y.Style & AxisStyles.Inverted) != 0;
+			m_bKeepInvertedAxis = (axisY.Style & AxisStyles.Inverted) != 0;
 		}
 
 		protected internal override void RestoreChartInfo(Chart chart)
 		{
-			AxisY y = ParentChart.Chart.AxisY;
+			AxisY axisY = ParentChart.Chart.AxisY;
 
-			y.Grids.Major.Visible = m_bKeepHorZGrid;
+			axisY.Grids.Major.Visible = m_bKeepHorZGrid;
 
-			if (m_bKeepVertZGrid)
-				y.Style |= AxisStyles.Inverted;
+			if (m_bKeepInvertedAxis)
+				axisY.Style |= AxisStyles.Inverted;
 			else
-				y.Style &= ~AxisStyles.Inverted;
+				axisY.Style &= ~AxisStyles.Inverted;
 
 			base.RestoreChartInfo(chart);
 		}
@@ -170,18 +170,18 @@ namespace DravoTec.WinForms.Financial
 		{
 			base.PreProcessGallery(bActivate);
 
-			AxisY x = ParentChart.Chart.AxisY;
+			AxisY axisY = ParentChart.Chart.AxisY;
 
 			if (bActivate)
 			{
-				x.Grids.Major.Visible = m_showGridLines;
+				axisY.Grids.Major.Visible = m_showGridLines;
 				if (m_invertedAxis)
-					x.Style |= AxisStyles.Inverted;
+					axisY.Style |= AxisStyles.Inverted;
 			}
 			else
 			{
-				m_showGridLines = x.Grids.Major.Visible;
-				m_invertedAxis = (x.Style & AxisStyles.Inverted) != 0;
+				m_showGridLines = axisY.Grids.Major.Visible;
+				m_invertedAxis = (axisY.Style & AxisStyles.Inverted) != 0;
 			}
 		}
 		#endregion
@@ -273,10 +273,10 @@ namespace DravoTec.WinForms.Financial
 		#endregion
 
 		#region Protected_Methods
-		internal double ComputeBoxSize(double dSeriesMinimum)
+		internal double ComputeBoxSize(double dReferenceValue)
 		{
 			if (IsPercentualBox)
-				return (BoxSize * dSeriesMinimum) / 100.0;
+				return (BoxSize * dReferenceValue) / 100.0;
 			return BoxSize;
 		}
 
@@ -294,18 +294,18 @@ namespace DravoTec.WinForms.Financial
 			bool bAddPointDefined = newpointFunc != null;
 
 			IChartDataSource source = ParentChart.ChartData;
-			IDataArray CandleValue = source.PrimaryData();
-			IDataArray BorderValue = source.SecondaryData();
-			bool BorderValueOK = source.IsVisible();
+			IDataArray values = source.PrimaryData();
+			IDataArray xValues = source.SecondaryData();
+			bool useXValue = source.IsVisible();
 			int pointCount = source.ItemCount();
-			int nCandleSeriesStyle = ParentChart.DataBindingSettings.GetSeriesIndex(DataSeries);
+			int seriesIndex = ParentChart.DataBindingSettings.GetSeriesIndex(DataSeries);
 
-			int Series = nCandleSeriesStyle;
+			int closeIndex = seriesIndex;
 
-			int highIndex = nCandleSeriesStyle;
-			int lowIndex = nCandleSeriesStyle;
+			int highIndex = seriesIndex;
+			int lowIndex = seriesIndex;
 
-			if (Series == -1)
+			if (closeIndex == -1)
 				return 0;
 
 			if (useHighLow)
@@ -317,33 +317,33 @@ namespace DravoTec.WinForms.Financial
 					return 0;
 			}
 
-			double minimum;
+			double firstValue;
 
-			int minimumPos;
-			minimum = FinancialChartData.FindFirstValid(CandleValue, Series, pointCount,
-													out minimumPos);
+			int firstIndex;
+			firstValue = FinancialChartData.FindFirstValid(values, closeIndex, pointCount,
+													out firstIndex);
 
-			if (minimumPos == -1)
+			if (firstIndex == -1)
 				return 0;
 
-			int iCurrentIndex = minimumPos;
+			int iCurrentIndex = firstIndex;
 
 			int newPointNumber = 0;
 			m_currentBoxCount = 0;
-			m_calcBoxSize = ComputeBoxSize(minimum);
+			m_calcBoxSize = ComputeBoxSize(firstValue);
 			int direction = 0;
 
 			if (!useHighLow)
 			{
-				columnStart = columnEnd = minimum;
+				columnStart = columnEnd = firstValue;
 				m_currentBoxCount = 1;
 			}
 			else
 			{
 				while (iCurrentIndex < pointCount)
 				{
-					double high = CandleValue[highIndex, iCurrentIndex];
-					double low = CandleValue[lowIndex, iCurrentIndex];
+					double high = values[highIndex, iCurrentIndex];
+					double low = values[lowIndex, iCurrentIndex];
 					int boxes = (int)(Math.Abs(high - low) / m_calcBoxSize);
 
 					if (boxes >= m_reversalAmount)
@@ -351,7 +351,7 @@ namespace DravoTec.WinForms.Financial
 						xIndex = iCurrentIndex;
 						m_currentBoxCount = boxes + 1;
 
-						if (Math.Abs(high - minimum) > Math.Abs(low - minimum))
+						if (Math.Abs(high - firstValue) > Math.Abs(low - firstValue))
 						{
 							direction = 1;
 							columnStart = low;
@@ -380,14 +380,14 @@ namespace DravoTec.WinForms.Financial
 
 			while (iCurrentIndex < pointCount)
 			{
-				double close = CandleValue[Series, iCurrentIndex];
+				double close = values[closeIndex, iCurrentIndex];
 				double max = close;
 				double min = close;
 
 				if (useHighLow)
 				{
-					max = CandleValue[highIndex, iCurrentIndex];
-					min = CandleValue[lowIndex, iCurrentIndex];
+					max = values[highIndex, iCurrentIndex];
+					min = values[lowIndex, iCurrentIndex];
 				}
 
 				if (close != HiddenValue && max != HiddenValue && min != HiddenValue)
@@ -408,8 +408,8 @@ namespace DravoTec.WinForms.Financial
 								if (direction == 2 && boxes >= m_reversalAmount)
 								{
 									if (bAddPointDefined)
-										newpointFunc(columnStart, columnEnd, BorderValueOK,
-											BorderValueOK ? BorderValue[0, xIndex] : 0, xIndex, newPointNumber);
+										newpointFunc(columnStart, columnEnd, useXValue,
+											useXValue ? xValues[0, xIndex] : 0, xIndex, newPointNumber);
 									newPointNumber++;
 									columnStart = columnEnd;
 									m_currentBoxCount = 0;
@@ -433,8 +433,8 @@ namespace DravoTec.WinForms.Financial
 								if (direction == 1 && boxes >= m_reversalAmount)
 								{
 									if (bAddPointDefined)
-										newpointFunc(columnStart, columnEnd, BorderValueOK,
-											BorderValueOK ? BorderValue[0, xIndex] : 0, xIndex, newPointNumber);
+										newpointFunc(columnStart, columnEnd, useXValue,
+											useXValue ? xValues[0, xIndex] : 0, xIndex, newPointNumber);
 									newPointNumber++;
 									columnStart = columnEnd;
 									m_currentBoxCount = 0;
@@ -456,30 +456,30 @@ namespace DravoTec.WinForms.Financial
 			}
 
 			if (bAddPointDefined)
-				newpointFunc(columnStart, columnEnd, BorderValueOK,
-					BorderValueOK ? BorderValue[0, xIndex] : 0, xIndex, newPointNumber);
+				newpointFunc(columnStart, columnEnd, useXValue,
+					useXValue ? xValues[0, xIndex] : 0, xIndex, newPointNumber);
 			newPointNumber++;
 
 			return newPointNumber;
 		}
 
 
-		internal void CreatePens(bool printing)
+		internal void CreatePens(bool detecting)
 		{
-			m_penBox = DrawingHelper.CreatePen(this.UpPointsSeries, printing);
-			m_penBox2 = DrawingHelper.CreatePen(this.DownPointsSeries, printing);
+			m_penBox = DrawingHelper.CreatePen(this.UpPointsSeries, detecting);
+			m_penBox2 = DrawingHelper.CreatePen(this.DownPointsSeries, detecting);
 
-			m_penBk = DrawingHelper.CreatePen(m_penBox.Color, 1.0f);
-			m_penBk2 = DrawingHelper.CreatePen(m_penBox2.Color, 1.0f);
+			m_penThin = DrawingHelper.CreatePen(m_penBox.Color, 1.0f);
+			m_penThin2 = DrawingHelper.CreatePen(m_penBox2.Color, 1.0f);
 
-			m_BoxWidth = DrawingHelper.ClampToMinimumOne(this.UpPointsSeries.Line.Width,
+			m_shadowOffset = DrawingHelper.ClampToMinimumOne(this.UpPointsSeries.Line.Width,
 											 this.DownPointsSeries.Line.Width);
 
-			Color cBoxBkg = DrawingHelper.ChooseContrastColor(((Control)ParentChart.Chart).BackColor,
+			Color shadowColor = DrawingHelper.ChooseContrastColor(ParentChart.Chart.BackColor,
 				this.UpPointsSeries.Color, this.DownPointsSeries.Color);
 
-			m_shadowPen = DrawingHelper.CreatePen(cBoxBkg, (float)this.UpPointsSeries.Line.Width);
-			m_shadowPen2 = DrawingHelper.CreatePen(cBoxBkg, (float)this.DownPointsSeries.Line.Width);
+			m_shadowPen = DrawingHelper.CreatePen(shadowColor, this.UpPointsSeries.Line.Width);
+			m_shadowPen2 = DrawingHelper.CreatePen(shadowColor, this.DownPointsSeries.Line.Width);
             ChangeJapanesePixels((Bitmap)this.DownPointsSeries.Picture, this.DownPointsSeries.Color);
 			ChangeJapanesePixels((Bitmap)this.UpPointsSeries.Picture,	this.UpPointsSeries.Color);
 		}
@@ -487,20 +487,20 @@ namespace DravoTec.WinForms.Financial
 		internal void DisposePens()
 		{
 			DrawingHelper.ReleasePen(ref m_penBox);
-			DrawingHelper.ReleasePen(ref m_penBk);
+			DrawingHelper.ReleasePen(ref m_penThin);
 
 			DrawingHelper.ReleasePen(ref m_penBox2);
-			DrawingHelper.ReleasePen(ref m_penBk2);
+			DrawingHelper.ReleasePen(ref m_penThin2);
 
 			DrawingHelper.ReleasePen(ref m_shadowPen);
 			DrawingHelper.ReleasePen(ref m_shadowPen2);
 		}
 
-		internal void DrawCircleBox(PaintMarkBase pms, Rectangle Containing_Rect, Pen defaultPen,
+		internal void DrawCircleBox(PaintMarkBase pms, Rectangle rect, Pen defaultPen,
 			Pen shadowPen, int shadowOffset)
 		{
-			DrawCircleMarker(pms, defaultPen, shadowPen, Containing_Rect.Left, Containing_Rect.Top,
-						   Containing_Rect.Width, Containing_Rect.Height, shadowOffset);
+			DrawCircleMarker(pms, defaultPen, shadowPen, rect.Left, rect.Top,
+						   rect.Width, rect.Height, shadowOffset);
 		}
 
 		internal void DrawCircleMarker(PaintMarkBase pms, Pen defaultPen, Pen shadowPen, int x, int y,
@@ -547,17 +547,17 @@ namespace DravoTec.WinForms.Financial
 		#region Specialization_Methods
 
 		bool m_bKeepHorZGrid = DefaultShowHorizontalGridLines;
-		bool m_bKeepVertZGrid;
+		bool m_bKeepInvertedAxis;
 
 		bool m_showGridLines = DefaultShowHorizontalGridLines,
 			m_invertedAxis = DefaultInvertedAxis;
 
-		internal override bool FilterSeriesLegend(SeriesAttributes attr, bool printing)
+		internal override bool FilterSeriesLegend(SeriesAttributes attr, bool bValue)
 		{
 			return !(attr.MarkerShape == MarkerShape.Picture);
 		}
 
-		internal override bool FilterSeriesMarkers(SeriesAttributes attr, bool printing)
+		internal override bool FilterSeriesMarkers(SeriesAttributes attr, bool bValue)
 		{
 			if (attr.Line.Width != DefaultLineWidthOfPointPairAndFigure)
 				return true;
@@ -574,15 +574,15 @@ namespace DravoTec.WinForms.Financial
 			if (!base.ConfigurePerSeriesAttributes())
 				return false;
 
-			IResourceProvider RR = ParentChart;
+			IResourceProvider res = ParentChart;
 
 			UpPointsSeries.Line.Width = DefaultLineWidthOfPointPairAndFigure;
-			UpPointsSeries.InternalText =  RR.GetString("pointandfigure_series_legendUp");
-			LoadSeriesAttributesPicture(UpPointsSeries, RR.GetBitmap("res.X.png"));
+			UpPointsSeries.InternalText =  res.GetString("pointandfigure_series_legendUp");
+			LoadSeriesAttributesPicture(UpPointsSeries, res.GetBitmap("res.X.png"));
 
 			DownPointsSeries.Line.Width = DefaultLineWidthOfPointPairAndFigure;
-			DownPointsSeries.InternalText = RR.GetString("pointandfigure_series_legendDown");
-			LoadSeriesAttributesPicture(DownPointsSeries, RR.GetBitmap("res.O.png"));
+			DownPointsSeries.InternalText = res.GetString("pointandfigure_series_legendDown");
+			LoadSeriesAttributesPicture(DownPointsSeries, res.GetBitmap("res.O.png"));
 
 
 			return true;
@@ -610,49 +610,49 @@ namespace DravoTec.WinForms.Financial
 				CreatePens(pms.m_bDetecting);
 
 		
-			bool ntxOk =(yIni > yValue );
-			int boxSize = BoxesCount[pms.m_currentPoint];
+			bool isUpColumn =(yIni > yValue );
+			int boxCount = BoxesCount[pms.m_currentPoint];
 
-			if (boxSize == 0)
+			if (boxCount == 0)
 				return false;
 
-			Rectangle containingBox = new Rectangle(x, ntxOk ? yValue : yIni,
+			Rectangle containingBox = new Rectangle(x, isUpColumn ? yValue : yIni,
 				nBarWidth, 0);
 
-			AxisY tVy = ParentChart.Chart.AxisY;
+			AxisY axisY = ParentChart.Chart.AxisY;
 			
-			double valueToPaintFrom = tVy.PixelToValue(containingBox.Y);
+			double valueToPaintFrom = axisY.PixelToValue(containingBox.Y);
 
-			if (!ntxOk && pms.m_currentPoint > 0)
+			if (!isUpColumn && pms.m_currentPoint > 0)
 			{
 				valueToPaintFrom -= m_calcBoxSize;
-				containingBox.Y = tVy.ValueToPixel(valueToPaintFrom);
+				containingBox.Y = axisY.ValueToPixel(valueToPaintFrom);
 			}
 
-			int res, orig = System.Math.Abs(yIni - yValue);
+			int heightPerBox, totalHeight = System.Math.Abs(yIni - yValue);
 
-			res = orig / boxSize;
+			heightPerBox = totalHeight / boxCount;
 
-			int resto = orig - res * boxSize;
+			int remainder = totalHeight - heightPerBox * boxCount;
 
 			if (m_boxHeight == -1)
 			{
-				if (!ntxOk && !ParentChart.IsZoomed)
+				if (!isUpColumn && !ParentChart.IsZoomed)
 				{
 					valueToPaintFrom -= m_calcBoxSize;
-					int extra = tVy.ValueToPixel(valueToPaintFrom) - containingBox.Y;
-					res = (orig + extra) / boxSize;
-					resto = 0;
+					int extra = axisY.ValueToPixel(valueToPaintFrom) - containingBox.Y;
+					heightPerBox = (totalHeight + extra) / boxCount;
+					remainder = 0;
 				}
 
-				m_boxHeight = res;
+				m_boxHeight = heightPerBox;
 			}
 
 			containingBox.Height = m_boxHeight;
 
 
 			if (ParentChart.IsZoomed)
-				boxSize = Math.Min(boxSize, Math.Abs(yIni - yValue) / Math.Max(m_boxHeight, 1));
+				boxCount = Math.Min(boxCount, Math.Abs(yIni - yValue) / Math.Max(m_boxHeight, 1));
 
 
 			if (this.m_rectangularMarkers)
@@ -665,42 +665,42 @@ namespace DravoTec.WinForms.Financial
 			}
 
 			containingBox.Inflate(-1, -1);
-			Pen p = null;
+			Pen pen = null;
 
-			int adj = 0;
+			int shadowOffset = 0;
 
-			if (ntxOk)
+			if (isUpColumn)
 			{
 				if (containingBox.Width > ThinMarkerWidth || UpPointsSeries.Line.ShouldSerializeWidth())
 				{
-					p = m_penBox;
-					adj = DrawShadows ? m_BoxWidth : 0;
+					pen = m_penBox;
+					shadowOffset = DrawShadows ? m_shadowOffset : 0;
 				}
 				else
-					p = m_penBk;
+					pen = m_penThin;
 			}
 			else
 			{
 				if (containingBox.Width > ThinMarkerWidth || DownPointsSeries.Line.ShouldSerializeWidth())
 				{
-					p = m_penBox2;
-					adj = DrawShadows ? m_BoxWidth : 0;
+					pen = m_penBox2;
+					shadowOffset = DrawShadows ? m_shadowOffset : 0;
 				}
 				else
-					p = m_penBk2;
+					pen = m_penThin2;
 			}
 
 			bool highlight = false;
 
 			if (((int)pms.m_modeHighlight & (int)Highlight_Sight.Detecting) != 0)
 			{
-				AttributesBase attr = ParentChart.Core.GetAttributesBase(ntxOk ? 0 : 1, pms.m_currentPoint, null);
+				AttributesBase attr = ParentChart.Core.GetAttributesBase(isUpColumn ? 0 : 1, pms.m_currentPoint, null);
 				pms.m_attributesThis = attr;
 
-				if (pms.DimOrHighlight(ntxOk ? 0 : 1, pms.m_currentPoint, false))
+				if (pms.DimOrHighlight(isUpColumn ? 0 : 1, pms.m_currentPoint, false))
 				{
-					p = new Pen(attr.color, p.Width);
-					adj = 0;
+					pen = new Pen(attr.color, pen.Width);
+					shadowOffset = 0;
 					highlight = true;
 				}
 				else
@@ -708,7 +708,7 @@ namespace DravoTec.WinForms.Financial
 			}
 
 
-			for (int i = 0; i < boxSize; i++)
+			for (int i = 0; i < boxCount; i++)
 			{
 				if(containingBox.Top + containingBox.Height>ParentChart.Core.PlotArea.Bottom)
 					break;
@@ -720,20 +720,20 @@ namespace DravoTec.WinForms.Financial
 				}
 				else
 				{
-					if (ntxOk)
-						this.DrawCrossMarker(pms, containingBox, p, m_shadowPen, adj);
+					if (isUpColumn)
+						this.DrawCrossMarker(pms, containingBox, pen, m_shadowPen, shadowOffset);
 					else
-						this.DrawCircleBox(pms, containingBox, p, m_shadowPen2, adj);
+						this.DrawCircleBox(pms, containingBox, pen, m_shadowPen2, shadowOffset);
 				}
 
 				containingBox.Y = 
-					containingBox.Y + (containingBox.Height + ((resto>0)?1:0) + 2);
-				if(resto> 0)
-					resto--;
+					containingBox.Y + (containingBox.Height + ((remainder>0)?1:0) + 2);
+				if(remainder> 0)
+					remainder--;
 			}
 
-			if (highlight && p != null)
-				p.Dispose();
+			if (highlight && pen != null)
+				pen.Dispose();
 
 			if (!ParentChart.IsZoomed && pms.m_bDetecting)
 				m_boxHeight = -1;
@@ -819,12 +819,12 @@ namespace DravoTec.WinForms.Financial
 
 		// local routine buffer
 		Pen m_penBox;
-		Pen m_penBk;
+		Pen m_penThin;
 
 		Pen m_penBox2;
-		Pen m_penBk2;
+		Pen m_penThin2;
 
-		int m_BoxWidth;
+		int m_shadowOffset;
 
 		bool m_rectangularMarkers = DefaultRectangularMarkers;
 		bool m_drawShadows = DefaultDrawShadows;
