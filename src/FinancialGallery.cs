@@ -35,13 +35,13 @@ namespace DravoTec.WinForms.Financial
 		internal double							previousValue		= -1;
 
 		protected bool							isLoading		= false;
-		private int								m_nScrollStart			= -1;
+		private int								m_nFixedLineX			= -1;
 		internal int								anchorPixel		= -1;
 		private double							m_dValueMouseStart		 = -1;
 		internal bool							tipActive;
 		private bool							m_bContinueRecomputation = true;
-		private Cursor							m_cur1				= null;
-		private Cursor							m_cur2				= null;
+		private Cursor							m_curDrawing				= null;
+		private Cursor							m_curZoom				= null;
 		private EventHandler					m_evLeave;
 
 		internal System.Drawing.Rectangle		selectionRect	= System.Drawing.Rectangle.Empty;
@@ -201,9 +201,7 @@ namespace DravoTec.WinForms.Financial
 			{
 				if ( IsActive )
 				{
-					IDualData chartData = ParentChart.m_ddData;
-
-					if ( chartData != null )
+					if ( ParentChart.m_ddData != null )
 					{
 						CalculateChart();
 						ParentChart.Chart.RecalculateScale();
@@ -259,7 +257,7 @@ namespace DravoTec.WinForms.Financial
 
 				ParentChart.Chart.RecalculateScale();
 
-				ParentChart.Gallery.SetGalleryFromType( (System.Type) null );
+				ParentChart.Gallery.SetGalleryFromType( null );
 				m_bGalleryActive = false;
 			}
 		}
@@ -272,7 +270,7 @@ namespace DravoTec.WinForms.Financial
 		/// </summary>
 		protected internal virtual bool IsGoodConfiguration()
 		{
-			var validationInfo = new DravoTec.WinForms.Internal.ValidationInfo ( (ValidationColumnInfo) null, RandomDataStyles.None, false, (long) this.GetRequiredDataSeries() );
+			var validationInfo = new DravoTec.WinForms.Internal.ValidationInfo ( null, RandomDataStyles.None, false, (long) this.GetRequiredDataSeries() );
 
 			IsApplicableConfiguration ( validationInfo, ParentChart.DataBindingSettings.SeriesNumber );
 
@@ -312,8 +310,7 @@ namespace DravoTec.WinForms.Financial
 			{
 				if ( axisX.Step < 0 && ParentChart.Compression.Enabled )
 				{
-					Compression compress = ParentChart.Compression.Interval;
-					switch( compress )
+					switch( ParentChart.Compression.Interval )
 					{
 						case Compression.Year:
 							if ( axisX.Step > -365 ) 
@@ -364,14 +361,14 @@ namespace DravoTec.WinForms.Financial
 		/// </summary>
 		protected internal virtual void SaveChartInfo( Chart chart )
 		{
-			m_bForceZeroBackup = ( (Axis) chart.AxisY ).ForceZero;
+			m_bForceZeroBackup = chart.AxisY.ForceZero;
 		}
 
 		/// <summary>
 		/// The overridable function of this function. Used mostly to restore on deactivating what has to be restored.
 		/// </summary>
 		protected internal virtual void RestoreChartInfo( Chart chart )
-			=> ((Axis)(chart).AxisY).ForceZero = m_bForceZeroBackup;
+			=> chart.AxisY.ForceZero = m_bForceZeroBackup;
 
 		/// <summary>
 		/// Calculates the data, copying data values from the framework data. Also, it calculates custom internal variables for further internal processing (the overridden function). Call this member function to calculate the derived class and before you call ProcessGallery() from the derived class.
@@ -379,9 +376,7 @@ namespace DravoTec.WinForms.Financial
 		/// <param name="chartData"> The IDualData container storing series and data point values.</param>
 		protected internal virtual bool CalculateGallery( DravoTec.WinForms.Internal.IDualData chartData )
 		{
-			DravoTec.WinForms.Internal.IData data	= chartData.RawData;
-
-			if ( data.Y.HasData )
+			if ( chartData.RawData.Y.HasData )
 			{
 				if ( IsGoodConfiguration() == false )
 					return false;
@@ -411,13 +406,13 @@ namespace DravoTec.WinForms.Financial
 				ParentChart.Gallery.SetGalleryFromType( this.GetType() );
 				ParentChart.PaletteHandler.StartEditPalette();
 
-				((Axis) ParentChart.Chart.AxisY).ForceZero = m_bForceZero;
+				ParentChart.Chart.AxisY.ForceZero = m_bForceZero;
 			}
 			else
 			{
 				m_bContinueRecomputation = false;
 				ParentChart.PaletteHandler.EndEditPalette();
-				m_bForceZero = ((Axis) ParentChart.Chart.AxisY).ForceZero;
+				m_bForceZero = ParentChart.Chart.AxisY.ForceZero;
 			}
 		}
 
@@ -439,11 +434,11 @@ namespace DravoTec.WinForms.Financial
 
 		internal double ValueAtPixel( int nPosX )
 		{
-			double dLast	= System.Math.Round( axisX.PixelToValue( nPosX ) );
+			double dValue	= System.Math.Round( axisX.PixelToValue( nPosX ) );
 
-			if ( dLast == 0 )
-				dLast = 1;
-			return dLast;
+			if ( dValue == 0 )
+				dValue = 1;
+			return dValue;
 		}
 
 		internal virtual void OnDragPositionChanged( int index )
@@ -453,7 +448,7 @@ namespace DravoTec.WinForms.Financial
 		internal virtual void ResetDrag ()
 		{
 			RepaintAmbient();
-			m_nScrollStart = -1;
+			m_nFixedLineX = -1;
 		}
 
 		internal virtual void OnDragStateChanged( bool active, int nPos )
@@ -507,12 +502,11 @@ namespace DravoTec.WinForms.Financial
 
 		internal virtual bool HandleMouseDown( System.Windows.Forms.MouseEventArgs me )
 		{
-			System.Drawing.Rectangle r = ParentChart.Core.PlotArea;
-			if (r.Contains(me.X,me.Y) == false)
+			if (ParentChart.Core.PlotArea.Contains(me.X,me.Y) == false)
 				return false;
 			if (me.Button != MouseButtons.Left)
 				return false;
-			if ( ((IData) ParentChart.ChartData.GetData()).Y.HasData == false )
+			if ( ParentChart.ChartData.GetData().Y.HasData == false )
 				return false;
 
 			ParentChart.Chart.GetTip += 
@@ -523,7 +517,7 @@ namespace DravoTec.WinForms.Financial
 			switch ( ParentChart.InteractionKind )
 			{
 				case SeriesKind.Primary:
-					m_nScrollStart = me.X;
+					m_nFixedLineX = me.X;
 					previousValue = m_dValueMouseStart;
 					if ( ParentChart.ShowPanesTitle != ShowPanesTitle.Never )
 					{
@@ -539,14 +533,14 @@ namespace DravoTec.WinForms.Financial
 
 				case SeriesKind.Tertiary:
 					anchorPixel = axisX.ValueToPixel( m_dValueMouseStart );
-					m_nScrollStart = me.X;
+					m_nFixedLineX = me.X;
 					previousValue = m_dValueMouseStart;
 					OnDragStateChanged( true, me.X );
-					m_nScrollStart = -1;
+					m_nFixedLineX = -1;
 					DrawAnchorLine();
-					m_nScrollStart = me.X + 2;
+					m_nFixedLineX = me.X + 2;
 					DrawFixedLine();
-					((Control) ParentChart.Chart).Cursor = m_cur2;
+					ParentChart.Chart.Cursor = m_curZoom;
 					break;
 			}
 			return false;
@@ -562,17 +556,17 @@ namespace DravoTec.WinForms.Financial
 				bounds = ParentChart.Chart.Panes[0].BoundingRectangle;
 				if ( bounds.Contains( me.X, me.Y ) )
 				{
-					((Control) ParentChart.Chart).Cursor = ( ParentChart.InteractionKind == SeriesKind.Secondary ) ? m_cur1 : m_cur2;
+					ParentChart.Chart.Cursor = ( ParentChart.InteractionKind == SeriesKind.Secondary ) ? m_curDrawing : m_curZoom;
 					if ( tipActive == false )
 						OnDragStateChanged( true, me.X );
 				}
 				else if ( ((Control) ParentChart.Core.Window).ClientRectangle.Contains( me.X, me.Y ) )
-					((Control) ParentChart.Chart).Cursor = System.Windows.Forms.Cursors.No;
+					ParentChart.Chart.Cursor = System.Windows.Forms.Cursors.No;
 				else
-					((Control) ParentChart.Chart).Cursor = System.Windows.Forms.Cursors.Arrow;
+					ParentChart.Chart.Cursor = System.Windows.Forms.Cursors.Arrow;
 			}
-			else if ( ((Control) ParentChart.Chart).Cursor != System.Windows.Forms.Cursors.Arrow )
-				((Control) ParentChart.Chart).Cursor = System.Windows.Forms.Cursors.Arrow;
+			else if ( ParentChart.Chart.Cursor != System.Windows.Forms.Cursors.Arrow )
+				ParentChart.Chart.Cursor = System.Windows.Forms.Cursors.Arrow;
 
 			if ( tipActive == false )
 			{
@@ -584,7 +578,7 @@ namespace DravoTec.WinForms.Financial
 					{
 						dValue = ValueAtPixel( me.X );
 						OnDragPositionChanged( (int) dValue - 1 );
-						m_nScrollStart = me.X;
+						m_nFixedLineX = me.X;
 					}
 				}
 				return false;
@@ -598,16 +592,16 @@ namespace DravoTec.WinForms.Financial
 						return false;
 
 					dValue = ValueAtPixel( me.X );
-					if ( m_nScrollStart != -1 )
+					if ( m_nFixedLineX != -1 )
 					{
 						if ( ParentChart.InteractionKind == SeriesKind.Tertiary
 							|| ( ParentChart.InteractionKind == SeriesKind.Primary && ParentChart.ShowPanesTitle != ShowPanesTitle.Never ) )
 							DrawFixedLine();
 					}
 
-					m_nScrollStart = me.X;
+					m_nFixedLineX = me.X;
 					if ( ParentChart.InteractionKind == SeriesKind.Tertiary )
-						m_nScrollStart += 3;
+						m_nFixedLineX += 3;
 
 					previousValue = dValue;
 					if ( ParentChart.InteractionKind == SeriesKind.Primary )
@@ -628,7 +622,7 @@ namespace DravoTec.WinForms.Financial
 				case SeriesKind.Secondary:
 					previousValue = ValueAtPixel( me.X );
 					bounds = ParentChart.Chart.Panes[0].BoundingRectangle;
-					DrawRectClipping();
+					DrawSelection();
 
 					if ( bounds.Contains( me.X, me.Y ) )
 					{
@@ -646,7 +640,7 @@ namespace DravoTec.WinForms.Financial
 						selectionRect.Width = bounds.Width-(selectionRect.X-bounds.X);
 					}
 
-					DrawRectClipping();
+					DrawSelection();
 					break;
 			}
 
@@ -682,23 +676,23 @@ namespace DravoTec.WinForms.Financial
 							|| ( ParentChart.InteractionKind == SeriesKind.Primary && ParentChart.ShowPanesTitle != ShowPanesTitle.Never ) )
 							DrawFixedLine();
 
-						m_nScrollStart = -1;
+						m_nFixedLineX = -1;
 						if ( ParentChart.ShowPanesTitle != ShowPanesTitle.Never )
 							ResetDrag();
 
 						if ( ParentChart.InteractionKind == SeriesKind.Tertiary )
 							ParentChart.InteractionKind = SeriesKind.Primary;
 
-						((Control) ParentChart.Chart).Cursor = System.Windows.Forms.Cursors.Arrow;
+						ParentChart.Chart.Cursor = System.Windows.Forms.Cursors.Arrow;
 						break;
 
 					case SeriesKind.Secondary:
-						DrawRectClipping();
+						DrawSelection();
 						previousValue = -1;
-						if ( ((Control) ParentChart.Chart).Cursor == System.Windows.Forms.Cursors.No )
+						if ( ParentChart.Chart.Cursor == System.Windows.Forms.Cursors.No )
 							ParentChart.InteractionKind = SeriesKind.Primary;
 
-						((Control) ParentChart.Chart).Cursor = System.Windows.Forms.Cursors.Arrow;
+						ParentChart.Chart.Cursor = System.Windows.Forms.Cursors.Arrow;
 						break;
 				}
 			}
@@ -709,7 +703,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			if (tipActive == false)
 			{
-				((Control) ParentChart.Chart).Cursor = System.Windows.Forms.Cursors.Arrow;
+				ParentChart.Chart.Cursor = System.Windows.Forms.Cursors.Arrow;
 				ResetDrag();
 			}
 		}
@@ -729,9 +723,9 @@ namespace DravoTec.WinForms.Financial
 
 		internal void PaintSubGallery( int nGallery, DravoTec.WinForms.Internal.PaintMarkBase pms, out int pnChangeSeries, out int pnChangePoint )
 		{
-			DravoTec.WinForms.Internal.IGalleryType gx = ParentChart.Core.GetGalleryObj( Gallery.Bar );
+			DravoTec.WinForms.Internal.IGalleryType barGallery = ParentChart.Core.GetGalleryObj( Gallery.Bar );
 
-			gx.Paint( 2, pms, out pnChangeSeries, out pnChangePoint );
+			barGallery.Paint( 2, pms, out pnChangeSeries, out pnChangePoint );
 
 			pnChangeSeries = 0;
 			pnChangePoint = 1;
@@ -758,20 +752,18 @@ namespace DravoTec.WinForms.Financial
 		{
 			if ( finext != null )
 			{
-				Control ctrl = (Control) finext.Core.Window;
-				ctrl.MouseLeave += m_evLeave;
+				((Control) finext.Core.Window).MouseLeave += m_evLeave;
 
-				if ( m_cur1 == null )
+				if ( m_curDrawing == null )
 				{
 					IResourceProvider resources = finext;
-					m_cur1 = resources.GetCursor( "res.Drawing.cur" );
-					m_cur2 = resources.GetCursor( "res.ZoomCursor.ico" );
+					m_curDrawing = resources.GetCursor( "res.Drawing.cur" );
+					m_curZoom = resources.GetCursor( "res.ZoomCursor.ico" );
 				}
 			}
 			else if ( ParentChart != null )
 			{
-				Control ctrl = (Control) ParentChart.Core.Window;
-				ctrl.MouseLeave -= m_evLeave;
+				((Control) ParentChart.Core.Window).MouseLeave -= m_evLeave;
 			}
 
 			ParentChart = finext;
@@ -821,18 +813,18 @@ namespace DravoTec.WinForms.Financial
 		internal int FindIndexForDate( System.DateTime dt )
 		{
 			DravoTec.WinForms.Internal.IDataEx data = ParentChart.ChartData.GetData();
-			IDataArray X = ((DravoTec.WinForms.Internal.IData) data).X;
+			IDataArray xValues = data.X;
 
-			if ( X.HasData == false )
+			if ( xValues.HasData == false )
 				return -1;
 
-			double v = dt.ToOADate();
-			int n = ((DravoTec.WinForms.Internal.IData) data).Points;
-			for (int i=0; i<n; i++)
+			double dateValue = dt.ToOADate();
+			int points = data.Points;
+			for (int i=0; i<points; i++)
 			{
-				if (v==X[i])
+				if (dateValue==xValues[i])
 					return i;
-				else if (v<X[i])
+				else if (dateValue<xValues[i])
 					return (i-1);
 			}
 			return -1;
@@ -915,23 +907,22 @@ namespace DravoTec.WinForms.Financial
 
 		#endregion
 
-		void ApplyClipDCtoRect( System.Drawing.Rectangle p0 )
+		void DrawReversibleDiagonal( System.Drawing.Rectangle screenRect )
 		{
-			System.Windows.Forms.ControlPaint.DrawReversibleLine( new System.Drawing.Point( p0.Left, p0.Top ), new System.Drawing.Point ( p0.Right, p0.Bottom ), System.Drawing.Color.Black );
+			System.Windows.Forms.ControlPaint.DrawReversibleLine( new System.Drawing.Point( screenRect.Left, screenRect.Top ), new System.Drawing.Point ( screenRect.Right, screenRect.Bottom ), System.Drawing.Color.Black );
 		}
 
-		void ApplyFixedScaleDCtoRect( System.Drawing.Rectangle p0 )
-			=> System.Windows.Forms.ControlPaint.DrawReversibleFrame( new System.Drawing.Rectangle ( p0.X, p0.Top + 1, 1, p0.Height ), System.Drawing.Color.Transparent, System.Windows.Forms.FrameStyle.Thick );
+		void DrawReversibleVerticalLine( System.Drawing.Rectangle screenRect )
+			=> System.Windows.Forms.ControlPaint.DrawReversibleFrame( new System.Drawing.Rectangle ( screenRect.X, screenRect.Top + 1, 1, screenRect.Height ), System.Drawing.Color.Transparent, System.Windows.Forms.FrameStyle.Thick );
 
-		void ApplyFixedLineDCtoRect( System.Drawing.Rectangle p0 )
-			=> System.Windows.Forms.ControlPaint.FillReversibleRectangle( p0, System.Drawing.Color.Transparent );
+		void FillReversibleRect( System.Drawing.Rectangle screenRect )
+			=> System.Windows.Forms.ControlPaint.FillReversibleRectangle( screenRect, System.Drawing.Color.Transparent );
 
-		void DrawRectClipping()
+		void DrawSelection()
 		{
 			try
 			{
-				System.Drawing.Rectangle p0 = ((Control)ParentChart.Core.Window).RectangleToScreen(selectionRect);
-				ApplyClipDCtoRect(p0);
+				DrawReversibleDiagonal(((Control)ParentChart.Core.Window).RectangleToScreen(selectionRect));
 			}
 			catch{}
 		}
@@ -953,11 +944,11 @@ namespace DravoTec.WinForms.Financial
 
 		void DrawFixedScale( System.Drawing.Rectangle bounds )
 		{
-			bounds.X = m_nScrollStart;
+			bounds.X = m_nFixedLineX;
 			try
 			{
 				bounds = ((Control)ParentChart.Core.Window).RectangleToScreen(bounds);
-				ApplyFixedScaleDCtoRect(bounds);
+				DrawReversibleVerticalLine(bounds);
 			}
 			catch{}
 		}
@@ -975,7 +966,7 @@ namespace DravoTec.WinForms.Financial
 						r = pane.BoundingRectangle;
 						r.X = anchorPixel;
 						r = ((Control)ParentChart.Core.Window).RectangleToScreen(r);
-						ApplyFixedScaleDCtoRect(r);
+						DrawReversibleVerticalLine(r);
 					}
 					catch
 					{
