@@ -434,10 +434,10 @@ namespace DravoTec.WinForms.Financial
             }
         }
 
-        internal double GetReversalValue(double newValue)
+        internal double GetReversalValue(double referenceValue)
         {
             if (IsPercentualReversal)
-                return (reversalAmount * Math.Abs(newValue)) / 100.0;
+                return (reversalAmount * Math.Abs(referenceValue)) / 100.0;
 
             return reversalAmount;
         }
