@@ -24,7 +24,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal bool visible = true;
 
-		private Line template_line;
+		private Line lineValue;
 		internal double startPriceValue;
 		internal double endPriceValue;
 		internal double startXValue;
@@ -84,9 +84,9 @@ namespace DravoTec.WinForms.Financial
 
 		internal virtual void ApplyLineAmbient()
 		{
-			if (IsAttached && Owner.IsAttached && Owner.ParentChart.IsAttached && template_line != null)
+			if (IsAttached && Owner.IsAttached && Owner.ParentChart.IsAttached && lineValue != null)
 			{
-				((IRequiresAmbient)template_line).SetAmbient(Owner.ParentChart.Ambient);
+				((IRequiresAmbient)lineValue).SetAmbient(Owner.ParentChart.Ambient);
 			}
 		}
 
@@ -139,8 +139,8 @@ namespace DravoTec.WinForms.Financial
 		/// </remarks>
 		protected internal Pen CreatePen(DashStyle style, bool bDetect)
 		{
-			Line template_line = this.Line;
-			return this.CreatePen(template_line.Color, template_line.Width, style, template_line.StartCap, template_line.EndCap, bDetect);
+			Line line = this.Line;
+			return this.CreatePen(line.Color, line.Width, style, line.StartCap, line.EndCap, bDetect);
 		}
 
 		private Pen CreatePen(Color color, int width, DashStyle style, LineCap startCap, LineCap endCap, bool bDetect)
@@ -150,7 +150,7 @@ namespace DravoTec.WinForms.Financial
 				pen = new Pen(Color.Black, (float)width + 4);
 			else
 			{
-				pen = new Pen(color, (float)width);
+				pen = new Pen(color, width);
 				pen.DashStyle = style;
 			}
 
@@ -263,8 +263,7 @@ namespace DravoTec.WinForms.Financial
 
 			DataBindingSettings settings = Owner.ParentChart.DataBindingSettings;
 
-			SourceData dataSource = this.DataSeries;
-			switch (dataSource) 
+			switch (this.DataSeries) 
 			{
 				case SourceData.LowPrice:
 					return settings.HasLowSeriesData;
@@ -278,11 +277,11 @@ namespace DravoTec.WinForms.Financial
 					return settings.HasVolumeSeriesData;
 			}
 
-			int curId = (int) DataSeries;
-			if (curId < 0)
+			int seriesIndex = (int) DataSeries;
+			if (seriesIndex < 0)
 				return false;
 
-			return curId < count;
+			return seriesIndex < count;
 		}
 
 		/// <summary>
@@ -352,14 +351,14 @@ namespace DravoTec.WinForms.Financial
 			}
 
 			this.startIndex = this.endIndex = -1;
-			IDataArrayEx arr = (IDataArrayEx)source.SecondaryData();
+			IDataArrayEx xValues = (IDataArrayEx)source.SecondaryData();
 
 			for (int i = 0; i < source.ItemCount(); i++)
 			{
-				if (this.startIndex == -1 && ((IDataArray)arr)[0, i] >= this.startXValue)
+				if (this.startIndex == -1 && xValues[0, i] >= this.startXValue)
 					this.startIndex = i;
 
-				if (this.endIndex == -1 && ((IDataArray)arr)[0, i] >= this.endXValue)
+				if (this.endIndex == -1 && xValues[0, i] >= this.endXValue)
 					this.endIndex = i;
 
 				if (this.startIndex != -1 && this.endIndex != -1)
@@ -372,8 +371,8 @@ namespace DravoTec.WinForms.Financial
 			if (this.endIndex == -1)
 				this.endIndex = source.ItemCount() - 1;
 
-			this.currentStartX = ((IDataArray)arr)[0, this.startIndex];
-			this.currentEndX = ((IDataArray)arr)[0, this.endIndex];
+			this.currentStartX = xValues[0, this.startIndex];
+			this.currentEndX = xValues[0, this.endIndex];
 		}
 
 		internal virtual void ComputeEdgePrice(bool isStart)
@@ -383,9 +382,9 @@ namespace DravoTec.WinForms.Financial
 			if (!IsFreeDraw)
 			{
 				int index = isStart ? this.startIndex : this.endIndex;
-				IDataArrayEx arr = (IDataArrayEx)Owner.ParentChart.ChartData.PrimaryData();
-				int si = Owner.ParentChart.DataBindingSettings.GetSeriesIndex(DataSeries);
-				price = ((IDataArray)arr)[si, index];
+				IDataArrayEx prices = (IDataArrayEx)Owner.ParentChart.ChartData.PrimaryData();
+				int row = Owner.ParentChart.DataBindingSettings.GetSeriesIndex(DataSeries);
+				price = prices[row, index];
 			}
 
 			if (isStart)
@@ -396,8 +395,8 @@ namespace DravoTec.WinForms.Financial
 
 		internal virtual void UpdatePoints()
 		{
-			Axis priceAxis = (Axis)Owner.PriceAxis;
-			Axis xAxis = (Axis)Owner.XAxis;
+			Axis priceAxis = Owner.PriceAxis;
+			Axis xAxis = Owner.XAxis;
 
 			startPoint.Y = priceAxis.ValueToPixel(this.currentStartPrice);
 			startPoint.X = xAxis.ValueToPixel(startIndex + 1);
@@ -419,29 +418,29 @@ namespace DravoTec.WinForms.Financial
 			}
 		}
 
-		internal void Highlight(int v)
+		internal void Highlight(int widthChange)
 		{
-			highlightForced = (v > 0);
-			Line.Width += v;
+			highlightForced = (widthChange > 0);
+			Line.Width += widthChange;
 		}
 
 		// from IPersistable
-		void IPersistable.Serialize(bool write, IPersistBase obj)
+		void IPersistable.Serialize(bool write, IPersistBase persist)
 		{
-			this.SerializeState(write, obj);
+			this.SerializeState(write, persist);
 		}
 
-		internal virtual void SerializeState(bool write, IPersistBase obj)
+		internal virtual void SerializeState(bool write, IPersistBase persist)
 		{
-			obj.Serialize("Name", ref customName);
-			this.dataSeriesValue = (SourceData)obj.Serialize("DataSeries", dataSeriesValue, SourceData.ClosePrice);
-			obj.Serialize("Visible", ref this.visible, true);
-			obj.Serialize("FreeDraw", ref this.freeDraw, false);
-			this.template_line = (Line)obj.Serialize("Line", Line, null, ObjFlags.AllowDelayedLoading);
-			obj.Serialize("StartPrice", ref this.startPriceValue, 0d);
-			obj.Serialize("EndPrice", ref this.endPriceValue, 0d);
-			obj.Serialize("StartX", ref this.startXValue, 0d);
-			obj.Serialize("EndX", ref this.endXValue, 0d);
+			persist.Serialize("Name", ref customName);
+			this.dataSeriesValue = (SourceData)persist.Serialize("DataSeries", dataSeriesValue, SourceData.ClosePrice);
+			persist.Serialize("Visible", ref this.visible, true);
+			persist.Serialize("FreeDraw", ref this.freeDraw, false);
+			this.lineValue = (Line)persist.Serialize("Line", Line, null, ObjFlags.AllowDelayedLoading);
+			persist.Serialize("StartPrice", ref this.startPriceValue, 0d);
+			persist.Serialize("EndPrice", ref this.endPriceValue, 0d);
+			persist.Serialize("StartX", ref this.startXValue, 0d);
+			persist.Serialize("EndX", ref this.endXValue, 0d);
 
 			if (!write)
 			{
@@ -585,17 +584,17 @@ namespace DravoTec.WinForms.Financial
 		{
 			get
 			{
-				if (this.template_line == null)
+				if (this.lineValue == null)
 				{
-					this.template_line = new Line(ElementColor.ChartSeriesElem);
+					this.lineValue = new Line(ElementColor.ChartSeriesElem);
 					ApplyLineAmbient();
 				}
-				return this.template_line;
+				return this.lineValue;
 			}
 			
 			set 
 			{
-				this.template_line = value;
+				this.lineValue = value;
 				UpdateVisibility();
 			}
 		}
@@ -738,25 +737,25 @@ namespace DravoTec.WinForms.Financial
 			}
 		}
 
-		internal static void MapValueRange(int x, int y, int x1, int y1, ref int x2, ref int y2) 
+		internal static void PointOnLine(int x, int y, int x1, int y1, ref int x2, ref int y2) 
 		{
-			double k, len, l;
+			double slope, xlen, ylen;
 
 			if (x > x1)
-				len = -(x - x1 + 1);
+				xlen = -(x - x1 + 1);
 			else
-				len = x1 - x + 1;
+				xlen = x1 - x + 1;
 
 			if (y > y1)
-				l = -(y - y1 + 1);
+				ylen = -(y - y1 + 1);
 			else
-				l = y1 - y + 1;
+				ylen = y1 - y + 1;
 
-			k = l / len;
+			slope = ylen / xlen;
 			if (y2 == -1)
-				y2 = y + (int)(k * (x2 - x));
+				y2 = y + (int)(slope * (x2 - x));
 			else
-				x2 = x + (int)((y2 - y) / k);
+				x2 = x + (int)((y2 - y) / slope);
 		}
 
 		internal static double GetSegmentLength(int x, int y, int x1, int y1) 
@@ -776,11 +775,11 @@ namespace DravoTec.WinForms.Financial
 			return Math.Sqrt(xlen * xlen + ylen * ylen);
 		}
 
-		internal static void DrawLabelAt(IGraphicsEx g, string text, Font font, Brush brush, int left, int top, int right, int bottom, int p)
+		internal static void DrawLabelAt(IGraphicsEx g, string text, Font font, Brush brush, int left, int top, int right, int bottom, int percent)
 		{
 			Point pt = new Point();
-			pt.X = left + ((right - left) * p) / 100;
-			pt.Y = top + ((bottom - top) * p) / 100;
+			pt.X = left + ((right - left) * percent) / 100;
+			pt.Y = top + ((bottom - top) * percent) / 100;
 			g.DrawString(text, font, brush, pt.X, pt.Y, new StringFormat(StringFormatFlags.NoClip));
 		}
 
@@ -798,7 +797,7 @@ namespace DravoTec.WinForms.Financial
 			int row = Owner.ParentChart.DataBindingSettings.GetSeriesIndex(DataSeries);
 			for (int i = start; i <= end; i++)
 			{
-				double value = ((IDataArray)data)[row, i];
+				double value = data[row, i];
 				if (value > maximum)
 				{
 					maximum = value;
@@ -811,10 +810,10 @@ namespace DravoTec.WinForms.Financial
 				}
 			}
 
-			maxY = ((Axis)Owner.PriceAxis).ValueToPixel(maximum);
-			minY = ((Axis)Owner.PriceAxis).ValueToPixel(minimum);
-			maxX = ((Axis)Owner.XAxis).ValueToPixel(xmax);
-			minX = ((Axis)Owner.XAxis).ValueToPixel(xmin);
+			maxY = Owner.PriceAxis.ValueToPixel(maximum);
+			minY = Owner.PriceAxis.ValueToPixel(minimum);
+			maxX = Owner.XAxis.ValueToPixel(xmax);
+			minX = Owner.XAxis.ValueToPixel(xmin);
 		}
 
 		internal string DisplayName

@@ -34,7 +34,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			double range = 0;
 			Pen pen = CreateSignalPen(hitTest);
-			var pen2 = CreatePen(hitTest);
+			var levelPen = CreatePen(hitTest);
 			var brush = CreateTextBrush(hitTest);
 			var font = CreateTextFont();
 			gx.DrawLine(pen, this.startPoint.X, this.startPoint.Y, this.endPoint.X, this.endPoint.Y);
@@ -51,11 +51,11 @@ namespace DravoTec.WinForms.Financial
 			for (var i = 0; i < 6; i++)
 			{
 				var top = this.endPoint.Y + (int)(range * FibonacciRetracement.s_RatioNumbers[i]);
-				gx.DrawLine((i == 0 || i == 5) ? pen : pen2, left, top, right, top);
+				gx.DrawLine((i == 0 || i == 5) ? pen : levelPen, left, top, right, top);
 				DrawingFeature.DrawLabelAt(gx, FibonacciRetracement.s_RatioText[i], font, brush, left, top, right, top + 2, 85);
 			}
 			pen.Dispose();
-			pen2.Dispose();
+			levelPen.Dispose();
 			brush.Dispose();
 			font.Dispose();
 		}

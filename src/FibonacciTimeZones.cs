@@ -31,13 +31,13 @@ namespace DravoTec.WinForms.Financial
 			int nextStep;
 			int top;
 			int bottom;
-			bool flag;
+			bool levelPenSet;
 			double start;
 			double end;
 			Pen pen;
 			step = 1;
 			nextStep = 2;
-			flag = false;
+			levelPenSet = false;
 			pen = CreateSignalPen(hitTest);
 			top = r.Top;
 			bottom = r.Bottom;
@@ -55,17 +55,17 @@ namespace DravoTec.WinForms.Financial
 			double value = (int)start;
 			while (value <= end)
 			{
-				var pixel = ((Axis)Owner.XAxis).ValueToPixel(value + 1);
+				var pixel = Owner.XAxis.ValueToPixel(value + 1);
 				if (pixel > right)
 				{
 					break;
 				}
 				gx.DrawLine(pen, pixel, top, pixel, bottom);
-				if (!flag)
+				if (!levelPenSet)
 				{
 					pen.Dispose();
 					pen = CreatePen(hitTest);
-					flag = true;
+					levelPenSet = true;
 				}
 				value += step;
 				int previousStep = step;

@@ -58,14 +58,14 @@ namespace DravoTec.WinForms.Financial
 			}
 			for (var i = 0; i < 9; i++)
 			{
-				var y = (int)(this.startPoint.Y - (double)distance * direction * s_RatioValues[i]);
+				var y = (int)(this.startPoint.Y - distance * direction * s_RatioValues[i]);
 				var x = edge;
 				if (y < r.Top || y > r.Bottom)
 				{
 					var mappedX = -1;
 					var mappedY = Math.Max(y, r.Top);
 					mappedY = Math.Min(mappedY, r.Bottom);
-					DrawingFeature.MapValueRange(this.startPoint.X, this.startPoint.Y, x, y, ref mappedX, ref mappedY);
+					DrawingFeature.PointOnLine(this.startPoint.X, this.startPoint.Y, x, y, ref mappedX, ref mappedY);
 					x = mappedX;
 					y = mappedY;
 				}

@@ -25,11 +25,11 @@ namespace DravoTec.WinForms.Financial
 		{
 			int top;
 			int bottom;
-			int left;
-			int right;
+			int maxX;
+			int minX;
 			int level;
 			int center;
-			this.GetPixelBounds(this.startIndex, this.endIndex, out left, out top, out right, out bottom);
+			this.GetPixelBounds(this.startIndex, this.endIndex, out maxX, out top, out minX, out bottom);
 			if (bMidPoint)
 			{
 				center = (top - bottom) / 2 + bottom;

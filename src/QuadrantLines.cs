@@ -29,12 +29,12 @@ namespace DravoTec.WinForms.Financial
 		{
 			int top;
 			int bottom;
-			int left;
-			int right;
+			int maxX;
+			int minX;
 			int center;
 			int level;
 			var pen = CreatePen(hitTest);
-			this.GetPixelBounds(this.startIndex, this.endIndex, out left, out top, out right, out bottom);
+			this.GetPixelBounds(this.startIndex, this.endIndex, out maxX, out top, out minX, out bottom);
 			center = (top + bottom) / 2;
 			gx.DrawLine(pen, this.startPoint.X, center, this.endPoint.X, center);
 			pen.Dispose();

@@ -4,7 +4,7 @@ namespace DravoTec.WinForms.Financial
 	{
 		const System.Drawing.Drawing2D.DashStyle DefaultSignalStyle = System.Drawing.Drawing2D.DashStyle.Dash;
 
-		internal System.Drawing.Drawing2D.DashStyle LineStyle = System.Drawing.Drawing2D.DashStyle.Dash;
+		internal System.Drawing.Drawing2D.DashStyle signalLineStyle = System.Drawing.Drawing2D.DashStyle.Dash;
 
 		public SignalDrawingFeature()
 		{
@@ -21,7 +21,7 @@ namespace DravoTec.WinForms.Financial
 		internal override void SerializeState(bool save, DravoTec.WinForms.Internal.IPersistBase persist)
 		{
 			base.SerializeState(save, persist);
-			this.LineStyle = (System.Drawing.Drawing2D.DashStyle)persist.Serialize("SignalStyle", (System.Enum)this.LineStyle, (System.Enum)System.Drawing.Drawing2D.DashStyle.Dash);
+			this.signalLineStyle = (System.Drawing.Drawing2D.DashStyle)persist.Serialize("SignalStyle", (System.Enum)this.signalLineStyle, (System.Enum)System.Drawing.Drawing2D.DashStyle.Dash);
 		}
 
 		protected internal System.Drawing.Pen CreateSignalPen(bool bDetect)
@@ -34,11 +34,11 @@ namespace DravoTec.WinForms.Financial
 		{
 			get
 			{
-				return this.LineStyle;
+				return this.signalLineStyle;
 			}
 			set
 			{
-				this.LineStyle = value;
+				this.signalLineStyle = value;
 				this.UpdateVisibility();
 			}
 		}

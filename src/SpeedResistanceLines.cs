@@ -44,7 +44,7 @@ namespace DravoTec.WinForms.Financial
 				edgeX = r.Left;
 			}
 			edgeY = -1;
-			DrawingFeature.MapValueRange(this.startPoint.X, this.startPoint.Y, this.endPoint.X, this.endPoint.Y, ref edgeX, ref edgeY);
+			DrawingFeature.PointOnLine(this.startPoint.X, this.startPoint.Y, this.endPoint.X, this.endPoint.Y, ref edgeX, ref edgeY);
 			if (edgeY <= this.startPoint.Y)
 			{
 				range = -(this.startPoint.Y - edgeY + 1);
@@ -64,7 +64,7 @@ namespace DravoTec.WinForms.Financial
 					int mappedX = -1;
 					int mappedY = Math.Max(y, r.Top);
 					mappedY = Math.Min(mappedY, r.Bottom);
-					DrawingFeature.MapValueRange(this.startPoint.X, this.startPoint.Y, x, y, ref mappedX, ref mappedY);
+					DrawingFeature.PointOnLine(this.startPoint.X, this.startPoint.Y, x, y, ref mappedX, ref mappedY);
 					x = mappedX;
 					y = mappedY;
 				}
