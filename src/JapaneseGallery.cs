@@ -71,11 +71,11 @@ namespace DravoTec.WinForms.Financial
 		{
 			if (nAttr == GalleryAttribute.SeriesTypeXAxis)
 			{
-				IDataArray dy = ((IData) ParentChart.ChartData.GetData()).Y;
+				IDataArray dy = ParentChart.ChartData.GetData().Y;
 				if (dy [1, pms.m_currentPoint] > dy [0, pms.m_currentPoint])
-					return (object) 0;
+					return 0;
 				else
-					return (object)1;
+					return 1;
 			}
 
 			return base.GetGalleryAttr(nGallery, nAttr, param, pms);
@@ -191,16 +191,16 @@ namespace DravoTec.WinForms.Financial
 		/// </summary>
 		protected internal override void CalculateChart()
 		{
-			IDataEx dy = ParentChart.ChartData.GetData();
+			IDataEx data = ParentChart.ChartData.GetData();
 
 			int newCount = CountNewDataPoints();
 			if (newCount > 0)
 			{
-				dy.Clear();
+				data.Clear();
 				// Two series always
-				dy.Series = 2;
-				dy.Points = newCount;
-				dy.CommitChanges();
+				data.Series = 2;
+				data.Points = newCount;
+				data.CommitChanges();
 
 				if (FillNewDataPoints() != newCount)
 					newCount = 0;
@@ -212,7 +212,7 @@ namespace DravoTec.WinForms.Financial
 			}
 
 			if (newCount <= 0)
-				FinancialChartData.ClearData(dy);
+				FinancialChartData.ClearData(data);
 		}
 
 		/// <summary>
@@ -245,11 +245,11 @@ namespace DravoTec.WinForms.Financial
 		/// Associated with <see cref="GetRequiredDataSeries"/> this function maps
 		/// the requested source series to the internal data flags
 		/// </summary>
-		/// <param name="eSerie">Data requested</param>
+		/// <param name="sourceData">Data requested</param>
 		/// <returns>Internal flags of values used for data</returns>
-		private GoodSourceDataFlags GetGoodSeriesFromSourceDataSeries(SourceData eSerie)
+		private GoodSourceDataFlags GetGoodSeriesFromSourceDataSeries(SourceData sourceData)
 		{
-			switch(eSerie)
+			switch(sourceData)
 			{
 				case SourceData.LowPrice:     return GoodSourceDataFlags.Low;
 				case SourceData.OpenPrice:    return GoodSourceDataFlags.Open;
@@ -282,28 +282,28 @@ namespace DravoTec.WinForms.Financial
 			ParentChart.Chart.AxisX.ZoomOff();
 			ParentChart.IsZoomed=false;
 		}
-		internal void ZoomToDataRange (double nMin, double nMax, ref double nMaxY,ref double nMinY)
+		internal void ZoomToDataRange (double nMin, double nMax, ref double nMinY,ref double nMaxY)
 		{
 			AxisY axY = ParentChart.Chart.AxisY;
-			nMaxY = axY.Max;
-			nMinY = axY.Min;
+			nMinY = axY.Max;
+			nMaxY = axY.Min;
 			IDataArray y = ParentChart.ChartData.GetData().Y;
 			for(int i=(int)nMin-1;i<nMax;i++)
 			{
 				double currentY0 = y[0,i], currentY1 = y[1,i];
 				if(currentY0 < currentY1)
 				{
-					nMinY = Math.Max(currentY1, nMinY);
-					nMaxY = Math.Min(currentY0, nMaxY);
+					nMaxY = Math.Max(currentY1, nMaxY);
+					nMinY = Math.Min(currentY0, nMinY);
 				}
 				else
 				{
-					nMinY = Math.Max(currentY0, nMinY);
-					nMaxY = Math.Min(currentY1, nMaxY);
+					nMaxY = Math.Max(currentY0, nMaxY);
+					nMinY = Math.Min(currentY1, nMinY);
 				}
 			}
-			double nRango = (nMinY-nMaxY)*.05;
-			axY.Zoom(nMaxY-nRango,nMinY+nRango);
+			double nMargin = (nMaxY-nMinY)*.05;
+			axY.Zoom(nMinY-nMargin,nMaxY+nMargin);
 		}
 		#region Series related
 
@@ -349,10 +349,10 @@ namespace DravoTec.WinForms.Financial
 			if (!bActivate)
 				return;
 
-			SeriesAttributesCollection seriess = ParentChart.ChartData.CachedSeriesAttributes;
-			seriess.Clear ();
-			seriess.Insert (0, UpPointsSeries);
-			seriess.Insert (1, DownPointsSeries);
+			SeriesAttributesCollection seriesAttributes = ParentChart.ChartData.CachedSeriesAttributes;
+			seriesAttributes.Clear ();
+			seriesAttributes.Insert (0, UpPointsSeries);
+			seriesAttributes.Insert (1, DownPointsSeries);
 		}
 		#endregion Series related
 
@@ -432,17 +432,17 @@ namespace DravoTec.WinForms.Financial
 			if (defaultDataSeriesConfigured)
 				return;
 
-			DataBindingSettings ds = ParentChart.DataBindingSettings;
-			if (ds.HasCloseSeriesData)
+			DataBindingSettings settings = ParentChart.DataBindingSettings;
+			if (settings.HasCloseSeriesData)
 				dataSeries = SourceData.ClosePrice;
 			else
-			if (ds.HasLowSeriesData)
+			if (settings.HasLowSeriesData)
 				dataSeries = SourceData.LowPrice;
 			else
-			if (ds.HasHighSeriesData)
+			if (settings.HasHighSeriesData)
 				dataSeries = SourceData.HighPrice;
 			else
-			if (ds.HasOpenSeriesData)
+			if (settings.HasOpenSeriesData)
 				dataSeries = SourceData.OpenPrice;
 			else
 				dataSeries = default(SourceData);

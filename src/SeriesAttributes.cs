@@ -112,12 +112,12 @@ namespace DravoTec.WinForms.Financial
 
         #region IPersistable Members
 
-        void DravoTec.WinForms.Internal.IPersistable.Serialize(bool loading,DravoTec.WinForms.Internal.IPersistBase writer)
+        void DravoTec.WinForms.Internal.IPersistable.Serialize(bool saving,DravoTec.WinForms.Internal.IPersistBase persist)
         {
-            base.SerializeAttributes(loading, writer);
-            writer.Serialize("SeriesIndex", ref seriesIndex, -1);
-            writer.Serialize("GallerySetByUser", ref gallerySetByUser, false);
-            writer.Serialize("TextSetByUser", ref textSetByUser, true);
+            base.SerializeAttributes(saving, persist);
+            persist.Serialize("SeriesIndex", ref seriesIndex, -1);
+            persist.Serialize("GallerySetByUser", ref gallerySetByUser, false);
+            persist.Serialize("TextSetByUser", ref textSetByUser, true);
         }
 
         #endregion IPersistable Members

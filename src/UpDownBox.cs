@@ -35,7 +35,7 @@ namespace DravoTec.WinForms.Financial
 		protected int[] OriginalIndexArray;
 
 		int nLastxyValueToCompare = -1;
-		int[] nBoxCount;
+		int[] boxCounts;
 		#endregion variables
 	    #region constructors
 		/// <summary>
@@ -109,7 +109,7 @@ namespace DravoTec.WinForms.Financial
 			int points = ParentChart.ChartData.GetData().Points;
 
 			OriginalIndexArray = new int[points];
-			nBoxCount = new int[points];
+			boxCounts = new int[points];
 			return RunChartAlgorith (new NewPointCallback (AddNewPoint));
 		}
 		/// <summary>
@@ -129,7 +129,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			get
 			{
-				return nBoxCount;
+				return boxCounts;
 			}
 		}
 		/// <summary>
@@ -144,16 +144,16 @@ namespace DravoTec.WinForms.Financial
 		protected internal virtual void AddNewPoint (double iniValue, double Value, 
 			bool bUseXValue, double xValue, int originalDataIndex, int pointIndex)
 		{
-			IDataEx newSeries = ParentChart.ChartData.GetData();
+			IDataEx data = ParentChart.ChartData.GetData();
 
-			IDataArray dy = newSeries.Y;
+			IDataArray dy = data.Y;
 			
 			dy [0, pointIndex] = iniValue;
 			dy [1, pointIndex] = Value;
 
 			if (bUseXValue)
 			{
-				IDataArray dx = newSeries.X;
+				IDataArray dx = data.X;
 				dx [0, pointIndex] = xValue ;
 				if (!dx.Shared)
 					dx [1, pointIndex] = xValue;
@@ -174,8 +174,8 @@ namespace DravoTec.WinForms.Financial
 		protected internal virtual bool DrawOneBox(PaintMarkBase pms, int x, int yIni, int yValue, int nBarWidth)
 		{
 			Point3D point1, point2;
-			Flag3D dwFlag3D = (Flag3D)0;
-			Face dwBrush = (Face)0x00010000;
+			Flag3D flags3D = Flag3D.None;
+			Face faces = Face.Front;
 			int z;
 
 			point1.x = x;
@@ -185,18 +185,16 @@ namespace DravoTec.WinForms.Financial
 			point2.z = z = Math.Max(pms.m_p3DMarker.z, 0);
 			point1.z = z;
 
-			if (pms.IsFlag((AttributesFlags)0x02000000))
+			if (pms.IsFlag(AttributesFlags.Border))
 			{
-				dwFlag3D |= (Flag3D)1;
+				flags3D |= Flag3D.Border;
 			}
 			pms.m_engine3D.Cuboid(pms.m_gx, point1, point2,
 								  pms.m_brushFill, pms.m_penBorder,
-								  null, dwBrush, dwFlag3D);
+								  null, faces, flags3D);
 			if (pms.m_bDetecting && pms.DetectCheck())
 			{
-				PaintMarkBase paintMarkBase = pms;
-				int nIndex = ((yIni > yValue) ? 0 : 1);
-				paintMarkBase.m_currentSeries = nIndex;
+				pms.m_currentSeries = ((yIni > yValue) ? 0 : 1);
 				return true;
 			}
 			return false;
@@ -269,12 +267,11 @@ namespace DravoTec.WinForms.Financial
 			
 			Control wnd = (Control)ParentChart.Core.Window;
 			Graphics gr = wnd.CreateGraphics();
-			SolidBrush brFont = new SolidBrush(axY.TextColor);
-			Rectangle rrP = ParentChart.Core.PlotArea;
-			Font fnt = axY.Font;
-			Int32 iTextLeft = rrP.Left;
-			DrawLabelWithBrush( text, gr, fnt, rrP.Width, ref iTextLeft, rrP, brFont);
-			brFont.Dispose();
+			SolidBrush textBrush = new SolidBrush(axY.TextColor);
+			Rectangle plotArea = ParentChart.Core.PlotArea;
+			Int32 iTextLeft = plotArea.Left;
+			DrawLabelWithBrush( text, gr, axY.Font, plotArea.Width, ref iTextLeft, plotArea, textBrush);
+			textBrush.Dispose();
 			gr.Dispose();
 		}
 
