@@ -13,8 +13,8 @@ namespace DravoTec.WinForms.Financial
 		private Font m_footerFont;
         private SolidBrush m_darkBrush;
         private SolidBrush m_lightBrush;
-		private int m_verticalSpacing;
-		private int m_horizontalWidth;
+		private int m_height;
+		private int m_width;
 		private Chart m_chart;
 
 		internal AdornmentCollection(Font f, Color darkColor, Color lightColor, Chart chart)
@@ -22,8 +22,8 @@ namespace DravoTec.WinForms.Financial
 			m_footerFont = new Font(f.FontFamily, f.Size, f.Style);
 			m_darkBrush = new SolidBrush(darkColor);
 			m_lightBrush = new SolidBrush(lightColor);
-			m_verticalSpacing = 0;
-			m_horizontalWidth = 0;
+			m_height = 0;
+			m_width = 0;
 			m_chart = chart;
 		}
 
@@ -69,14 +69,14 @@ namespace DravoTec.WinForms.Financial
 		{
 			get
 			{
-				return m_verticalSpacing;
+				return m_height;
 			}
 			set
 			{
-				m_verticalSpacing = value;
-				foreach(TextAdornment i in List)
+				m_height = value;
+				foreach(TextAdornment adornment in List)
 				{
-                    i.InvalidateWidth(true);
+                    adornment.InvalidateWidth(true);
 				}
 			}
 		}
@@ -84,14 +84,14 @@ namespace DravoTec.WinForms.Financial
 		{
 			get
 			{
-				return m_horizontalWidth;
+				return m_width;
 			}
 			set
 			{
-				m_horizontalWidth = value;
-				foreach(TextAdornment i in List)
+				m_width = value;
+				foreach(TextAdornment adornment in List)
 				{                   
-                    i.InvalidateWidth(true);
+                    adornment.InvalidateWidth(true);
 				}
 			}
 		}
@@ -141,15 +141,15 @@ namespace DravoTec.WinForms.Financial
 			// create the backbuffer:
 			buffer = new Bitmap(Width, Height, graphics);
 			memGraphics = Graphics.FromImage(buffer);
-			memGraphics.SetClip(new Rectangle(0, 0, m_horizontalWidth, m_verticalSpacing));
+			memGraphics.SetClip(new Rectangle(0, 0, m_width, m_height));
 
 			// create the rectangle
 			r = new Rectangle(left, top, Width, Height);
 			AdornmentPainter.Draw(memGraphics, r, m_chart, FirstBrush);
 
-			foreach(TextAdornment i in List)
+			foreach(TextAdornment adornment in List)
 			{
-				i.DrawLabel(memGraphics, r.Width, r.Height, ref columnWidths, Font, FirstBrush, SecondBrush);
+				adornment.DrawLabel(memGraphics, r.Width, r.Height, ref columnWidths, Font, FirstBrush, SecondBrush);
 			}
 
 			graphics.DrawImage(buffer, r);
@@ -162,10 +162,10 @@ namespace DravoTec.WinForms.Financial
 	internal class TextAdornment
 	{
 		#region Private Data Members:
-		private string m_text;
+		private string m_key;
 		private StringAlignment m_alignment;
-		private ParseStyleHandler m_fn;
-		private DrawTextHandler m_drawFn;
+		private ParseStyleHandler m_textProvider;
+		private DrawTextHandler m_painter;
 		private bool m_fDraw;
 		private string m_dataText;
 		private FontStyle m_fontStyle;
@@ -175,33 +175,33 @@ namespace DravoTec.WinForms.Financial
 		#region Constructors:
 		internal TextAdornment() 
 		{
-			m_dataText = m_text = string.Empty;
+			m_dataText = m_key = string.Empty;
 			m_alignment = StringAlignment.Near;
 			m_fontStyle = FontStyle.Regular;
-			m_fn = null;
-			m_drawFn = null;
+			m_textProvider = null;
+			m_painter = null;
 		}
-		internal TextAdornment(string strRegEx, FontStyle fontStyle) 
+		internal TextAdornment(string text, FontStyle fontStyle) 
 		{
-			m_dataText = m_text = strRegEx;
+			m_dataText = m_key = text;
 			m_alignment = StringAlignment.Near;
 			m_fontStyle = fontStyle;
-			m_fn = null;
-			m_drawFn = null;
+			m_textProvider = null;
+			m_painter = null;
 		}
-		internal TextAdornment(string text, string strRegEx,
+		internal TextAdornment(string key, string text,
 			StringAlignment alignment, ParseStyleHandler func, FontStyle fontStyle) :
-			this( text, fontStyle)
+			this( key, fontStyle)
 		{
 			m_alignment = alignment;
-			m_fn = func;
-			m_dataText = strRegEx;
+			m_textProvider = func;
+			m_dataText = text;
 		}
 		internal TextAdornment(int width, DrawTextHandler func) :
 			this()
 		{
 			m_drawWidth = width;
-			m_drawFn = func;
+			m_painter = func;
 			m_fDraw = (func != null);
 		}
 		#endregion Constructors:
@@ -212,7 +212,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			get 
 			{
-				return m_fn;
+				return m_textProvider;
 			}
 		}
 
@@ -220,7 +220,7 @@ namespace DravoTec.WinForms.Financial
         {
             get
             {
-                return (m_fn != null);
+                return (m_textProvider != null);
             }
         }
 
@@ -228,25 +228,25 @@ namespace DravoTec.WinForms.Financial
 		{
 			get 
 			{
-				return m_drawFn;
+				return m_painter;
 			}
 		}
         internal bool HasPainter
         {
             get
             {
-                return (m_drawFn != null);
+                return (m_painter != null);
             }
         }
         public string Key
         {
             get
             {
-                return m_text;
+                return m_key;
             }
             set
             {
-                m_text = value;
+                m_key = value;
             }
         }
 
