@@ -249,32 +249,31 @@ namespace DravoTec.WinForms.Financial
 		internal StudySeries[] CreateSeries(int count)
 		{
 			Chart _chart = null;
-			IContainerX _cx = null;
+			IContainerX _core = null;
 			bool _ValidateSeriesGallery = false;
 			StudySeries[] _studySeries = new StudySeries[count];
-			StudySeries _studySeriesX = null;
+			StudySeries _series = null;
 
 			if(this.IsAttached)
 			{
 				_chart = this.owner.ParentChart.Chart;
-				_cx = this.owner.ParentChart.Core;
-				_ValidateSeriesGallery = _cx.ValidateSeriesGallery;
-				_cx.ValidateSeriesGallery = false;
+				_core = this.owner.ParentChart.Core;
+				_ValidateSeriesGallery = _core.ValidateSeriesGallery;
+				_core.ValidateSeriesGallery = false;
 			}
 			for(int _index = 0; _index < count; _index++)
 			{
 				if(_chart == null)
-					_studySeriesX = new StudySeries();
+					_series = new StudySeries();
 				else
-					_studySeriesX = new StudySeries(_chart, _chart.Series.Count + _index);
+					_series = new StudySeries(_chart, _chart.Series.Count + _index);
 
-				_studySeries[_index] = _studySeriesX;
-				SeriesAttributes _seriesAttributes = _studySeriesX.Attributes;
-				_seriesAttributes.Gallery = Gallery.Lines;
+				_studySeries[_index] = _series;
+				_series.Attributes.Gallery = Gallery.Lines;
 			}
 
-			if(_cx != null)
-				_cx.ValidateSeriesGallery = _ValidateSeriesGallery;
+			if(_core != null)
+				_core.ValidateSeriesGallery = _ValidateSeriesGallery;
 
 			this.hasChartSeries = _chart != null;
 			
@@ -358,13 +357,13 @@ namespace DravoTec.WinForms.Financial
 			FinancialChartData _data = this.owner.ParentChart.ChartData;
 			IChartDataSource _source = _data;
 			int _dataSeriesIndex = this.owner.ParentChart.DataBindingSettings.GetSeriesIndex(this.DataSeries);
-			int _StartingPoint = this.owner.IndexOfSeries(this.Series.GetSeries(0));
+			int _targetIndex = this.owner.IndexOfSeries(this.Series.GetSeries(0));
 
 			this.CalculateValues(
 				(IDataArrayEx)_source.PrimaryData(),
 				_dataSeriesIndex,
-				(IDataArrayEx)((IData)_data.GetData()).Y,
-				_StartingPoint,
+				(IDataArrayEx)_data.GetData().Y,
+				_targetIndex,
 				_source.ItemCount(),
 				this.ShowIncompleteResult);
 
@@ -378,7 +377,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			bool _bound = this.IsDataBound();
 			
-			((IChartDataSource)this.owner.ParentChart.ChartData).ItemCount();
+			this.owner.ParentChart.ChartData.ItemCount();
 
 			StudySeries[] studySeries = this.Series.GetAllSeries();
 			for(int i = 0; i < studySeries.Length; ++i)
@@ -403,9 +402,9 @@ namespace DravoTec.WinForms.Financial
 		#region IsDataBound
 		internal virtual bool IsDataBound()
 		{
-			int _indexForNewData = this.owner.ParentChart.DataBindingSettings.GetSeriesIndex(this.DataSeries);
+			int _dataSeriesIndex = this.owner.ParentChart.DataBindingSettings.GetSeriesIndex(this.DataSeries);
 			
-			if(_indexForNewData >= 0 && _indexForNewData < ((IChartDataSource)this.owner.ParentChart.ChartData).SeriesCount())
+			if(_dataSeriesIndex >= 0 && _dataSeriesIndex < this.owner.ParentChart.ChartData.SeriesCount())
 				return true;
 			
 			return false;
@@ -513,12 +512,12 @@ namespace DravoTec.WinForms.Financial
 			get { return (DataSeriesEditor)this._DataSeries; }
 			set 
 			{ 
-				SourceData _precede = this._DataSeries;
+				SourceData _previous = this._DataSeries;
 				this._DataSeries = (SourceData)value;
 				
 				if(this.IsAttached && !this.IsDataBound())
 				{
-					this._DataSeries = _precede;
+					this._DataSeries = _previous;
 					return;
 				}
 
@@ -606,7 +605,7 @@ namespace DravoTec.WinForms.Financial
 				if(!this.IsAttached || series >= ((ICollection)this.Series).Count)
 					return 1e108;
 				else
-					return ((IData)this.owner.ParentChart.ChartData.GetData()).Y[this.Series[0].SeriesIndex + series, point];
+					return this.owner.ParentChart.ChartData.GetData().Y[this.Series[0].SeriesIndex + series, point];
 			}
 		}
 
@@ -626,7 +625,7 @@ namespace DravoTec.WinForms.Financial
 				if(!this.IsAttached)
 					return retVal;
 
-				retVal = ((FinancialGallery)this.owner).FindIndexForDate(date);
+				retVal = this.owner.FindIndexForDate(date);
 				
 				if(retVal != -1)
 					retVal = this[series, (int)retVal];
