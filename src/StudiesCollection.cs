@@ -15,7 +15,7 @@ namespace DravoTec.WinForms.Financial
 		public StudiesCollection(Analytical analytical) : base(analytical)
 		{}
 
-		void IPersistable.Serialize(bool loading, DravoTec.WinForms.Internal.IPersistBase input)
+		void IPersistable.Serialize(bool saving, DravoTec.WinForms.Internal.IPersistBase persist)
 		{
 		}
 
@@ -37,12 +37,12 @@ namespace DravoTec.WinForms.Financial
 			return false;
 		}
 
-		public void Add(Study obj)
+		public void Add(Study study)
 		{
 			bool canAttach = CanAttach();
-			List.Add(obj);
+			List.Add(study);
             if (canAttach)
-				obj.Attach(Analytical);
+				study.Attach(Analytical);
 		}
 
 		/// <summary>
@@ -181,31 +181,31 @@ namespace DravoTec.WinForms.Financial
 		/// Inserts a new study at the specified index position.
 		/// </summary>
 		/// <param name="index">The position at which to insert the study.</param>
-		/// <param name="obj">The <see cref="Study"/> to be inserted.</param>
-		public void Insert(int index, Study obj)
+		/// <param name="study">The <see cref="Study"/> to be inserted.</param>
+		public void Insert(int index, Study study)
 		{
 			bool canAttach = CanAttach();
-			List.Insert(index, obj);
+			List.Insert(index, study);
 			if (canAttach)
-				obj.Attach(Analytical);
+				study.Attach(Analytical);
 		}
 
 		/// <summary>
 		/// Removes the specified study.
 		/// </summary>
-		/// <param name="obj">The <see cref="Study"/> to be removed.</param>
-		public void Remove(Study obj)
+		/// <param name="study">The <see cref="Study"/> to be removed.</param>
+		public void Remove(Study study)
 		{
-			List.Remove(obj);
+			List.Remove(study);
 		}
 
 		/// <summary>
 		/// Determines whether the specified study is contained in the collection.
 		/// </summary>
-		/// <param name="obj">The <see cref="Study"/> to locate in the collection.</param>
-		public bool Contains(Study obj)
+		/// <param name="study">The <see cref="Study"/> to locate in the collection.</param>
+		public bool Contains(Study study)
 		{
-			return List.Contains(obj);
+			return List.Contains(study);
 		}
 
 
@@ -222,10 +222,10 @@ namespace DravoTec.WinForms.Financial
 		/// <summary>
 		/// Returns the index of the specified study in the collection.
 		/// </summary>
-		/// <param name="obj">The <see cref="Study"/> to look for in the collection.</param>
-		public int IndexOf(Study obj)
+		/// <param name="study">The <see cref="Study"/> to look for in the collection.</param>
+		public int IndexOf(Study study)
 		{
-			return List.IndexOf(obj);
+			return List.IndexOf(study);
 		}
 
 		/// <summary>

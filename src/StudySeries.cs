@@ -63,10 +63,10 @@ namespace DravoTec.WinForms.Financial
 			_Attributes.SeriesIndex = index;
 		}
 
-		void IPersistable.Serialize(bool loading, DravoTec.WinForms.Internal.IPersistBase input)
+		void IPersistable.Serialize(bool saving, DravoTec.WinForms.Internal.IPersistBase persist)
 		{
-			_Attributes = (SeriesAttributes)input.Serialize("SeriesAttributes", _Attributes);
-			_Data = (IValueSeries)input.Serialize("Data", _Data);
+			_Attributes = (SeriesAttributes)persist.Serialize("SeriesAttributes", _Attributes);
+			_Data = (IValueSeries)persist.Serialize("Data", _Data);
 		}
 
 		/// <summary>
@@ -117,22 +117,22 @@ namespace DravoTec.WinForms.Financial
 			_current = -1;
 		}
 
-		internal StudySeriesCollection(StudySeries myStudySeries)
+		internal StudySeriesCollection(StudySeries studySeries)
 		{
 			_Series = new StudySeries[1];
-			_Series[0] = myStudySeries;
+			_Series[0] = studySeries;
 			_current = -1;
 		}
 
-		internal StudySeriesCollection(StudySeries[] myStudySeries)
+		internal StudySeriesCollection(StudySeries[] studySeries)
 		{
-			_Series = (StudySeries[])myStudySeries.Clone();
+			_Series = (StudySeries[])studySeries.Clone();
 			_current = -1;
 		}
 
-		void DravoTec.WinForms.Internal.IPersistable.Serialize(bool loading, DravoTec.WinForms.Internal.IPersistBase input)
+		void DravoTec.WinForms.Internal.IPersistable.Serialize(bool saving, DravoTec.WinForms.Internal.IPersistBase persist)
 		{
-			_Series = (StudySeries[])input.Serialize( "StudySeries", _Series);
+			_Series = (StudySeries[])persist.Serialize( "StudySeries", _Series);
 		}
 
 		internal void SetVisible(bool visible)
