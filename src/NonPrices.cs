@@ -54,11 +54,11 @@ namespace DravoTec.WinForms.Financial
 			}
 		}
 
-		internal override void SerializeCore(bool r, IPersistBase ser)
+		internal override void SerializeCore(bool saving, IPersistBase persist)
 		{
-			base.SerializeCore(r, ser);
-			pane = (Pane)ser.Serialize("Pane", pane, null, ObjFlags.NoDefAccess);
-			ser.Serialize("PaneIndex", ref paneIndex, 0);
+			base.SerializeCore(saving, persist);
+			pane = (Pane)persist.Serialize("Pane", pane, null, ObjFlags.NoDefAccess);
+			persist.Serialize("PaneIndex", ref paneIndex, 0);
 		}
 
 		/// <summary>
@@ -243,10 +243,10 @@ namespace DravoTec.WinForms.Financial
 			set { base.DataSeries = value; }
 		}
 
-		internal override void SerializeCore(bool r, IPersistBase ser)
+		internal override void SerializeCore(bool saving, IPersistBase persist)
 		{
-			base.SerializeCore (r, ser);
-			ser.Serialize("IsPriceStudy", ref isPriceStudy, true);
+			base.SerializeCore (saving, persist);
+			persist.Serialize("IsPriceStudy", ref isPriceStudy, true);
 		}
 	}
 
@@ -322,10 +322,10 @@ namespace DravoTec.WinForms.Financial
 			: this (name, false, seriesindex)
 		{}
 
-		internal override void SerializeCore (bool r, IPersistBase ser)
+		internal override void SerializeCore (bool saving, IPersistBase persist)
 		{
-			seriesIndexes = (int[]) ser.Serialize("LinksArray", seriesIndexes, null, ObjFlags.NoDefAccess);
-			base.SerializeCore (r, ser);
+			seriesIndexes = (int[]) persist.Serialize("LinksArray", seriesIndexes, null, ObjFlags.NoDefAccess);
+			base.SerializeCore (saving, persist);
 		}
 
 		internal override StudySeriesCollection CreateSeriesCollection()
@@ -340,13 +340,13 @@ namespace DravoTec.WinForms.Financial
 
 			int oi; // original position in the source data series collection
 			int nseries = seriesIndexes.Length;
-			ILabelCollection lc = owner.ParentChart.ChartData.GetLabels();
+			ILabelCollection labels = owner.ParentChart.ChartData.GetLabels();
 			for (oi = 0; oi < nseries; oi++)
 			{
 				if (Series[oi].InternalText == null)
 				{
-					if (lc != null && lc.Count > seriesIndexes[oi])
-						Series[oi].InternalText = lc[seriesIndexes[oi]];
+					if (labels != null && labels.Count > seriesIndexes[oi])
+						Series[oi].InternalText = labels[seriesIndexes[oi]];
 					else
 						Series[oi].InternalText = string.Copy(GetLegendName());
 				}
@@ -355,11 +355,11 @@ namespace DravoTec.WinForms.Financial
 
 		internal override bool IsDataBound()
 		{
-			int maxv = owner.ParentChart.ChartData.SeriesCount();
+			int seriesCount = owner.ParentChart.ChartData.SeriesCount();
 			int i;
 			for (i = seriesIndexes.Length - 1; i > -1; i --)
 			{
-				if (seriesIndexes[i] >= maxv)
+				if (seriesIndexes[i] >= seriesCount)
 					return false;
 			}
 			return true;
@@ -387,18 +387,18 @@ namespace DravoTec.WinForms.Financial
 			AssignData();
 			IDataEx data = owner.ParentChart.ChartData.GetData();
 			IDataArrayEx dstDataArray = data.Y as IDataArrayEx;
-			int cn = seriesIndexes.Length;
-			int cp = data.Points;
-			int i, j, oi;
-			for (i = 0; i < cn; i ++)
+			int seriesCount = seriesIndexes.Length;
+			int pointCount = data.Points;
+			int i, j, originalPosition;
+			for (i = 0; i < seriesCount; i ++)
 			{
-				StudySeries srs = Series.GetSeries(i); // destination series
-				IValueSeries values = srs.Data;
-				oi = srs.Attributes.OriginalPosition;
+				StudySeries series = Series.GetSeries(i); // destination series
+				IValueSeries values = series.Data;
+				originalPosition = series.Attributes.OriginalPosition;
 				if (values != null)
 				{
-					for (j = 0; j < cp; j ++)
-						dstDataArray[oi, j] = values.GetValue(j);
+					for (j = 0; j < pointCount; j ++)
+						dstDataArray[originalPosition, j] = values.GetValue(j);
 				}
 			}
 			return true;
@@ -406,17 +406,17 @@ namespace DravoTec.WinForms.Financial
 
 		internal virtual int CountBoundSeries()
 		{
-			int ret = 0;
+			int count = 0;
 			int i;
 			if (this.seriesIndexes != null)
 			{
 				for (i = 0; i < seriesIndexes.Length; i ++)
 				{
 					if (!owner.ParentChart.DataBindingSettings.IsSeriesIndexUsed(seriesIndexes[i]))
-						ret ++;
+						count ++;
 				}
 			}
-			return ret;
+			return count;
 		}
 	}
 
@@ -443,8 +443,8 @@ namespace DravoTec.WinForms.Financial
 
 		internal override StudySeriesCollection CreateSeriesCollection()
 		{
-			IContainerX co = null;
-			bool vs = false;
+			IContainerX core = null;
+			bool validateSeriesGallery = false;
 			if(seriesIndexes == null)
 			{
 				seriesIndexes = new int[1];
@@ -452,23 +452,23 @@ namespace DravoTec.WinForms.Financial
 			if (IsAttached)
 			{
 				seriesIndexes[0] = owner.ParentChart.DataBindingSettings.VolumeSeries;
-				co = owner.ParentChart.Core;
-				vs = co.ValidateSeriesGallery;
-				co.ValidateSeriesGallery = false;
+				core = owner.ParentChart.Core;
+				validateSeriesGallery = core.ValidateSeriesGallery;
+				core.ValidateSeriesGallery = false;
 			}
 			else
 			{
 				seriesIndexes[0] = -1;
 			}
-			StudySeriesCollection ret = base.CreateSeriesCollection();
-			SeriesAttributes ser = ret[0];
-			ser.Gallery = Gallery.Bar;
-			ser.Volume = 99;
-			if (vs)
+			StudySeriesCollection seriesCollection = base.CreateSeriesCollection();
+			SeriesAttributes attributes = seriesCollection[0];
+			attributes.Gallery = Gallery.Bar;
+			attributes.Volume = 99;
+			if (validateSeriesGallery)
 			{
-				co.ValidateSeriesGallery = vs;
+				core.ValidateSeriesGallery = validateSeriesGallery;
 			}
-			return ret;
+			return seriesCollection;
 		}
 
 		internal override void SetDefaultText()
