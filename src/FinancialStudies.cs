@@ -36,16 +36,16 @@ namespace DravoTec.WinForms.Financial
 			m_longperiod = longperiod;
 		}
 
-		internal override void SerializeCore(bool read, IPersistBase store)
+		internal override void SerializeCore(bool saving, IPersistBase store)
 		{
-			base.SerializeCore(read, store);
+			base.SerializeCore(saving, store);
 			store.Serialize("ShortPeriod", ref m_shortperiod, DefaultShortPeriod);
 			store.Serialize("LongPeriod", ref m_longperiod, DefaultLongPeriod);
 		}
 		
-		internal override void CalculateVolume(IDataArrayEx open, int open_series, IDataArrayEx dest, int dest_series, int period, bool nocalc)
+		internal override void CalculateVolume(IDataArrayEx source, int volume_series, IDataArrayEx dest, int dest_series, int count, bool show_incomplete)
 		{
-			ComputeOscillator(open, open_series, dest, dest_series, period, nocalc, this.ShortPeriod, this.LongPeriod);
+			ComputeOscillator(source, volume_series, dest, dest_series, count, show_incomplete, this.ShortPeriod, this.LongPeriod);
 		}
 		
 		/// <summary>
@@ -88,31 +88,31 @@ namespace DravoTec.WinForms.Financial
 			}
 		}
 
-		internal static void ComputeOscillator(IDataArrayEx open, int open_series, IDataArrayEx src, int src_series, int period, bool nocalc, int shortp, int longp)
+		internal static void ComputeOscillator(IDataArrayEx source, int source_series, IDataArrayEx dest, int dest_series, int count, bool show_incomplete, int shortp, int longp)
 		{
 			int i;
-			if (open == null || !open.HasData)
+			if (source == null || !source.HasData)
 			{
-				for (i = 0; i < period; i++)
-					src[src_series, i] = BadValue;
+				for (i = 0; i < count; i++)
+					dest[dest_series, i] = BadValue;
 				return;
 			}
-			IDataArrayEx dest = FinancialChartData.CreateDataArray(src.Data, 1, period);
-			SimpleMovingAverage.CalculateSimple(open, open_series, dest, 0, period, nocalc, shortp);
-			SimpleMovingAverage.CalculateSimple(open, open_series, src, src_series, period, nocalc, longp);
-			for (i = 0; i < period; i++)
+			IDataArrayEx short_average = FinancialChartData.CreateDataArray(dest.Data, 1, count);
+			SimpleMovingAverage.CalculateSimple(source, source_series, short_average, 0, count, show_incomplete, shortp);
+			SimpleMovingAverage.CalculateSimple(source, source_series, dest, dest_series, count, show_incomplete, longp);
+			for (i = 0; i < count; i++)
 			{
-				if (open[open_series, i] == BadValue || dest[0, i] == BadValue || src[src_series, i] == BadValue)
+				if (source[source_series, i] == BadValue || short_average[0, i] == BadValue || dest[dest_series, i] == BadValue)
 				{
-					src[src_series, i] = BadValue;
+					dest[dest_series, i] = BadValue;
 					continue;
 				}
 				else
 				{
-					src[src_series, i] = dest[0, i] - src[src_series, i];
+					dest[dest_series, i] = short_average[0, i] - dest[dest_series, i];
 				}
 			}
-			dest.Clear();
+			short_average.Clear();
 		}
 	}
 	
@@ -122,16 +122,16 @@ namespace DravoTec.WinForms.Financial
 	/// </summary>
 	public abstract class CloseVolumeStudy: VolumeStudy
 	{
-		internal abstract void CalculateSeries(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx dest, int dest_series, int period, bool nocalc);
+		internal abstract void CalculateSeries(IDataArrayEx price, int price_series, int volume_series, IDataArrayEx dest, int dest_series, int count, bool show_incomplete);
 
 		internal override bool IsDataBound()
 		{
 			return owner.ParentChart.DataBindingSettings.HasCloseSeriesData && owner.ParentChart.DataBindingSettings.HasVolumeSeriesData && base.IsDataBound();
 		}
 		
-		internal override void CalculateVolume(IDataArrayEx open, int open_series, IDataArrayEx dest, int dest_series, int period, bool nocalc)
+		internal override void CalculateVolume(IDataArrayEx source, int volume_series, IDataArrayEx dest, int dest_series, int count, bool show_incomplete)
 		{
-			CalculateSeries(open, owner.ParentChart.DataBindingSettings.CloseSeries, open_series, dest, dest_series, period, nocalc);
+			CalculateSeries(source, owner.ParentChart.DataBindingSettings.CloseSeries, volume_series, dest, dest_series, count, show_incomplete);
 		}
 	}
 
@@ -144,9 +144,9 @@ namespace DravoTec.WinForms.Financial
 	{
 		private const double BadValue = 1e108;
 
-		internal override void CalculateSeries(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx dest, int dest_series, int period, bool nocalc)
+		internal override void CalculateSeries(IDataArrayEx price, int price_series, int volume_series, IDataArrayEx dest, int dest_series, int count, bool show_incomplete)
 		{
-			ComputePriceAndVolumeTrend(price, price_series, price_start_series, dest, dest_series, period, nocalc);
+			ComputePriceAndVolumeTrend(price, price_series, volume_series, dest, dest_series, count, show_incomplete);
 		}
 
 		/// <summary>
@@ -156,20 +156,20 @@ namespace DravoTec.WinForms.Financial
 		{
 		}
 
-		internal static void ComputePriceAndVolumeTrend(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx dest, int dest_series, int period, bool nocalc)
+		internal static void ComputePriceAndVolumeTrend(IDataArrayEx price, int price_series, int volume_series, IDataArrayEx dest, int dest_series, int count, bool show_incomplete)
 		{
 			int i;
 			if (price == null || !price.HasData)
 			{
-				for (i = 0; i < period; i++)
+				for (i = 0; i < count; i++)
 					dest[dest_series, i] = BadValue;
 				return;
 			}
 			double price_0 = BadValue;
 			double last_value = BadValue;
-			for (i = 0; i < period; i++)
+			for (i = 0; i < count; i++)
 			{
-				if (price[price_series, i] == BadValue || price[price_start_series, i] == BadValue)
+				if (price[price_series, i] == BadValue || price[volume_series, i] == BadValue)
 				{
 					dest[dest_series, i] = BadValue;
 					continue;
@@ -186,7 +186,7 @@ namespace DravoTec.WinForms.Financial
 					dest[dest_series, i] = BadValue;
 					continue;
 				}
-				dest[dest_series, i] = (price[price_series, i] - price_0) / price_0 * price[price_start_series, i] + last_value;
+				dest[dest_series, i] = (price[price_series, i] - price_0) / price_0 * price[volume_series, i] + last_value;
 				price_0 = price[price_series, i];
 				last_value = dest[dest_series, i];
 			}
@@ -202,9 +202,9 @@ namespace DravoTec.WinForms.Financial
 	{
 		private const double BadValue = 1e108;
 
-		internal override void CalculateSeries(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx dest, int dest_series, int period, bool nocalc)
+		internal override void CalculateSeries(IDataArrayEx price, int price_series, int volume_series, IDataArrayEx dest, int dest_series, int count, bool show_incomplete)
 		{
-			ComputeOnBalanceVolume(price, price_series, price_start_series, dest, dest_series, period, nocalc);
+			ComputeOnBalanceVolume(price, price_series, volume_series, dest, dest_series, count, show_incomplete);
 		}
 		
 		/// <summary>
@@ -220,20 +220,20 @@ namespace DravoTec.WinForms.Financial
 			axis.ScaleUnit = 1000;
 		}
 		
-		internal static void ComputeOnBalanceVolume(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx dest, int dest_series, int period, bool nocalc)
+		internal static void ComputeOnBalanceVolume(IDataArrayEx price, int price_series, int volume_series, IDataArrayEx dest, int dest_series, int count, bool show_incomplete)
 		{
 			int i;
 			if (price == null || !price.HasData)
 			{
-				for (i = 0; i < period; i++)
+				for (i = 0; i < count; i++)
 					dest[dest_series, i] = BadValue;
 				return;
 			}
 			double price_0 = BadValue;
 			double last_value = BadValue;
-			for (i = 0; i < period; i++)
+			for (i = 0; i < count; i++)
 			{
-				if (price[price_series, i] == BadValue || price[price_start_series, i] == BadValue)
+				if (price[price_series, i] == BadValue || price[volume_series, i] == BadValue)
 				{
 					dest[dest_series, i] = BadValue;
 					continue;
@@ -247,9 +247,9 @@ namespace DravoTec.WinForms.Financial
 				}
 				dest[dest_series, i] = last_value;
 				if (price[price_series, i] > price_0)
-					dest[dest_series, i] = dest[dest_series, i] + price[price_start_series, i];
+					dest[dest_series, i] = dest[dest_series, i] + price[volume_series, i];
 				else if (price[price_series, i] < price_0)
-					dest[dest_series, i] = dest[dest_series, i] - price[price_start_series, i];
+					dest[dest_series, i] = dest[dest_series, i] - price[volume_series, i];
 				if (dest[dest_series, i] == BadValue)
 					continue;
 				last_value = dest[dest_series, i];
@@ -289,19 +289,19 @@ namespace DravoTec.WinForms.Financial
 			this.periods = periods;
 		}
 
-		internal override void SerializeCore(bool read, IPersistBase store)
+		internal override void SerializeCore(bool saving, IPersistBase store)
 		{
-			base.SerializeCore(read, store);
+			base.SerializeCore(saving, store);
 			store.Serialize("StartValue", ref startValue, DefaultStartValue);
 			store.Serialize("Periods", ref periods, DefaultPeriods);
 		}
 
 		internal override StudySeriesCollection CreateSeriesCollection()
 		{
-			StudySeries[] t = CreateSeries(2);
-			t[0].Attributes.Line.Style = DashStyle.Solid;
-			t[1].Attributes.Line.Style = DashStyle.DashDotDot;
-			return new StudySeriesCollection(t);
+			StudySeries[] series = CreateSeries(2);
+			series[0].Attributes.Line.Style = DashStyle.Solid;
+			series[1].Attributes.Line.Style = DashStyle.DashDotDot;
+			return new StudySeriesCollection(series);
 		}
 
 		internal override void SetDefaultText()
@@ -312,11 +312,11 @@ namespace DravoTec.WinForms.Financial
 				Series[1].InternalText = Resources.GetString(StudyNameLink+Study.StudyLegendRes+"1");
 		}
 		
-		internal override void CalculateSeries(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx dest, int dest_series, int period, bool nocalc)
+		internal override void CalculateSeries(IDataArrayEx price, int price_series, int volume_series, IDataArrayEx dest, int dest_series, int count, bool show_incomplete)
 		{
 			int negative_series = owner.IndexOfSeries(Series.GetSeries(0));
 			int moving_average_series = owner.IndexOfSeries(Series.GetSeries(1));
-			ComputeVolumeIndexDefault(price, price_series, price_start_series, dest, negative_series, moving_average_series, period, nocalc, startValue, periods);
+			ComputeVolumeIndexDefault(price, price_series, volume_series, dest, negative_series, moving_average_series, count, show_incomplete, startValue, periods);
 		}
 
 		/// <summary>
@@ -359,57 +359,57 @@ namespace DravoTec.WinForms.Financial
 			}
 		}
 		
-		internal static void ComputeVolumeIndex(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx src, int src_series, int neg_ma_series, int period, bool nocalc, double start_value, int ma_period, bool negative)
+		internal static void ComputeVolumeIndex(IDataArrayEx price, int price_series, int volume_series, IDataArrayEx dest, int dest_series, int ma_series, int count, bool show_incomplete, double start_value, int ma_period, bool negative)
 		{
 			int i;
 			if (ma_period == 0)
 			{
-				for (i = 0; i < period; i++)
+				for (i = 0; i < count; i++)
 				{
-					src[neg_ma_series, i] = BadValue;
-					src[src_series, i] = BadValue;
+					dest[ma_series, i] = BadValue;
+					dest[dest_series, i] = BadValue;
 				}
 				return;
 			}
 			double value = BadValue;
 			double price_0 = BadValue;
 			double volume_0 = BadValue;
-			for (i = 0; i < period; i++)
+			for (i = 0; i < count; i++)
 			{
-				if (price[price_start_series, i] == BadValue || price[price_series, i] == BadValue)
+				if (price[volume_series, i] == BadValue || price[price_series, i] == BadValue)
 				{
-					src[src_series, i] = BadValue;
+					dest[dest_series, i] = BadValue;
 					continue;
 				}
 				if (value == BadValue)
-					src[src_series, i] = start_value;
+					dest[dest_series, i] = start_value;
 				else
 				{
 					bool changed;
 					if (negative)
-						changed = price[price_start_series, i] < volume_0;
+						changed = price[volume_series, i] < volume_0;
 					else
-						changed = price[price_start_series, i] > volume_0;
+						changed = price[volume_series, i] > volume_0;
 					if (!changed)
-						src[src_series, i] = value;
+						dest[dest_series, i] = value;
 					else if (price_0 == 0.0)
 					{
-						src[src_series, i] = BadValue;
+						dest[dest_series, i] = BadValue;
 						continue;
 					}
 					else
-						src[src_series, i] = value + (price[price_series, i] - price_0) / price_0 * value;
+						dest[dest_series, i] = value + (price[price_series, i] - price_0) / price_0 * value;
 				}
-				value = src[src_series, i];
+				value = dest[dest_series, i];
 				price_0 = price[price_series, i];
-				volume_0 = price[price_start_series, i];
+				volume_0 = price[volume_series, i];
 			}
-			SimpleMovingAverage.CalculateSimple(src, src_series, src, neg_ma_series, period, nocalc, ma_period);
+			SimpleMovingAverage.CalculateSimple(dest, dest_series, dest, ma_series, count, show_incomplete, ma_period);
 		}
 
-		internal static void ComputeVolumeIndexDefault(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx src, int src_series, int neg_ma_series, int period, bool nocalc, double start_value, int ma_period)
+		internal static void ComputeVolumeIndexDefault(IDataArrayEx price, int price_series, int volume_series, IDataArrayEx dest, int dest_series, int neg_ma_series, int count, bool show_incomplete, double start_value, int ma_period)
 		{
-			ComputeVolumeIndex(price, price_series, price_start_series, src, src_series, neg_ma_series, period, nocalc, start_value, ma_period, true);
+			ComputeVolumeIndex(price, price_series, volume_series, dest, dest_series, neg_ma_series, count, show_incomplete, start_value, ma_period, true);
 		}
 		
 		/// <summary>
@@ -443,11 +443,11 @@ namespace DravoTec.WinForms.Financial
 				this.Series[1].InternalText = Resources.GetString(StudyNameLink + Study.StudyLegendRes + "1");
 		}
 
-		internal override void CalculateSeries(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx src, int src_series, int period, bool nocalc)
+		internal override void CalculateSeries(IDataArrayEx price, int price_series, int volume_series, IDataArrayEx dest, int dest_series, int count, bool show_incomplete)
 		{
 			int positive_series = owner.IndexOfSeries(Series.GetSeries(0));
 			int moving_average_series = owner.IndexOfSeries(Series.GetSeries(1));
-			ComputeVolumeIndexDefault(price, price_series, price_start_series, src, positive_series, moving_average_series, period, nocalc, startValue, periods);
+			ComputeVolumeIndexDefault(price, price_series, volume_series, dest, positive_series, moving_average_series, count, show_incomplete, startValue, periods);
 		}
 		
 		/// <summary>
@@ -466,9 +466,9 @@ namespace DravoTec.WinForms.Financial
 		{
 		}
 
-		internal static void ComputeVolumeIndexDefault(IDataArrayEx price, int price_series, int price_start_series, IDataArrayEx src, int src_series, int pos_ma_series, int period, bool nocalc, double start_value, int ma_period)
+		internal static void ComputeVolumeIndexDefault(IDataArrayEx price, int price_series, int volume_series, IDataArrayEx dest, int dest_series, int pos_ma_series, int count, bool show_incomplete, double start_value, int ma_period)
 		{
-			NegativeVolumeIndex.ComputeVolumeIndex(price, price_series, price_start_series, src, src_series, pos_ma_series, period, nocalc, start_value, ma_period, false);
+			NegativeVolumeIndex.ComputeVolumeIndex(price, price_series, volume_series, dest, dest_series, pos_ma_series, count, show_incomplete, start_value, ma_period, false);
 		}
 	}
 	
@@ -478,7 +478,7 @@ namespace DravoTec.WinForms.Financial
 	/// </summary>
 	public abstract class HighLowStudy: NonFreeTechStudy
 	{
-		internal abstract void CalculateSeries(IDataArrayEx high, int high_series, int low_series, IDataArrayEx dest, int dest_series, int period, bool nocalc);
+		internal abstract void CalculateSeries(IDataArrayEx source, int high_series, int low_series, IDataArrayEx dest, int dest_series, int count, bool show_incomplete);
 
 		internal override bool IsDataBound()
 		{
@@ -491,8 +491,8 @@ namespace DravoTec.WinForms.Financial
 				return false;
 			FinancialChartData data = owner.ParentChart.ChartData;
 			IChartDataSource source = data;
-			int m_dest_series = owner.IndexOfSeries(Series.GetSeries(0));
-			CalculateSeries((IDataArrayEx)(object)source.PrimaryData(), owner.ParentChart.DataBindingSettings.HighSeries, owner.ParentChart.DataBindingSettings.LowSeries, (IDataArrayEx)(object)((IData)data.GetData()).Y, m_dest_series, source.ItemCount(), ShowIncompleteResult);
+			int dest_series = owner.IndexOfSeries(Series.GetSeries(0));
+			CalculateSeries((IDataArrayEx)source.PrimaryData(), owner.ParentChart.DataBindingSettings.HighSeries, owner.ParentChart.DataBindingSettings.LowSeries, (IDataArrayEx)data.GetData().Y, dest_series, source.ItemCount(), ShowIncompleteResult);
 			return true;
 		}
 	}
