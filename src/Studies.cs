@@ -25,8 +25,8 @@ namespace DravoTec.WinForms.Financial
 
 		internal const int DefaultDPeriods = 10;
 		internal const int DefaultKPeriods = 10;
-		int kp = DefaultKPeriods;
-        int dp = DefaultDPeriods;
+		int kPeriods = DefaultKPeriods;
+        int dPeriods = DefaultDPeriods;
 
 		public Stochastics()
 		{
@@ -34,15 +34,15 @@ namespace DravoTec.WinForms.Financial
 
 		public Stochastics(int Dperiods, int Kperiods)
 		{
-			kp = Kperiods;
-            dp = Dperiods;
+			kPeriods = Kperiods;
+            dPeriods = Dperiods;
 		}
 
-	    internal override void SerializeCore(bool loading, IPersistBase persist)
+	    internal override void SerializeCore(bool saving, IPersistBase persist)
 		{
-			base.SerializeCore(loading, persist);
-            persist.Serialize("DPeriods", ref dp, DefaultDPeriods);
-            persist.Serialize("KPeriods", ref kp, DefaultKPeriods);
+			base.SerializeCore(saving, persist);
+            persist.Serialize("DPeriods", ref dPeriods, DefaultDPeriods);
+            persist.Serialize("KPeriods", ref kPeriods, DefaultKPeriods);
 		}
 
         internal override StudySeriesCollection CreateSeriesCollection()
@@ -79,13 +79,13 @@ namespace DravoTec.WinForms.Financial
 		{
 			get 
 			{
-				return kp;
+				return kPeriods;
 			}
 			set
 			{
-				if (kp == value)
+				if (kPeriods == value)
 					return;
-				kp = value;
+				kPeriods = value;
 				Invalidate(true);
 			}
 		}
@@ -97,25 +97,25 @@ namespace DravoTec.WinForms.Financial
 		{
 			get 
 			{
-				return dp;
+				return dPeriods;
 			}
 			set
 			{
-				if (dp == value)
+				if (dPeriods == value)
 					return;
-				dp = value;
+				dPeriods = value;
 				Invalidate(true);
 			}
 		}
 
-		internal override void CalculateClose(IDataArrayEx high, int a_iOffHigh, int a_iOffLow, int a_iOffClose, IDataArrayEx dstData, int a_iOffLS, int dataLength, bool segs)
+		internal override void CalculateClose(IDataArrayEx source, int offHigh, int offLow, int offClose, IDataArrayEx dstData, int offset, int dataLength, bool showIncomplete)
 		{
-            int outIndex = owner.IndexOfSeries(Series.GetSeries(0)),
+            int kIndex = owner.IndexOfSeries(Series.GetSeries(0)),
                 dIndex = owner.IndexOfSeries(Series.GetSeries(1));
-            Stochastics.ComputeStochastics(high, a_iOffHigh, a_iOffLow, a_iOffClose, dstData, outIndex, dIndex, dataLength, segs, KPeriods, DPeriods);
+            Stochastics.ComputeStochastics(source, offHigh, offLow, offClose, dstData, kIndex, dIndex, dataLength, showIncomplete, KPeriods, DPeriods);
 		}
 
-		internal static void ComputeStochastics(IDataArrayEx source, int offHigh, int offLow, int offClose, IDataArrayEx dstData, int kIndex, int dIndex, int dataLength, bool segs, int kPeriods, int dPeriods)
+		internal static void ComputeStochastics(IDataArrayEx source, int offHigh, int offLow, int offClose, IDataArrayEx dstData, int kIndex, int dIndex, int dataLength, bool showIncomplete, int kPeriods, int dPeriods)
         {
             int i;
             double low, high;
@@ -145,7 +145,7 @@ namespace DravoTec.WinForms.Financial
                         high = Math.Max(high, source[offHigh, i - j]);
                     }
                 }
-                if (high == low || !segs)
+                if (high == low || !showIncomplete)
                     dstData[kIndex, i] = 1e108;
                 else
                     dstData[kIndex, i] = (source[offClose, i] - low) / (high - low) * 100;
@@ -176,7 +176,7 @@ namespace DravoTec.WinForms.Financial
                 else
                     dstData[kIndex, i] = (source[offClose, i] - low) / (high - low) * 100;
             }
-            SimpleMovingAverage.CalculateSimple(dstData, kIndex, dstData, dIndex, dataLength, segs, dPeriods);
+            SimpleMovingAverage.CalculateSimple(dstData, kIndex, dstData, dIndex, dataLength, showIncomplete, dPeriods);
 		}
 
     }
@@ -196,11 +196,11 @@ namespace DravoTec.WinForms.Financial
                 return false;
             return true;
         }
-        internal abstract void CalculateVolumeStudy(IDataArrayEx source, int offHigh, int offLow, int offClose, int offVolume, IDataArrayEx dstData, int offset, int dataLength, bool segs);
+        internal abstract void CalculateVolumeStudy(IDataArrayEx source, int offHigh, int offLow, int offClose, int offVolume, IDataArrayEx dstData, int offset, int dataLength, bool showIncomplete);
 
-        internal override void CalculateClose(IDataArrayEx source, int offHigh, int offLow, int offClose, IDataArrayEx dstData, int offset, int dataLength, bool segs)
+        internal override void CalculateClose(IDataArrayEx source, int offHigh, int offLow, int offClose, IDataArrayEx dstData, int offset, int dataLength, bool showIncomplete)
         {
-            CalculateVolumeStudy(source, offHigh, offLow, offClose, owner.ParentChart.DataBindingSettings.VolumeSeries, dstData, offset, dataLength, segs);
+            CalculateVolumeStudy(source, offHigh, offLow, offClose, owner.ParentChart.DataBindingSettings.VolumeSeries, dstData, offset, dataLength, showIncomplete);
         }
     }
 
@@ -214,44 +214,43 @@ namespace DravoTec.WinForms.Financial
         {
         }
 
-        internal override void CalculateVolumeStudy(IDataArrayEx source, int offHigh, int offLow, int offClose, int offVolume, IDataArrayEx dstData, int offset, int dataLength, bool segs)
+        internal override void CalculateVolumeStudy(IDataArrayEx source, int offHigh, int offLow, int offClose, int offVolume, IDataArrayEx dstData, int offset, int dataLength, bool showIncomplete)
         {
-            ComputeAccumulationDistribution(source, offHigh, offLow, offClose, offVolume, dstData, offset, dataLength, segs);
+            ComputeAccumulationDistribution(source, offHigh, offLow, offClose, offVolume, dstData, offset, dataLength, showIncomplete);
         }
 
-        internal static void ComputeAccumulationDistribution(IDataArrayEx high, int a_iOffHigh, int a_iOffLow, int a_iOffClose, int a_iOffVolume, IDataArrayEx a_data, int a_iOffLS, int dataLength, bool segs)
+        internal static void ComputeAccumulationDistribution(IDataArrayEx source, int offHigh, int offLow, int offClose, int offVolume, IDataArrayEx dstData, int offset, int dataLength, bool showIncomplete)
         {
             int i;
-            if (high == null)
+            if (source == null)
             {
                 for (i = 0; i < dataLength; i++)
-                    a_data [a_iOffLS, i] = 1e108;
+                    dstData [offset, i] = 1e108;
             }
             else
             {
-                if (high.HasData)
+                if (source.HasData)
                 {
-                    double adPrec = 0;
-                    a_data [a_iOffLS, 0] = 0;
+                    double previousValue = 0;
+                    dstData [offset, 0] = 0;
                     for (i = 0; i < dataLength; i++)
                     {
-                        if (adPrec != 1e108)
-                            a_data [a_iOffLS, i] = adPrec;
-                        if (high [a_iOffHigh, i] == 1e108 || high [a_iOffLow, i] == 1e108 || high [a_iOffClose, i] == 1e108 || high [a_iOffVolume, i] == 1e108)
-                            a_data [a_iOffLS, i] = 1e108;
+                        if (previousValue != 1e108)
+                            dstData [offset, i] = previousValue;
+                        if (source [offHigh, i] == 1e108 || source [offLow, i] == 1e108 || source [offClose, i] == 1e108 || source [offVolume, i] == 1e108)
+                            dstData [offset, i] = 1e108;
                         else
                         {
-                            if (high [a_iOffHigh, i] != high [a_iOffLow, i])
-                                adPrec = a_data [a_iOffLS, i] = a_data [a_iOffLS, i] + ((high [a_iOffClose, i] - high [a_iOffLow, i]) -
-                                    (high [a_iOffHigh, i] - high [a_iOffClose, i])) / (high [a_iOffHigh, i] - high [a_iOffLow, i]) * high [a_iOffVolume, i];
+                            if (source [offHigh, i] != source [offLow, i])
+                                previousValue = dstData [offset, i] = dstData [offset, i] + ((source [offClose, i] - source [offLow, i]) -
+                                    (source [offHigh, i] - source [offClose, i])) / (source [offHigh, i] - source [offLow, i]) * source [offVolume, i];
                         }
                     }
                 }
                 else
                 {
-                    int len = dataLength;
-                    for (i = 0; i < len; i++)
-                        a_data [a_iOffLS, i] = 1e108;
+                    for (i = 0; i < dataLength; i++)
+                        dstData [offset, i] = 1e108;
                 }
             }
         }
@@ -265,8 +264,8 @@ namespace DravoTec.WinForms.Financial
 	{
 		internal const int DefaultShortPeriod = 3;
         internal const int DefaultLongPeriod = 10;
-		int shortp = DefaultShortPeriod;
-		int longp = DefaultLongPeriod;
+		int shortPeriod = DefaultShortPeriod;
+		int longPeriod = DefaultLongPeriod;
 
         
 		public ChaikinOscillator()
@@ -275,20 +274,20 @@ namespace DravoTec.WinForms.Financial
 
 		public ChaikinOscillator (int shortperiod, int longperiod)
         {
-            shortp = shortperiod;
-            longp = longperiod;
+            shortPeriod = shortperiod;
+            longPeriod = longperiod;
         }
 	
-		internal override void SerializeCore(bool loading, IPersistBase persist)
+		internal override void SerializeCore(bool saving, IPersistBase persist)
 		{
-			base.SerializeCore(loading, persist);
-			persist.Serialize("ShortPeriod", ref shortp, DefaultShortPeriod);
-            persist.Serialize("LongPeriod", ref longp, DefaultLongPeriod);
+			base.SerializeCore(saving, persist);
+			persist.Serialize("ShortPeriod", ref shortPeriod, DefaultShortPeriod);
+            persist.Serialize("LongPeriod", ref longPeriod, DefaultLongPeriod);
 		}
 
-		internal override void CalculateVolumeStudy(IDataArrayEx source, int offHigh, int offLow, int offClose, int offVolume, IDataArrayEx dstData, int offset, int dataLength, bool segs)
+		internal override void CalculateVolumeStudy(IDataArrayEx source, int offHigh, int offLow, int offClose, int offVolume, IDataArrayEx dstData, int offset, int dataLength, bool showIncomplete)
 		{
-			ComputeChaikinOscillator(source, offHigh, offLow, offClose, offVolume, dstData, offset, dataLength, segs, shortp, longp);
+			ComputeChaikinOscillator(source, offHigh, offLow, offClose, offVolume, dstData, offset, dataLength, showIncomplete, shortPeriod, longPeriod);
 		}			
 
 		/// <include file='include/intro.xml' path='doc/intro/ChaikinOscillator/ShortPeriod/*'/>
@@ -298,13 +297,13 @@ namespace DravoTec.WinForms.Financial
 		{
 			get 
 			{
-				return shortp;
+				return shortPeriod;
 			}
 			set
 			{
-				if (shortp == value)
+				if (shortPeriod == value)
 					return;
-				shortp = value;
+				shortPeriod = value;
 				Invalidate(true);
 			}
 		}	
@@ -316,18 +315,18 @@ namespace DravoTec.WinForms.Financial
 		{
 			get 
 			{
-				return longp;
+				return longPeriod;
 			}
 			set
 			{
-				if (longp == value)
+				if (longPeriod == value)
 					return;
-				longp = value;
+				longPeriod = value;
 				Invalidate(true);
 			}
 		}
 
-		internal static void ComputeChaikinOscillator(IDataArrayEx source, int offHigh, int offLow, int offClose, int offVolume, IDataArrayEx dstData, int offset, int dataLength, bool segs, int shortPeriod, int longPeriod)
+		internal static void ComputeChaikinOscillator(IDataArrayEx source, int offHigh, int offLow, int offClose, int offVolume, IDataArrayEx dstData, int offset, int dataLength, bool showIncomplete, int shortPeriod, int longPeriod)
         {
             int i;
             IDataArrayEx data;
@@ -344,9 +343,9 @@ namespace DravoTec.WinForms.Financial
                 if (source.HasData)
                 {
                     data = FinancialChartData.CreateDataArray(dstData.Data, 2, dataLength);
-                    AccumulationDistribution.ComputeAccumulationDistribution(source, offHigh, offLow, offClose, offVolume, data, 0, dataLength, segs);
-                    ExponentialMovingAverage.CalculateSimple(data, 0, dstData, offset, dataLength, segs, shortPeriod);
-                    ExponentialMovingAverage.CalculateSimple(data, 0, data, 1, dataLength, segs, longPeriod);
+                    AccumulationDistribution.ComputeAccumulationDistribution(source, offHigh, offLow, offClose, offVolume, data, 0, dataLength, showIncomplete);
+                    ExponentialMovingAverage.CalculateSimple(data, 0, dstData, offset, dataLength, showIncomplete, shortPeriod);
+                    ExponentialMovingAverage.CalculateSimple(data, 0, data, 1, dataLength, showIncomplete, longPeriod);
                     for (i = 0; i < dataLength; i++)
                     {
                         if (dstData[offset, i] == 1e108 || data[1, i] == 1e108)
