@@ -9,9 +9,9 @@ namespace DravoTec.WinForms.Financial
 	[Study( "atr", AnalyticalStudy.AverageTrueRange, GoodSourceDataFlags.High | GoodSourceDataFlags.Low | GoodSourceDataFlags.Close )]
 	public class AverageTrueRange : HighLowCloseStudy
 	{
-		const int NDEF_periodsPeriods = 14;
+		const int DefaultPeriods = 14;
 		internal const double HiddenValue = 1e108;
-		int _periodsField = NDEF_periodsPeriods;
+		int _periodsField = DefaultPeriods;
 
 		public AverageTrueRange() : base()
 		{
@@ -22,18 +22,18 @@ namespace DravoTec.WinForms.Financial
 			_periodsField = periods;
 		}
 
-		internal override void SerializeCore( bool bRestoring, IPersistBase db )
+		internal override void SerializeCore( bool bSaving, IPersistBase persist )
 		{
-			base.SerializeCore( bRestoring, db );
-			db.Serialize( "Periods", ref _periodsField, NDEF_periodsPeriods );
+			base.SerializeCore( bSaving, persist );
+			persist.Serialize( "Periods", ref _periodsField, DefaultPeriods );
 		}
 
-		internal override void CalculateClose( IDataArrayEx primaryInfo, int high, int low, int close, IDataArrayEx studyInfo, int studySeries, int pointsToCalc, bool bFirstRun )
+		internal override void CalculateClose( IDataArrayEx primaryInfo, int high, int low, int close, IDataArrayEx studyInfo, int studySeries, int pointsToCalc, bool bShowIncomplete )
 		{
-			AverageTrueRange.CalculateAtr( primaryInfo, high, low, close, studyInfo, studySeries, pointsToCalc, bFirstRun, this.Periods );
+			AverageTrueRange.CalculateAtr( primaryInfo, high, low, close, studyInfo, studySeries, pointsToCalc, bShowIncomplete, this.Periods );
 		}
 
-		[DefaultValue( NDEF_periodsPeriods )]
+		[DefaultValue( DefaultPeriods )]
 		public int Periods
 		{
 			get
@@ -50,7 +50,7 @@ namespace DravoTec.WinForms.Financial
 			}
 		}
 
-		internal static void CalculateAtr( IDataArrayEx primaryInfo, int high, int low, int close, IDataArrayEx studyInfo, int studySeries, int pointsToCalc, bool bFirstRun, int periods )
+		internal static void CalculateAtr( IDataArrayEx primaryInfo, int high, int low, int close, IDataArrayEx studyInfo, int studySeries, int pointsToCalc, bool bShowIncomplete, int periods )
 		{
 			int i;
 			if( primaryInfo == null || !primaryInfo.HasData ) {
@@ -59,23 +59,23 @@ namespace DravoTec.WinForms.Financial
 				return;
 			}
 
-			double dClose = HiddenValue;
-			IDataArrayEx tr = FinancialChartData.CreateDataArray( studyInfo.Data, 1, pointsToCalc );
+			double dPrevClose = HiddenValue;
+			IDataArrayEx trueRange = FinancialChartData.CreateDataArray( studyInfo.Data, 1, pointsToCalc );
 			for( i = 0; i < pointsToCalc; i++ ) {
 				if( primaryInfo[ high, i ] == HiddenValue || primaryInfo[ low, i ] == HiddenValue || primaryInfo[ close, i ] == HiddenValue ) {
-					tr[ 0, i ] = HiddenValue;
+					trueRange[ 0, i ] = HiddenValue;
 					continue;
 				}
-				tr[ 0, i ] = Math.Abs( primaryInfo[ high, i ] - primaryInfo[ low, i ] );
-				if( dClose != HiddenValue ) {
-					tr[ 0, i ] = Math.Max( tr[ 0, i ], Math.Abs( dClose - primaryInfo[ high, i ] ) );
-					tr[ 0, i ] = Math.Max( tr[ 0, i ], Math.Abs( dClose - primaryInfo[ low, i ] ) );
+				trueRange[ 0, i ] = Math.Abs( primaryInfo[ high, i ] - primaryInfo[ low, i ] );
+				if( dPrevClose != HiddenValue ) {
+					trueRange[ 0, i ] = Math.Max( trueRange[ 0, i ], Math.Abs( dPrevClose - primaryInfo[ high, i ] ) );
+					trueRange[ 0, i ] = Math.Max( trueRange[ 0, i ], Math.Abs( dPrevClose - primaryInfo[ low, i ] ) );
 				}
-				dClose = primaryInfo[ close, i ];
+				dPrevClose = primaryInfo[ close, i ];
 			}
-			SimpleMovingAverage.CalculateSimple( tr, 0, studyInfo, studySeries, pointsToCalc, bFirstRun, periods );
-			tr.Clear();
-			tr = null;
+			SimpleMovingAverage.CalculateSimple( trueRange, 0, studyInfo, studySeries, pointsToCalc, bShowIncomplete, periods );
+			trueRange.Clear();
+			trueRange = null;
 		}
 	}
 
@@ -98,12 +98,12 @@ namespace DravoTec.WinForms.Financial
 			axis.Max = 0;
 		}
 
-		internal override void CalculateClose( IDataArrayEx primaryInfo, int high, int low, int close, IDataArrayEx studyInfo, int studySeries, int pointsToCalc, bool bFirstRun )
+		internal override void CalculateClose( IDataArrayEx primaryInfo, int high, int low, int close, IDataArrayEx studyInfo, int studySeries, int pointsToCalc, bool bShowIncomplete )
 		{
-			WilliamsR.CalculateAtr( primaryInfo, high, low, close, studyInfo, studySeries, pointsToCalc, bFirstRun, this.Periods );
+			WilliamsR.CalculateWilliamsR( primaryInfo, high, low, close, studyInfo, studySeries, pointsToCalc, bShowIncomplete, this.Periods );
 		}
 
-		internal static new void CalculateAtr( IDataArrayEx primaryInfo, int high, int low, int close, IDataArrayEx studyInfo, int studySeries, int pointsToCalc, bool bFirstRun, int periods )
+		internal static void CalculateWilliamsR( IDataArrayEx primaryInfo, int high, int low, int close, IDataArrayEx studyInfo, int studySeries, int pointsToCalc, bool bShowIncomplete, int periods )
 		{
 			int i;
 			if( primaryInfo == null || !primaryInfo.HasData ) {
@@ -130,7 +130,7 @@ namespace DravoTec.WinForms.Financial
 					dLL = Math.Min( dLL, primaryInfo[ low, i - j ] );
 					dHH = Math.Max( dHH, primaryInfo[ high, i - j ] );
 				}
-				if( dHH == dLL || !bFirstRun )
+				if( dHH == dLL || !bShowIncomplete )
 					studyInfo[ studySeries, i ] = HiddenValue;
 				else
 					studyInfo[ studySeries, i ] = ( dHH - primaryInfo[ close, i ] ) / ( dHH - dLL ) * -100;
@@ -143,10 +143,10 @@ namespace DravoTec.WinForms.Financial
 				}
 				dLL = primaryInfo[ low, i ];
 				dHH = primaryInfo[ high, i ];
-				int matchedCount = 0;
-				for( int j = 0; j < periods + matchedCount; j++ ) {
+				int missingCount = 0;
+				for( int j = 0; j < periods + missingCount; j++ ) {
 					if( primaryInfo[ low, i - j ] == HiddenValue || primaryInfo[ high, i - j ] == HiddenValue ) {
-						++matchedCount;
+						++missingCount;
 						continue;
 					}
 					dLL = Math.Min( dLL, primaryInfo[ low, i - j ] );
@@ -179,12 +179,12 @@ namespace DravoTec.WinForms.Financial
 			axis.Max = 200;
 		}
 
-		internal override void CalculateClose( IDataArrayEx primaryInfo, int high, int low, int close, IDataArrayEx studyInfo, int studySeries, int pointsToCalc, bool bFirstRun )
+		internal override void CalculateClose( IDataArrayEx primaryInfo, int high, int low, int close, IDataArrayEx studyInfo, int studySeries, int pointsToCalc, bool bShowIncomplete )
 		{
-			CommodityChannelIndex.CalculateAtr( primaryInfo, high, low, close, studyInfo, studySeries, pointsToCalc, bFirstRun, this.Periods );
+			CommodityChannelIndex.CalculateCci( primaryInfo, high, low, close, studyInfo, studySeries, pointsToCalc, bShowIncomplete, this.Periods );
 		}
 
-		internal static new void CalculateAtr( IDataArrayEx primaryInfo, int high, int low, int close, IDataArrayEx studyInfo, int studySeries, int pointsToCalc, bool bFirstRun, int periods )
+		internal static void CalculateCci( IDataArrayEx primaryInfo, int high, int low, int close, IDataArrayEx studyInfo, int studySeries, int pointsToCalc, bool bShowIncomplete, int periods )
 		{
 			int i;
 			if( primaryInfo == null || !primaryInfo.HasData ) {
@@ -197,55 +197,55 @@ namespace DravoTec.WinForms.Financial
 			int Skipped = 0;
 
 			// series 0: typical price, series 1: its moving average
-			IDataArrayEx temp = FinancialChartData.CreateDataArray( studyInfo.Data, 2, pointsToCalc );
-			TypicalPrice.CalculateTypicalPrice( primaryInfo, high, low, close, temp, 0, pointsToCalc );
-			SimpleMovingAverage.CalculateSimple( temp, 0, temp, 1, pointsToCalc, bFirstRun, periods );
+			IDataArrayEx typicalPrice = FinancialChartData.CreateDataArray( studyInfo.Data, 2, pointsToCalc );
+			TypicalPrice.CalculateTypicalPrice( primaryInfo, high, low, close, typicalPrice, 0, pointsToCalc );
+			SimpleMovingAverage.CalculateSimple( typicalPrice, 0, typicalPrice, 1, pointsToCalc, bShowIncomplete, periods );
 
 			// mean deviation
 			for( i = 0; i < periods - 1 + Skipped && i < pointsToCalc; i++ ) {
-				if( temp[ 0, i ] == HiddenValue ) {
+				if( typicalPrice[ 0, i ] == HiddenValue ) {
 					studyInfo[ studySeries, i ] = HiddenValue;
 					++Skipped;
 					continue;
 				}
 				dSum = 0;
 				for( int j = 0; j <= i; j++ ) {
-					if( temp[ 0, i - j ] == HiddenValue )
+					if( typicalPrice[ 0, i - j ] == HiddenValue )
 						continue;
-					dSum += Math.Abs( temp[ 0, i - j ] - temp[ 1, i ] );
+					dSum += Math.Abs( typicalPrice[ 0, i - j ] - typicalPrice[ 1, i ] );
 				}
-				if( bFirstRun )
+				if( bShowIncomplete )
 					studyInfo[ studySeries, i ] = dSum / ( i + 1 - Skipped );
 				else
 					studyInfo[ studySeries, i ] = HiddenValue;
 			}
 
 			for( ; i < pointsToCalc; i++ ) {
-				if( temp[ 0, i ] == HiddenValue || temp[ 1, i ] == HiddenValue ) {
+				if( typicalPrice[ 0, i ] == HiddenValue || typicalPrice[ 1, i ] == HiddenValue ) {
 					studyInfo[ studySeries, i ] = HiddenValue;
 					continue;
 				}
 				dSum = 0;
 				int gaps = 0;
 				for( int j = 0; j < periods + gaps && j <= i; j++ ) {
-					if( temp[ 0, i - j ] == HiddenValue ) {
+					if( typicalPrice[ 0, i - j ] == HiddenValue ) {
 						++gaps;
 						continue;
 					}
-					dSum += Math.Abs( temp[ 0, i - j ] - temp[ 1, i ] );
+					dSum += Math.Abs( typicalPrice[ 0, i - j ] - typicalPrice[ 1, i ] );
 				}
 				studyInfo[ studySeries, i ] = dSum / periods;
 			}
 
 			// typical price minus its average
 			for( i = 0; i < pointsToCalc; i++ ) {
-				if( temp[ 1, i ] == HiddenValue || temp[ 0, i ] == HiddenValue )
+				if( typicalPrice[ 1, i ] == HiddenValue || typicalPrice[ 0, i ] == HiddenValue )
 					continue;
-				temp[ 0, i ] = temp[ 0, i ] - temp[ 1, i ];
+				typicalPrice[ 0, i ] = typicalPrice[ 0, i ] - typicalPrice[ 1, i ];
 			}
 
 			for( i = 0; i < pointsToCalc; i++ ) {
-				if( temp[ 0, i ] == HiddenValue || studyInfo[ studySeries, i ] == HiddenValue ) {
+				if( typicalPrice[ 0, i ] == HiddenValue || studyInfo[ studySeries, i ] == HiddenValue ) {
 					studyInfo[ studySeries, i ] = HiddenValue;
 					continue;
 				}
@@ -253,11 +253,11 @@ namespace DravoTec.WinForms.Financial
 					studyInfo[ studySeries, i ] = 0;
 					continue;
 				}
-				studyInfo[ studySeries, i ] = temp[ 0, i ] / ( studyInfo[ studySeries, i ] * 0.015 );
+				studyInfo[ studySeries, i ] = typicalPrice[ 0, i ] / ( studyInfo[ studySeries, i ] * 0.015 );
 			}
 
-			temp.Clear();
-			temp = null;
+			typicalPrice.Clear();
+			typicalPrice = null;
 		}
 	}
 }
