@@ -15,7 +15,7 @@ namespace DravoTec.WinForms.Financial
         /// Constructor. Enables default values.
         /// </summary>
         public RelativeStrengthIndex()
-            : base(10)
+            : base(ShortPeriods)
         {
         }
 
@@ -32,28 +32,28 @@ namespace DravoTec.WinForms.Financial
         {
             get
             {
-                return 10;
+                return ShortPeriods;
             }
         }
 
-        internal override void CalculateValues(IDataArrayEx source, int sourceRow, IDataArrayEx target, int targetRow, int firstPointIndex, bool ShowIncompleteResult)
+        internal override void CalculateValues(IDataArrayEx source, int sourceRow, IDataArrayEx target, int targetRow, int pointCount, bool ShowIncompleteResult)
         {
-            CalculateRsi(source, sourceRow, target, targetRow, firstPointIndex, ShowIncompleteResult, Periods);
+            CalculateRsi(source, sourceRow, target, targetRow, pointCount, ShowIncompleteResult, Periods);
         }
 
-        internal static void CalculateRsi(IDataArrayEx source, int sourceRow, IDataArrayEx target, int targetRow, int firstPointIndex, bool ShowIncompleteResult, int Periods)
+        internal static void CalculateRsi(IDataArrayEx source, int sourceRow, IDataArrayEx target, int targetRow, int pointCount, bool ShowIncompleteResult, int Periods)
         {
-            double oldV = 1e108;
+            double previousValue = 1e108;
 
             double UpChanges = 0;
             double DownChanges = 0;
 
-            int PointIndex, svrn, leavingIndex, previousIndex, validCount;
+            int PointIndex, skipped, leavingIndex, previousIndex, validCount;
             double change;
 
             if (source == null || !source.HasData)
             {
-                for (PointIndex = 0; PointIndex < firstPointIndex; PointIndex++)
+                for (PointIndex = 0; PointIndex < pointCount; PointIndex++)
                 {
                     target[targetRow, PointIndex] = 1e108;
                 }
@@ -61,23 +61,23 @@ namespace DravoTec.WinForms.Financial
             }
 
             // Accumulate the changes of the first period
-            svrn = 0;
+            skipped = 0;
             PointIndex = 0;
-            while (PointIndex < Periods + svrn && PointIndex < firstPointIndex)
+            while (PointIndex < Periods + skipped && PointIndex < pointCount)
             {
                 if (source[sourceRow, PointIndex] == 1e108)
                 {
                     target[targetRow, PointIndex] = 1e108;
-                    svrn++;
+                    skipped++;
                 }
-                else if (oldV == 1e108)
+                else if (previousValue == 1e108)
                 {
                     target[targetRow, PointIndex] = 1e108;
-                    oldV = source[sourceRow, PointIndex];
+                    previousValue = source[sourceRow, PointIndex];
                 }
                 else
                 {
-                    change = source[sourceRow, PointIndex] - oldV;
+                    change = source[sourceRow, PointIndex] - previousValue;
                     if (change > 0)
                     {
                         UpChanges += change;
@@ -95,7 +95,7 @@ namespace DravoTec.WinForms.Financial
                         }
                         else
                         {
-                            validCount = PointIndex + 1 - svrn;
+                            validCount = PointIndex + 1 - skipped;
                             target[targetRow, PointIndex] = 100 - (100 / (1 + UpChanges / validCount / (DownChanges / validCount)));
                         }
                     }
@@ -103,20 +103,20 @@ namespace DravoTec.WinForms.Financial
                     {
                         target[targetRow, PointIndex] = 1e108;
                     }
-                    oldV = source[sourceRow, PointIndex];
+                    previousValue = source[sourceRow, PointIndex];
                 }
                 PointIndex++;
             }
 
             // Index of the value that leaves the period
             leavingIndex = 0;
-            while (leavingIndex < firstPointIndex && source[sourceRow, leavingIndex] == 1e108)
+            while (leavingIndex < pointCount && source[sourceRow, leavingIndex] == 1e108)
             {
                 leavingIndex++;
             }
             leavingIndex++;
 
-            while (PointIndex < firstPointIndex)
+            while (PointIndex < pointCount)
             {
                 if (source[sourceRow, PointIndex] == 1e108)
                 {
@@ -126,7 +126,7 @@ namespace DravoTec.WinForms.Financial
                 }
 
                 // Add the new change
-                change = source[sourceRow, PointIndex] - oldV;
+                change = source[sourceRow, PointIndex] - previousValue;
                 if (change > 0)
                 {
                     UpChanges += change;
@@ -146,7 +146,7 @@ namespace DravoTec.WinForms.Financial
                 }
 
                 // Remove the change that leaves the period
-                while (leavingIndex < firstPointIndex && source[sourceRow, leavingIndex] == 1e108)
+                while (leavingIndex < pointCount && source[sourceRow, leavingIndex] == 1e108)
                 {
                     leavingIndex++;
                 }
@@ -165,7 +165,7 @@ namespace DravoTec.WinForms.Financial
                     DownChanges += change;
                 }
 
-                oldV = source[sourceRow, PointIndex];
+                previousValue = source[sourceRow, PointIndex];
                 leavingIndex++;
                 PointIndex++;
             }
@@ -182,7 +182,7 @@ namespace DravoTec.WinForms.Financial
         /// Constructor. Enables default values.
         /// </summary>
         public VerticalHorizontalFilter()
-            : base(28)
+            : base(ExtendedPeriods)
         {
         }
 
@@ -199,28 +199,28 @@ namespace DravoTec.WinForms.Financial
         {
             get
             {
-                return 28;
+                return ExtendedPeriods;
             }
         }
-        internal override void CalculateValues(IDataArrayEx source, int sourceRow, IDataArrayEx target, int targetRow, int firstPointIndex, bool ShowIncompleteResult)
+        internal override void CalculateValues(IDataArrayEx source, int sourceRow, IDataArrayEx target, int targetRow, int pointCount, bool ShowIncompleteResult)
         {
-            CalculateVhf(source, sourceRow, target, targetRow, firstPointIndex, ShowIncompleteResult, Periods);
+            CalculateVhf(source, sourceRow, target, targetRow, pointCount, ShowIncompleteResult, Periods);
         }
-        internal static void CalculateVhf(IDataArrayEx source, int sourceRow, IDataArrayEx target, int targetRow, int firstPointIndex, bool ShowIncompleteResult, int Periods)
+        internal static void CalculateVhf(IDataArrayEx source, int sourceRow, IDataArrayEx target, int targetRow, int pointCount, bool ShowIncompleteResult, int Periods)
         {
-            int PointIndex, count, svrn;
+            int PointIndex, count, skipped;
             double diff, min, max;
 
             if (source == null || !source.HasData)
             {
-                for (PointIndex = 0; PointIndex < firstPointIndex; ++PointIndex)
+                for (PointIndex = 0; PointIndex < pointCount; ++PointIndex)
                 {
                     target[targetRow, PointIndex] = 1e108;
                 }
                 return;
             }
 
-            for (PointIndex = 0; PointIndex < firstPointIndex; ++PointIndex)
+            for (PointIndex = 0; PointIndex < pointCount; ++PointIndex)
             {
                 if (source[sourceRow, PointIndex] == 1e108)
                 {
@@ -231,12 +231,12 @@ namespace DravoTec.WinForms.Financial
                 diff = 0;
                 min = double.MaxValue;
                 max = double.MinValue;
-                svrn = 0;
-                for (count = 0; count < Periods + svrn && count < PointIndex; ++count)
+                skipped = 0;
+                for (count = 0; count < Periods + skipped && count < PointIndex; ++count)
                 {
                     if (source[sourceRow, PointIndex - count] == 1e108)
                     {
-                        ++svrn;
+                        ++skipped;
                         continue;
                     }
                     max = Math.Max(max, source[sourceRow, PointIndex - count]);
@@ -249,7 +249,7 @@ namespace DravoTec.WinForms.Financial
                     diff += Math.Abs(source[sourceRow, PointIndex - count] - source[sourceRow, PointIndex - count - 1]);
                 }
 
-                if (diff != 0 && (count == Periods + svrn || ShowIncompleteResult))
+                if (diff != 0 && (count == Periods + skipped || ShowIncompleteResult))
                 {
                     target[targetRow, PointIndex] = Math.Abs(max - min) / diff;
                 }
