@@ -68,9 +68,9 @@ namespace DravoTec.WinForms.Financial
         #endregion constructors and destructors
 
         #region protected
-        internal override void SerializeCore(bool readOrSave, IPersistBase basePersistable)
+        internal override void SerializeCore(bool saving, IPersistBase basePersistable)
         {
-            base.SerializeCore(readOrSave, basePersistable);
+            base.SerializeCore(saving, basePersistable);
 
             basePersistable.Serialize(@"LongPeriod", ref _longPeriod, MACD.DefaultLongPeriod);
             basePersistable.Serialize(@"ShortPeriod", ref _shortPeriod, MACD.DefaultShortPeriod);
@@ -104,13 +104,13 @@ namespace DravoTec.WinForms.Financial
             }
         }
 
-        internal override void CalculateValues(IDataArrayEx source, int sourceRow, IDataArrayEx target, int targetRow, int firstPointIndex, bool ShowIncompleteResult)
+        internal override void CalculateValues(IDataArrayEx source, int sourceRow, IDataArrayEx target, int targetRow, int pointCount, bool ShowIncompleteResult)
         {
             int macdRow = owner.IndexOfSeries(Series.GetSeries(1));
             int signalRow = owner.IndexOfSeries(Series.GetSeries(2));
             int divergenceRow = owner.IndexOfSeries(Series.GetSeries(0));
 
-            CalculateMacd(source, sourceRow, target, macdRow, signalRow, divergenceRow, firstPointIndex, ShowIncompleteResult, LongPeriod, ShortPeriod, SignalPeriod);
+            CalculateMacd(source, sourceRow, target, macdRow, signalRow, divergenceRow, pointCount, ShowIncompleteResult, LongPeriod, ShortPeriod, SignalPeriod);
         }
         #endregion internals
 
@@ -179,13 +179,13 @@ namespace DravoTec.WinForms.Financial
             }
         }
         #endregion public
-        internal static void CalculateMacd(IDataArrayEx source, int sourceRow, IDataArrayEx target, int macdRow, int signalRow, int divergenceRow, int firstPointIndex, bool ShowIncompleteResult, int longPeriod, int shortPeriod, int signalPeriod)
+        internal static void CalculateMacd(IDataArrayEx source, int sourceRow, IDataArrayEx target, int macdRow, int signalRow, int divergenceRow, int pointCount, bool ShowIncompleteResult, int longPeriod, int shortPeriod, int signalPeriod)
         {
             int PointIndex;
 
             if (source == null || !source.HasData)
             {
-                for (PointIndex = 0; PointIndex < firstPointIndex; ++PointIndex)
+                for (PointIndex = 0; PointIndex < pointCount; ++PointIndex)
                 {
                     target[macdRow, PointIndex] = target[signalRow, PointIndex] = target[divergenceRow, PointIndex] = 1e108;
                 }
@@ -193,10 +193,10 @@ namespace DravoTec.WinForms.Financial
             }
 
             // Short and long averages are kept temporarily in the signal and divergence rows
-            ExponentialMovingAverage.CalculateSimple(source, sourceRow, target, signalRow, firstPointIndex, ShowIncompleteResult, shortPeriod);
-            ExponentialMovingAverage.CalculateSimple(source, sourceRow, target, divergenceRow, firstPointIndex, ShowIncompleteResult, longPeriod);
+            ExponentialMovingAverage.CalculateSimple(source, sourceRow, target, signalRow, pointCount, ShowIncompleteResult, shortPeriod);
+            ExponentialMovingAverage.CalculateSimple(source, sourceRow, target, divergenceRow, pointCount, ShowIncompleteResult, longPeriod);
 
-            for (PointIndex = 0; PointIndex < firstPointIndex; ++PointIndex)
+            for (PointIndex = 0; PointIndex < pointCount; ++PointIndex)
             {
                 if (source[sourceRow, PointIndex] == 1e108 || target[signalRow, PointIndex] == 1e108 || target[divergenceRow, PointIndex] == 1e108)
                 {
@@ -206,9 +206,9 @@ namespace DravoTec.WinForms.Financial
                 target[macdRow, PointIndex] = target[signalRow, PointIndex] - target[divergenceRow, PointIndex];
             }
 
-            ExponentialMovingAverage.CalculateSimple(target, macdRow, target, signalRow, firstPointIndex, ShowIncompleteResult, signalPeriod);
+            ExponentialMovingAverage.CalculateSimple(target, macdRow, target, signalRow, pointCount, ShowIncompleteResult, signalPeriod);
 
-            for (PointIndex = 0; PointIndex < firstPointIndex; ++PointIndex)
+            for (PointIndex = 0; PointIndex < pointCount; ++PointIndex)
             {
                 if (source[sourceRow, PointIndex] == 1e108 || target[macdRow, PointIndex] == 1e108 || target[signalRow, PointIndex] == 1e108)
                 {

@@ -49,9 +49,9 @@ namespace DravoTec.WinForms.Financial
             _signalPeriod = signalPeriod;
         }
 
-        internal override void SerializeCore(bool readOrSave, IPersistBase basePersistable)
+        internal override void SerializeCore(bool saving, IPersistBase basePersistable)
         {
-            base.SerializeCore(readOrSave, basePersistable);
+            base.SerializeCore(saving, basePersistable);
 
             basePersistable.Serialize(@"SignalPeriod", ref _signalPeriod, TRIX.DefaultSignalPeriod);
         }
@@ -76,30 +76,30 @@ namespace DravoTec.WinForms.Financial
             }
         }
 
-        internal override void CalculateValues(IDataArrayEx source, int sourceRow, IDataArrayEx target, int targetRow, int firstPointIndex, bool ShowIncompleteResult)
+        internal override void CalculateValues(IDataArrayEx source, int sourceRow, IDataArrayEx target, int targetRow, int pointCount, bool ShowIncompleteResult)
         {
             int trixRow = owner.IndexOfSeries(Series.GetSeries(0));
-            int secondRow = owner.IndexOfSeries(Series.GetSeries(1));
+            int averageRow = owner.IndexOfSeries(Series.GetSeries(1));
 
-            CalculateTrix(source, sourceRow, target, trixRow, secondRow, firstPointIndex, ShowIncompleteResult, Periods, SignalPeriod);
+            CalculateTrix(source, sourceRow, target, trixRow, averageRow, pointCount, ShowIncompleteResult, Periods, SignalPeriod);
         }
 
-        internal static void CalculateTrix(IDataArrayEx source, int sourceRow, IDataArrayEx target, int targetRow, int secondRow, int firstPointIndex, bool ShowIncompleteResult, int Periods, int SignalPeriod)
+        internal static void CalculateTrix(IDataArrayEx source, int sourceRow, IDataArrayEx target, int trixRow, int averageRow, int pointCount, bool ShowIncompleteResult, int Periods, int SignalPeriod)
         {
             if (source == null || !source.HasData)
             {
-                for (int PointIndex = 0; PointIndex < firstPointIndex; ++PointIndex)
+                for (int PointIndex = 0; PointIndex < pointCount; ++PointIndex)
                 {
-                    target[targetRow, PointIndex] = target[secondRow, PointIndex] = 1e108;
+                    target[trixRow, PointIndex] = target[averageRow, PointIndex] = 1e108;
                 }
                 return;
             }
 
-            ExponentialMovingAverage.CalculateSimple(source, sourceRow, target, secondRow, firstPointIndex, ShowIncompleteResult, Periods);
-            ExponentialMovingAverage.CalculateSimple(target, secondRow, target, targetRow, firstPointIndex, ShowIncompleteResult, Periods);
-            ExponentialMovingAverage.CalculateSimple(target, targetRow, target, secondRow, firstPointIndex, ShowIncompleteResult, Periods);
-            RateOfChange.CalculateRateOfChange(target, secondRow, target, targetRow, firstPointIndex, ShowIncompleteResult, 1);
-            SimpleMovingAverage.CalculateSimple(target, targetRow, target, secondRow, firstPointIndex, ShowIncompleteResult, SignalPeriod);
+            ExponentialMovingAverage.CalculateSimple(source, sourceRow, target, averageRow, pointCount, ShowIncompleteResult, Periods);
+            ExponentialMovingAverage.CalculateSimple(target, averageRow, target, trixRow, pointCount, ShowIncompleteResult, Periods);
+            ExponentialMovingAverage.CalculateSimple(target, trixRow, target, averageRow, pointCount, ShowIncompleteResult, Periods);
+            RateOfChange.CalculateRateOfChange(target, averageRow, target, trixRow, pointCount, ShowIncompleteResult, 1);
+            SimpleMovingAverage.CalculateSimple(target, trixRow, target, averageRow, pointCount, ShowIncompleteResult, SignalPeriod);
         }
 
 

@@ -22,7 +22,7 @@ namespace DravoTec.WinForms.Financial
         #endregion constructors and destructors
 
         #region internals
-        internal abstract void CalculateVolume(IDataArrayEx source, int sourceRow, IDataArrayEx target, int targetRow, int firstPointIndex, bool ShowIncompleteResult);
+        internal abstract void CalculateVolume(IDataArrayEx source, int sourceRow, IDataArrayEx target, int targetRow, int pointCount, bool ShowIncompleteResult);
 
         internal override bool IsDataBound()
         {
@@ -39,13 +39,13 @@ namespace DravoTec.WinForms.Financial
             {
                 if (NeedRecalc)
                 {
-                    FinancialChartData myUnderlyingSeries = owner.ParentChart.ChartData;
-                    IChartDataSource dataSource = myUnderlyingSeries;
+                    FinancialChartData chartData = owner.ParentChart.ChartData;
+                    IChartDataSource dataSource = chartData;
                     int targetRow = owner.IndexOfSeries(Series.GetSeries(0));
 
-                    IDataArrayEx volumeValues = (IDataArrayEx)((IData)myUnderlyingSeries.GetData()).Y;
+                    IDataArrayEx targetValues = (IDataArrayEx)chartData.GetData().Y;
 
-                    CalculateVolume((IDataArrayEx)dataSource.PrimaryData(), owner.ParentChart.DataBindingSettings.VolumeSeries, volumeValues, targetRow, dataSource.ItemCount(), ShowIncompleteResult);
+                    CalculateVolume((IDataArrayEx)dataSource.PrimaryData(), owner.ParentChart.DataBindingSettings.VolumeSeries, targetValues, targetRow, dataSource.ItemCount(), ShowIncompleteResult);
                     return true;
                 }
             }
