@@ -15,8 +15,8 @@ namespace DravoTec.WinForms.Financial
 		GoodSourceDataFlags.High | GoodSourceDataFlags.Close | GoodSourceDataFlags.Volume)]
 	public class MoneyFlowIndex : HighLowCloseVolumeStudy
 	{
-		private int m_periods = Defaults_ValuesN;
-		private const int Defaults_ValuesN = 10;
+		private int m_periods = DefaultPeriods;
+		private const int DefaultPeriods = 10;
 		private const double HiddenValue = 1e108;
 
 		/// <summary>
@@ -35,18 +35,18 @@ namespace DravoTec.WinForms.Financial
 			m_periods = periods;
 		}
 
-		internal override void SerializeCore(bool isWriting, IPersistBase Base)
+		internal override void SerializeCore(bool isWriting, IPersistBase persist)
 		{
-			base.SerializeCore(isWriting, Base);
-			Base.Serialize("Period", ref m_periods, MoneyFlowIndex.Defaults_ValuesN);
+			base.SerializeCore(isWriting, persist);
+			persist.Serialize("Period", ref m_periods, MoneyFlowIndex.DefaultPeriods);
 		}
 
 		internal override void CalculateVolumeStudy(IDataArrayEx data, int highCol, 
 			int lowCol, int closeCol, int volumeCol, IDataArrayEx result, 
-			int resultCol, int count, bool isProxyData)
+			int resultCol, int count, bool showIncompleteResult)
 		{
 			MoneyFlowIndex.ComputeMoneyFlow(data, highCol, lowCol, closeCol, volumeCol, 
-				result, resultCol, count, isProxyData, m_periods);
+				result, resultCol, count, showIncompleteResult, m_periods);
 		}
 
 		/// <summary>
@@ -56,7 +56,7 @@ namespace DravoTec.WinForms.Financial
 		/// This property returns or sets the number of periods over which
 		/// the money flow is accumulated.
 		/// </remarks>
-		[DefaultValue(Defaults_ValuesN)]
+		[DefaultValue(DefaultPeriods)]
 		public int Periods
 		{
 			get
@@ -78,7 +78,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal static void ComputeMoneyFlow(IDataArrayEx data, int highCol, int lowCol, 
 			int closeCol, int volumeCol, IDataArrayEx result, int resultCol, 
-			int count, bool isProxyData, int periods)
+			int count, bool showIncompleteResult, int periods)
 		{
 			double positiveFlow;
 			double negativeFlow;
@@ -157,7 +157,7 @@ namespace DravoTec.WinForms.Financial
 				positiveFlow += typicalPrice[1, i];
 				negativeFlow += typicalPrice[2, i];
 
-				if ((!isProxyData) || (negativeFlow == 0.0))
+				if ((!showIncompleteResult) || (negativeFlow == 0.0))
 				{
 					result[resultCol, i] = HiddenValue;
 					continue;
