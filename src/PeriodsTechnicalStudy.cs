@@ -38,9 +38,9 @@ namespace DravoTec.WinForms.Financial
         #endregion Constructors
 
         #region IPersist
-        internal override void SerializeCore(bool isReading, IPersistBase persist)
+        internal override void SerializeCore(bool saving, IPersistBase persist)
         {
-            base.SerializeCore(isReading, persist);
+            base.SerializeCore(saving, persist);
             persist.Serialize("Periods", ref this.periods, DefaultPeriods);
         }
         #endregion IPersist

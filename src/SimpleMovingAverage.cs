@@ -30,9 +30,9 @@ namespace DravoTec.WinForms.Financial
 			this.PeriodCount=periods;
 		}
 
-		internal override void SerializeCore(bool loading,DravoTec.WinForms.Internal.IPersistBase persist)
+		internal override void SerializeCore(bool saving,DravoTec.WinForms.Internal.IPersistBase persist)
 		{
-			base.SerializeCore(loading,persist);
+			base.SerializeCore(saving,persist);
 			persist.Serialize("Periods",ref this.PeriodCount,this.DefaultPeriods);
 		}
 

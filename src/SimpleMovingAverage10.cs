@@ -15,7 +15,7 @@ namespace DravoTec.WinForms.Financial
 		///</summary>
 		public SimpleMovingAverage10()
 		{
-			this.PeriodCount=10;
+			this.PeriodCount=TenPeriodCount;
 		}
 
 
@@ -23,7 +23,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			get
 			{
-				return 10;
+				return TenPeriodCount;
 			}
 		}
 	}

@@ -15,14 +15,14 @@ namespace DravoTec.WinForms.Financial
 		///</summary>
 		public SimpleMovingAverage200()
 		{
-			this.PeriodCount=200;
+			this.PeriodCount=TwoHundredPeriodCount;
 		}
 
 		internal override int DefaultPeriods
 		{
 			get
 			{
-				return 200;
+				return TwoHundredPeriodCount;
 			}
 		}
 	}

@@ -15,14 +15,14 @@ namespace DravoTec.WinForms.Financial
 		///</summary>
 		public SimpleMovingAverage50()
 		{
-			this.PeriodCount=50;
+			this.PeriodCount=FiftyPeriodCount;
 		}
 
 		internal override int DefaultPeriods
 		{
 			get
 			{
-				return 50;
+				return FiftyPeriodCount;
 			}
 		}
 	}

@@ -61,9 +61,9 @@ namespace DravoTec.WinForms.Financial
 			}
 		}
 
-		internal override void SerializeCore(bool loading,DravoTec.WinForms.Internal.IPersistBase persist)
+		internal override void SerializeCore(bool saving,DravoTec.WinForms.Internal.IPersistBase persist)
 		{
-			base.SerializeCore(loading,persist);
+			base.SerializeCore(saving,persist);
 			persist.Serialize("DefaultWeights",ref this.defaultWeights,true);
 			if(!this.defaultWeights)
 				this.weights=(int[])persist.Serialize("Weights",this.weights,null,ObjFlags.None);
@@ -92,9 +92,9 @@ namespace DravoTec.WinForms.Financial
 			}
 			set
 			{
-				bool flag=this.defaultWeights;
+				bool hadDefaultWeights=this.defaultWeights;
 				base.Periods=value;
-				if(flag&&value>0)
+				if(hadDefaultWeights&&value>0)
 				{
 					this.CreateDefaultWeights();
 				}
