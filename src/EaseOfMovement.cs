@@ -17,7 +17,7 @@ namespace DravoTec.WinForms.Financial {
 
         internal const int DefaultPeriodsValue = 14;
         internal const int DefaultSignalPeriods = 9;
-        internal const int MovingAveragePeriods = 3;
+        internal const int ValueScaleExponent = 3;
 
         private int _periods = DefaultPeriodsValue;
         private int _signalPeriods = DefaultSignalPeriods;
@@ -62,12 +62,12 @@ namespace DravoTec.WinForms.Financial {
             }
         }
 
-        internal override void CalculateVolume(IDataArrayEx high, int volume_shift, int high_shift, int high_score, IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool cummulitave)
+        internal override void CalculateVolume(IDataArrayEx source, int volumeIndex, int highIndex, int lowIndex, IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool showIncompleteResult)
         {
-            int targetSeriesIndex1 = owner.IndexOfSeries(Series.GetSeries(0));
-            int targetSeriesIndex2 = owner.IndexOfSeries(Series.GetSeries(1));
+            int easeIndex = owner.IndexOfSeries(Series.GetSeries(0));
+            int averageIndex = owner.IndexOfSeries(Series.GetSeries(1));
 
-            CalculateEaseOfMovement(high, volume_shift, high_shift, high_score, targetSeries, targetSeriesIndex1, targetSeriesIndex2, length, cummulitave, this.Periods, this.SignalPeriods);
+            CalculateEaseOfMovement(source, volumeIndex, highIndex, lowIndex, targetSeries, easeIndex, averageIndex, length, showIncompleteResult, this.Periods, this.SignalPeriods);
         }
 
         [DefaultValue(DefaultPeriodsValue)]
@@ -98,41 +98,41 @@ namespace DravoTec.WinForms.Financial {
             }
         }
 
-        internal static void CalculateEaseOfMovement(IDataArrayEx high, int volume_shift, int high_shift, int high_score,
-            IDataArrayEx targetSeries, int targetSeriesIndex1, int targetSeriesIndex2, int length, bool cummulitave,
+        internal static void CalculateEaseOfMovement(IDataArrayEx source, int volumeIndex, int highIndex, int lowIndex,
+            IDataArrayEx targetSeries, int easeIndex, int averageIndex, int length, bool showIncompleteResult,
             int periods, int signalperiods)
         {
-            double prevm;
-            double prevhl;
+            double prevLow;
+            double prevHigh;
             int i;
 
-            if (high == null || !high.HasData) {
+            if (source == null || !source.HasData) {
                 for (i = 0; i < length; i ++) {
-                    targetSeries[targetSeriesIndex2, i] = 1e108;
-                    targetSeries[targetSeriesIndex1, i] = 1e108;
+                    targetSeries[averageIndex, i] = 1e108;
+                    targetSeries[easeIndex, i] = 1e108;
                 }
                 return;
             }
-            prevm = prevhl = 1e108;
+            prevLow = prevHigh = 1e108;
             for (i = 0; i < length; i ++) {
-                if (high[high_score, i] == 1e108 || high[high_shift, i] == 1e108 || high[volume_shift, i] == 1e108 || high[volume_shift, i] == 0) {
-                    targetSeries[targetSeriesIndex2, i] = 1e108;
+                if (source[lowIndex, i] == 1e108 || source[highIndex, i] == 1e108 || source[volumeIndex, i] == 1e108 || source[volumeIndex, i] == 0) {
+                    targetSeries[averageIndex, i] = 1e108;
                     continue;
                 }
-                if (prevhl == 1e108) {
-                    prevhl = high[high_shift, i];
-                    prevm = high[high_score, i];
-                    targetSeries[targetSeriesIndex2, i] = 1e108;
+                if (prevHigh == 1e108) {
+                    prevHigh = source[highIndex, i];
+                    prevLow = source[lowIndex, i];
+                    targetSeries[averageIndex, i] = 1e108;
                     continue;
                 }
-                targetSeries[targetSeriesIndex2, i] = ((high[high_shift, i] + high[high_score, i]) / 2.0 - (prevhl + prevm) / 2.0);
-                targetSeries[targetSeriesIndex2, i] = targetSeries[targetSeriesIndex2, i] * (high[high_shift, i] - high[high_score, i]) * 10000.0 / high[volume_shift, i];
-                prevhl = high[high_shift, i];
-                prevm = high[high_score, i];
+                targetSeries[averageIndex, i] = ((source[highIndex, i] + source[lowIndex, i]) / 2.0 - (prevHigh + prevLow) / 2.0);
+                targetSeries[averageIndex, i] = targetSeries[averageIndex, i] * (source[highIndex, i] - source[lowIndex, i]) * 10000.0 / source[volumeIndex, i];
+                prevHigh = source[highIndex, i];
+                prevLow = source[lowIndex, i];
             }
 
-            SimpleMovingAverage.CalculateScaled(targetSeries, targetSeriesIndex2, targetSeries, targetSeriesIndex1, length, cummulitave, periods, MovingAveragePeriods);
-            SimpleMovingAverage.CalculateSimple(targetSeries, targetSeriesIndex1, targetSeries, targetSeriesIndex2, length, cummulitave, signalperiods);
+            SimpleMovingAverage.CalculateScaled(targetSeries, averageIndex, targetSeries, easeIndex, length, showIncompleteResult, periods, ValueScaleExponent);
+            SimpleMovingAverage.CalculateSimple(targetSeries, easeIndex, targetSeries, averageIndex, length, showIncompleteResult, signalperiods);
         }
     }
 }

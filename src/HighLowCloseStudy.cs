@@ -11,10 +11,10 @@ namespace DravoTec.WinForms.Financial
             return owner.ParentChart.DataBindingSettings.HasCloseSeriesData;
         }
 
-        internal override void CalculateSeries(IDataArrayEx high, int high_shift, int high_score, IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool cummulitave) {
-                this.CalculateClose(high, high_shift, high_score, owner.ParentChart.DataBindingSettings.CloseSeries, targetSeries, targetSeriesIndex, length, cummulitave);
+        internal override void CalculateSeries(IDataArrayEx source, int highIndex, int lowIndex, IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool showIncompleteResult) {
+                this.CalculateClose(source, highIndex, lowIndex, owner.ParentChart.DataBindingSettings.CloseSeries, targetSeries, targetSeriesIndex, length, showIncompleteResult);
         }
 
-        internal abstract void CalculateClose(IDataArrayEx high, int high_shift, int high_score, int close_shift, IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool cummulitave);
+        internal abstract void CalculateClose(IDataArrayEx source, int highIndex, int lowIndex, int closeIndex, IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool showIncompleteResult);
     }
 }

@@ -20,14 +20,14 @@ namespace DravoTec.WinForms.Financial {
 
         internal override void SerializeCore(bool save, IPersistBase archive) {
             base.SerializeCore(save, archive);
-            archive.Serialize("Periods", ref _periods, 25);
+            archive.Serialize("Periods", ref _periods, defaultPeriods);
         }
 
-        internal override void CalculateSeries(IDataArrayEx high, int high_shift, int high_score, IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool cummulitave) {
-            CalculateMassIndex(high, high_shift, high_score, targetSeries, targetSeriesIndex, length, cummulitave, this.Periods);
+        internal override void CalculateSeries(IDataArrayEx source, int highIndex, int lowIndex, IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool showIncompleteResult) {
+            CalculateMassIndex(source, highIndex, lowIndex, targetSeries, targetSeriesIndex, length, showIncompleteResult, this.Periods);
         }
 
-        [DefaultValue(25)]
+        [DefaultValue(defaultPeriods)]
         public int Periods {
             get {
                 return _periods;
@@ -41,52 +41,52 @@ namespace DravoTec.WinForms.Financial {
             }
         }
 
-        internal static void CalculateMassIndex(IDataArrayEx high, int high_shift, int high_score, IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool cummulitave, int periods) {
+        internal static void CalculateMassIndex(IDataArrayEx source, int highIndex, int lowIndex, IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool showIncompleteResult, int periods) {
             double sum;
             int sum_count;
             int skipped;
             int i;
-            if (high == null || !high.HasData) {
+            if (source == null || !source.HasData) {
                 for (i = 0; i < length; i ++) {
                     targetSeries[targetSeriesIndex, i] = 1e108;
                 }
                 return;
             }
-            IDataArrayEx data = FinancialChartData.CreateDataArray(targetSeries.Data, 2, length);
+            IDataArrayEx emas = FinancialChartData.CreateDataArray(targetSeries.Data, 2, length);
             for (i = 0; i < length; i ++) {
-                if (high[high_score, i] == 1e108 || high[high_shift, i] == 1e108) {
+                if (source[lowIndex, i] == 1e108 || source[highIndex, i] == 1e108) {
                     targetSeries[targetSeriesIndex, i] = 1e108;
                 }
                 else {
-                    targetSeries[targetSeriesIndex, i] = high[high_shift, i] - high[high_score, i];
+                    targetSeries[targetSeriesIndex, i] = source[highIndex, i] - source[lowIndex, i];
                 }
             }
-            ExponentialMovingAverage.CalculateSimple(targetSeries, targetSeriesIndex, data, 0, length, cummulitave, 9);
-            ExponentialMovingAverage.CalculateSimple(data, 0, data, 1, length, cummulitave, 9);
+            ExponentialMovingAverage.CalculateSimple(targetSeries, targetSeriesIndex, emas, 0, length, showIncompleteResult, 9);
+            ExponentialMovingAverage.CalculateSimple(emas, 0, emas, 1, length, showIncompleteResult, 9);
             for (i = 0; i < length; i ++) {
-                if (data[0, i] == 1e108 || data[1, i] == 1e108) {
+                if (emas[0, i] == 1e108 || emas[1, i] == 1e108) {
                     targetSeries[targetSeriesIndex, i] = 1e108;
                     continue;
                 }
                 sum = 0;
                 skipped = 0;
                 for (sum_count = 0; sum_count < periods + skipped && sum_count <= i; sum_count ++) {
-                    if (data[0, i - sum_count] == 1e108 || data[1, i - sum_count] == 1e108 || data[1, i - sum_count] == 0) {
+                    if (emas[0, i - sum_count] == 1e108 || emas[1, i - sum_count] == 1e108 || emas[1, i - sum_count] == 0) {
                         skipped ++;
                     }
                     else {
-                        sum += data[0, i - sum_count] / data[1, i - sum_count];
+                        sum += emas[0, i - sum_count] / emas[1, i - sum_count];
                     }
                 }
-                if (sum_count == periods + skipped || cummulitave) {
+                if (sum_count == periods + skipped || showIncompleteResult) {
                     targetSeries[targetSeriesIndex, i] = sum;
                 }
                 else {
                     targetSeries[targetSeriesIndex, i] = 1e108;
                 }
             }
-            data.Clear();
-            data = null;
+            emas.Clear();
+            emas = null;
         }
     }
 }

@@ -8,9 +8,9 @@ namespace DravoTec.WinForms.Financial {
     public class VolatilityChaikins : HighLowStudy {
 
         internal const int DefaultPeriodsValue = 10;
-        internal const int DefaultSetting = 10;
+        internal const int DefaultShiftDaysValue = 10;
         internal int PeriodsValue = DefaultPeriodsValue;
-        internal int ShiftDaysValue = DefaultSetting;
+        internal int ShiftDaysValue = DefaultShiftDaysValue;
 
         public VolatilityChaikins()
         {
@@ -26,17 +26,17 @@ namespace DravoTec.WinForms.Financial {
         internal override void SerializeCore(bool save, IPersistBase archive)
         {
             base.SerializeCore(save, archive);
-            archive.Serialize("Periods", ref PeriodsValue, DefaultSetting);
-            archive.Serialize("ShiftDays", ref ShiftDaysValue, DefaultSetting);
+            archive.Serialize("Periods", ref PeriodsValue, DefaultPeriodsValue);
+            archive.Serialize("ShiftDays", ref ShiftDaysValue, DefaultShiftDaysValue);
         }
 
-        internal override void CalculateSeries(IDataArrayEx high, int high_shift, int high_score, IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool cummulitave)
+        internal override void CalculateSeries(IDataArrayEx source, int highIndex, int lowIndex, IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool showIncompleteResult)
         {
-            CalculateVolatilityChaikins(high, high_shift, high_score, targetSeries, targetSeriesIndex, length, cummulitave, this.Periods, this.ShiftDays);
+            CalculateVolatilityChaikins(source, highIndex, lowIndex, targetSeries, targetSeriesIndex, length, showIncompleteResult, this.Periods, this.ShiftDays);
         }
 
 
-        [System.ComponentModel.DefaultValue(10)]
+        [System.ComponentModel.DefaultValue(DefaultPeriodsValue)]
         public int Periods {
             get {
                 return PeriodsValue;
@@ -53,7 +53,7 @@ namespace DravoTec.WinForms.Financial {
             }
         }
 
-        [System.ComponentModel.DefaultValue(10)]
+        [System.ComponentModel.DefaultValue(DefaultShiftDaysValue)]
         public int ShiftDays {
             get {
                 return ShiftDaysValue;
@@ -71,11 +71,11 @@ namespace DravoTec.WinForms.Financial {
         }
 
 
-        internal static void CalculateVolatilityChaikins(IDataArrayEx high, int high_shift, int high_score, IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool cummulitave, int periods, int shiftdays) {
+        internal static void CalculateVolatilityChaikins(IDataArrayEx source, int highIndex, int lowIndex, IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool showIncompleteResult, int periods, int shiftdays) {
             int i;
-            int k;
+            int shiftedIndex;
 
-            if (high == null || !high.HasData) {
+            if (source == null || !source.HasData) {
                 for (i = 0; i < length; i ++) {
                     targetSeries[targetSeriesIndex, i] = 1e108;
                 }
@@ -84,14 +84,14 @@ namespace DravoTec.WinForms.Financial {
             IDataArrayEx emas = FinancialChartData.CreateDataArray(targetSeries.Data, 1, length);
 
             for (i = 0; i < length; i ++) {
-                if (high[high_score, i] == 1e108 || high[high_shift, i] == 1e108) {
+                if (source[lowIndex, i] == 1e108 || source[highIndex, i] == 1e108) {
                     targetSeries[targetSeriesIndex, i] = 1e108;
                     continue;
                 }
-                targetSeries[targetSeriesIndex, i] = high[high_shift, i] - high[high_score, i];
+                targetSeries[targetSeriesIndex, i] = source[highIndex, i] - source[lowIndex, i];
             }
 
-            ExponentialMovingAverage.CalculateSimple(targetSeries, targetSeriesIndex, emas, 0, length, cummulitave, periods);
+            ExponentialMovingAverage.CalculateSimple(targetSeries, targetSeriesIndex, emas, 0, length, showIncompleteResult, periods);
             int first_known_i = -1;
             int skipped = 0;
             for (i = 0; i < shiftdays + skipped - 1 && i < length; i ++) {
@@ -103,29 +103,29 @@ namespace DravoTec.WinForms.Financial {
                     first_known_i = i;
                     targetSeries[targetSeriesIndex, i] = 1e108;
                 }
-                else if (emas[0, first_known_i] == 0 || !cummulitave) {
+                else if (emas[0, first_known_i] == 0 || !showIncompleteResult) {
                     targetSeries[targetSeriesIndex, i] = 1e108;
                 }
                 else {
                     targetSeries[targetSeriesIndex, i] = (emas[0, i] - emas[0, first_known_i]) / emas[0, first_known_i] * 100.0;
                 }
             }
-            k = Math.Max(first_known_i, 0);
+            shiftedIndex = Math.Max(first_known_i, 0);
             for (; i < length; i ++) {
                 if (emas[0, i] == 1e108) {
                     targetSeries[targetSeriesIndex, i] = 1e108;
                     continue;
                 }
-                while (k < length && emas[0, k] == 1e108) {
-                    k ++;
+                while (shiftedIndex < length && emas[0, shiftedIndex] == 1e108) {
+                    shiftedIndex ++;
                 }
-                if (emas[0, k] == 0) {
+                if (emas[0, shiftedIndex] == 0) {
                     targetSeries[targetSeriesIndex, i] = 1e108;
                 }
                 else {
-                    targetSeries[targetSeriesIndex, i] = (emas[0, i] - emas[0, k]) / emas[0, k] * 100.0;
+                    targetSeries[targetSeriesIndex, i] = (emas[0, i] - emas[0, shiftedIndex]) / emas[0, shiftedIndex] * 100.0;
                 }
-                k ++;
+                shiftedIndex ++;
             }
 
             emas.Clear();

@@ -10,10 +10,10 @@ namespace DravoTec.WinForms.Financial {
             return owner.ParentChart.DataBindingSettings.HasVolumeSeriesData;
         }
 
-        internal override void CalculateSeries(IDataArrayEx high, int high_shift, int high_score, IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool cummulitave) {
-            this.CalculateVolume(high, owner.ParentChart.DataBindingSettings.VolumeSeries, high_shift, high_score, targetSeries, targetSeriesIndex, length, cummulitave);
+        internal override void CalculateSeries(IDataArrayEx source, int highIndex, int lowIndex, IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool showIncompleteResult) {
+            this.CalculateVolume(source, owner.ParentChart.DataBindingSettings.VolumeSeries, highIndex, lowIndex, targetSeries, targetSeriesIndex, length, showIncompleteResult);
         }
         
-        internal abstract void CalculateVolume(IDataArrayEx high, int volume_shift, int high_shift, int high_score, 
-            IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool cummulitave);    }
+        internal abstract void CalculateVolume(IDataArrayEx source, int volumeIndex, int highIndex, int lowIndex, 
+            IDataArrayEx targetSeries, int targetSeriesIndex, int length, bool showIncompleteResult);    }
 }
