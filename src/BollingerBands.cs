@@ -62,8 +62,7 @@ namespace DravoTec.WinForms.Financial {
 		}
 
 		internal override StudySeriesCollection CreateSeriesCollection() {
-			StudySeries[] a_Series = CreateSeries( 2 );
-			return new StudySeriesCollection( a_Series );
+			return new StudySeriesCollection( CreateSeries( 2 ) );
 		}
 
 		internal override void SetDefaultText() {
@@ -76,39 +75,39 @@ namespace DravoTec.WinForms.Financial {
 			}
 		}
 
-		internal override void CalculateValues( IDataArrayEx s, int sb, IDataArrayEx d, int db, int c, bool isok ) {
-			int sbAverage = owner.IndexOfSeries( Series.GetSeries( 0 ) );
-			int dbAverage = sbAverage + 1;
-			BollingerBands.CalculateBands( s, sb, d, sbAverage, dbAverage, c, ShowIncompleteResult, Periods, Deviations );
+		internal override void CalculateValues( IDataArrayEx source, int sourceIndex, IDataArrayEx target, int targetIndex, int count, bool showIncomplete ) {
+			int upperIndex = owner.IndexOfSeries( Series.GetSeries( 0 ) );
+			int lowerIndex = upperIndex + 1;
+			BollingerBands.CalculateBands( source, sourceIndex, target, upperIndex, lowerIndex, count, ShowIncompleteResult, Periods, Deviations );
 		}
 
-		internal static void CalculateBands( IDataArrayEx s, int sb, IDataArrayEx d, int db_Average, int db_Bandwidth, int c, bool showIncompleteResult, int periods, double deviations ) {
-			if ( s == null || !s.HasData ) {
-				for ( int i = 0 ; i < c ; i++ ) {
-					d[db_Average, i] = MissingValue;
-					d[db_Bandwidth, i] = MissingValue;
+		internal static void CalculateBands( IDataArrayEx source, int sourceIndex, IDataArrayEx target, int upperIndex, int lowerIndex, int count, bool showIncompleteResult, int periods, double deviations ) {
+			if ( source == null || !source.HasData ) {
+				for ( int i = 0 ; i < count ; i++ ) {
+					target[upperIndex, i] = MissingValue;
+					target[lowerIndex, i] = MissingValue;
 				}
 			} else {
 				if ( periods > 0 ) {
-					IDataArrayEx localData = FinancialChartData.CreateDataArray( d.Data, 2, c );
-					SimpleMovingAverage.CalculateSimple( s, sb, localData, 0, c, showIncompleteResult, periods );
-					StandardDeviation.CalculateStandardDeviation( s, sb, localData, 1, c, showIncompleteResult, periods );
+					IDataArrayEx localData = FinancialChartData.CreateDataArray( target.Data, 2, count );
+					SimpleMovingAverage.CalculateSimple( source, sourceIndex, localData, 0, count, showIncompleteResult, periods );
+					StandardDeviation.CalculateStandardDeviation( source, sourceIndex, localData, 1, count, showIncompleteResult, periods );
 
-					for ( int i = 0 ; i < c ; i++ ) {
-						if ( ( s[sb, i] == MissingValue ) || ( localData[0, i] == MissingValue ) || ( localData[1, i] == MissingValue ) ) {
-							d[db_Average, i] = MissingValue;
-							d[db_Bandwidth, i] = MissingValue;
+					for ( int i = 0 ; i < count ; i++ ) {
+						if ( ( source[sourceIndex, i] == MissingValue ) || ( localData[0, i] == MissingValue ) || ( localData[1, i] == MissingValue ) ) {
+							target[upperIndex, i] = MissingValue;
+							target[lowerIndex, i] = MissingValue;
 						} else {
-							double v = deviations * localData[1, i];
-							d[db_Average, i] = localData[0, i] + v;
-							d[db_Bandwidth, i] = localData[0, i] - v;
+							double offset = deviations * localData[1, i];
+							target[upperIndex, i] = localData[0, i] + offset;
+							target[lowerIndex, i] = localData[0, i] - offset;
 						}
 					}
 
 					localData.Clear();
 				} else {
-					for ( int i = 0 ; i < c ; i++ ) {
-						d[db_Average, i] = d[db_Bandwidth, i] = MissingValue;
+					for ( int i = 0 ; i < count ; i++ ) {
+						target[upperIndex, i] = target[lowerIndex, i] = MissingValue;
 					}
 				}
 			}

@@ -62,8 +62,7 @@ namespace DravoTec.WinForms.Financial {
 		}
 
 		internal override StudySeriesCollection CreateSeriesCollection() {
-			StudySeries[] a_Series = CreateSeries( 2 );
-			return new StudySeriesCollection( a_Series );
+			return new StudySeriesCollection( CreateSeries( 2 ) );
 		}
 
 		internal override void SetDefaultText() {
@@ -77,40 +76,40 @@ namespace DravoTec.WinForms.Financial {
 			}
 		}
 
-		internal override void CalculateValues( IDataArrayEx s, int sb, IDataArrayEx d, int db, int c, bool isok ) {
-			int sbAverage = owner.IndexOfSeries( Series.GetSeries( 0 ) );
-			int dbAverage = sbAverage + 1;
-			Envelopes.CalculateEnvelopes( s, sb, d, sbAverage, dbAverage, c, ShowIncompleteResult, Periods, Shift );
+		internal override void CalculateValues( IDataArrayEx source, int sourceIndex, IDataArrayEx target, int targetIndex, int count, bool showIncomplete ) {
+			int upperIndex = owner.IndexOfSeries( Series.GetSeries( 0 ) );
+			int lowerIndex = upperIndex + 1;
+			Envelopes.CalculateEnvelopes( source, sourceIndex, target, upperIndex, lowerIndex, count, ShowIncompleteResult, Periods, Shift );
 		}
 
-		internal static void CalculateEnvelopes( IDataArrayEx s, int sb, IDataArrayEx d, int db_Average, int db_Bandwidth, int c, bool showIncompleteResult, int periods, double shift ) {
-			if ( s == null || !s.HasData ) {
-				for ( int i = 0 ; i < c ; i++ ) {
-					d[db_Average, i] = MissingValue;
-					d[db_Bandwidth, i] = MissingValue;
+		internal static void CalculateEnvelopes( IDataArrayEx source, int sourceIndex, IDataArrayEx target, int upperIndex, int lowerIndex, int count, bool showIncompleteResult, int periods, double shift ) {
+			if ( source == null || !source.HasData ) {
+				for ( int i = 0 ; i < count ; i++ ) {
+					target[upperIndex, i] = MissingValue;
+					target[lowerIndex, i] = MissingValue;
 				}
 			} else {
 				if ( periods > 0 ) {
-					IDataArrayEx localData = FinancialChartData.CreateDataArray( d.Data, 1, c );
-					SimpleMovingAverage.CalculateSimple( s, sb, localData, 0, c, showIncompleteResult, periods );
+					IDataArrayEx average = FinancialChartData.CreateDataArray( target.Data, 1, count );
+					SimpleMovingAverage.CalculateSimple( source, sourceIndex, average, 0, count, showIncompleteResult, periods );
 
-					double nUpper = ( 1.0 + shift / 100.0 );
-					double nLower = ( 1.0 - shift / 100.0 );
+					double upperFactor = ( 1.0 + shift / 100.0 );
+					double lowerFactor = ( 1.0 - shift / 100.0 );
 
-					for ( int i = 0 ; i < c ; i++ ) {
-						if ( localData[0, i] != MissingValue ) {
-							d[db_Average, i] = localData[0, i] * nUpper;
-							d[db_Bandwidth, i] = localData[0, i] * nLower;
+					for ( int i = 0 ; i < count ; i++ ) {
+						if ( average[0, i] != MissingValue ) {
+							target[upperIndex, i] = average[0, i] * upperFactor;
+							target[lowerIndex, i] = average[0, i] * lowerFactor;
 						} else {
-							d[db_Average, i] = MissingValue;
-							d[db_Bandwidth, i] = MissingValue;
+							target[upperIndex, i] = MissingValue;
+							target[lowerIndex, i] = MissingValue;
 						}
 					}
 
-					localData.Clear();
+					average.Clear();
 				} else {
-					for ( int i = 0 ; i < c ; i++ ) {
-						d[db_Average, i] = d[db_Bandwidth, i] = MissingValue;
+					for ( int i = 0 ; i < count ; i++ ) {
+						target[upperIndex, i] = target[lowerIndex, i] = MissingValue;
 					}
 				}
 			}

@@ -23,21 +23,21 @@ namespace DravoTec.WinForms.Financial {
 			return true;
 		}
 
-		internal override void CalculateValues( IDataArrayEx s, int sb, IDataArrayEx d, int db, int c, bool isok ) {
-			MedianPrice.CalculateMedianPrice( s, owner.ParentChart.DataBindingSettings.HighSeries, owner.ParentChart.DataBindingSettings.LowSeries, d, db, c );
+		internal override void CalculateValues( IDataArrayEx source, int sourceIndex, IDataArrayEx target, int targetIndex, int count, bool showIncomplete ) {
+			MedianPrice.CalculateMedianPrice( source, owner.ParentChart.DataBindingSettings.HighSeries, owner.ParentChart.DataBindingSettings.LowSeries, target, targetIndex, count );
 		}
 
-		internal static void CalculateMedianPrice( IDataArrayEx s, int sb1, int sb2, IDataArrayEx d, int db, int c ) {
-			if ( s == null || !s.HasData ) {
-				for ( int i = 0 ; i < c ; i++ ) {
-					d[db, i] = MissingValue;
+		internal static void CalculateMedianPrice( IDataArrayEx source, int highIndex, int lowIndex, IDataArrayEx target, int targetIndex, int count ) {
+			if ( source == null || !source.HasData ) {
+				for ( int i = 0 ; i < count ; i++ ) {
+					target[targetIndex, i] = MissingValue;
 				}
 			} else {
-				for ( int i = 0 ; i < c ; i++ ) {
-					if ( ( s[sb1, i] == MissingValue ) || ( s[sb2, i] == MissingValue ) ) {
-						d[db, i] = MissingValue;
+				for ( int i = 0 ; i < count ; i++ ) {
+					if ( ( source[highIndex, i] == MissingValue ) || ( source[lowIndex, i] == MissingValue ) ) {
+						target[targetIndex, i] = MissingValue;
 					} else {
-						d[db, i] = ( s[sb1, i] + s[sb2, i] ) / 2.0;
+						target[targetIndex, i] = ( source[highIndex, i] + source[lowIndex, i] ) / 2.0;
 					}
 				}
 			}

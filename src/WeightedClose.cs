@@ -15,21 +15,21 @@ namespace DravoTec.WinForms.Financial {
 		public WeightedClose() {
 		}
 
-		internal override void CalculateValues( IDataArrayEx s, int sb, IDataArrayEx d, int db, int c, bool isok ) {
-			WeightedClose.CalculateTypicalPrice( s, owner.ParentChart.DataBindingSettings.HighSeries, owner.ParentChart.DataBindingSettings.LowSeries, owner.ParentChart.DataBindingSettings.CloseSeries, d, db, c );
+		internal override void CalculateValues( IDataArrayEx source, int sourceIndex, IDataArrayEx target, int targetIndex, int count, bool showIncomplete ) {
+			WeightedClose.CalculateWeightedClose( source, owner.ParentChart.DataBindingSettings.HighSeries, owner.ParentChart.DataBindingSettings.LowSeries, owner.ParentChart.DataBindingSettings.CloseSeries, target, targetIndex, count );
 		}
 
-		internal static new void CalculateTypicalPrice( IDataArrayEx s, int sb1, int sb2, int sb3, IDataArrayEx d, int db, int c ) {
-			if ( s == null || !s.HasData ) {
-				for ( int i = 0 ; i < c ; i++ ) {
-					d[db, i] = MissingValue;
+		internal static void CalculateWeightedClose( IDataArrayEx source, int highIndex, int lowIndex, int closeIndex, IDataArrayEx target, int targetIndex, int count ) {
+			if ( source == null || !source.HasData ) {
+				for ( int i = 0 ; i < count ; i++ ) {
+					target[targetIndex, i] = MissingValue;
 				}
 			} else {
-				for ( int i = 0 ; i < c ; i++ ) {
-					if ( ( s[sb1, i] == MissingValue ) || ( s[sb2, i] == MissingValue ) || ( s[sb3, i] == MissingValue ) ) {
-						d[db, i] = MissingValue;
+				for ( int i = 0 ; i < count ; i++ ) {
+					if ( ( source[highIndex, i] == MissingValue ) || ( source[lowIndex, i] == MissingValue ) || ( source[closeIndex, i] == MissingValue ) ) {
+						target[targetIndex, i] = MissingValue;
 					} else {
-						d[db, i] = ( s[sb1, i] + s[sb2, i] + 2 * s[sb3, i] ) / 4.0;
+						target[targetIndex, i] = ( source[highIndex, i] + source[lowIndex, i] + 2 * source[closeIndex, i] ) / 4.0;
 					}
 				}
 			}
