@@ -43,63 +43,63 @@ namespace DravoTec.WinForms.Financial
         #endregion Properties
 
         #region Finance methods
-        internal override void CalculateValues(IDataArrayEx dataIn, int index, IDataArrayEx dataOut, int index2, int count, bool resetPeriod)
+        internal override void CalculateValues(IDataArrayEx dataIn, int indexIn, IDataArrayEx dataOut, int indexOut, int count, bool showIncompleteResult)
         {
-            CalculateDetrendedPriceOscillator(dataIn, index, dataOut, index2, count, resetPeriod, base.Periods);
+            CalculateDetrendedPriceOscillator(dataIn, indexIn, dataOut, indexOut, count, showIncompleteResult, base.Periods);
         }
 
-        internal static void CalculateDetrendedPriceOscillator(IDataArrayEx dataIn, int index, IDataArrayEx dataOut, int index2, int count, bool resetPeriod, int periods)
+        internal static void CalculateDetrendedPriceOscillator(IDataArrayEx dataIn, int indexIn, IDataArrayEx dataOut, int indexOut, int count, bool showIncompleteResult, int periods)
         {
             if (dataIn == null || !dataIn.HasData)
             {
                 for (int k = 0; k < count; k++)
                 {
-                    dataOut[index2, k] = NoValue;
+                    dataOut[indexOut, k] = NoValue;
                 }
                 return;
             }
 
             IDataArrayEx sma = FinancialChartData.CreateDataArray(dataOut.Data, 1, count);
-            SimpleMovingAverage.CalculateSimple(dataIn, index, sma, 0, count, resetPeriod, periods);
+            SimpleMovingAverage.CalculateSimple(dataIn, indexIn, sma, 0, count, showIncompleteResult, periods);
 
             int shift = periods / 2 + 1;
-            int prev = -1;
+            int firstValid = -1;
 
             int j = 0;
             int pointer;
             for (pointer = 0; pointer - j < shift && pointer < count; pointer++)
             {
-                if (dataIn[index, pointer] == NoValue || sma[0, pointer] == NoValue)
+                if (dataIn[indexIn, pointer] == NoValue || sma[0, pointer] == NoValue)
                 {
                     ++j;
                     continue;
                 }
-                if (prev == -1)
+                if (firstValid == -1)
                 {
-                    prev = pointer;
+                    firstValid = pointer;
                 }
             }
 
             j = 0;
             for (pointer = 0; pointer < count; pointer++)
             {
-                if (dataIn[index, pointer] == NoValue || sma[0, pointer] == NoValue)
+                if (dataIn[indexIn, pointer] == NoValue || sma[0, pointer] == NoValue)
                 {
-                    dataOut[index2, pointer] = NoValue;
+                    dataOut[indexOut, pointer] = NoValue;
                     continue;
                 }
-                while (j < count && (dataIn[index, j] == NoValue || sma[0, j] == NoValue))
+                while (j < count && (dataIn[indexIn, j] == NoValue || sma[0, j] == NoValue))
                 {
                     ++j;
                 }
                 if (pointer - j >= shift)
                 {
-                    dataOut[index2, pointer] = dataIn[index, pointer] - sma[0, j];
+                    dataOut[indexOut, pointer] = dataIn[indexIn, pointer] - sma[0, j];
                     ++j;
                 }
                 else
                 {
-                    dataOut[index2, pointer] = resetPeriod ? dataIn[index, pointer] - sma[0, prev] : NoValue;
+                    dataOut[indexOut, pointer] = showIncompleteResult ? dataIn[indexIn, pointer] - sma[0, firstValid] : NoValue;
                 }
             }
 

@@ -32,59 +32,59 @@ namespace DravoTec.WinForms.Financial
         #endregion Constructors
 
         #region Finance methods
-        internal override void CalculateValues(IDataArrayEx dataIn, int index, IDataArrayEx dataOut, int index2, int count, bool resetPeriod)
+        internal override void CalculateValues(IDataArrayEx dataIn, int indexIn, IDataArrayEx dataOut, int indexOut, int count, bool showIncompleteResult)
         {
-            CalculateMomentum(dataIn, index, dataOut, index2, count, resetPeriod, base.Periods);
+            CalculateMomentum(dataIn, indexIn, dataOut, indexOut, count, showIncompleteResult, base.Periods);
         }
 
-        internal static void CalculateMomentum(IDataArrayEx dataIn, int index, IDataArrayEx dataOut, int index2, int count, bool resetPeriod, int periods)
+        internal static void CalculateMomentum(IDataArrayEx dataIn, int indexIn, IDataArrayEx dataOut, int indexOut, int count, bool showIncompleteResult, int periods)
         {
             if (dataIn == null || !dataIn.HasData)
             {
                 for (int k = 0; k < count; k++)
                 {
-                    dataOut[index2, k] = NoValue;
+                    dataOut[indexOut, k] = NoValue;
                 }
                 return;
             }
 
-            int prd = 0;
+            int prevPtr = 0;
             int skipped = 0;
-            while (prd < count && dataIn[index, prd] == NoValue)
+            while (prevPtr < count && dataIn[indexIn, prevPtr] == NoValue)
             {
                 ++skipped;
-                ++prd;
+                ++prevPtr;
             }
 
-            int pointer = prd;
+            int pointer = prevPtr;
             for (; pointer < periods + skipped && pointer < count; pointer++)
             {
-                if (dataIn[index, pointer] == NoValue)
+                if (dataIn[indexIn, pointer] == NoValue)
                 {
                     ++skipped;
                 }
-                dataOut[index2, pointer] = NoValue;
+                dataOut[indexOut, pointer] = NoValue;
             }
 
             for (; pointer < count; pointer++)
             {
-                if (dataIn[index, pointer] == NoValue)
+                if (dataIn[indexIn, pointer] == NoValue)
                 {
-                    dataOut[index2, pointer] = NoValue;
+                    dataOut[indexOut, pointer] = NoValue;
                     continue;
                 }
-                if (dataIn[index, prd] == 0)
+                if (dataIn[indexIn, prevPtr] == 0)
                 {
-                    dataOut[index2, pointer] = NoValue;
+                    dataOut[indexOut, pointer] = NoValue;
                 }
                 else
                 {
-                    dataOut[index2, pointer] = dataIn[index, pointer] / dataIn[index, prd] * 100.0;
+                    dataOut[indexOut, pointer] = dataIn[indexIn, pointer] / dataIn[indexIn, prevPtr] * 100.0;
                 }
-                ++prd;
-                while (prd < count && dataIn[index, prd] == NoValue)
+                ++prevPtr;
+                while (prevPtr < count && dataIn[indexIn, prevPtr] == NoValue)
                 {
-                    ++prd;
+                    ++prevPtr;
                 }
             }
         }

@@ -39,14 +39,14 @@ namespace DravoTec.WinForms.Financial
         #endregion Customization methods
 
         #region Finance methods
-        internal override void CalculateValues(IDataArrayEx dataIn, int index, IDataArrayEx dataOut, int index2, int count, bool resetPeriod)
+        internal override void CalculateValues(IDataArrayEx dataIn, int indexIn, IDataArrayEx dataOut, int indexOut, int count, bool showIncompleteResult)
         {
-            PercentualRateOfChange.CalculateRateOfChange(dataIn, index, dataOut, index2, count, resetPeriod, base.Periods);
+            PercentualRateOfChange.CalculateRateOfChange(dataIn, indexIn, dataOut, indexOut, count, showIncompleteResult, base.Periods);
         }
 
-        internal static void CalculateRateOfChange(IDataArrayEx dataIn, int index, IDataArrayEx dataOut, int index2, int count, bool resetPeriod, int periods)
+        internal static void CalculateRateOfChange(IDataArrayEx dataIn, int indexIn, IDataArrayEx dataOut, int indexOut, int count, bool showIncompleteResult, int periods)
         {
-            RateOfChange.CalculateRateOfChangeCore(dataIn, index, dataOut, index2, count, resetPeriod, periods, true);
+            RateOfChange.CalculateRateOfChangeCore(dataIn, indexIn, dataOut, indexOut, count, showIncompleteResult, periods, true);
         }
         #endregion Finance methods
     }

@@ -14,18 +14,18 @@ namespace DravoTec.WinForms.Financial
         #endregion Constants
 
         #region Finance methods
-        internal override void CalculateValues(IDataArrayEx dataIn, int index, IDataArrayEx dataOut, int index2, int count, bool resetPeriod)
+        internal override void CalculateValues(IDataArrayEx dataIn, int indexIn, IDataArrayEx dataOut, int indexOut, int count, bool showIncompleteResult)
         {
-            CalculatePerformance(dataIn, index, dataOut, index2, count, resetPeriod);
+            CalculatePerformance(dataIn, indexIn, dataOut, indexOut, count, showIncompleteResult);
         }
 
-        internal static void CalculatePerformance(IDataArrayEx dataIn, int index, IDataArrayEx dataOut, int index2, int count, bool resetPeriod)
+        internal static void CalculatePerformance(IDataArrayEx dataIn, int indexIn, IDataArrayEx dataOut, int indexOut, int count, bool showIncompleteResult)
         {
             if (dataIn == null || !dataIn.HasData)
             {
                 for (int k = 0; k < count; k++)
                 {
-                    dataOut[index2, k] = NoValue;
+                    dataOut[indexOut, k] = NoValue;
                 }
                 return;
             }
@@ -33,22 +33,22 @@ namespace DravoTec.WinForms.Financial
             double first = NoValue;
             for (int pointer = 0; pointer < count; pointer++)
             {
-                if (dataIn[index, pointer] == NoValue)
+                if (dataIn[indexIn, pointer] == NoValue)
                 {
-                    dataOut[index2, pointer] = NoValue;
+                    dataOut[indexOut, pointer] = NoValue;
                     continue;
                 }
                 else if (first == NoValue)
                 {
-                    dataOut[index2, pointer] = NoValue;
-                    if (dataIn[index, pointer] != 0)
+                    dataOut[indexOut, pointer] = NoValue;
+                    if (dataIn[indexIn, pointer] != 0)
                     {
-                        first = dataIn[index, pointer];
+                        first = dataIn[indexIn, pointer];
                     }
                     continue;
                 }
 
-                dataOut[index2, pointer] = (dataIn[index, pointer] - first) / first * 100.0;
+                dataOut[indexOut, pointer] = (dataIn[indexIn, pointer] - first) / first * 100.0;
             }
         }
         #endregion Finance methods

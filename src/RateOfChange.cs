@@ -43,23 +43,23 @@ namespace DravoTec.WinForms.Financial
         #endregion Properties
 
         #region Finance methods
-        internal override void CalculateValues(IDataArrayEx dataIn, int index, IDataArrayEx dataOut, int index2, int count, bool resetPeriod)
+        internal override void CalculateValues(IDataArrayEx dataIn, int indexIn, IDataArrayEx dataOut, int indexOut, int count, bool showIncompleteResult)
         {
-            CalculateRateOfChange(dataIn, index, dataOut, index2, count, resetPeriod, base.Periods);
+            CalculateRateOfChange(dataIn, indexIn, dataOut, indexOut, count, showIncompleteResult, base.Periods);
         }
 
-        internal static void CalculateRateOfChange(IDataArrayEx dataIn, int index, IDataArrayEx dataOut, int index2, int count, bool resetPeriod, int periods)
+        internal static void CalculateRateOfChange(IDataArrayEx dataIn, int indexIn, IDataArrayEx dataOut, int indexOut, int count, bool showIncompleteResult, int periods)
         {
-            CalculateRateOfChangeCore(dataIn, index, dataOut, index2, count, resetPeriod, periods, false);
+            CalculateRateOfChangeCore(dataIn, indexIn, dataOut, indexOut, count, showIncompleteResult, periods, false);
         }
 
-        internal static void CalculateRateOfChangeCore(IDataArrayEx dataIn, int index, IDataArrayEx dataOut, int index2, int count, bool resetPeriod, int periods, bool toPercent)
+        internal static void CalculateRateOfChangeCore(IDataArrayEx dataIn, int indexIn, IDataArrayEx dataOut, int indexOut, int count, bool showIncompleteResult, int periods, bool toPercent)
         {
             if (dataIn == null || !dataIn.HasData)
             {
                 for (int k = 0; k < count; k++)
                 {
-                    dataOut[index2, k] = NoValue;
+                    dataOut[indexOut, k] = NoValue;
                 }
                 return;
             }
@@ -69,44 +69,44 @@ namespace DravoTec.WinForms.Financial
             int pointer = 0;
             for (; pointer < periods + skipped && pointer < count; pointer++)
             {
-                if (dataIn[index, pointer] == NoValue)
+                if (dataIn[indexIn, pointer] == NoValue)
                 {
-                    dataOut[index2, pointer] = NoValue;
+                    dataOut[indexOut, pointer] = NoValue;
                     ++skipped;
                     continue;
                 }
                 if (first == NoValue)
                 {
-                    first = dataIn[index, pointer];
+                    first = dataIn[indexIn, pointer];
                 }
-                if (!resetPeriod)
+                if (!showIncompleteResult)
                 {
-                    dataOut[index2, pointer] = NoValue;
+                    dataOut[indexOut, pointer] = NoValue;
                     continue;
                 }
-                dataOut[index2, pointer] =
+                dataOut[indexOut, pointer] =
                     toPercent ?
-                        (dataIn[index, pointer] - first) / first :
-                        dataIn[index, pointer] - first;
+                        (dataIn[indexIn, pointer] - first) / first :
+                        dataIn[indexIn, pointer] - first;
             }
 
             int prevPtr = 0;
             for (; pointer < count; pointer++)
             {
-                if (dataIn[index, pointer] == NoValue)
+                if (dataIn[indexIn, pointer] == NoValue)
                 {
-                    dataOut[index2, pointer] = NoValue;
+                    dataOut[indexOut, pointer] = NoValue;
                     continue;
                 }
-                while (prevPtr < count && dataIn[index, prevPtr] == NoValue)
+                while (prevPtr < count && dataIn[indexIn, prevPtr] == NoValue)
                 {
                     ++prevPtr;
                 }
-                double prev = dataIn[index, prevPtr];
-                dataOut[index2, pointer] =
+                double prev = dataIn[indexIn, prevPtr];
+                dataOut[indexOut, pointer] =
                     toPercent ?
-                        (dataIn[index, pointer] - prev) / prev :
-                        dataIn[index, pointer] - prev;
+                        (dataIn[indexIn, pointer] - prev) / prev :
+                        dataIn[indexIn, pointer] - prev;
                 ++prevPtr;
             }
         }

@@ -33,36 +33,36 @@ namespace DravoTec.WinForms.Financial
         #endregion Constructors
 
         #region Finance methods
-        internal override void CalculateValues(IDataArrayEx dataIn, int index, IDataArrayEx dataOut, int index2, int count, bool resetPeriod)
+        internal override void CalculateValues(IDataArrayEx dataIn, int indexIn, IDataArrayEx dataOut, int indexOut, int count, bool showIncompleteResult)
         {
-            CalculateStandardDeviation(dataIn, index, dataOut, index2, count, resetPeriod, base.Periods);
+            CalculateStandardDeviation(dataIn, indexIn, dataOut, indexOut, count, showIncompleteResult, base.Periods);
         }
 
-        internal static void CalculateStandardDeviation(IDataArrayEx dataIn, int index, IDataArrayEx dataOut, int index2, int count, bool resetPeriod, int periods)
+        internal static void CalculateStandardDeviation(IDataArrayEx dataIn, int indexIn, IDataArrayEx dataOut, int indexOut, int count, bool showIncompleteResult, int periods)
         {
             if (dataIn == null || !dataIn.HasData)
             {
                 for (int pointer = 0; pointer < count; pointer++)
                 {
-                    dataOut[index2, pointer] = NoValue;
+                    dataOut[indexOut, pointer] = NoValue;
                 }
                 return;
             }
 
             IDataArrayEx sma = FinancialChartData.CreateDataArray(dataOut.Data, 1, count);
-            SimpleMovingAverage.CalculateSimple(dataIn, index, sma, 0, count, resetPeriod, periods);
-            ComputeRollingDeviation(dataIn, index, sma, 0, dataOut, index2, count, resetPeriod, periods);
+            SimpleMovingAverage.CalculateSimple(dataIn, indexIn, sma, 0, count, showIncompleteResult, periods);
+            ComputeRollingDeviation(dataIn, indexIn, sma, 0, dataOut, indexOut, count, showIncompleteResult, periods);
             sma.Clear();
             sma = null;
         }
 
-        internal static void ComputeRollingDeviation(IDataArrayEx dataIn, int index, IDataArrayEx smaIn, int indexSma, IDataArrayEx dataOut, int index2, int count, bool resetPeriod, int periods)
+        internal static void ComputeRollingDeviation(IDataArrayEx dataIn, int indexIn, IDataArrayEx smaIn, int indexSma, IDataArrayEx dataOut, int indexOut, int count, bool showIncompleteResult, int periods)
         {
             for (int pointer = 0; pointer < count; pointer++)
             {
-                if (dataIn[index, pointer] == NoValue || smaIn[indexSma, pointer] == NoValue)
+                if (dataIn[indexIn, pointer] == NoValue || smaIn[indexSma, pointer] == NoValue)
                 {
-                    dataOut[index2, pointer] = NoValue;
+                    dataOut[indexOut, pointer] = NoValue;
                     continue;
                 }
 
@@ -75,23 +75,23 @@ namespace DravoTec.WinForms.Financial
                     {
                         break;
                     }
-                    if (dataIn[index, pointer - k] == NoValue)
+                    if (dataIn[indexIn, pointer - k] == NoValue)
                     {
                         ++skipped;
                         continue;
                     }
-                    double diff = dataIn[index, pointer - k] - smaIn[indexSma, pointer];
+                    double diff = dataIn[indexIn, pointer - k] - smaIn[indexSma, pointer];
                     sse += diff * diff;
                     ++n;
                 }
 
-                if (n == periods || resetPeriod)
+                if (n == periods || showIncompleteResult)
                 {
-                    dataOut[index2, pointer] = Math.Sqrt(sse / n);
+                    dataOut[indexOut, pointer] = Math.Sqrt(sse / n);
                 }
                 else
                 {
-                    dataOut[index2, pointer] = NoValue;
+                    dataOut[indexOut, pointer] = NoValue;
                 }
             }
         }
