@@ -226,10 +226,10 @@ namespace DravoTec.WinForms.Financial
 					continue;
 				}
 				dSum = 0;
-				int gaps = 0;
-				for( int j = 0; j < periods + gaps && j <= i; j++ ) {
+				int missingCount = 0;
+				for( int j = 0; j < periods + missingCount && j <= i; j++ ) {
 					if( typicalPrice[ 0, i - j ] == HiddenValue ) {
-						++gaps;
+						++missingCount;
 						continue;
 					}
 					dSum += Math.Abs( typicalPrice[ 0, i - j ] - typicalPrice[ 1, i ] );
