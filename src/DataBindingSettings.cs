@@ -26,31 +26,31 @@ namespace DravoTec.WinForms.Financial
 		private int seriesNumber;
 		private IChartDataSource chartData;
 
-		public DataBindingSettings(Financial finX)
+		public DataBindingSettings(Financial financial)
 		{
-			this.financial = finX;
+			this.financial = financial;
 			Default4SeriesHaveVolume = true;
 
 			isDirty = true;
 			defaultsApplied = false;
-			seriesNumber = -1;
+			seriesNumber = Unassigned;
 
 			Clear();
 		}
 
-		void IPersistable.Serialize(bool isLoading, IPersistBase info)
+		void IPersistable.Serialize(bool saving, IPersistBase info)
 		{
 			info.Serialize("Default4SeriesHaveVolume", ref this.defaultHasVolume, true);
 			info.Serialize("UserConfiguredValues", ref this.isManuallyConfigured, false);
 			if (this.isManuallyConfigured)
 			{
-				info.Serialize("LowSeriesIndex", ref this.lowSeries, -1);
-				info.Serialize("OpenSeriesIndex", ref this.openSeries, -1);
-				info.Serialize("CloseSeriesIndex", ref this.closeSeries, -1);
-				info.Serialize("HighSeriesIndex", ref this.highSeries, -1);
-				info.Serialize("VolumeSeriesIndex", ref this.volumeSeries, -1);
+				info.Serialize("LowSeriesIndex", ref this.lowSeries, Unassigned);
+				info.Serialize("OpenSeriesIndex", ref this.openSeries, Unassigned);
+				info.Serialize("CloseSeriesIndex", ref this.closeSeries, Unassigned);
+				info.Serialize("HighSeriesIndex", ref this.highSeries, Unassigned);
+				info.Serialize("VolumeSeriesIndex", ref this.volumeSeries, Unassigned);
 			}
-			if (!isLoading)
+			if (!saving)
 			{
 				this.defaultsApplied = false;
 				IsDirty = true;
@@ -100,7 +100,7 @@ namespace DravoTec.WinForms.Financial
 			get
 			{
 				EnsureBindingsApplied();
-				return LowSeries != -1;
+				return LowSeries != Unassigned;
 			}
 		}
 
@@ -109,7 +109,7 @@ namespace DravoTec.WinForms.Financial
 			get
 			{
 				EnsureBindingsApplied();
-				return OpenSeries != -1;
+				return OpenSeries != Unassigned;
 			}
 		}
 
@@ -118,7 +118,7 @@ namespace DravoTec.WinForms.Financial
 			get
 			{
 				EnsureBindingsApplied();
-				return CloseSeries != -1;
+				return CloseSeries != Unassigned;
 			}
 		}
 
@@ -127,7 +127,7 @@ namespace DravoTec.WinForms.Financial
 			get
 			{
 				EnsureBindingsApplied();
-				return HighSeries != -1;
+				return HighSeries != Unassigned;
 			}
 		}
 
@@ -136,7 +136,7 @@ namespace DravoTec.WinForms.Financial
 			get
 			{
 				EnsureBindingsApplied();
-				return VolumeSeries != -1;
+				return VolumeSeries != Unassigned;
 			}
 		}
 
@@ -162,7 +162,7 @@ namespace DravoTec.WinForms.Financial
 			if (!IsDirty)
 				return true;
 
-			if (IsSeriesIndexConflicting(SeriesNumber))
+			if (AreSeriesIndicesInRange(SeriesNumber))
 			{
 				IsDirty = false;
 				return true;
@@ -171,7 +171,7 @@ namespace DravoTec.WinForms.Financial
 			return false;
 		}
 
-		internal bool IsSeriesIndexConflicting(int seriesNumber)
+		internal bool AreSeriesIndicesInRange(int seriesNumber)
 		{
 			if (HasLowSeriesData && LowSeries >= seriesNumber)
 				return false;
@@ -271,7 +271,7 @@ namespace DravoTec.WinForms.Financial
 				return;
 			}
 
-			if (!IsSeriesIndexConflicting(seriesNumber))
+			if (!AreSeriesIndicesInRange(seriesNumber))
 			{
 				financial.AddError(info, "ToLittleSeries");
 				return;
