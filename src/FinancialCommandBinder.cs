@@ -25,18 +25,18 @@ namespace DravoTec.WinForms.Financial
 		{
 			if (SharedState.GetSharedTable() == null)
 			{
-				Hashtable hashtable = new Hashtable();
-				hashtable.Add(FinCommandID.GannFan, typeof(GannFan));
-				hashtable.Add(FinCommandID.FibArc, typeof(FibonacciArcs));
-				hashtable.Add(FinCommandID.FibFan, typeof(FibonacciFan));
-				hashtable.Add(FinCommandID.FibRetracements, typeof(FibonacciRetracement));
-				hashtable.Add(FinCommandID.FibTimeZone, typeof(FibonacciTimeZones));
-				hashtable.Add(FinCommandID.MidPointTirone, typeof(MidpointTironeLevels));
-				hashtable.Add(FinCommandID.MeanTirone, typeof(MeanTironeLevels));
-				hashtable.Add(FinCommandID.ResistanceLines, typeof(SpeedResistanceLines));
-				hashtable.Add(FinCommandID.QuadLines, typeof(QuadrantLines));
-				hashtable.Add(FinCommandID.TrendLine, typeof(TrendLine));
-				SharedState.SetSharedTable(hashtable);
+				Hashtable drawingTypes = new Hashtable();
+				drawingTypes.Add(FinCommandID.GannFan, typeof(GannFan));
+				drawingTypes.Add(FinCommandID.FibArc, typeof(FibonacciArcs));
+				drawingTypes.Add(FinCommandID.FibFan, typeof(FibonacciFan));
+				drawingTypes.Add(FinCommandID.FibRetracements, typeof(FibonacciRetracement));
+				drawingTypes.Add(FinCommandID.FibTimeZone, typeof(FibonacciTimeZones));
+				drawingTypes.Add(FinCommandID.MidPointTirone, typeof(MidpointTironeLevels));
+				drawingTypes.Add(FinCommandID.MeanTirone, typeof(MeanTironeLevels));
+				drawingTypes.Add(FinCommandID.ResistanceLines, typeof(SpeedResistanceLines));
+				drawingTypes.Add(FinCommandID.QuadLines, typeof(QuadrantLines));
+				drawingTypes.Add(FinCommandID.TrendLine, typeof(TrendLine));
+				SharedState.SetSharedTable(drawingTypes);
 			}
 			this.studyCommandMap.Add(AnalyticalStudy.SimpleMovingAverage10, FinCommandID.SimpleMovingAverage10);
 			this.studyCommandMap.Add(AnalyticalStudy.SimpleMovingAverage50, FinCommandID.SimpleMovingAverage50);
@@ -68,7 +68,7 @@ namespace DravoTec.WinForms.Financial
 				ICommandCollection commandCollection = container.Commands as ICommandCollection;
 				bool ignoreDirty = commandCollection.IgnoreDirty;
 				commandCollection.IgnoreDirty = true;
-				for (FinCommandID finCommandID = FinCommandID.DrawingFeatureLineStyleDashDotDot; (int)finCommandID >= 26368; finCommandID--)
+				for (FinCommandID finCommandID = FinCommandID.DrawingFeatureLineStyleDashDotDot; finCommandID >= FinCommandID.FirstCommand; finCommandID--)
 				{
 					commandCollection.Remove(this.ToCommandId(finCommandID));
 				}
@@ -91,12 +91,12 @@ namespace DravoTec.WinForms.Financial
 			this.financial = financial;
 			this.commands = commandCollection;
 			this.Initialize(financial);
-			IContainerX flags = financial.Core;
-			if (((int)flags.Flags & 4) == 0)
+			IContainerX core = financial.Core;
+			if ((core.Flags & 4) == 0)
 			{
 				this.isAttached = true;
 			}
-			this.container = flags;
+			this.container = core;
 			this.RemoveUnsupportedCommands();
 			this.financial.Chart.InternalCommand += this.commandHandler;
 		}
@@ -120,8 +120,8 @@ namespace DravoTec.WinForms.Financial
 				bool ignoreDirty = commandCollection.IgnoreDirty;
 				commandCollection.IgnoreDirty = true;
 				System.Resources.ResourceSet resourceSet = financial.Resources.LoadExecutingResourceSet("Commands", null);
-				int startCommandId = 72;
-				this.commandBase = ((ICommandCollection)this.commands).Merge(resourceSet, startCommandId);
+				int commandCount = 72;
+				this.commandBase = commandCollection.Merge(resourceSet, commandCount);
 				commandCollection.IgnoreDirty = ignoreDirty;
 			}
 		}
@@ -130,14 +130,14 @@ namespace DravoTec.WinForms.Financial
 		{
 			ICollection items = toolBar.Items;
 			this.savedToolBarCommands = new int[items.Count];
-			int num = 0;
+			int index = 0;
 			IEnumerator enumerator = items.GetEnumerator();
 			try
 			{
 				while (enumerator.MoveNext())
 				{
-					ToolBarItem current = (ToolBarItem)enumerator.Current;
-					this.savedToolBarCommands[num++] = current.CommandId;
+					ToolBarItem item = (ToolBarItem)enumerator.Current;
+					this.savedToolBarCommands[index++] = item.CommandId;
 				}
 			}
 			finally
@@ -150,26 +150,26 @@ namespace DravoTec.WinForms.Financial
 			}
 			int[] toolBarCommands = new int[]
 			{
-				29513,
-				29457,
-				29442,
+				(int)CommandId.Copy,
+				(int)CommandId.Print,
+				(int)CommandId.Palette,
 				-1,
-				29467,
-				29517,
-				29518,
+				(int)CommandId.Gallery,
+				(int)CommandId.View3D,
+				(int)CommandId.Rotate,
 				-1,
-				29522,
-				29453,
-				29456,
+				(int)CommandId.Zoom,
+				(int)CommandId.DataEditor,
+				(int)CommandId.LegendBox,
 				-1,
 				0,
 				0,
-				29558,
+				(int)CommandId.Properties,
 				0,
 				0,
 				0
 			};
-			toolBarCommands[12] = this.ToCommandId(FinCommandID.FirstCommand);
+			toolBarCommands[12] = this.ToCommandId(FinCommandID.ShowPricesAs);
 			toolBarCommands[13] = this.ToCommandId(FinCommandID.Studies);
 			toolBarCommands[15] = this.ToCommandId(FinCommandID.ZoomIn);
 			toolBarCommands[16] = this.ToCommandId(FinCommandID.DrawingFeatures);
@@ -184,8 +184,8 @@ namespace DravoTec.WinForms.Financial
 				ICommandCollection commandCollection = this.commands;
 				bool ignoreDirty = commandCollection.IgnoreDirty;
 				commandCollection.IgnoreDirty = true;
-				Command command = this.commands[29467];
-				this.RemoveSubCommand(command, (CommandId)29481);
+				Command command = this.commands[(int)CommandId.Gallery];
+				this.RemoveSubCommand(command, CommandId.FirstGalleryType);
 				this.RemoveSubCommand(command, (CommandId)29482);
 				this.RemoveSubCommand(command, (CommandId)29483);
 				this.RemoveSubCommand(command, (CommandId)29484);
@@ -204,7 +204,7 @@ namespace DravoTec.WinForms.Financial
 				this.RemoveSubCommand(command, (CommandId)29497);
 				this.RemoveSubCommand(command, (CommandId)29498);
 				this.RemoveSubCommand(command, (CommandId)29499);
-				this.RemoveSubCommand(command, (CommandId)29500);
+				this.RemoveSubCommand(command, CommandId.LastGalleryType);
 				commandCollection.IgnoreDirty = ignoreDirty;
 			}
 		}
@@ -216,12 +216,12 @@ namespace DravoTec.WinForms.Financial
 
 		internal int RemoveSubCommand(Command command, CommandId commandId)
 		{
-			int num = command.SubCommands.IndexOf((int)commandId);
-			if (num != -1)
+			int index = command.SubCommands.IndexOf((int)commandId);
+			if (index != -1)
 			{
-				command.SubCommands.RemoveAt(num);
+				command.SubCommands.RemoveAt(index);
 			}
-			return num;
+			return index;
 		}
 
 		internal void SetCommandsEnabled(bool enabled)
@@ -231,7 +231,7 @@ namespace DravoTec.WinForms.Financial
 				ICommandCollection commandCollection = this.commands;
 				bool ignoreDirty = commandCollection.IgnoreDirty;
 				commandCollection.IgnoreDirty = true;
-				this.commands[this.ToCommandId(FinCommandID.FirstCommand)].Enabled = enabled;
+				this.commands[this.ToCommandId(FinCommandID.ShowPricesAs)].Enabled = enabled;
 				this.commands[this.ToCommandId(FinCommandID.Studies)].Enabled = enabled;
 				this.commands[this.ToCommandId(FinCommandID.DrawingFeatures)].Enabled = enabled;
 				this.commands[this.ToCommandId(FinCommandID.Legend)].Enabled = enabled;
@@ -246,7 +246,7 @@ namespace DravoTec.WinForms.Financial
 			FinCommandID finCommandID = this.ToFinCommandId(args.CommandId);
 			switch (finCommandID)
 			{
-			case FinCommandID.FirstCommand:
+			case FinCommandID.ShowPricesAs:
 				analytical.PriceDisplay = (PriceDisplay)(args.SubCommandId - this.commandBase);
 				return;
 			case FinCommandID.Line:
@@ -320,8 +320,7 @@ namespace DravoTec.WinForms.Financial
 			case FinCommandID.RemoveAllQuadLines:
 			case FinCommandID.RemoveAllTrendLine:
 				analytical.RemoveDrawingsByType(finCommandID - 2);
-				Command command = this.commands[args.CommandId - 2];
-				command.SubCommands.Clear();
+				this.commands[args.CommandId - 2].SubCommands.Clear();
 				return;
 			case FinCommandID.RemoveAllDrawingFeatures:
 				this.financial.InteractionKind = SeriesKind.Primary;
@@ -338,13 +337,13 @@ namespace DravoTec.WinForms.Financial
 				this.commands[this.ToCommandId(FinCommandID.TrendLine)].SubCommands.Clear();
 				return;
 			case FinCommandID.Legend:
-				((DockableBar)analytical.LegendBox).Visible = !((DockableBar)analytical.LegendBox).Visible;
+				analytical.LegendBox.Visible = !analytical.LegendBox.Visible;
 				this.UpdateCommandStates();
 				return;
 			case FinCommandID.ZoomIn:
 				if (this.financial.IsZoomed || this.financial.InteractionKind == SeriesKind.Tertiary)
 				{
-					((FinancialGallery)(object)this.financial.Chart.GalleryAttributes).OnSeriesChanged();
+					((FinancialGallery)this.financial.Chart.GalleryAttributes).OnSeriesChanged();
 					this.financial.InteractionKind = SeriesKind.Primary;
 				}
 				else
@@ -358,8 +357,7 @@ namespace DravoTec.WinForms.Financial
 			}
 			if (AnalyticalStudy.Unknown != analyticalStudy)
 			{
-				StudiesCollection studies = analytical.Studies;
-				IEnumerator enumerator = studies.GetEnumerator();
+				IEnumerator enumerator = analytical.Studies.GetEnumerator();
 				try
 				{
 					while (enumerator.MoveNext())
@@ -386,12 +384,12 @@ namespace DravoTec.WinForms.Financial
 
 		internal FinCommandID ToFinCommandId(int commandId)
 		{
-			return (FinCommandID)(commandId - this.commandBase + 26368);
+			return (FinCommandID)(commandId - this.commandBase + (int)FinCommandID.FirstCommand);
 		}
 
 		internal int ToCommandId(FinCommandID finCommandID)
 		{
-			return this.commandBase + (int)finCommandID - 26368;
+			return this.commandBase + (int)finCommandID - (int)FinCommandID.FirstCommand;
 		}
 
 		internal Command GetCommand(FinCommandID finCommandID)
@@ -400,12 +398,12 @@ namespace DravoTec.WinForms.Financial
 			{
 				return null;
 			}
-			int num = this.ToCommandId(finCommandID);
-			if (num < 0)
+			int commandId = this.ToCommandId(finCommandID);
+			if (commandId < 0)
 			{
 				return null;
 			}
-			return this.commands[num];
+			return this.commands[commandId];
 		}
 
 		internal void UpdateCommandStates()  {
@@ -414,8 +412,7 @@ namespace DravoTec.WinForms.Financial
 				ICommandCollection commandCollection = this.commands;
 				bool ignoreDirty = commandCollection.IgnoreDirty;
 				commandCollection.IgnoreDirty = true;
-				PriceDisplay priceDisplay = this.financial.Gallery.Analytical.PriceDisplay;
-				switch (priceDisplay)
+				switch (this.financial.Gallery.Analytical.PriceDisplay)
 				{
 				case PriceDisplay.None:
 				case PriceDisplay.Close:
@@ -438,34 +435,33 @@ namespace DravoTec.WinForms.Financial
 					this.commands[this.ToCommandId(FinCommandID.HiLowClose)].Enabled = (dataBindingSettings.HasHighSeriesData && dataBindingSettings.HasLowSeriesData && this.commands[this.ToCommandId(FinCommandID.Line)].Enabled);
 					this.commands[this.ToCommandId(FinCommandID.OpenHiLowClose)].Enabled = (this.financial.DataBindingSettings.HasOpenSeriesData && this.commands[this.ToCommandId(FinCommandID.HiLowClose)].Enabled);
 					this.commands[this.ToCommandId(FinCommandID.CandleStick)].Enabled = this.commands[this.ToCommandId(FinCommandID.OpenHiLowClose)].Enabled;
-					Type[] array = FinancialCommandBinder.studyTypes;
-					for (int i = 0; i < array.Length; i++)
+					Type[] types = FinancialCommandBinder.studyTypes;
+					for (int i = 0; i < types.Length; i++)
 					{
-						Type type = array[i];
+						Type type = types[i];
 						StudyAttribute studyAttribute = StudiesList.LoadStudyType(type);
-						object obj = this.studyCommandMap[studyAttribute.StudyType];
-						if (obj != null)
+						object studyCommand = this.studyCommandMap[studyAttribute.StudyType];
+						if (studyCommand != null)
 						{
-							this.commands[this.ToCommandId((FinCommandID)obj)].Enabled = studyAttribute.IsGoodSourceData(dataBindingSettings);
+							this.commands[this.ToCommandId((FinCommandID)studyCommand)].Enabled = studyAttribute.IsGoodSourceData(dataBindingSettings);
 						}
 					}
 					Analytical analytical = this.financial.Gallery.Analytical;
-					StudiesCollection studies = analytical.Studies;
-					IEnumerator enumerator = studies.GetEnumerator();
+					IEnumerator enumerator = analytical.Studies.GetEnumerator();
 					try
 					{
 						while (enumerator.MoveNext())
 						{
 							Study study = (Study)enumerator.Current;
-							StudyAttribute studyAttribute2 = StudiesList.LoadStudyType(study);
-							object obj2 = this.studyCommandMap[studyAttribute2.StudyType];
-							if (obj2 != null)
+							StudyAttribute studyAttribute = StudiesList.LoadStudyType(study);
+							object studyCommand = this.studyCommandMap[studyAttribute.StudyType];
+							if (studyCommand != null)
 							{
-								if (this.commands[this.ToCommandId((FinCommandID)obj2)].Enabled)
+								if (this.commands[this.ToCommandId((FinCommandID)studyCommand)].Enabled)
 								{
-									this.commands[this.ToCommandId((FinCommandID)obj2)].Checked = study.Visible;
+									this.commands[this.ToCommandId((FinCommandID)studyCommand)].Checked = study.Visible;
 								}
-								this.commands[this.ToCommandId((FinCommandID)obj2)].Text = study.Name;
+								this.commands[this.ToCommandId((FinCommandID)studyCommand)].Text = study.Name;
 							}
 						}
 					}
@@ -477,8 +473,7 @@ namespace DravoTec.WinForms.Financial
 							disposable.Dispose();
 						}
 					}
-					bool isAnalyticalCategoryBarVisible = analytical.IsAnalyticalCategoryBarVisible;
-					this.commands[this.ToCommandId(FinCommandID.Legend)].Checked = isAnalyticalCategoryBarVisible;
+					this.commands[this.ToCommandId(FinCommandID.Legend)].Checked = analytical.IsAnalyticalCategoryBarVisible;
 					this.commands[this.ToCommandId(FinCommandID.ZoomIn)].Checked = this.financial.IsZoomed;
 				}
 				commandCollection.IgnoreDirty = ignoreDirty;
