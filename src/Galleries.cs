@@ -56,7 +56,7 @@ namespace DravoTec.WinForms.Financial
     internal Gallery CurrentGallery = Gallery.None;
     internal Chart CurrentChart;
     internal Chart LastChart;
-    private bool requireStandardSizeCheck = false;
+    private bool keepGalleryOnAttach = false;
     private int checkGalleryGuard = 0;
 
     #region Properties
@@ -160,7 +160,7 @@ namespace DravoTec.WinForms.Financial
 
     public Galleries()
     {
-      this.requireStandardSizeCheck = false;
+      this.keepGalleryOnAttach = false;
 
       this.CurrentGallery = Gallery.None;
     }
@@ -171,7 +171,7 @@ namespace DravoTec.WinForms.Financial
 
     void IPersistable.Serialize(bool bForSave, IPersistBase ps)
     {
-      requireStandardSizeCheck = true;
+      keepGalleryOnAttach = true;
 
       if (bForSave)
       {
@@ -244,9 +244,9 @@ namespace DravoTec.WinForms.Financial
         this.Chart = financial.Chart;
       }
 
-      if (this.requireStandardSizeCheck)
+      if (this.keepGalleryOnAttach)
       {
-        this.requireStandardSizeCheck = false;
+        this.keepGalleryOnAttach = false;
         return;
       }
 
@@ -304,7 +304,7 @@ namespace DravoTec.WinForms.Financial
       {
         case Gallery.Analytical:
           {
-            if ((object)(this.Chart.GalleryAttributes) != (object)analytical)
+            if (this.Chart.GalleryAttributes != analytical)
             {
               Chart.GalleryAttributes = analytical;
             }
@@ -314,7 +314,7 @@ namespace DravoTec.WinForms.Financial
 
         case Gallery.Renko:
           {
-            if ((object)(this.Chart.GalleryAttributes) != (object)renko)
+            if (this.Chart.GalleryAttributes != renko)
             {
               Chart.GalleryAttributes = renko;
             }
@@ -323,7 +323,7 @@ namespace DravoTec.WinForms.Financial
           }
         case Gallery.ThreeLineBreak:
           {
-            if ((object)(this.Chart.GalleryAttributes) != (object)threeLineBreak)
+            if (this.Chart.GalleryAttributes != threeLineBreak)
             {
               Chart.GalleryAttributes = threeLineBreak;
             }
@@ -332,7 +332,7 @@ namespace DravoTec.WinForms.Financial
           }
         case Gallery.PointAndFigure:
           {
-            if ((object)(this.Chart.GalleryAttributes) != (object)pointAndFigure)
+            if (this.Chart.GalleryAttributes != pointAndFigure)
             {
               Chart.GalleryAttributes = pointAndFigure;
             }
@@ -341,7 +341,7 @@ namespace DravoTec.WinForms.Financial
           }
         case Gallery.Kagi:
           {
-            if ((object)(this.Chart.GalleryAttributes) != (object)kagi)
+            if (this.Chart.GalleryAttributes != kagi)
             {
               Chart.GalleryAttributes = kagi;
             }
@@ -377,7 +377,7 @@ namespace DravoTec.WinForms.Financial
     #endregion Methods
 
     #region Behavior methods
-    private bool SettingCurrent(Gallery value)
+    private bool IsCurrent(Gallery value)
     {
       return (this.Current == value);
     }
@@ -392,7 +392,7 @@ namespace DravoTec.WinForms.Financial
     [EditorBrowsable(EditorBrowsableState.Never)]
     public bool ShouldSerializeRenko()
     {
-      return SettingCurrent(Gallery.Renko);
+      return IsCurrent(Gallery.Renko);
     }
 
     /// <exclude/>
@@ -403,7 +403,7 @@ namespace DravoTec.WinForms.Financial
     [EditorBrowsable(EditorBrowsableState.Never)]
     public bool ShouldSerializeThreeLineBreak()
     {
-      return SettingCurrent(Gallery.ThreeLineBreak);
+      return IsCurrent(Gallery.ThreeLineBreak);
     }
 
     /// <exclude/>
@@ -414,7 +414,7 @@ namespace DravoTec.WinForms.Financial
     [EditorBrowsable(EditorBrowsableState.Never)]
     public bool ShouldSerializeKagi()
     {
-      return SettingCurrent(Gallery.Kagi);
+      return IsCurrent(Gallery.Kagi);
     }
 
     /// <exclude/>
@@ -425,7 +425,7 @@ namespace DravoTec.WinForms.Financial
     [EditorBrowsable(EditorBrowsableState.Never)]
     public bool ShouldSerializePointAndFigure()
     {
-      return SettingCurrent(Gallery.PointAndFigure);
+      return IsCurrent(Gallery.PointAndFigure);
     }
 
     /// <exclude/>
@@ -436,7 +436,7 @@ namespace DravoTec.WinForms.Financial
     [EditorBrowsable(EditorBrowsableState.Never)]
     public bool ShouldSerializeAnalytical()
     {
-      return SettingCurrent(Gallery.Analytical);
+      return IsCurrent(Gallery.Analytical);
     }
     #endregion
   }
@@ -470,19 +470,19 @@ namespace DravoTec.WinForms.Financial
 
       if (this.seriesDrawn == 0)
       {
-        double xmin = rgdata[0];
-        double xmax = xmin + (random.NextDouble() + this.currentSlot);
+        double low = rgdata[0];
+        double high = low + (random.NextDouble() + this.currentSlot);
 
         if (hasLowSerie)
-          rgdata[dataBindingSettings.LowSeries] = xmin;
+          rgdata[dataBindingSettings.LowSeries] = low;
 
         if (hasOpenSerie)
-          rgdata[dataBindingSettings.OpenSeries] = xmin + (random.NextDouble() * (xmax - xmin));
+          rgdata[dataBindingSettings.OpenSeries] = low + (random.NextDouble() * (high - low));
 
         if (hasHighSerie)
-          rgdata[dataBindingSettings.HighSeries] = xmax;
+          rgdata[dataBindingSettings.HighSeries] = high;
 
-        this.currentTrend = xmin + (random.NextDouble() * (xmax - xmin));
+        this.currentTrend = low + (random.NextDouble() * (high - low));
       }
       else
       {
@@ -530,11 +530,11 @@ namespace DravoTec.WinForms.Financial
       ++this.seriesDrawn;
     }
 
-    public void SetRange(double xmin, double xmax)
+    public void SetRange(double min, double max)
     {
-      this.initialPrice = xmin;
-      this.finalPrice = xmax;
-      this.currentSlot = (xmax - xmin) / 10.0;
+      this.initialPrice = min;
+      this.finalPrice = max;
+      this.currentSlot = (max - min) / 10.0;
     }
 
     #endregion
