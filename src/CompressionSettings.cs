@@ -137,7 +137,7 @@ namespace DravoTec.WinForms.Financial
         }
       }
     }
-    void DravoTec.WinForms.Internal.IPersistable.Serialize(bool loading, DravoTec.WinForms.Internal.IPersistBase persist)
+    void DravoTec.WinForms.Internal.IPersistable.Serialize(bool saving, DravoTec.WinForms.Internal.IPersistBase persist)
     {
       this.interval = (DravoTec.WinForms.Financial.Compression)(persist.Serialize("Interval", (System.Enum)this.interval, (System.Enum)DefaultInterval));
       persist.Serialize("Enabled", ref this.enabled, false);
@@ -283,7 +283,7 @@ namespace DravoTec.WinForms.Financial
         }
       }
     }
-    void DravoTec.WinForms.Internal.IPersistable.Serialize(bool loading, DravoTec.WinForms.Internal.IPersistBase persist)
+    void DravoTec.WinForms.Internal.IPersistable.Serialize(bool saving, DravoTec.WinForms.Internal.IPersistBase persist)
     {
       this.intraDayType = (DravoTec.WinForms.Financial.IntraDayType)(persist.Serialize("IntraDayType", (System.Enum)this.intraDayType, (System.Enum)DravoTec.WinForms.Financial.IntraDayType.SingleDay));
       this.marketCloseTime = (DravoTec.WinForms.Financial.MarketTime)(persist.Serialize("MarketTime", (System.Enum)this.marketCloseTime, (System.Enum)DravoTec.WinForms.Financial.MarketTime.FourThirtyPM));
@@ -325,11 +325,11 @@ namespace DravoTec.WinForms.Financial
     }
     public double GetValue(int index)
     {
-      if((object)this.data != null)
+      if(this.data != null)
       {
         if(this.series >= 0)
         {
-          if(this.series < ((DravoTec.WinForms.Internal.IData)this.data.Data).Series)
+          if(this.series < this.data.Data.Series)
           {
             if(index >= 0)
             {
