@@ -25,24 +25,24 @@ namespace DravoTec.WinForms.Financial
         private int extendedPoints;
         private bool extended;
         CultureInfo culture;
-        internal FinancialChartData(IDualData dataHandlers, DataBindingSettings bindings, CompressionSettings cs, IntraDaySettings ids, CultureInfo ci)
+        internal FinancialChartData(IDualData dataHandlers, DataBindingSettings bindings, CompressionSettings compression, IntraDaySettings intraDay, CultureInfo culture)
         {
             DualSource = dataHandlers;
             DataBinding = bindings;
-            CompressionOptions = cs;
-            IntraDayOptions = ids;
-            culture = ci;
+            CompressionOptions = compression;
+            IntraDayOptions = intraDay;
+            this.culture = culture;
             DataBinding.ChartData = this;
 
-            OriginalFormula = ((IData)DualSource.RawData).Y.CompactFormula;
-            ((IData)DualSource.RawData).Y.CompactFormula = new CompactFormulaHandler(this.CompactValue);
+            OriginalFormula = DualSource.RawData.Y.CompactFormula;
+            DualSource.RawData.Y.CompactFormula = new CompactFormulaHandler(this.CompactValue);
 
             NeedsRecalc = true;
         }
         internal void RestoreCompactFormula()
         {
             if (OriginalFormula != null)
-                ((IData)DualSource.RawData).Y.CompactFormula = OriginalFormula;
+                DualSource.RawData.Y.CompactFormula = OriginalFormula;
         }
         internal CultureInfo Culture
         {
@@ -74,10 +74,10 @@ namespace DravoTec.WinForms.Financial
             if (index < 1) return;
 
             IDataArray arrayClose = PrimaryData();
-            int iClose = DataBinding.CloseSeries;
-            if (iClose == -1) return;
+            int closeSeries = DataBinding.CloseSeries;
+            if (closeSeries == DataBindingSettings.Unassigned) return;
 
-            double close = arrayClose[iClose, index], prevClose = arrayClose[iClose, index - 1];
+            double close = arrayClose[closeSeries, index], prevClose = arrayClose[closeSeries, index - 1];
             if (close == 1e+108 || prevClose == 1e+108) return;
 
             double dif = Math.Abs(close - prevClose);
@@ -88,13 +88,13 @@ namespace DravoTec.WinForms.Financial
         {
             IDataArray data = SecondaryData();
 
-            int frPoint = 0; // First not malformed point.
+            int firstPoint = 0; // First not malformed point.
 
             int points = ItemCount();
             if (data.HasData)
-                FindFirstValid(data, 0, points, out frPoint);
+                FindFirstValid(data, 0, points, out firstPoint);
 
-            for (int i = frPoint + 1; i < points; i++)
+            for (int i = firstPoint + 1; i < points; i++)
             {
                 UpdateMaxChange(i);
             }
@@ -129,47 +129,47 @@ namespace DravoTec.WinForms.Financial
         private void ExtendIntraDay()
         {
             IDataEx data = GetActiveData();
-            IDataArray x = ((IData)data).X;
+            IDataArray x = data.X;
 
             if (this.extended || !x.HasData)
                 return;
 
-            int series = ((IData)data).Series;
-            int points = ((IData)data).Points;
+            int series = data.Series;
+            int points = data.Points;
 
-            double start = x[0, points - 1];
+            double last = x[0, points - 1];
             double first = x[0, 0];
 
-            if ((int)start - (int)first != 0) // First bar and last bar on different days.
+            if ((int)last - (int)first != 0) // First bar and last bar on different days.
                 IntraDayOptions.IntraDayType = IntraDayType.MultipleDay;
 
-            double marketClose = (int)start + IntraDayOptions.CustomMarketCloseTime;
-            double timeDif = marketClose - start;
+            double marketClose = (int)last + IntraDayOptions.CustomMarketCloseTime;
+            double timeDif = marketClose - last;
             int barCount = (int)Math.Round(timeDif / IntraDayOptions.Step, 0);
 
             this.extendedPoints = points + barCount;
 
-            IDataEx capped = GetData();
-            ((IData)capped).Series = series;
-            ((IData)capped).Points = this.extendedPoints;
+            IDataEx extendedData = GetData();
+            extendedData.Series = series;
+            extendedData.Points = this.extendedPoints;
 
-            CompactedY = CreateDataArray(capped, series, this.extendedPoints);
-            CompactedX = CreateCompactedArray(capped, series, this.extendedPoints);
+            CompactedY = CreateDataArray(extendedData, series, this.extendedPoints);
+            CompactedX = CreateCompactedArray(extendedData, series, this.extendedPoints);
 
-            IDataArray cappedY = ((IData)data).Y;
+            IDataArray sourceY = data.Y;
             for (int j = 0; j < this.extendedPoints; j++)
             {
                 if (j < points)
                 {
                     for (int i = 0; i < series; i++)
                     {
-                        ((IDataArray)CompactedY)[i, j] = cappedY[i, j];
+                        CompactedY[i, j] = sourceY[i, j];
                     }
-                    ((IDataArray)CompactedX)[0, j] = x[0, j];
+                    CompactedX[0, j] = x[0, j];
                 }
                 else
                 {
-                    ((IDataArray)CompactedX)[0, j] = start + (j - points + 1) * IntraDayOptions.Step;
+                    CompactedX[0, j] = last + (j - points + 1) * IntraDayOptions.Step;
                 }
             }
             this.extended = true;
@@ -184,12 +184,12 @@ namespace DravoTec.WinForms.Financial
             if (HasExtendedData)
                 return this.extendedPoints;
 
-            return ((IData)GetActiveData()).Points;
+            return GetActiveData().Points;
         }
         public int SeriesCount()
         {
             EnsureCompacted();
-            return ((IData)GetActiveData()).Series;
+            return GetActiveData().Series;
         }
         public IDataArray PrimaryData()
         {
@@ -199,14 +199,14 @@ namespace DravoTec.WinForms.Financial
                 return CompactedY;
             }
 
-            return ((IData)GetActiveData()).Y;
+            return GetActiveData().Y;
         }
         public IDataArray SecondaryData()
         {
             EnsureCompacted();
             if (HasExtendedData)
                 return CompactedX;
-            return ((IData)GetActiveData()).X;
+            return GetActiveData().X;
         }
         public bool IsVisible()
         {
@@ -214,32 +214,32 @@ namespace DravoTec.WinForms.Financial
         }
         public ILabelCollection GetLabels()
         {
-            return ((IData)DualSource.RawData).GetSeriesAttributes();
+            return DualSource.RawData.GetSeriesAttributes();
         }
 
         /// <summary>
         /// Retrieves the first value of the column that is not 1e108,
         /// searching the indices from 0 up to <paramref name="count"/> - 1.
         /// </summary>
-        /// <param name="ida">Data array.</param>
+        /// <param name="array">Data array.</param>
         /// <param name="column">The column along the first dimension.</param>
         /// <param name="count">Number of indices to search.</param>
-        /// <param name="res">Index of the value found, or -1.</param>
+        /// <param name="index">Index of the value found, or -1.</param>
         /// <returns>Value found or 1.</returns>
-        internal static double FindFirstValid(IDataArray ida, int column, int count, out int res)
+        internal static double FindFirstValid(IDataArray array, int column, int count, out int index)
         {
-            if (ida != null)
+            if (array != null)
             {
-                res = 0;
-                while (res < count)
+                index = 0;
+                while (index < count)
                 {
-                    double val = ida[column, res];
+                    double val = array[column, index];
                     if (val != 1e+108)
                         return val;
-                    res++;
+                    index++;
                 }
             }
-            res = -1;
+            index = -1;
             return 1;
         }
 
@@ -247,36 +247,36 @@ namespace DravoTec.WinForms.Financial
         /// Retrieves the last value of the column that is not 1e108,
         /// searching the indices from <paramref name="count"/> - 1 down to 0.
         /// </summary>
-        /// <param name="ida">Data array.</param>
+        /// <param name="array">Data array.</param>
         /// <param name="column">The column along the first dimension.</param>
         /// <param name="count">Number of indices to search.</param>
-        /// <param name="res">Index of the value found, or -1.</param>
+        /// <param name="index">Index of the value found, or -1.</param>
         /// <returns>Value found or 1e108.</returns>
-        internal static double FindLastValid(IDataArray ida, int column, int count, out int res)
+        internal static double FindLastValid(IDataArray array, int column, int count, out int index)
         {
-            res = -1;
-            if (ida != null && count > 0 && column >= 0)
+            index = -1;
+            if (array != null && count > 0 && column >= 0)
             {
-                res = count - 1;
-                while (res >= 0)
+                index = count - 1;
+                while (index >= 0)
                 {
-                    double val = ida[column, res];
+                    double val = array[column, index];
                     if (val != 1e+108)
                         return val;
-                    res--;
+                    index--;
                 }
             }
             return 1e+108;
         }
-        internal static double ComputeRoundedDifference(IDataArray array, int pointIdx, int serIdx, int decimals, out double start, out double end)
+        internal static double ComputeRoundedDifference(IDataArray array, int series, int point, int decimals, out double start, out double end)
         {
             int idx;
 
             start = end = 1e+108;
-            if (array != null && pointIdx >= 0 && serIdx >= 0)
+            if (array != null && series >= 0 && point >= 0)
             {
-                start = array[pointIdx, serIdx];
-                end = FindLastValid(array, pointIdx, serIdx, out idx);
+                start = array[series, point];
+                end = FindLastValid(array, series, point, out idx);
             }
             else
                 return 1e+108;
@@ -286,9 +286,9 @@ namespace DravoTec.WinForms.Financial
 
             return Math.Round(start - end, decimals);
         }
-        internal static void ClearData(IDataEx arg)
+        internal static void ClearData(IDataEx data)
         {
-            arg.Clear();
+            data.Clear();
         }
         internal void MarkDirty()
         {
@@ -311,17 +311,17 @@ namespace DravoTec.WinForms.Financial
             get
             {
                 if (CachedAttributes == null)
-                    CachedAttributes = ((IData)GetData()).GetSeriesAttributes();
+                    CachedAttributes = GetData().GetSeriesAttributes();
                 return CachedAttributes;
             }
         }
         internal SeriesAttributesCollection GetActiveSeriesAttributes()
         {
-            return ((IData)GetActiveData()).GetSeriesAttributes();
+            return GetActiveData().GetSeriesAttributes();
         }
         internal ILabelCollection GetRawLabels()
         {
-            return ((IData)GetData()).GetSeriesAttributes();
+            return GetData().GetSeriesAttributes();
         }
         internal double GetMaxRelativeChange()
         {
@@ -352,16 +352,16 @@ namespace DravoTec.WinForms.Financial
         internal static IDataArrayEx CreateDataArray(IDataEx data, int series, int points)
         {
             DataArray ret = new DataArray();
-            ((IDataArrayEx)ret).Data = data;
+            ret.Data = data;
             ret.SetSize(series, points, true);
-            return ret as IDataArrayEx;
+            return ret;
 
         }
         internal static IDataArrayEx CreateCompactedArray(IDataEx data, int series, int points)
         {
             CompactedDataArray ret = new CompactedDataArray(data, true);
             ret.SetSize(series, points, true);
-            return ret as IDataArrayEx;
+            return ret;
         }
     }
 }
