@@ -68,8 +68,7 @@ namespace DravoTec.WinForms.Financial
 		internal static ResourceManager CreateResourceManager( string a_StringName, 
 			Type a_type, Assembly a_assembly )
 		{
-			string resName = GetQualifiedName( a_StringName );
-			return new ResourceManager( resName, a_assembly, a_type );
+			return new ResourceManager( GetQualifiedName( a_StringName ), a_assembly, a_type );
 		}
 
 		//*******************************************************************
