@@ -19,11 +19,11 @@ namespace DravoTec.WinForms.Financial {
 			}
 		}
 		protected virtual bool CanAttach() {
-			bool flag;
-			flag = analytical != null && analytical.IsAttached;
-			if (flag)
+			bool canAttach;
+			canAttach = analytical != null && analytical.IsAttached;
+			if (canAttach)
 				analytical.ParentChart.EnsureInitialized();
-			return flag;
+			return canAttach;
 		}
 		#region Initialization / Termination
 		public BaseCollection() {
