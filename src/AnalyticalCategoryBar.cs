@@ -107,7 +107,7 @@ namespace DravoTec.WinForms.Financial
 			{
 				return;
 			}
-			this.AddNewItem(cat);
+			this.ConfigureItem(cat);
 			((CategoryList) cat.Client).ScrollPosition = this.scrollPosition;
 		}
 
@@ -126,8 +126,8 @@ namespace DravoTec.WinForms.Financial
 				case CategoryEvent.Checked:
 					if(e.CategoryObject is DrawingFeatureItem)
 					{
-						DrawingFeature f = ((DrawingFeatureItem) e.CategoryObject).GetFeature();
-						f.Visible = !f.Visible;
+						DrawingFeature feature = ((DrawingFeatureItem) e.CategoryObject).GetFeature();
+						feature.Visible = !feature.Visible;
 						break;
 					}
 					if(e.CategoryObject is StudyItem)
@@ -153,12 +153,12 @@ namespace DravoTec.WinForms.Financial
 				SeparatorCategoryItem separator = e.CategoryObject as SeparatorCategoryItem;
 				if(separator != null)
 				{
-					((ICommandCollection) this.fin.Gallery.Analytical.commandCollection).ShowCommandMenu((ICommand) this.fin.Gallery.Analytical.commandCollection[this.fin.CommandHandler.ToCommandId(FinCommandID.DrawingFeatures)], 19, ((IDockableBar) this).Control, separator.GetIconLocation(), null, CommandMenuFlags.None, null);
+					this.fin.Gallery.Analytical.commandCollection.ShowCommandMenu(this.fin.Gallery.Analytical.commandCollection[this.fin.CommandHandler.ToCommandId(FinCommandID.DrawingFeatures)], 19, ((IDockableBar) this).Control, separator.GetIconLocation(), null, CommandMenuFlags.None, null);
 				}
 			}
 			else if(e.CategoryObject is CategoryItem)
 			{
-				this.AddNewItem(e.CategoryObject as CategoryItem);
+				this.ConfigureItem(e.CategoryObject as CategoryItem);
 			}
 			this.Refresh();
 		}
@@ -175,19 +175,19 @@ namespace DravoTec.WinForms.Financial
 
 		private CategoryList CreateList()
 		{
-			CategoryList l = new CategoryList();
-			l.Mode = CategoryListMode.List;
-			l.ShowSelected = true;
-            l.ShowFullRow = true;
-			return l;
+			CategoryList list = new CategoryList();
+			list.Mode = CategoryListMode.List;
+			list.ShowSelected = true;
+            list.ShowFullRow = true;
+			return list;
 		}
 
 		private CategoryList CreateStudiesList(bool priceStudies)
 		{
-			CategoryList l = this.CreateList();
-			this.AddItems(l, priceStudies);
-			this.SelectVisibleStudy(l, priceStudies);
-			return l;
+			CategoryList list = this.CreateList();
+			this.AddItems(list, priceStudies);
+			this.SelectVisibleStudy(list, priceStudies);
+			return list;
 		}
 
 		private StudyItem CreateStudyConfigurator(System.Type studyType)
@@ -202,61 +202,60 @@ namespace DravoTec.WinForms.Financial
 
 		private DrawingFeatureItem CreateDrawingFeatureConfigurator(DrawingFeature df)
 		{
-			DrawingFeatureItem cfg = new DrawingFeatureItem(df);
-			return cfg;
+			return new DrawingFeatureItem(df);
 		}
 
-		private void AddItems(CategoryList l, bool priceStudies)
+		private void AddItems(CategoryList list, bool priceStudies)
 		{
 			int end = (priceStudies ? StudiesList.EndPricesStudy : StudiesList.Types.Length);
 			for(int i=(priceStudies ? 0 : StudiesList.EndPricesStudy); i<end; i++)
 			{
-				l.Items.Add(this.CreateStudyConfigurator(StudiesList.Types[i]));
+				list.Items.Add(this.CreateStudyConfigurator(StudiesList.Types[i]));
 			}
-			if(l.Items.Count > 0)
-				l.SelectedIndex = 0;
-			this.AddStudies(l, priceStudies);
+			if(list.Items.Count > 0)
+				list.SelectedIndex = 0;
+			this.AddStudies(list, priceStudies);
 		}
 
-		private void AddStudies(CategoryList l, bool plot)
+		private void AddStudies(CategoryList list, bool priceStudies)
 		{
 			foreach(Study s in this.fin.Gallery.Analytical.Studies)
 			{
-				if(s.IsPriceStudy != plot)
+				if(s.IsPriceStudy != priceStudies)
 					continue;
 				System.Type type = s.GetType();
 				if(type == typeof(StaticStudy) || type == typeof(SimpleMovingAverage))
 				{
 					StudyItem item = this.CreateStudyConfigurator(type);
 					item.SetStudy(s);
-					l.Items.Add(item);
+					list.Items.Add(item);
 					continue;
 				}
-				int index = this.FindConfigurator(l, type);
+				int index = this.FindConfigurator(list, type);
 
 				if(index == -1)
 					continue;
 
-				(l.Items[index] as StudyItem).SetStudy(s);
+				(list.Items[index] as StudyItem).SetStudy(s);
 			}
 		}
 
-		private void SelectVisibleStudy(CategoryList l, bool priceStudies)
+		private void SelectVisibleStudy(CategoryList list, bool priceStudies)
 		{
-			int count = l.Items.Count;
+			int count = list.Items.Count;
 			int selected = count;
 			foreach(Study s in this.fin.Gallery.Analytical.Studies)
 			{
 				if(s.IsPriceStudy != priceStudies || !s.Visible)
 					continue;
-				int index = this.FindConfigurator(l, s);
+				int index = this.FindConfigurator(list, s);
 				if(index != -1 && index < selected)
 					selected = index;
 			}
 			if(selected == count)
 				selected = count > 0 ? 0 : -1;
 			if(selected != -1)
-				l.SelectedIndex = selected;
+				list.SelectedIndex = selected;
 		}
 
 		private int FindConfigurator(CategoryList list, Study study)
@@ -295,8 +294,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			try
 			{
-				Color bgcolor = bitmap.GetPixel(0, 0);
-				bitmap.MakeTransparent(bgcolor);
+				bitmap.MakeTransparent(bitmap.GetPixel(0, 0));
 			}
 			catch(ArgumentException)
 			{
@@ -332,7 +330,7 @@ namespace DravoTec.WinForms.Financial
 				p.GetString("DrawingFeaturesListText"), this.CreateDrawingFeaturesList());
             this.InitAuxiliaryCategories();
 			this.SyncCategories();
-			this.ISync();
+			this.SyncStudyItems();
 		}
 
 		private void SyncCategories()
@@ -429,25 +427,25 @@ namespace DravoTec.WinForms.Financial
 			return c.Client is CategoryList;
 		}
 
-		private void ISync()
+		private void SyncStudyItems()
 		{
 			if(!this.IsAttached)
 				return;
-			CategoryList studies = this.PriceStudiesList;
+			CategoryList prices = this.PriceStudiesList;
 			CategoryList technical = this.TechnicalStudiesList;
-			if(studies == null && technical == null)
+			if(prices == null && technical == null)
 				return;
-			int index1 = 0, index2 = 0;
+			int priceExtra = 0, technicalExtra = 0;
 			foreach(Study s in this.fin.Gallery.Analytical.Studies)
 			{
-				if(s.IsPriceStudy ? studies == null : technical == null)
+				if(s.IsPriceStudy ? prices == null : technical == null)
 					continue;
 				System.Type type = s.GetType();
 				CategoryItem item;
 				if(type == typeof(StaticStudy) || type == typeof(SimpleMovingAverage))
 				{
-					CategoryList list = s.IsPriceStudy ? studies : technical;
-					int at = s.IsPriceStudy ? StudiesList.EndPricesStudy + index1++ : StudiesList.Types.Length - StudiesList.EndPricesStudy + index2++;
+					CategoryList list = s.IsPriceStudy ? prices : technical;
+					int at = s.IsPriceStudy ? StudiesList.EndPricesStudy + priceExtra++ : StudiesList.Types.Length - StudiesList.EndPricesStudy + technicalExtra++;
 					if(at == list.Items.Count)
 						list.Items.Add(this.CreateStudyConfigurator(type));
 					item = list.Items[at];
@@ -461,7 +459,7 @@ namespace DravoTec.WinForms.Financial
 					if(index >= StudiesList.EndPricesStudy)
 						item = technical.Items[index - StudiesList.EndPricesStudy];
 					else
-						item = studies.Items[index];
+						item = prices.Items[index];
 				}
 				item.Checked = s.Visible;
 				if(item.Text != s.Name)
@@ -473,8 +471,8 @@ namespace DravoTec.WinForms.Financial
 		{
             try
             {
-                System.Security.Permissions.SecurityPermission p = new System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityPermissionFlag.UnmanagedCode);
-                p.Demand();
+                System.Security.Permissions.SecurityPermission permission = new System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityPermissionFlag.UnmanagedCode);
+                permission.Demand();
             }
             catch
             {
@@ -488,7 +486,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal void RefreshStudyItems()
 		{
-			this.ISync();
+			this.SyncStudyItems();
 		}
 
 		internal CategoryItem GetCategoryItem(int index)
@@ -532,42 +530,42 @@ namespace DravoTec.WinForms.Financial
 			this.SetConfigurableObject(df);
 		}
 
-		private void AddNewItem(CategoryItem item)
+		private void ConfigureItem(CategoryItem item)
 		{
 			if(item is StudyItem)
 			{
-				this.AddNewItem((StudyItem) item);
+				this.ConfigureItem((StudyItem) item);
 				return;
 			}
 			if(item is DrawingFeatureItem)
 			{
-				this.AddNewItem((DrawingFeatureItem) item);
+				this.ConfigureItem((DrawingFeatureItem) item);
 				return;
 			}
-			this.AddNewItem((SeparatorCategoryItem) item);
+			this.ConfigureItem((SeparatorCategoryItem) item);
 		}
 
-		private void AddNewItem(StudyItem c)
+		private void ConfigureItem(StudyItem item)
 		{
-			if(c != null)
+			if(item != null)
 			{
-				this.ConfigureObject(c.GetStudy());
+				this.ConfigureObject(item.GetStudy());
 			}
 		}
 
-		private void AddNewItem(Category h)
+		private void ConfigureItem(Category category)
 		{
-			if(h.Client == null)
+			if(category.Client == null)
 			{
 				return;
 			}
-			CategoryList l = (CategoryList) h.Client;
-			if(l.SelectedIndex == -1)
+			CategoryList list = (CategoryList) category.Client;
+			if(list.SelectedIndex == -1)
 				return;
-			this.AddNewItem(l.Items[l.SelectedIndex]);
+			this.ConfigureItem(list.Items[list.SelectedIndex]);
 		}
 
-		private void AddNewItem(DrawingFeatureItem dfi)
+		private void ConfigureItem(DrawingFeatureItem dfi)
 		{
 			if(dfi != null)
 			{
@@ -575,7 +573,7 @@ namespace DravoTec.WinForms.Financial
 			}
 		}
 
-		private void AddNewItem(SeparatorCategoryItem separator)
+		private void ConfigureItem(SeparatorCategoryItem separator)
 		{
 			this.CurrentObjectCategory.Text = string.Empty;
 			this.SetConfigurableObject(null);
@@ -638,10 +636,10 @@ namespace DravoTec.WinForms.Financial
 		private CategoryList CreateDrawingFeaturesList()
 		{
 			CategoryList cl = this.CreateList();
-			SeparatorCategoryItem tmp = new SeparatorCategoryItem(this);
-			tmp.Text = ((IResourceProvider) this.fin).GetString("Configure_Drawing_Features");
-			cl.Items.Add(tmp);
-			tmp.SetPaintFlag(true);
+			SeparatorCategoryItem separator = new SeparatorCategoryItem(this);
+			separator.Text = ((IResourceProvider) this.fin).GetString("Configure_Drawing_Features");
+			cl.Items.Add(separator);
+			separator.SetPaintFlag(true);
 			foreach(DrawingFeature df in this.fin.Gallery.Analytical.Drawings)
 			{
 				cl.Items.Add(this.CreateDrawingFeatureConfigurator(df));
@@ -679,7 +677,7 @@ namespace DravoTec.WinForms.Financial
 			}
 			else
 			{
-				this.AddNewItem(dfl.Items[dfl.SelectedIndex]);
+				this.ConfigureItem(dfl.Items[dfl.SelectedIndex]);
 			}
             this.Refresh();
 		}
@@ -726,10 +724,10 @@ namespace DravoTec.WinForms.Financial
 
 		private int FindDrawingFeature(DrawingFeature df)
 		{
-			CategoryItems cis = this.DrawingFeaturesList.Items;
-			for(int i=1; i<cis.Count; i++)
+			CategoryItems items = this.DrawingFeaturesList.Items;
+			for(int i=1; i<items.Count; i++)
 			{
-				if((cis[i] as DrawingFeatureItem).GetFeature() == df)
+				if((items[i] as DrawingFeatureItem).GetFeature() == df)
 					return i;
 			}
 			return -1;
