@@ -35,7 +35,7 @@ namespace DravoTec.WinForms.Internal
 
 						svc.DropDownControl(dlg);
 					
-						value = dlg.GetValue(context, value);;
+						value = dlg.GetValue(context, value);
 					}
 				}
 			}

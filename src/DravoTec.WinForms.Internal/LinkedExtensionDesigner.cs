@@ -17,7 +17,7 @@ namespace DravoTec.WinForms.Internal
 	{
 		#region variable
 
-		private const string		defaultName = "Chart";
+		private const string		chartPropertyName = "Chart";
 		private const string		itemName = "Select a Chart";
 
 		private IComponent			extension;
@@ -48,7 +48,7 @@ namespace DravoTec.WinForms.Internal
 		{
 			#region variable
 
-			PropertyDescriptor[]			pd;
+			PropertyDescriptor[]			kept;
 			ILinkedExtension				le;
 
 			#endregion variable
@@ -57,12 +57,12 @@ namespace DravoTec.WinForms.Internal
 
 			if (filterEnabled)
 			{
-				pd = new PropertyDescriptor[4];
+				kept = new PropertyDescriptor[4];
 
-				pd[0] = (PropertyDescriptor)properties[("Name")];
-				pd[1] = (PropertyDescriptor)properties[("DynamicProperties")];
-				pd[2] = (PropertyDescriptor)properties[("ID")];
-				pd[3] = (PropertyDescriptor)properties[("EnableViewState")];
+				kept[0] = (PropertyDescriptor)properties[("Name")];
+				kept[1] = (PropertyDescriptor)properties[("DynamicProperties")];
+				kept[2] = (PropertyDescriptor)properties[("ID")];
+				kept[3] = (PropertyDescriptor)properties[("EnableViewState")];
 
 				le = extension as ILinkedExtension;
 
@@ -71,9 +71,9 @@ namespace DravoTec.WinForms.Internal
 					properties.Clear();
 				}
 
-				properties[("Chart")] = TypeDescriptor.GetProperties(this).Find(defaultName, false);
+				properties[("Chart")] = TypeDescriptor.GetProperties(this).Find(chartPropertyName, false);
 
-				foreach (PropertyDescriptor prop in pd)
+				foreach (PropertyDescriptor prop in kept)
 				{
 					if (prop != null)
 					{
@@ -83,7 +83,7 @@ namespace DravoTec.WinForms.Internal
 			}
 			else
 			{
-				properties[("Chart")] = TypeDescriptor.GetProperties(this).Find(defaultName, false);
+				properties[("Chart")] = TypeDescriptor.GetProperties(this).Find(chartPropertyName, false);
 			}
 		}
 
@@ -157,7 +157,7 @@ namespace DravoTec.WinForms.Internal
 
 				ILinkedExtension	le;
 				DravoTec.WinForms.Chart	chart;
-				object		o;
+				object		result;
 
 				#endregion variable
 
@@ -174,14 +174,14 @@ namespace DravoTec.WinForms.Internal
 
 				if (chart == null)
 				{
-					o = itemName;
+					result = itemName;
 				}
 				else
 				{
-					o = chart;
+					result = chart;
 				}
 
-				return (o);
+				return (result);
 			}
 			set
 			{
@@ -249,7 +249,7 @@ namespace DravoTec.WinForms.Internal
 
 			if (chart != null)
 			{
-				host = ((IComponent)chart).Site.GetService(typeof(IDesignerHost)) as IDesignerHost;
+				host = chart.Site.GetService(typeof(IDesignerHost)) as IDesignerHost;
 			}
 
 			if (host != null)
@@ -304,8 +304,7 @@ namespace DravoTec.WinForms.Internal
 		{
 			#region variable
 
-			IComponent				baseCRT = null, baseEXT = null;
-			IComponent[]			rtc = null;
+			IComponent				chartComponent = null, extensionComponent = null;
             ITypeResolutionService resolution;
 			#endregion variable
 
@@ -327,17 +326,17 @@ namespace DravoTec.WinForms.Internal
 				catch {}
 			}
 					
-			Type	cType = resolution.GetType(typeof(DravoTec.WinForms.Chart).FullName);
+			Type	chartType = resolution.GetType(typeof(DravoTec.WinForms.Chart).FullName);
 
-			baseCRT = (IComponent)cType.GetConstructor(Type.EmptyTypes).Invoke(null);
+			chartComponent = (IComponent)chartType.GetConstructor(Type.EmptyTypes).Invoke(null);
 
 			extensionType = resolution.GetType(extensionType.FullName);
 
-			baseEXT = (IComponent)extensionType.GetConstructor(Type.EmptyTypes).Invoke(null);
+			extensionComponent = (IComponent)extensionType.GetConstructor(Type.EmptyTypes).Invoke(null);
 
 			try
 			{
-				(extensionType).InvokeMember(defaultName,  BindingFlags.Default | BindingFlags.SetProperty, null ,baseEXT, new object[] {baseCRT});
+				(extensionType).InvokeMember(chartPropertyName,  BindingFlags.Default | BindingFlags.SetProperty, null ,extensionComponent, new object[] {chartComponent});
 			}
 			catch
 			{
@@ -346,13 +345,11 @@ namespace DravoTec.WinForms.Internal
 
 			if (host.Container != null)
 			{
-				host.Container.Add(baseCRT);
-				host.Container.Add(baseEXT);
+				host.Container.Add(chartComponent);
+				host.Container.Add(extensionComponent);
 			}
 				
-			rtc = new IComponent[2] {baseCRT, baseEXT};
-
-			return rtc;
+			return new IComponent[2] {chartComponent, extensionComponent};
 		}
 	}
 }
