@@ -42,8 +42,8 @@ namespace DravoTec.WinForms.Financial.Editors
 		{
 			DrawItemBackground(sender, e);
 			Pen pen = CreateDashPen(e.Index + 1, DashStyle.Solid);
-			int Y = ((e.Bounds.Y + e.Bounds.Bottom) / 2);
-			e.Graphics.DrawLine(pen, e.Bounds.X + 2, Y, e.Bounds.Right - 2, Y);
+			int middle = ((e.Bounds.Y + e.Bounds.Bottom) / 2);
+			e.Graphics.DrawLine(pen, e.Bounds.X + 2, middle, e.Bounds.Right - 2, middle);
 			pen.Dispose();
 		}
 	}

@@ -8,27 +8,27 @@ namespace DravoTec.WinForms.Financial.Editors
 	internal class PriceSeriesEditor : DropDownControlBase, IValueEditor
 	{
 		System.Collections.Generic.List<DrawSeries> values = new System.Collections.Generic.List<DrawSeries>();
-		public PriceSeriesEditor(ITypeDescriptorContext context, ChartResources service)
+		public PriceSeriesEditor(ITypeDescriptorContext context, ChartResources resources)
 		{
 			DrawingFeature df = (context.Instance as DrawingFeature);
-			ItemList.Items.Add(service.GetString("CustomPrice"));
+			ItemList.Items.Add(resources.GetString("CustomPrice"));
 			values.Add(DrawSeries.CustomPrice);
 
 			if (df.Owner.ParentChart.DataBindingSettings.HasLowSeriesData)
 			{
-				ItemList.Items.Add(service.GetString("LowPrice"));
+				ItemList.Items.Add(resources.GetString("LowPrice"));
 				values.Add(DrawSeries.LowPrice);
 			}
 			if (df.Owner.ParentChart.DataBindingSettings.HasOpenSeriesData)
 			{
-				ItemList.Items.Add(service.GetString("OpenPrice"));
+				ItemList.Items.Add(resources.GetString("OpenPrice"));
 				values.Add(DrawSeries.OpenPrice);
 			}
-			ItemList.Items.Add(service.GetString("ClosePrice"));
+			ItemList.Items.Add(resources.GetString("ClosePrice"));
 			values.Add(DrawSeries.ClosePrice);
 			if (df.Owner.ParentChart.DataBindingSettings.HasHighSeriesData)
 			{
-				ItemList.Items.Add(service.GetString("HighPrice"));
+				ItemList.Items.Add(resources.GetString("HighPrice"));
 				values.Add(DrawSeries.HighPrice);
 			}
 		}
@@ -53,31 +53,31 @@ namespace DravoTec.WinForms.Financial.Editors
 	internal class DataSeriesEditorBox : DropDownControlBase, IValueEditor
 	{
 		System.Collections.Generic.List<DataSeriesEditor> values = new System.Collections.Generic.List<DataSeriesEditor>();
-		public DataSeriesEditorBox(ITypeDescriptorContext context, ChartResources service)
+		public DataSeriesEditorBox(ITypeDescriptorContext context, ChartResources resources)
 		{
 			Study indicator = (context.Instance as Study);
 			if (indicator != null && indicator.IsAttached)
 			{
 				if (indicator.owner.ParentChart.DataBindingSettings.HasLowSeriesData)
 				{
-					ItemList.Items.Add(service.GetString("LowPrice"));
+					ItemList.Items.Add(resources.GetString("LowPrice"));
 					values.Add(DataSeriesEditor.LowPrice);
 				}
 				if (indicator.owner.ParentChart.DataBindingSettings.HasOpenSeriesData)
 				{
-					ItemList.Items.Add(service.GetString("OpenPrice"));
+					ItemList.Items.Add(resources.GetString("OpenPrice"));
 					values.Add(DataSeriesEditor.OpenPrice);
 				}
-				ItemList.Items.Add(service.GetString("ClosePrice"));
+				ItemList.Items.Add(resources.GetString("ClosePrice"));
 				values.Add(DataSeriesEditor.ClosePrice);
 				if (indicator.owner.ParentChart.DataBindingSettings.HasHighSeriesData)
 				{
-					ItemList.Items.Add(service.GetString("HighPrice"));
+					ItemList.Items.Add(resources.GetString("HighPrice"));
 					values.Add(DataSeriesEditor.HighPrice);
 				}
 				if (indicator.owner.ParentChart.DataBindingSettings.HasVolumeSeriesData)
 				{
-					ItemList.Items.Add(service.GetString("volume_study_name"));
+					ItemList.Items.Add(resources.GetString("volume_study_name"));
 					values.Add(DataSeriesEditor.Volume);
 				}
 			}
@@ -85,11 +85,11 @@ namespace DravoTec.WinForms.Financial.Editors
 			{
 				values.AddRange(new DataSeriesEditor[] { DataSeriesEditor.LowPrice, DataSeriesEditor.OpenPrice, DataSeriesEditor.ClosePrice, DataSeriesEditor.HighPrice, DataSeriesEditor.Volume });
 				ItemList.Items.AddRange(new string[] {
-																	  service.GetString("LowPrice"),
-																	  service.GetString("OpenPrice"),
-																	  service.GetString("ClosePrice"),
-																	  service.GetString("HighPrice"),
-																	  service.GetString("volume_study_name")});
+																	  resources.GetString("LowPrice"),
+																	  resources.GetString("OpenPrice"),
+																	  resources.GetString("ClosePrice"),
+																	  resources.GetString("HighPrice"),
+																	  resources.GetString("volume_study_name")});
 			}
 		}
 
