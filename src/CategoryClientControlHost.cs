@@ -85,7 +85,7 @@ namespace DravoTec.WinForms.Financial
 			if ((states & CategoryStates.Activated) != 0)
 			{
 				this.active = true;
-				parent = (bar.Control as Control);
+				parent = bar.Control;
 				if (parent != null)
 				{
 					parent.Controls.Add(this.control);

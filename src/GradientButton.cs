@@ -22,9 +22,7 @@ namespace DravoTec.WinForms.Financial
 
 		protected override void OnResize(EventArgs e)
 		{
-			Size clientSize;
-				clientSize = ClientSize;
-			if (clientSize.IsEmpty)
+			if (ClientSize.IsEmpty)
 			{
 				return;
 			}
@@ -47,44 +45,44 @@ namespace DravoTec.WinForms.Financial
 				}
 				color = this.highlightColor;
 			}
-			SolidBrush solidBrush;
-				solidBrush = new SolidBrush(color);
-			SolidBrush solidBrush2;
+			SolidBrush faceBrush;
+				faceBrush = new SolidBrush(color);
+			SolidBrush borderBrush;
 			
-				solidBrush2 = new SolidBrush(Color.FromArgb(172, 168, 153));
+				borderBrush = new SolidBrush(Color.FromArgb(172, 168, 153));
 			Pen pen;
 			
-				pen = new Pen(solidBrush2);
+				pen = new Pen(borderBrush);
 			Font font;
 			
 				font = new Font(this.button.Font, FontStyle.Bold);
-			SizeF sizeF;
+			SizeF textSize;
 			
-				sizeF = e.Graphics.MeasureString(this.button.Text, font, this.button.Width, StringFormat.GenericDefault);
-			e.Graphics.FillRectangle(solidBrush, 0, 0, this.button.Width, this.button.Height);
+				textSize = e.Graphics.MeasureString(this.button.Text, font, this.button.Width, StringFormat.GenericDefault);
+			e.Graphics.FillRectangle(faceBrush, 0, 0, this.button.Width, this.button.Height);
 			e.Graphics.DrawRectangle(pen, 0, 0, this.button.Width - 1, this.button.Height - 1);
-			this.FillCorner(e.Graphics, solidBrush, 0, 0, false);
-			this.FillCorner(e.Graphics, solidBrush, this.button.Width, 0, true);
-			e.Graphics.FillRectangle(solidBrush2, 1, 1, 1, 1);
-			e.Graphics.FillRectangle(solidBrush2, this.button.Width - 2, 1, 1, 1);
-			e.Graphics.DrawString(this.button.Text, font, Brushes.Black, new PointF((this.button.Width - sizeF.Width) / 2f, (this.button.Height - sizeF.Height) / 2f), StringFormat.GenericDefault);
-			solidBrush.Dispose();
-			solidBrush2.Dispose();
+			this.FillCorner(e.Graphics, faceBrush, 0, 0, false);
+			this.FillCorner(e.Graphics, faceBrush, this.button.Width, 0, true);
+			e.Graphics.FillRectangle(borderBrush, 1, 1, 1, 1);
+			e.Graphics.FillRectangle(borderBrush, this.button.Width - 2, 1, 1, 1);
+			e.Graphics.DrawString(this.button.Text, font, Brushes.Black, new PointF((this.button.Width - textSize.Width) / 2f, (this.button.Height - textSize.Height) / 2f), StringFormat.GenericDefault);
+			faceBrush.Dispose();
+			borderBrush.Dispose();
 			pen.Dispose();
 			font.Dispose();
 		}
 
 		private void FillCorner(Graphics graphics, Brush brush, int x, int y, bool right)
 		{
-			int num2 = x;
-			int num = x;
+			int rowX = x;
+			int columnX = x;
 			if (right)
 			{
-				num--;
-				num2 -= 2;
+				columnX--;
+				rowX -= 2;
 			}
-			graphics.FillRectangle(brush, num2, y, 2, 1);
-			graphics.FillRectangle(brush, num, y, 1, 2);
+			graphics.FillRectangle(brush, rowX, y, 2, 1);
+			graphics.FillRectangle(brush, columnX, y, 1, 2);
 		}
 
 		private void OnButtonMouseEnter(object sender, EventArgs e)
@@ -119,7 +117,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			bitmap.SetPixel(0, 0, Color.White);
 			SolidBrush solidBrush;
-				solidBrush = new SolidBrush(Color.FromArgb(alpha, (int)color.R, (int)color.G, (int)color.B));
+				solidBrush = new SolidBrush(Color.FromArgb(alpha, color.R, color.G, color.B));
 			graphics.FillRectangle(solidBrush, 0, 0, 1, 1);
 			solidBrush.Dispose();
 			return bitmap.GetPixel(0, 0);
@@ -127,15 +125,7 @@ namespace DravoTec.WinForms.Financial
 
 		private Color ToOpaque(Color color)
 		{
-			int r;
-				r = color.R;
-			int g;
-			
-				g = color.G;
-			int b;
-			
-				b = color.B;
-			return Color.FromArgb(r, g, b);
+			return Color.FromArgb(color.R, color.G, color.B);
 		}
 	}
 }

@@ -49,16 +49,16 @@ namespace DravoTec.WinForms.Financial {
     		else
    				return TypeDescriptor.GetProperties(this, attributes, true);
      	}
-        private int GetNum(out Type type) {
-        	string strNum;
-        	int num;
+        private int GetPropertyCount(out Type type) {
+        	string countText;
+        	int count;
         	
         	// Get the number of entries to be excluded
         	type = GetType();
         	while (type != null) {
-        		strNum = rm.GetString(type.Name + ".Num");
-        		if (!string.IsNullOrEmpty(strNum) && int.TryParse(strNum, out num)) {
-        			return num;
+        		countText = rm.GetString(type.Name + ".Num");
+        		if (!string.IsNullOrEmpty(countText) && int.TryParse(countText, out count)) {
+        			return count;
         		}
         		type = type.BaseType;
         	}
@@ -66,10 +66,10 @@ namespace DravoTec.WinForms.Financial {
         }
         private void Filter(Attribute[] attributes) {
         	Type type;
-       		PropertyDescriptorCollection pdcOld;
+       		PropertyDescriptorCollection allProperties;
         	string className;
-        	int num, i;
-       		string strIndex;
+        	int count, i;
+       		string propertyName;
         	
        		if (IsRunTime && rm == null) {
 				rm = new ChartResources();
@@ -80,16 +80,16 @@ namespace DravoTec.WinForms.Financial {
        		pdc = GetPropertiesCore(attributes);
        		if (!IsRunTime)
        			return;
-            num = GetNum(out type);
-            if (num > 0) {
-            	pdcOld = pdc;
+            count = GetPropertyCount(out type);
+            if (count > 0) {
+            	allProperties = pdc;
 				pdc = new PropertyDescriptorCollection(null);
             	className = type.Name;
-				for (i = 0; i < num; i++) {
-            		strIndex = rm.GetString(className + "." + i);
-					if (strIndex.IndexOf(".") != -1)
+				for (i = 0; i < count; i++) {
+            		propertyName = rm.GetString(className + "." + i);
+					if (propertyName.IndexOf(".") != -1)
 						continue;
-					pdc.Add(new CustomPropertyDescriptor(pdcOld[strIndex], className, rm));
+					pdc.Add(new CustomPropertyDescriptor(allProperties[propertyName], className, rm));
 				}
         	}
        		return;
