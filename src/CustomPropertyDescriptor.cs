@@ -41,8 +41,7 @@ namespace DravoTec.WinForms.Financial {
 
 		public override object GetValue( object component ) {
 			if ( descriptor.PropertyType == typeof( double ) ) {
-				double d = (double)descriptor.GetValue( component );
-				return Math.Round( d, 3 );
+				return Math.Round( (double)descriptor.GetValue( component ), 3 );
 			} else {
 				return descriptor.GetValue( component );
 			}

@@ -5,12 +5,12 @@ namespace DravoTec.WinForms.Financial
 	internal class DrawingFeatureItem : CategoryItem
 	{
 		private DrawingFeature feature;
-		internal DrawingFeatureItem(DrawingFeature value)
+		internal DrawingFeatureItem(DrawingFeature feature)
 		{
-			this.feature = value;
-			base.Text = value.DisplayName;
+			this.feature = feature;
+			base.Text = feature.DisplayName;
 			base.CheckBox = true;
-			base.Checked = value.Visible;
+			base.Checked = feature.Visible;
 			base.Picture = -1;
 		}
 

@@ -7,17 +7,16 @@ using System.Windows.Forms;
 namespace DravoTec.WinForms.Financial {
 	[ToolboxItem( false )]
 	public class PropertyGridEx: PropertyGrid {
-		UIServiceProvider psvc;
+		UIServiceProvider uiService;
 
 		public PropertyGridEx() {
-			psvc = new UIServiceProvider( this );
-			Type t = typeof( PropertyGrid );
-			FieldInfo gridView = t.GetField( "gridView", BindingFlags.NonPublic | BindingFlags.Instance );
-			if ( gridView != null ) {
-				object gv = gridView.GetValue( this );
-				FieldInfo fi = gridView.FieldType.GetField( "serviceProvider", BindingFlags.NonPublic | BindingFlags.Instance );
-				if ( fi != null && gv != null ) {
-					fi.SetValue( gv, psvc );
+			uiService = new UIServiceProvider( this );
+			FieldInfo gridViewField = typeof( PropertyGrid ).GetField( "gridView", BindingFlags.NonPublic | BindingFlags.Instance );
+			if ( gridViewField != null ) {
+				object gridView = gridViewField.GetValue( this );
+				FieldInfo serviceProviderField = gridViewField.FieldType.GetField( "serviceProvider", BindingFlags.NonPublic | BindingFlags.Instance );
+				if ( serviceProviderField != null && gridView != null ) {
+					serviceProviderField.SetValue( gridView, uiService );
 				}
 			}
 		}
@@ -28,7 +27,7 @@ namespace DravoTec.WinForms.Financial {
 
 		public object GetServiceInternal( Type service ) {
 			if ( service == typeof( System.Windows.Forms.Design.IUIService ) ) {
-				return psvc;
+				return uiService;
 			}
 
 			return base.GetService( service );

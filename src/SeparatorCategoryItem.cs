@@ -31,9 +31,7 @@ namespace DravoTec.WinForms.Financial
 		protected override CategoryItem.Click DetectMouseClick(Point point, Point location, CategoryPaint paint)
 		{
 			location.Y += (base.List.InterIconGap + this.GetSeparatorHeight(paint)) / 2;
-			CategoryPaint category;
-				category = this.itemPaint;
-			return base.DetectMouse(point, location, category);
+			return base.DetectMouse(point, location, this.itemPaint);
 		}
 
 		protected override int GetItemHeight(CategoryPaint paint, int width, bool recalc)
@@ -56,7 +54,7 @@ namespace DravoTec.WinForms.Financial
 			Rectangle rectangle;
 			rectangle = paint.Rectangle;
 			paint.Painter.PaintSeparator(graphics, colorButton, rectangle, separatorY, true);
-			if (((int)paint.Painter.Flags & 2) == 0)
+			if ((paint.Painter.Flags & 2) == 0)
 			{
 				separatorY += separatorHeight / 2;
 			}
@@ -69,14 +67,12 @@ namespace DravoTec.WinForms.Financial
 
 		private int GetSeparatorHeight(CategoryPaint paint)
 		{
-			int num = 6;
+			int height = 6;
 			if (this.itemPaint.Painter != null)
 			{
-				Size separatorSize;
-					separatorSize = this.itemPaint.Painter.SeparatorSize;
-				num += separatorSize.Height;
+				height += this.itemPaint.Painter.SeparatorSize.Height;
 			}
-			return num;
+			return height;
 		}
 
 		internal void SetPaintFlag(bool value)
@@ -94,7 +90,7 @@ namespace DravoTec.WinForms.Financial
 		internal Point GetIconLocation()
 		{
 			Rectangle iconRect;
-				iconRect = this.itemPaint.GetIconRect(new Point(this.itemPaint.Rectangle.Left, base.Location.Y), (CategoryItem)this);
+				iconRect = this.itemPaint.GetIconRect(new Point(this.itemPaint.Rectangle.Left, base.Location.Y), this);
 			return new Point(iconRect.X, iconRect.Bottom + 1);
 		}
 	}

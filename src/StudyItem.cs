@@ -35,7 +35,7 @@ namespace DravoTec.WinForms.Financial
 			{
 				return this.study;
 			}
-			this.study = (Study)constructor.Invoke(BindingFlags.Default, (Binder)null, new object[0], CultureInfo.CurrentCulture);
+			this.study = (Study)constructor.Invoke(BindingFlags.Default, null, new object[0], CultureInfo.CurrentCulture);
 			this.study.RunTime = true;
 			return this.study;
 		}

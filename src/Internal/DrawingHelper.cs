@@ -9,7 +9,7 @@ namespace DravoTec.WinForms.Financial.Internal
 /// Composition of different support functions.
 /// </summary>
 internal sealed class DrawingHelper
-{	const int LightDarknessRatia = 2;
+{	const int LightDarknessRatio = 2;
 	internal static void Swap(ref int a, ref int b) { int t = a; a = b; b = t; }
 
 	internal static void ReleaseFont(ref Font font, bool isCustom) { if (font != null) { font.Dispose(); font = null; } }
@@ -52,25 +52,25 @@ internal sealed class DrawingHelper
 	internal static void GetDarkerShades(Color sourceColor, out Color dark, out Color darker) {
 		int r = sourceColor.R + 1, g = sourceColor.G + 1, b = sourceColor.B + 1;
 		dark = Color.FromArgb(sourceColor.A,
-			r * (LightDarknessRatia + 5) / (LightDarknessRatia + 6),
-			g * (LightDarknessRatia + 5) / (LightDarknessRatia + 6),
-			b * (LightDarknessRatia + 5) / (LightDarknessRatia + 6));
+			r * (LightDarknessRatio + 5) / (LightDarknessRatio + 6),
+			g * (LightDarknessRatio + 5) / (LightDarknessRatio + 6),
+			b * (LightDarknessRatio + 5) / (LightDarknessRatio + 6));
 		darker = Color.FromArgb(sourceColor.A,
-			r * (LightDarknessRatia + 4) / (LightDarknessRatia + 6),
-			g * (LightDarknessRatia + 4) / (LightDarknessRatia + 6),
-			b * (LightDarknessRatia + 4) / (LightDarknessRatia + 6));
+			r * (LightDarknessRatio + 4) / (LightDarknessRatio + 6),
+			g * (LightDarknessRatio + 4) / (LightDarknessRatio + 6),
+			b * (LightDarknessRatio + 4) / (LightDarknessRatio + 6));
 	}
 
 	internal static void GetLighterShades(Color sourceColor, out Color light, out Color lighter) {
 		int r = sourceColor.R, g = sourceColor.G, b = sourceColor.B;
 		light = Color.FromArgb(sourceColor.A,
-			Math.Min(255, (LightDarknessRatia + 7) * r / (LightDarknessRatia + 6)),
-			Math.Min(255, (LightDarknessRatia + 7) * g / (LightDarknessRatia + 6)),
-			Math.Min(255, (LightDarknessRatia + 7) * b / (LightDarknessRatia + 6)));
+			Math.Min(255, (LightDarknessRatio + 7) * r / (LightDarknessRatio + 6)),
+			Math.Min(255, (LightDarknessRatio + 7) * g / (LightDarknessRatio + 6)),
+			Math.Min(255, (LightDarknessRatio + 7) * b / (LightDarknessRatio + 6)));
 		lighter = Color.FromArgb(sourceColor.A,
-			Math.Min(255, (LightDarknessRatia + 8) * r / (LightDarknessRatia + 6)),
-			Math.Min(255, (LightDarknessRatia + 8) * g / (LightDarknessRatia + 6)),
-			Math.Min(255, (LightDarknessRatia + 8) * b / (LightDarknessRatia + 6)));
+			Math.Min(255, (LightDarknessRatio + 8) * r / (LightDarknessRatio + 6)),
+			Math.Min(255, (LightDarknessRatio + 8) * g / (LightDarknessRatio + 6)),
+			Math.Min(255, (LightDarknessRatio + 8) * b / (LightDarknessRatio + 6)));
 	}
 
 	internal static Color ChooseContrastColor(Color source, Color first, Color second) {
@@ -87,14 +87,14 @@ internal sealed class DrawingHelper
 		return Math.Max(1, Math.Min(a, b));
 	}
 
-	internal static void ReplaceColor(Bitmap bitmap, Color trackColor, Color sourceColor) {
-		if (AreColorsEqual(trackColor, sourceColor))
+	internal static void ReplaceColor(Bitmap bitmap, Color oldColor, Color newColor) {
+		if (AreColorsEqual(oldColor, newColor))
 			return;
 		for (int x = 0; x < bitmap.Width; x++) {
 			for (int y = 0; y < bitmap.Height; y++) {
-				Color oldColor = bitmap.GetPixel(x, y);
-				if (oldColor.R == trackColor.R && oldColor.G == trackColor.G && oldColor.B == trackColor.B)
-					bitmap.SetPixel(x, y, System.Drawing.Color.FromArgb(sourceColor.A, sourceColor.R, sourceColor.G, sourceColor.B));
+				Color pixel = bitmap.GetPixel(x, y);
+				if (pixel.R == oldColor.R && pixel.G == oldColor.G && pixel.B == oldColor.B)
+					bitmap.SetPixel(x, y, System.Drawing.Color.FromArgb(newColor.A, newColor.R, newColor.G, newColor.B));
 			}
 		}
 	}
