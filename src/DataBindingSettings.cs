@@ -26,9 +26,9 @@ namespace DravoTec.WinForms.Financial
 		private int seriesNumber;
 		private IChartDataSource chartData;
 
-		public DataBindingSettings(Financial financial)
+		public DataBindingSettings(Financial finX)
 		{
-			this.financial = financial;
+			this.financial = finX;
 			Default4SeriesHaveVolume = true;
 
 			isDirty = true;

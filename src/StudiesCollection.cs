@@ -37,12 +37,12 @@ namespace DravoTec.WinForms.Financial
 			return false;
 		}
 
-		public void Add(Study study)
+		public void Add(Study obj)
 		{
 			bool canAttach = CanAttach();
-			List.Add(study);
+			List.Add(obj);
             if (canAttach)
-				study.Attach(Analytical);
+				obj.Attach(Analytical);
 		}
 
 		/// <summary>
@@ -181,31 +181,31 @@ namespace DravoTec.WinForms.Financial
 		/// Inserts a new study at the specified index position.
 		/// </summary>
 		/// <param name="index">The position at which to insert the study.</param>
-		/// <param name="study">The <see cref="Study"/> to be inserted.</param>
-		public void Insert(int index, Study study)
+		/// <param name="obj">The <see cref="Study"/> to be inserted.</param>
+		public void Insert(int index, Study obj)
 		{
 			bool canAttach = CanAttach();
-			List.Insert(index, study);
+			List.Insert(index, obj);
 			if (canAttach)
-				study.Attach(Analytical);
+				obj.Attach(Analytical);
 		}
 
 		/// <summary>
 		/// Removes the specified study.
 		/// </summary>
-		/// <param name="study">The <see cref="Study"/> to be removed.</param>
-		public void Remove(Study study)
+		/// <param name="obj">The <see cref="Study"/> to be removed.</param>
+		public void Remove(Study obj)
 		{
-			List.Remove(study);
+			List.Remove(obj);
 		}
 
 		/// <summary>
 		/// Determines whether the specified study is contained in the collection.
 		/// </summary>
-		/// <param name="study">The <see cref="Study"/> to locate in the collection.</param>
-		public bool Contains(Study study)
+		/// <param name="obj">The <see cref="Study"/> to locate in the collection.</param>
+		public bool Contains(Study obj)
 		{
-			return List.Contains(study);
+			return List.Contains(obj);
 		}
 
 
@@ -222,10 +222,10 @@ namespace DravoTec.WinForms.Financial
 		/// <summary>
 		/// Returns the index of the specified study in the collection.
 		/// </summary>
-		/// <param name="study">The <see cref="Study"/> to look for in the collection.</param>
-		public int IndexOf(Study study)
+		/// <param name="obj">The <see cref="Study"/> to look for in the collection.</param>
+		public int IndexOf(Study obj)
 		{
-			return List.IndexOf(study);
+			return List.IndexOf(obj);
 		}
 
 		/// <summary>
