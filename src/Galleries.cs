@@ -457,7 +457,7 @@ namespace DravoTec.WinForms.Financial
       this.dataBindingSettings = this.financial.DataBindingSettings;
     }
 
-    #region IMarketTraderDesign methods
+    #region IGalleryDesign methods
 
     public void GetRandomData(double[] rgdata, Random random, int currentIndex, int seriesCount, int pointCount, int index)
     {

@@ -296,7 +296,7 @@ namespace DravoTec.WinForms.Financial
 			IChartDataSource source = ParentChart.ChartData;
 			IDataArray values = source.PrimaryData();
 			IDataArray xValues = source.SecondaryData();
-			bool useXValue = source.IsVisible();
+			bool useXValue = source.HasXValues();
 			int pointCount = source.ItemCount();
 			int seriesIndex = ParentChart.DataBindingSettings.GetSeriesIndex(DataSeries);
 
@@ -373,8 +373,8 @@ namespace DravoTec.WinForms.Financial
 					return 0;
 			}
 
-			m_lowVisible = 2147483647;
-			m_highVisible = -2147483648;
+			m_lowVisible = int.MaxValue;
+			m_highVisible = int.MinValue;
 
 			iCurrentIndex++;
 
@@ -559,7 +559,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal override bool FilterSeriesMarkers(SeriesAttributes attr, bool bValue)
 		{
-			if (attr.Line.Width != DefaultLineWidthOfPointPairAndFigure)
+			if (attr.Line.Width != DefaultLineWidthOfPointAndFigure)
 				return true;
 			return attr.Line.ShouldSerializeStyle();
 		}
@@ -576,11 +576,11 @@ namespace DravoTec.WinForms.Financial
 
 			IResourceProvider res = ParentChart;
 
-			UpPointsSeries.Line.Width = DefaultLineWidthOfPointPairAndFigure;
+			UpPointsSeries.Line.Width = DefaultLineWidthOfPointAndFigure;
 			UpPointsSeries.InternalText =  res.GetString("pointandfigure_series_legendUp");
 			LoadSeriesAttributesPicture(UpPointsSeries, res.GetBitmap("res.X.png"));
 
-			DownPointsSeries.Line.Width = DefaultLineWidthOfPointPairAndFigure;
+			DownPointsSeries.Line.Width = DefaultLineWidthOfPointAndFigure;
 			DownPointsSeries.InternalText = res.GetString("pointandfigure_series_legendDown");
 			LoadSeriesAttributesPicture(DownPointsSeries, res.GetBitmap("res.O.png"));
 
@@ -793,7 +793,7 @@ namespace DravoTec.WinForms.Financial
 		const int DefaultReversalAmount = 1;
 		const bool DefaultRectangularMarkers = true;
 		const bool DefaultDrawShadows = true;
-		const int DefaultLineWidthOfPointPairAndFigure = 2;
+		const int DefaultLineWidthOfPointAndFigure = 2;
 		const int ThinMarkerWidth = 10;
 		const bool DefaultUserConfiguredUseHighLow = false;
 		const bool DefaultShowHorizontalGridLines = true;
@@ -802,8 +802,8 @@ namespace DravoTec.WinForms.Financial
 		double m_boxSize = DefaultBoxSize;
 		bool m_percentualBox;
 		int m_reversalAmount = DefaultReversalAmount;
-		double m_lowVisible = 2147483647;
-		double m_highVisible = -2147483648;
+		double m_lowVisible = int.MaxValue;
+		double m_highVisible = int.MinValue;
 		double m_dOldVisMin;
 		double m_dOldVisMax;
 		int m_boxHeight = -1;

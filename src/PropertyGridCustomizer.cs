@@ -53,7 +53,7 @@ namespace DravoTec.WinForms.Financial {
         	string countText;
         	int count;
         	
-        	// Get the number of entries to be excluded
+        	// Get the number of properties to be shown
         	type = GetType();
         	while (type != null) {
         		countText = rm.GetString(type.Name + ".Num");
