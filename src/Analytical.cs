@@ -275,7 +275,7 @@ namespace DravoTec.WinForms.Financial
 			commandCollection = null;
 		}
 
-		internal void ChartInteractionMode()
+		internal void RefreshCommandsAndLegend()
 		{
 			if( ParentChart.CommandHandler != null )
 			{
@@ -381,7 +381,7 @@ namespace DravoTec.WinForms.Financial
 				{
 					legendBar.Visible = true;
 				}
-				ChartInteractionMode();
+				RefreshCommandsAndLegend();
 				InsertLegendCommand();
 			}
 			else
@@ -818,7 +818,7 @@ namespace DravoTec.WinForms.Financial
 
 						case 'T':
 						case 't':
-							if( source != null && source.IsVisible() )
+							if( source != null && source.HasXValues() )
 							{
 								titlePainter.AddAdornment( new TextAdornment( "T", "32/12/2005", StringAlignment.Near, new ParseStyleHandler( FormatPriceLabel ), boldFont.Style ) );
 							}
@@ -1117,7 +1117,7 @@ namespace DravoTec.WinForms.Financial
 				Pane pane = ParentChart.Chart.Panes[0];
 				Font font = pane.Title.Font;
 				double value = base.ValueAtPixel( pixel );
-				bool hasDates = ParentChart.ChartData.IsVisible();
+				bool hasDates = ParentChart.ChartData.HasXValues();
 				Font boldFont = new Font( font.FontFamily, font.Size, FontStyle.Bold, font.Unit );
 				int x = ParentChart.Ambient.ScaleInfo.m_rcChart.left;
 				IResourceProvider resources = ParentChart;
@@ -1162,7 +1162,7 @@ namespace DravoTec.WinForms.Financial
 
 		protected void FigureDrawingFeature( bool mouseDown, int pricePixel )
 		{
-			if( previousValue <= 0d )
+			if( dragValue <= 0d )
 				return;
 
 			IChartDataSource source = ParentChart.ChartData;
@@ -1171,25 +1171,25 @@ namespace DravoTec.WinForms.Financial
 			{
 				currentDrawing.EndDateTime = currentDrawing.EndPrice = 0d;
 				currentDrawing.StartPrice = PriceAxis.PixelToValue( pricePixel );
-				if( source.IsVisible() )
+				if( source.HasXValues() )
 				{
-					currentDrawing.StartDateTime = ParentChart.ChartData.GetData().X[0, (int)previousValue - 1];
+					currentDrawing.StartDateTime = ParentChart.ChartData.GetData().X[0, (int)dragValue - 1];
 				}
 				else
 				{
-					currentDrawing.StartDateTime = (int)previousValue - 1;
+					currentDrawing.StartDateTime = (int)dragValue - 1;
 				}
 				return;
 			}
 
 			currentDrawing.EndPrice = PriceAxis.PixelToValue( pricePixel );
-			if( source.IsVisible() )
+			if( source.HasXValues() )
 			{
-				currentDrawing.EndDateTime = ParentChart.ChartData.GetData().X[0, (int)previousValue - 1];
+				currentDrawing.EndDateTime = ParentChart.ChartData.GetData().X[0, (int)dragValue - 1];
 			}
 			else
 			{
-				currentDrawing.EndDateTime = (int)previousValue - 1;
+				currentDrawing.EndDateTime = (int)dragValue - 1;
 			}
 
 			if( currentDrawing.EndDateTime < currentDrawing.StartDateTime )
@@ -1261,7 +1261,7 @@ namespace DravoTec.WinForms.Financial
 
 			if( ParentChart.InteractionKind == SeriesKind.Secondary && (int)selectedDrawingFeature > LastDrawingGroupCommand )
 			{
-				Type type = (Type)SharedState.GetSharedTable()[selectedDrawingFeature];
+				Type type = (Type)SharedState.GetDrawingTypes()[selectedDrawingFeature];
 				ConstructorInfo constructor;
 				if( type == typeof( TrendLine ) )
 				{
@@ -1399,7 +1399,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal void RemoveDrawingsByType( FinCommandID id )
 		{
-			Type type = (Type)SharedState.GetSharedTable()[id];
+			Type type = (Type)SharedState.GetDrawingTypes()[id];
 			int count = Drawings.Count;
 
 			for( int i = Drawings.Count - 1; i >= 0; i-- )
@@ -2264,7 +2264,7 @@ namespace DravoTec.WinForms.Financial
 					RefreshPricesLegendPicture();
 					UpdatePointColors( true );
 					RepaintAmbient();
-					ChartInteractionMode();
+					RefreshCommandsAndLegend();
 				}
 			}
 		}//PriceDisplay

@@ -591,7 +591,7 @@ namespace DravoTec.WinForms.Financial
                 this.SetSelectedObject(o);
             if (o is Study)
             {
-                AnalyticalStudy type = StudiesList.LoadStudyType(o as Study).StudyType;
+                AnalyticalStudy type = StudiesList.GetStudyAttribute(o as Study).StudyType;
                 if (type == AnalyticalStudy.Volume || type == AnalyticalStudy.Unknown)
                     o = null;
             }

@@ -380,14 +380,14 @@ namespace DravoTec.WinForms.Financial
 {
   internal class SharedState
   {
-    public static System.Collections.Hashtable GetSharedTable()
+    public static System.Collections.Hashtable GetDrawingTypes()
     {
-      return sharedTable;
+      return drawingTypes;
     }
-    public static void SetSharedTable(System.Collections.Hashtable table)
+    public static void SetDrawingTypes(System.Collections.Hashtable table)
     {
-      sharedTable = table;
+      drawingTypes = table;
     }
-    private static System.Collections.Hashtable sharedTable;
+    private static System.Collections.Hashtable drawingTypes;
   }
 }

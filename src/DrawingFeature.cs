@@ -336,7 +336,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			IChartDataSource source = Owner.ParentChart.ChartData;
 
-			if (!source.IsVisible())
+			if (!source.HasXValues())
 			{
 				this.startIndex = (int)this.startXValue;
 				this.startIndex = Math.Min(this.startIndex, source.ItemCount() - 1);

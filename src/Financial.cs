@@ -23,14 +23,14 @@ namespace DravoTec.WinForms.Financial
 		private int initCount;
 
 		internal IContainerX Core;
-		internal IDualData m_ddData;
+		internal IDualData DualData;
 		internal IAmbient Ambient;
 		internal FinancialChartData ChartData;
 		internal ChartResources Resources;
 		internal FinancialCommandBinder CommandHandler;
 		internal PaletteHandler PaletteHandler;
 		internal SortWarning SortWarning;
-		internal FinancialGallery m_galleryX;
+		internal FinancialGallery ActiveGallery;
 		internal IDataSeriesRequirements m_galleryValidation;
 		internal SeriesKind InteractionKind = SeriesKind.Primary;
 		internal bool IsZoomed;
@@ -171,7 +171,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			chart = value;
 			Core = (IContainerX)value;
-			m_ddData = (IDualData)value;
+			DualData = (IDualData)value;
 			Ambient = (IAmbient)value;
 			chart.Extensions.Add( this );
 			EnsureInitialized();
@@ -196,10 +196,10 @@ namespace DravoTec.WinForms.Financial
 
 			ChartData = null;
 			Ambient = null;
-			m_ddData = null;
+			DualData = null;
 			Core = null;
 			chart = null;
-			m_galleryX = null;
+			ActiveGallery = null;
 			m_galleryValidation = null;
 			IsZoomed = false;
 			InteractionKind = SeriesKind.Primary;
@@ -208,7 +208,7 @@ namespace DravoTec.WinForms.Financial
 		internal void EnsureInitialized()
 		{
 			if( chart != null && ChartData == null )
-				ChartData = new FinancialChartData( m_ddData, dataBindingSettings, compression, intraDay, Culture );
+				ChartData = new FinancialChartData( DualData, dataBindingSettings, compression, intraDay, Culture );
 		}
 
 		internal void UpdateLayout()
@@ -251,7 +251,7 @@ namespace DravoTec.WinForms.Financial
 			ChartData.MarkDirty();
 			dataBindingSettings.SyncSeriesNumber();
 			dataBindingSettings.TryCommitDirtyBinding();
-			SortWarning.Check( m_ddData.RawData );
+			SortWarning.Check( DualData.RawData );
 			gallery.NotifyDataChanged();
 			CommandHandler.UpdateCommandStates();
 		}

@@ -208,7 +208,7 @@ namespace DravoTec.WinForms.Financial
                 return CompactedX;
             return GetActiveData().X;
         }
-        public bool IsVisible()
+        public bool HasXValues()
         {
             return SecondaryData().HasData;
         }

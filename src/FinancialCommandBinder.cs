@@ -23,7 +23,7 @@ namespace DravoTec.WinForms.Financial
 
 		public FinancialCommandBinder()
 		{
-			if (SharedState.GetSharedTable() == null)
+			if (SharedState.GetDrawingTypes() == null)
 			{
 				Hashtable drawingTypes = new Hashtable();
 				drawingTypes.Add(FinCommandID.GannFan, typeof(GannFan));
@@ -36,7 +36,7 @@ namespace DravoTec.WinForms.Financial
 				drawingTypes.Add(FinCommandID.ResistanceLines, typeof(SpeedResistanceLines));
 				drawingTypes.Add(FinCommandID.QuadLines, typeof(QuadrantLines));
 				drawingTypes.Add(FinCommandID.TrendLine, typeof(TrendLine));
-				SharedState.SetSharedTable(drawingTypes);
+				SharedState.SetDrawingTypes(drawingTypes);
 			}
 			this.studyCommandMap.Add(AnalyticalStudy.SimpleMovingAverage10, FinCommandID.SimpleMovingAverage10);
 			this.studyCommandMap.Add(AnalyticalStudy.SimpleMovingAverage50, FinCommandID.SimpleMovingAverage50);
@@ -363,7 +363,7 @@ namespace DravoTec.WinForms.Financial
 					while (enumerator.MoveNext())
 					{
 						Study study = (Study)enumerator.Current;
-						if (StudiesList.LoadStudyType(study).StudyType == analyticalStudy)
+						if (StudiesList.GetStudyAttribute(study).StudyType == analyticalStudy)
 						{
 							study.Visible = !study.Visible;
 							return;
@@ -439,7 +439,7 @@ namespace DravoTec.WinForms.Financial
 					for (int i = 0; i < types.Length; i++)
 					{
 						Type type = types[i];
-						StudyAttribute studyAttribute = StudiesList.LoadStudyType(type);
+						StudyAttribute studyAttribute = StudiesList.GetStudyAttribute(type);
 						object studyCommand = this.studyCommandMap[studyAttribute.StudyType];
 						if (studyCommand != null)
 						{
@@ -453,7 +453,7 @@ namespace DravoTec.WinForms.Financial
 						while (enumerator.MoveNext())
 						{
 							Study study = (Study)enumerator.Current;
-							StudyAttribute studyAttribute = StudiesList.LoadStudyType(study);
+							StudyAttribute studyAttribute = StudiesList.GetStudyAttribute(study);
 							object studyCommand = this.studyCommandMap[studyAttribute.StudyType];
 							if (studyCommand != null)
 							{

@@ -32,7 +32,7 @@ namespace DravoTec.WinForms.Financial
 
 		internal Financial				ParentChart				= null;
 		internal Axis							axisX			= null;
-		internal double							previousValue		= -1;
+		internal double							dragValue		= -1;
 
 		protected bool							isLoading		= false;
 		private int								m_nFixedLineX			= -1;
@@ -201,7 +201,7 @@ namespace DravoTec.WinForms.Financial
 			{
 				if ( IsActive )
 				{
-					if ( ParentChart.m_ddData != null )
+					if ( ParentChart.DualData != null )
 					{
 						CalculateChart();
 						ParentChart.Chart.RecalculateScale();
@@ -241,7 +241,7 @@ namespace DravoTec.WinForms.Financial
 				SaveChartInfo( ParentChart.Chart );
 				axisX = ParentChart.Chart.AxisX;
 
-				ParentChart.m_galleryX			= this;
+				ParentChart.ActiveGallery			= this;
 				ParentChart.m_galleryValidation = this;
 				PreProcessGallery( true );
 
@@ -282,7 +282,7 @@ namespace DravoTec.WinForms.Financial
 		/// </summary>
 		protected internal virtual bool ConvertData()
 		{
-			IDualData chartData = ParentChart.m_ddData;
+			IDualData chartData = ParentChart.DualData;
 
 			if ( chartData != null )
 			{
@@ -518,23 +518,23 @@ namespace DravoTec.WinForms.Financial
 			{
 				case SeriesKind.Primary:
 					m_nFixedLineX = me.X;
-					previousValue = m_dValueMouseStart;
+					dragValue = m_dValueMouseStart;
 					if ( ParentChart.ShowPanesTitle != ShowPanesTitle.Never )
 					{
-						OnDragPositionChanged( (int) previousValue - 1 );
+						OnDragPositionChanged( (int) dragValue - 1 );
 						DrawFixedLine();
 					}
 					break;
 
 				case SeriesKind.Secondary:
-					previousValue = m_dValueMouseStart;
+					dragValue = m_dValueMouseStart;
 					selectionRect = new System.Drawing.Rectangle( me.X, me.Y, 0, 0 );
 					break;
 
 				case SeriesKind.Tertiary:
 					anchorPixel = axisX.ValueToPixel( m_dValueMouseStart );
 					m_nFixedLineX = me.X;
-					previousValue = m_dValueMouseStart;
+					dragValue = m_dValueMouseStart;
 					OnDragStateChanged( true, me.X );
 					m_nFixedLineX = -1;
 					DrawAnchorLine();
@@ -603,7 +603,7 @@ namespace DravoTec.WinForms.Financial
 					if ( ParentChart.InteractionKind == SeriesKind.Tertiary )
 						m_nFixedLineX += 3;
 
-					previousValue = dValue;
+					dragValue = dValue;
 					if ( ParentChart.InteractionKind == SeriesKind.Primary )
 					{
 						if ( ParentChart.ShowPanesTitle != ShowPanesTitle.Never )
@@ -620,7 +620,7 @@ namespace DravoTec.WinForms.Financial
 					break;
 
 				case SeriesKind.Secondary:
-					previousValue = ValueAtPixel( me.X );
+					dragValue = ValueAtPixel( me.X );
 					bounds = ParentChart.Chart.Panes[0].BoundingRectangle;
 					DrawSelection();
 
@@ -662,16 +662,16 @@ namespace DravoTec.WinForms.Financial
 					case SeriesKind.Tertiary:
 						if ( ParentChart.InteractionKind == SeriesKind.Tertiary )
 						{
-							if ( m_dValueMouseStart > previousValue )
+							if ( m_dValueMouseStart > dragValue )
 							{
 								dValue = m_dValueMouseStart;
-								m_dValueMouseStart = previousValue;
-								previousValue = dValue;
+								m_dValueMouseStart = dragValue;
+								dragValue = dValue;
 							}
-							OnRangeChanged( m_dValueMouseStart, previousValue );
+							OnRangeChanged( m_dValueMouseStart, dragValue );
 						}
 
-						previousValue = -1;
+						dragValue = -1;
 						if ( ParentChart.InteractionKind == SeriesKind.Tertiary
 							|| ( ParentChart.InteractionKind == SeriesKind.Primary && ParentChart.ShowPanesTitle != ShowPanesTitle.Never ) )
 							DrawFixedLine();
@@ -688,7 +688,7 @@ namespace DravoTec.WinForms.Financial
 
 					case SeriesKind.Secondary:
 						DrawSelection();
-						previousValue = -1;
+						dragValue = -1;
 						if ( ParentChart.Chart.Cursor == System.Windows.Forms.Cursors.No )
 							ParentChart.InteractionKind = SeriesKind.Primary;
 

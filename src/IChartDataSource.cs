@@ -11,7 +11,7 @@ namespace DravoTec.WinForms.Financial
 		 int SeriesCount();
 		 IDataArray PrimaryData();
 		 IDataArray SecondaryData();
-		 bool IsVisible();
+		 bool HasXValues();
 		 ILabelCollection GetLabels();
 	}
 }

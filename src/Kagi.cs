@@ -461,7 +461,7 @@ namespace DravoTec.WinForms.Financial
 			dataSource = ParentChart.ChartData;
 			srcArr = dataSource.PrimaryData();
 			xValuesArr = dataSource.SecondaryData();
-			bUseXValue = dataSource.IsVisible();
+			bUseXValue = dataSource.HasXValues();
 			pointsCount = dataSource.ItemCount();
 			nSeries = ParentChart.DataBindingSettings.GetSeriesIndex(DataSeries);
 			bool bCanInvoke = newpointFunc != null;

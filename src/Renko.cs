@@ -236,7 +236,7 @@ namespace DravoTec.WinForms.Financial
 			IChartDataSource data = ParentChart.ChartData;
 			IDataArray values = data.PrimaryData();
 			IDataArray secondary = data.SecondaryData();
-			bool hasSecondary = data.IsVisible();
+			bool hasSecondary = data.HasXValues();
 			int pointCount = data.ItemCount();
 			int seriesIndex = ParentChart.DataBindingSettings.GetSeriesIndex(DataSeries);
 

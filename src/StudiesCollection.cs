@@ -235,7 +235,7 @@ namespace DravoTec.WinForms.Financial
 		{
 			foreach (Study study in this)
 			{
-				if (StudiesList.LoadStudyType(study).StudyType == analyticalStudy)
+				if (StudiesList.GetStudyAttribute(study).StudyType == analyticalStudy)
 				{
 					return study;
 				}
@@ -248,7 +248,7 @@ namespace DravoTec.WinForms.Financial
 			index = 0;
 			foreach (Study study in this)
 			{
-				if (StudiesList.LoadStudyType(study).StudyType == analyticalStudy) 
+				if (StudiesList.GetStudyAttribute(study).StudyType == analyticalStudy) 
 				{
 					return study.Visible;
 				}

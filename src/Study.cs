@@ -478,7 +478,7 @@ namespace DravoTec.WinForms.Financial
 
 				if(this.IsAttached)
 				{
-					this.owner.ChartInteractionMode();
+					this.owner.RefreshCommandsAndLegend();
 					if(this.Visible)
 						this.AxisY.Pane.Title.Text = this._name;
 				}
@@ -541,7 +541,7 @@ namespace DravoTec.WinForms.Financial
 				if(this.owner.IsActive)
 					this.UpdateSeriesVisibility(value);
 
-				this.owner.ChartInteractionMode();
+				this.owner.RefreshCommandsAndLegend();
 				this.owner.ParentChart.Chart.RecalculateScale();
 			}
 		}

@@ -15,7 +15,7 @@ namespace DravoTec.WinForms.Financial
 		internal StudyItem(Financial owner, Type type)
 		{
 			this.studyType = type;
-			this.Attribute = StudiesList.LoadStudyType(this.studyType);
+			this.Attribute = StudiesList.GetStudyAttribute(this.studyType);
 			if (this.Attribute == null)
 			{
 				return;

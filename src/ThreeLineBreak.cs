@@ -254,7 +254,7 @@ namespace DravoTec.WinForms.Financial
 			IChartDataSource source = ParentChart.ChartData;
 			IDataArray values = source.PrimaryData();
 			IDataArray secondary = source.SecondaryData();
-			bool hasSecondary = source.IsVisible();
+			bool hasSecondary = source.HasXValues();
 			int points = source.ItemCount();
 			int seriesIndex = ParentChart.DataBindingSettings.GetSeriesIndex(DataSeries);
 			bool hasCallback = (newpointFunc != null);

@@ -54,14 +54,14 @@ namespace DravoTec.WinForms.Financial.Internal
 			return Array.IndexOf(Types, type);
 		}
 
-		internal static StudyAttribute LoadStudyType(Type type)
+		internal static StudyAttribute GetStudyAttribute(Type type)
 		{
 			return (StudyAttribute)Attribute.GetCustomAttribute(type, typeof(StudyAttribute), true);
 		}
 
-		internal static StudyAttribute LoadStudyType(Study study)
+		internal static StudyAttribute GetStudyAttribute(Study study)
 		{
-			return LoadStudyType(study.GetType());
+			return GetStudyAttribute(study.GetType());
 		}
 	}
 }
