@@ -22,9 +22,9 @@ namespace DravoTec.WinForms.Financial
 		private const double DefaultPricePaneProportion = 40d;
 		private const bool DefaultShowIncompleteResult = true;
 		private const double HiddenValue = 1e108;
-		private const int MenuCommandId = (int)CommandId.ChartMenu;
-		private const int AnchorCommandId = (int)CommandId.LegendBox;
-		private const int DrawingUiSubCommandId = (int)CommandId.PaletteColors;
+		private const int MenuCommandId = 29474;
+		private const int AnchorCommandId = 29456;
+		private const int DrawingUiSubCommandId = 29468;
 		private const int LastDrawingGroupCommand = (int)FinCommandID.DrawingFeatures;
 
 		private PriceDisplay priceDisplay;

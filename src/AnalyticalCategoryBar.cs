@@ -153,7 +153,7 @@ namespace DravoTec.WinForms.Financial
 				SeparatorCategoryItem separator = e.CategoryObject as SeparatorCategoryItem;
 				if(separator != null)
 				{
-					this.fin.Gallery.Analytical.commandCollection.ShowCommandMenu(this.fin.Gallery.Analytical.commandCollection[this.fin.CommandHandler.ToCommandId(FinCommandID.DrawingFeatures)], 19, ((IDockableBar) this).Control, separator.GetIconLocation(), null, CommandMenuFlags.None, null);
+					((ICommandCollection) this.fin.Gallery.Analytical.commandCollection).ShowCommandMenu(this.fin.Gallery.Analytical.commandCollection[this.fin.CommandHandler.ToCommandId(FinCommandID.DrawingFeatures)], 19, ((IDockableBar) this).Control, separator.GetIconLocation(), null, CommandMenuFlags.None, null);
 				}
 			}
 			else if(e.CategoryObject is CategoryItem)

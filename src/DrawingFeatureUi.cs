@@ -64,7 +64,7 @@ namespace DravoTec.WinForms.Financial
 		public void OnCommandEvent(object sender, CommandsEventArgs e, ref bool handled)
 		{
 			this.feature.Highlight(-2);
-			if (e.nID == (int)CommandId.PaletteColors)
+			if (e.nID == 29468)
 			{
 				this.feature.Line.Color = this.analytical.ParentChart.Core.GetPaletteColors()[e.nID2];
 				return;

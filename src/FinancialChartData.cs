@@ -352,7 +352,7 @@ namespace DravoTec.WinForms.Financial
         internal static IDataArrayEx CreateDataArray(IDataEx data, int series, int points)
         {
             DataArray ret = new DataArray();
-            ret.Data = data;
+            ((IDataArrayEx)ret).Data = data;
             ret.SetSize(series, points, true);
             return ret;
 

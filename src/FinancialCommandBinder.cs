@@ -150,21 +150,21 @@ namespace DravoTec.WinForms.Financial
 			}
 			int[] toolBarCommands = new int[]
 			{
-				(int)CommandId.Copy,
-				(int)CommandId.Print,
-				(int)CommandId.Palette,
+				29513,
+				29457,
+				29442,
 				-1,
-				(int)CommandId.Gallery,
-				(int)CommandId.View3D,
-				(int)CommandId.Rotate,
+				29467,
+				29517,
+				29518,
 				-1,
-				(int)CommandId.Zoom,
-				(int)CommandId.DataEditor,
-				(int)CommandId.LegendBox,
+				29522,
+				29453,
+				29456,
 				-1,
 				0,
 				0,
-				(int)CommandId.Properties,
+				29558,
 				0,
 				0,
 				0
@@ -184,8 +184,8 @@ namespace DravoTec.WinForms.Financial
 				ICommandCollection commandCollection = this.commands;
 				bool ignoreDirty = commandCollection.IgnoreDirty;
 				commandCollection.IgnoreDirty = true;
-				Command command = this.commands[(int)CommandId.Gallery];
-				this.RemoveSubCommand(command, CommandId.FirstGalleryType);
+				Command command = this.commands[29467];
+				this.RemoveSubCommand(command, (CommandId)29481);
 				this.RemoveSubCommand(command, (CommandId)29482);
 				this.RemoveSubCommand(command, (CommandId)29483);
 				this.RemoveSubCommand(command, (CommandId)29484);
@@ -204,7 +204,7 @@ namespace DravoTec.WinForms.Financial
 				this.RemoveSubCommand(command, (CommandId)29497);
 				this.RemoveSubCommand(command, (CommandId)29498);
 				this.RemoveSubCommand(command, (CommandId)29499);
-				this.RemoveSubCommand(command, CommandId.LastGalleryType);
+				this.RemoveSubCommand(command, (CommandId)29500);
 				commandCollection.IgnoreDirty = ignoreDirty;
 			}
 		}

@@ -3,7 +3,6 @@ using System.Drawing;
 using DravoTec.WinForms;
 using DravoTec.WinForms.Financial.Internal;
 using DravoTec.WinForms.Internal;
-using DravoTec.WinForms.Internal.Highlight;
 using System.ComponentModel;
 
 
@@ -224,7 +223,7 @@ namespace DravoTec.WinForms.Financial
             }
 
             attr = ParentChart.Core.GetAttributesBase(bYang ? 0 : 1, pms.m_currentPoint, null);
-            if ((((int)pms.m_modeHighlight) & (int)HighlightModes.Highlight) != 0)
+            if ((((int)pms.m_modeHighlight) & 1) != 0)
             {
                 pms.m_attributesThis = attr;
                 if (pms.DimOrHighlight(bYang ? 0 : 1, pms.m_currentPoint, false))
@@ -260,7 +259,7 @@ namespace DravoTec.WinForms.Financial
 
                     if (!bDetected)
                     {
-                        if (((((int)pms.m_modeHighlight) & (int)HighlightModes.Highlight) != 0) && bHighlightPen)
+                        if (((((int)pms.m_modeHighlight) & 1) != 0) && bHighlightPen)
                         {
                             pen.Dispose();
                             if (pms.m_highlightedSeries != -1)
@@ -282,7 +281,7 @@ namespace DravoTec.WinForms.Financial
                             midPen = penMidYin;
                         }
 
-                        if (((((int)pms.m_modeHighlight) & (int)HighlightModes.Highlight) != 0) && (pms.m_highlightedSeries != -1))
+                        if (((((int)pms.m_modeHighlight) & 1) != 0) && (pms.m_highlightedSeries != -1))
                         {
                             int nextPoint = pms.m_currentPoint + 1;
                             attr = ParentChart.Core.GetAttributesBase(bYang ? 0 : 1, nextPoint, null);

@@ -174,8 +174,8 @@ namespace DravoTec.WinForms.Financial
 		protected internal virtual bool DrawOneBox(PaintMarkBase pms, int x, int yIni, int yValue, int nBarWidth)
 		{
 			Point3D point1, point2;
-			Flag3D flags3D = Flag3D.None;
-			Face faces = Face.Front;
+			Flag3D flags3D = (Flag3D)0;
+			Face faces = (Face)0x00010000;
 			int z;
 
 			point1.x = x;
@@ -185,9 +185,9 @@ namespace DravoTec.WinForms.Financial
 			point2.z = z = Math.Max(pms.m_p3DMarker.z, 0);
 			point1.z = z;
 
-			if (pms.IsFlag(AttributesFlags.Border))
+			if (pms.IsFlag((AttributesFlags)0x02000000))
 			{
-				flags3D |= Flag3D.Border;
+				flags3D |= (Flag3D)1;
 			}
 			pms.m_engine3D.Cuboid(pms.m_gx, point1, point2,
 								  pms.m_brushFill, pms.m_penBorder,
