@@ -1117,14 +1117,14 @@ namespace DravoTec.WinForms.Financial
 				Pane pane = ParentChart.Chart.Panes[0];
 				Font font = pane.Title.Font;
 				double value = base.ValueAtPixel( pixel );
-				bool hasDates = ParentChart.ChartData.HasXValues();
+				bool hasXValues = ParentChart.ChartData.HasXValues();
 				Font boldFont = new Font( font.FontFamily, font.Size, FontStyle.Bold, font.Unit );
 				int x = ParentChart.Ambient.ScaleInfo.m_rcChart.left;
 				IResourceProvider resources = ParentChart;
 
 				DrawLabelWithBrush( resources.GetString( "MouseMoveFrom" ), g, font, pane.BoundingRectangle.Width, ref x, pane.BoundingRectangle, brush );
 
-				if( hasDates )
+				if( hasXValues )
 				{
 					text = string.Empty;
 					IData data = ParentChart.ChartData.GetData();
