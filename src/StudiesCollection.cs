@@ -22,7 +22,7 @@ namespace DravoTec.WinForms.Financial
 		/// <summary>
 		/// Retrieves the Study object at the specified index.
 		/// </summary>
-		public new Study this[int n] { get { return (Study)List[n]; } }
+		public Study this[int n] { get { return (Study)List[n]; } }
 
 		/// <summary>
 		/// Determines whether studies can be attached.
